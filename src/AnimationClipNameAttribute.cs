@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Marker only: it holds no data and just tags a field.
+/// </summary>
+[Serializable]
+public class AnimationClipNameAttribute : PropertyAttribute {
+}

@@ -1,0 +1,513 @@
+#pragma warning disable 169
+
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+
+public partial class Dungeon : MonoBehaviour
+{
+    public virtual void ForceAwake(GameObject prefab)
+    {
+        if (prefab)
+        {
+            // Placed 10 units along world Z from the camera position, not necessarily in front of
+            // it.
+            GameObject w = (GameObject) Instantiate(prefab, Camera.main.transform.position + new Vector3(0,0,10), Quaternion.identity);
+            Component[] comps = w.GetComponentsInChildren(typeof(Component), true);
+            foreach (Component c in comps)
+            {
+                // Only components needed to draw and animate survive; everything else is destroyed
+                // so the instance stays inert during its one-second life.
+                if ( (c as Transform) || (c as Renderer) || (c as MeshFilter) )
+                    continue;
+                else if (c as Animation)
+                {
+                    Animation a = c as Animation;
+                    // Blending every state forces each animation clip to be touched once.
+                    foreach (AnimationState s in a) a.Blend(s.name, .1f, .1f);
+                }
+                else
+                {
+                    Debug.Log("Destroy "+c);
+                    Destroy(c);
+                }
+            }
+            // The one-second delay gives the instance time to render before it is removed.
+            Destroy(w, 1);
+        }
+    }
+
+    public virtual void ForceAwake(Renderer r)
+    {
+        SkinnedMeshRenderer smr = r as SkinnedMeshRenderer;
+        MeshRenderer mr = r as MeshRenderer;
+        ParticleRenderer pr = r as ParticleRenderer;
+        // Each shared material is drawn once. A MeshRenderer is assumed to have a MeshFilter on
+        // the same object. Particle renderers are skipped.
+        foreach (Material m in r.sharedMaterials)
+            if (smr) Graphics.DrawMesh(smr.sharedMesh, Camera.main.transform.position + new Vector3(0,0,10), Quaternion.identity, m, 0);
+            else if (mr)
+            {
+                MeshFilter mf = r.GetComponent(typeof(MeshFilter)) as MeshFilter;
+                Graphics.DrawMesh(mf.sharedMesh, Camera.main.transform.position + new Vector3(0,0,10), Quaternion.identity, m, 0);
+            }
+            else if (pr) {}
+    }
+
+    public virtual void ForceAwake(Texture t)
+    {
+        if (!t) return;
+        Graphics.DrawTexture(new Rect(0,0,20,20), t);
+    }
+
+    public virtual void StartPrewarmContent(Room room) { StartCoroutine(PrewarmContent(room)); }
+
+    public virtual IEnumerator PrewarmContent(Room room)
+    {
+        // Re-entry guard: only starts when no prewarm is running (progress 0 or 1); any value in
+        // between means another pass is still under way, so this call exits immediately.
+        if (prewarmingProgress != 1 && prewarmingProgress != 0) yield break;
+        prewarmingProgress = 0.005f;
+        GameObject pf = null;
+        GameObject temp = null;
+        MonsterType mt = null;
+
+        if (room)
+        {
+            int max = 10;
+            // The capacity also caps how many warmed copies are kept at once.
+            List<GameObject> temps = new List<GameObject>(max);
+            if (WI.preloadAssets)
+            {
+                int[] mls = MonsterLikelySelection(room.branch, room.depth);
+                for (int i = 0; i < mls.Length && temps.Count < max; i++)
+                {
+                    // Maps the index onto 0.005..0.955. With a single candidate the divisor is
+                    // zero, so the float result is infinite or NaN rather than throwing.
+                    prewarmingProgress = .95f * i / (mls.Length-1) +.005f;
+                    mt = monsterTypes[mls[i]];
+                    // Only types the player has killed at least as often as they were generated
+                    // are warmed; the two named types are always excluded.
+                    if (mt.name!="winged gargoyle" && mt.name!="pixie" && mt.kills >= mt.countGenerated)
+                    {
+                        pf = mt.GetPrefab();
+                        if (pf)
+                        {
+                            // Spawned far above the map, with Creature and MonsterAI removed, so
+                            // the copies never act in the game; they stay alive until unloading
+                            // and collection have run.
+                            temp = Instantiate(pf, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+                            Destroy(temp.GetComponent(typeof(Creature)));
+                            Destroy(temp.GetComponent(typeof(MonsterAI)));
+                            temps.Add(temp);
+                            yield return null;
+                        }
+                    }
+                }
+                // Runs while the temporary copies still exist, so their assets stay referenced and
+                // are not unloaded.
+                yield return Resources.UnloadUnusedAssets();
+            }
+            System.GC.Collect();
+            foreach (GameObject go in temps) Destroy(go);
+        }
+        else
+        {
+            int towarm = 0;
+            // First pass only counts, so each step in the second pass adds an equal share of 0.99.
+            // If nothing qualifies, the second loop never runs and the zero divisor is never used.
+            foreach (MonsterType m in monsterTypes) if (m.difficulty <= 3 && m.race != Race.Human) towarm++;
+            foreach (MonsterType m in monsterTypes) if (m.difficulty <= 3 && m.race != Race.Human)
+            {
+                prewarmingProgress += .99f / towarm;
+                pf = m.GetPrefab();
+                temp = Instantiate(pf) as GameObject;
+                Destroy(temp);
+                yield return null;
+            }
+            System.GC.Collect();
+        }
+        prewarmingProgress = 1;
+    }
+
+    public virtual int TotalMonsters()
+    {
+        // Counted lazily and cached in tMonsters; a zero result is recounted on every call. Names
+        // starting with "_" and types with no generation limit are excluded.
+        if (tMonsters == 0) foreach (MonsterType mt in monsterTypes) if (!mt.name.StartsWith("_") && mt.maxGenerated > 0) tMonsters++;
+        return tMonsters;
+    }
+
+    public virtual int TotalItems()
+    {
+        // Same lazy cache as TotalMonsters: names starting with "---" and unimplemented types are
+        // not counted.
+        if (tItems == 0) foreach (ItemType it in itemTypes) if (!it.identifiedName.StartsWith("---") && !it.notImplemented) tItems++;
+        return tItems;
+    }
+
+    public virtual PortalStone NearestActivePortal(Vector3 pos)
+    {
+        PortalStone ret = null;
+        // Squared distances are compared, which gives the same order without square roots. Returns
+        // null when no portal is active.
+        float mins = float.PositiveInfinity;
+        foreach (PortalStone ps in allPortalStones)
+        {
+            if (!ps.IsActive()) continue;
+            float sd = (ps.transform.position - pos).sqrMagnitude;
+            if (sd < mins)
+            {
+                ret = ps;
+                mins = sd;
+            }
+        }
+        return ret;
+    }
+
+    public IEnumerator DeserializeEarly(TextTree t)
+    {
+        // Set first and cleared only at the very end, so any early exit leaves it true for
+        // LoadRoutine to detect.
+        failedDeserializeEarly = true;
+        try
+        {
+            seed = t.GetInt("seed");
+            gameMode = (GameMode) t.GetInt("gameMode", 0);
+            if (gameMode != GameMode.Single) PlayerInfo.DeserializeFrom(t);
+            WI.instance.Deserialize(t.Subtree("ui"));
+            StartCoroutine(WI.instance.CheckGameSharing());
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e);
+            // In the editor the exception is rethrown for debugging. Elsewhere the routine just
+            // stops with the failure flag still set.
+            if (Application.isEditor) throw e;
+            else yield break;
+        }
+        TextTree bbase = t.Subtree("branches");
+        // Walks the Branch values 0..6; a branch without info is skipped.
+        for (int bn=0; bn<7; bn++)
+        {
+            Branch branch = (Branch) bn;
+            BranchInfo binfo = BranchInfoFor(branch);
+            if (binfo != null)
+            {
+                TextTree tmml = bbase.Subtree(branch.ToString().ToLower());
+                binfo.Deserialize(tmml);
+            }
+        }
+        // The map is regenerated from the restored seed and branch info, then per-room state is
+        // applied to it, so room and passage counts must match the saved ones.
+        Generate();
+        yield return generating;
+
+        // The random stream is restored after generation, because generation advances rnd.
+        rnd = t.GetRandomStream("rnd");
+        try
+        {
+            TextTree tmls, tml;
+            tmls = t.Subtree("rooms");
+            for (int i=0; i<mapLayer.Length; i++)
+            {
+                tml = tmls.Subtree((i).ToString());
+                MapLayer ml = mapLayer[i];
+                for (int j=0; j<ml.rooms.Length; j++)
+                    ml.rooms[j].DeserializeEarly(tml.Subtree(j.ToString()));
+            }
+            tmls = t.Subtree("passages");
+            for (int i=0; i<mapLayer.Length; i++)
+            {
+                tml = tmls.Subtree((i).ToString());
+                MapLayer ml = mapLayer[i];
+                for (int j=0; j<ml.passages.Length; j++)
+                    ml.passages[j].DeserializeEarly(tml.Subtree(j.ToString()));
+            }
+            tmls = t.Subtree("traps");
+            for (int i=0; i<mapLayer.Length; i++)
+            {
+                tml = tmls.Subtree((i).ToString());
+                MapLayer ml = mapLayer[i];
+                for (int j=0; j<ml.traps.Length; j++)
+                    ml.traps[j].Deserialize(tml.Subtree(j.ToString()));
+            }
+            tmls = t.Subtree("itemTypes");
+            for (int i=0; i<itemTypes.Length; i++)
+            {
+                tml = tmls.Subtree((i).ToString());
+                // A missing subtree leaves that type at its defaults, so saves with fewer types
+                // still load.
+                if (tml != null) itemTypes[i].Deserialize(tml);
+            }
+            tmls = t.Subtree("monsterTypes");
+            for (int i=0; i<monsterTypes.Length; i++)
+            {
+                tml = tmls.Subtree((i).ToString());
+                if (tml != null) monsterTypes[i].Deserialize(tml);
+            }
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e);
+            if (Application.isEditor) throw e;
+            else yield break;
+        }
+        failedDeserializeEarly = false;
+        yield return null;
+    }
+
+    public virtual IEnumerator SaveRoutine()
+    {
+        // While a save is already waiting for idleness, further requests are dropped rather than
+        // queued.
+        if (savingForInsurance) yield break;
+        savingForInsurance = true;
+        yield return StartCoroutine(WaitForIdleness());
+        // The flag is cleared before Save runs, so a request made during Save can start a new
+        // wait.
+        savingForInsurance = false;
+        Save();
+        yield return null;
+    }
+
+    public virtual IEnumerator LoadRoutine(string str)
+    {
+        StringReader tin = new StringReader(str);
+        // Yields once before parsing, giving the UI a frame to update.
+        yield return null;
+
+        TextTree t = TextTree.Read(tin);
+        if (t == null)
+        {
+            RevertFailedLoad(str);
+            WI.FatalError("Invalid Save File");
+            loadingGame = false;
+            yield break;
+        }
+
+        t = t.Subtree("WazHack");
+
+        // Read before the null check below, so a missing "WazHack" subtree fails here rather than
+        // producing the corruption message.
+        string build = t.Get("build");
+        if (Application.isEditor)
+        {
+            Debug.Log("Loaded for build "+build);
+            if (t.GetBoolean("logs"))
+            {
+                TextTree logs = t.Subtree("logs");
+                for (int i=0; logs.GetBoolean(i.ToString()); i++)
+                    Debug.Log(logs.Get(i.ToString()));
+            }
+            lastLoadedUserID = t.GetString("user",string.Empty);
+        }
+
+        if (t == null)
+        {
+            RevertFailedLoad(str);
+            WI.FatalError("Corrupted Save File");
+            loadingGame = false;
+            yield break;
+        }
+
+        TextTree dun;
+        try
+        {
+            int version = t.GetInt("version");
+            // Any version mismatch is rejected, older or newer; there is no migration.
+            if (version != saveVersion)
+            {
+                RevertFailedLoad(str);
+                WI.FatalError("Wrong save file version");
+                loadingGame = false;
+                yield break;
+            }
+            dun = t.Subtree("dungeon");
+        }
+        catch (Exception e)
+        {
+            RevertFailedLoad(str);
+            Debug.LogError(e);
+            WI.FatalError("Corrupted Save File\n");
+            loadingGame = false;
+            yield break;
+        }
+
+        // DeserializeEarly reports failure through failedDeserializeEarly instead of throwing
+        // outside the editor.
+        yield return StartCoroutine(DeserializeEarly(dun));
+        if (failedDeserializeEarly)
+        {
+            RevertFailedLoad(str);
+            WI.FatalError("Corrupted Save File");
+            loadingGame = false;
+            yield break;
+        }
+
+        // Order matters: creatures and player early state, then items, then the late passes that
+        // can refer to both.
+        TextTree cr,pl;
+        try
+        {
+            cr = t.Subtree("creatures");
+            Creature.DeserializeAllEarly(cr);
+            pl = t.Subtree("player");
+            Player.DeserializeEarlyFrom(pl);
+
+            Item.DeserializeAll(t.Subtree("items"));
+
+            Creature.DeserializeAllLate(cr);
+            Minimap.Deserialize(t.Subtree("minimap"));
+            DeserializeLate(dun);
+            Player.DeserializeLateFrom(pl);
+            Player.creature.CurrentRoom().PlayerEnter();
+        }
+        catch (Exception e)
+        {
+            RevertFailedLoad(str);
+            Debug.LogError(e);
+            // In the editor the error is rethrown, so RevertFailedLoad has already run but the
+            // fatal-error UI is skipped.
+            if (Application.isEditor) throw e;
+            WI.FatalError("Corrupted Save File");
+            loadingGame = false;
+            yield break;
+        }
+
+        WI.mode = UIMode.None;
+        loadingGame = false;
+        forceLoadPlayerAlive = false;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
+        yield return null;
+    }
+
+    public IEnumerator StartGameRoutine()
+    {
+        if (WI.mobile && Application.loadedLevel == (int)Levels.Game)
+            while (!generatedIcons) yield return null;
+
+        if (!loadFromFile && WI.mode == UIMode.Menus)
+        {
+            testNoLoader = true;
+            yield break;
+        }
+        else
+        {
+            // With no explicit save chosen, the first entry from SavedGames is used; if there are
+            // none, a new game starts instead.
+            if (loadingGame && string.IsNullOrEmpty(gameSaveID))
+            {
+                GameInfo[] gis = SavedGames();
+                if (!loadFromFile)
+                {
+                    if (gis.Length == 0) loadingGame = false;
+                    else gameSaveID = "Save"+gis[0].id;
+                }
+            }
+        }
+
+        PlayerInfo.Init();
+        yield return StartCoroutine(RenderIcons(true));
+
+        if (loadingGame) Load();
+        else
+        {
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            if (reloadingGame) RestartGame();
+            else if (loadGameSeed != 0)
+            {
+                seed = loadGameSeed;
+                loadGameSeed = 0;
+                StartCoroutine(WI.instance.CheckGameSharing());
+            }
+            else
+            {
+                // This player name gives a seed derived from the text before the first ';' or ','.
+                // string.GetHashCode is not guaranteed to be stable across runtimes.
+                if (WI.defaultPlayerName.StartsWith("Waz the Cheater"))
+                {
+                    string ws2 = WI.defaultPlayerName;
+                    int i = ws2.IndexOf(';');
+                    if (i<0) i = ws2.IndexOf(',');
+                    if (i>=0) ws2 = ws2.Substring(0,i);
+                    seed = ws2.GetHashCode();
+                }
+                else seed = UnityEngine.Random.Range(1,999999999);
+                if (gameMode != GameMode.Single) StartCoroutine(WI.instance.InviteFriends(gameMode));
+            }
+            if (Debug.isDebugBuild) Debug.Log("seed="+seed);
+            Generate();
+        }
+        yield return null;
+    }
+
+    public IEnumerator GenerateRoutine()
+    {
+        generationProgress = 0;
+
+        if (Application.isEditor && string.IsNullOrEmpty(loadFromString))
+        {
+            // Minimum depths are scaled to the smaller editor map. For example 40 with 80 layers
+            // and an editor height of 20 becomes 10.
+            beeHives.minDepth = (int)(beeHives.minDepth * (1f*mapHeightInEditor/mapHeight));
+            for (int i=0; i<specialWalls.specials.Length; i++)
+                specialWalls.specials[i].minDepth = (int)(specialWalls.specials[i].minDepth * (1f*mapHeightInEditor/mapHeight));
+            mapHeight = mapHeightInEditor;
+        }
+
+        // These multiply the stored rates, so each call to this routine compounds them.
+        specialWalls.baseRate *= debugRateMultiplier;
+        beeHives.rate *= debugRateMultiplier;
+
+        BoxCollider col = transform.Find("FrontCollider").GetComponent(typeof(Collider)) as BoxCollider;
+        // The collider extends the map by 200 units. spacing.y is negated for the height and not
+        // for the center, so it is presumably negative.
+        col.size = new Vector3(mapWidth+200, mapHeight*-spacing.y+200, col.size.z);
+        col.center = new Vector3(mapWidth/2, mapHeight*spacing.y/2, col.center.z);
+
+        ItemType.Init(new RandomStream(rnd.Next()));
+
+        // The copy is taken before shuffling, so eggMaterialsAll keeps the unshuffled order plus
+        // any preset materials appended below.
+        eggMaterialsAll = eggMaterials.Clone() as Material[];
+        UtilCS.Shuffle(eggMaterials, new RandomStream(rnd.Next()));
+
+        int ei = 0;
+        foreach (MonsterType m in eggHatchlingTypes)
+            if (m.eggMaterial == null)
+                if (ei >= eggMaterials.Length)
+                    Debug.LogError("Need more eggMaterials in Dungeon!");
+                else
+                    m.eggMaterial = eggMaterials[ei++];
+            else eggMaterialsAll = Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Material), eggMaterialsAll, new Material[] {m.eggMaterial}) as Material[];
+
+        StartCoroutine(PrewarmContent(null));
+
+        int tries;
+        for (tries=0; tries<20; tries++)
+        {
+            // The index has two extra rows beyond mapHeight. Both arrays are rebuilt on every
+            // attempt so a failed attempt leaves nothing behind.
+            roomIndex = new Room[mapWidth * (mapHeight+2)];
+            mapLayer = new MapLayer[mapHeight];
+
+            if (startRoom) IndexRoom(startRoom);
+            generationGood = false;
+            yield return StartCoroutine(GenerateRooms());
+            if (generationGood) break;
+            else foreach (MapLayer ml in mapLayer) if (ml != null) ml.DestroyRooms();
+        }
+
+        keyItemType = ItemTypeNamed("skeleton key", ItemCategory.Tool);
+        lockPickItemType = ItemTypeNamed("lock pick", ItemCategory.Tool);
+        // tries reaches 20 only when every attempt failed. The code after this still runs on the
+        // last failed map.
+        if (tries == 20) Debug.LogError("Map did not generate... is the algorithm OK?");
+
+        yield return null;
+    }
+
+}
