@@ -26,11 +26,11 @@ public class AlternateMaterials : MonoBehaviour
 		// Two-material renderers keep their second slot unless a second dark material is set.
 		if(initialMaterials.Length == 2) {
 			
-			if(vis <= Visibility.EnemyItem
+			if(vis <= Visibility.Disabled
 					&& disabled)
 				GetComponent<Renderer>().sharedMaterials = new Material[] { disabled, disabled };
 			
-			else if(vis <= Visibility.EnemyDark
+			else if(vis <= Visibility.Dark
 					&& dark)
 				GetComponent<Renderer>().sharedMaterials = new Material[]
 					{ dark,
@@ -42,11 +42,11 @@ public class AlternateMaterials : MonoBehaviour
 		}
 		else {
 			
-			if(vis <= Visibility.EnemyItem
+			if(vis <= Visibility.Disabled
 					&& disabled)
 				GetComponent<Renderer>().sharedMaterial = disabled;
 			
-			else if(vis <= Visibility.EnemyDark
+			else if(vis <= Visibility.Dark
 					&& dark)
 				GetComponent<Renderer>().sharedMaterial = dark;
 				

@@ -112,7 +112,7 @@ public class AttackStone : Item
         StopField();
     }
 
-    override public void StopField()
+    public virtual void StopField()
     {
         if (field)
         {
@@ -121,7 +121,7 @@ public class AttackStone : Item
         }
     }
 
-    override public bool Attackable(Creature c)
+    public virtual bool Attackable(Creature c)
     {
         return c.IsAlive();
     }
@@ -214,7 +214,7 @@ public class AttackStone : Item
         else StopField();
     }
 
-    override public void AttackCreatures(Creature[] cs, Creature exclude, Creature activator, float power)
+    public virtual void AttackCreatures(Creature[] cs, Creature exclude, Creature activator, float power)
     {
         foreach (Creature c in cs)
         {
@@ -233,7 +233,7 @@ public class AttackStone : Item
         if (explosion) Instantiate(explosion, transform.position, Quaternion.identity);
     }
 
-    override public void DoAttack(Creature exclude)
+    public virtual void DoAttack(Creature exclude)
     {
         // Needs at least one charge; an empty stone only reveals its enchantment.
         if (enchantment > 0)

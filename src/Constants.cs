@@ -191,7 +191,9 @@ public enum UIMode
 	Loading,
 	List,
 	InformationPanel,
-	FadeTo
+	FadeTo,
+	NewGame,
+	LoadingFile
 };
 
 public enum ImageUrlType
@@ -253,7 +255,7 @@ public enum WMenu
 	FriendInteractLive,
 	JoinGuild,
 	JoinGuildFriend,
-	JoinGuildFromWazCreature,
+	JoinGuildFromMiterenCreature,
 	Store,
 	StoreHistory,
 	PayToProceed,
@@ -261,7 +263,7 @@ public enum WMenu
 	CDKey,
 	WaitingForPaypal,
 	EnterGuildInfo,
-	EnterGuildInfoFromWazCreature,
+	EnterGuildInfoFromMiterenCreature,
 	Credits
 };
 
@@ -389,6 +391,8 @@ public enum ButtonBarType
 	Normal,
 	Inventory, /*Inventory actions only*/
 	ConfirmCancel,
+	ChooseButton,
+	RedOnly,
 };
 
 public enum BarButtonUsage
@@ -688,6 +692,7 @@ public enum ShopMode
 	Sell, //Sells to a shop for below value
 	Take, //A specialized shop function- sell something and get paid to take it.
 	Services, //This means we're using it just for its services- no selling either way.
+	NoShopKeeper,
 };
 
 public enum ShopBuyType
@@ -818,6 +823,8 @@ public enum SpecialButtons
 	ToggleAll = 0x01,
 	WeightSort = 0x02,
 	EquipSets = 0x04,
+	Select = 0x08,
+	Cancel = 0x10,
 };
 
 public enum EquipmentSlotSpecial
@@ -942,4 +949,6 @@ public enum EquipResult
 	LauncherBlocked,
 	RobeTangle,
 	WrongSize,
+	TwoHanded,
+	OnlyForCustoff,
 };

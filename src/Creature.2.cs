@@ -322,8 +322,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   }
   public virtual bool MakesNotNaked(ItemCategory category)
   {
-    // Relies on the enum order: every category from Rod0 through Playcards counts as clothing.
-    return category >= ItemCategory.Rod0 && category <= ItemCategory.Playcards ||
+    // Relies on the enum order: every category from Helm through Suit counts as clothing.
+    return category >= ItemCategory.Helm && category <= ItemCategory.Suit ||
                   category == ItemCategory.Robe ||
                   category == ItemCategory.Clothes;
   }

@@ -5,10 +5,9 @@ using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 
-[Serializable]
 public partial class Creature : MonoBehaviour, SimpleIndexable
 {
-	public override void Proceed(float deltaT)
+	public virtual void Proceed(float deltaT)
 	{
 		Vector3 a;
 		Vector3 vector = Vector3.zero;
@@ -719,7 +718,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		}
 	}
 
-	public override void SetZapSelf(int equipmentIndex)
+	public virtual void SetZapSelf(int equipmentIndex)
 	{
 		zapping = true;
 		// The wand number is 1-based from the first wand slot, and the first wand uses the
@@ -728,7 +727,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		CrossFadeAnimation("zapself" + (num != 1 ? num.ToString() : string.Empty));
 	}
 
-	public override void SetZapAngle(float angle, int equipmentIndex)
+	public virtual void SetZapAngle(float angle, int equipmentIndex)
 	{
 		zapping = true;
 		var num = equipmentIndex - FirstEquipmentSlotIndex(ItemCategory.Wand) + 1;
@@ -753,9 +752,9 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		_animation.Sample();
 	}
 
-	public override void ClearZapAngle(int equipmentIndex) => zapping = false;
+	public virtual void ClearZapAngle(int equipmentIndex) => zapping = false;
 
-	public override void SetThrowAngle(float angle, float power, int equipmentIndex)
+	public virtual void SetThrowAngle(float angle, float power, int equipmentIndex)
 	{
 		// Unlike wands, the throw suffix is the raw equipment index, and index 0 means no suffix.
 		var text = equipmentIndex != 0 ? equipmentIndex.ToString() : string.Empty;
@@ -789,7 +788,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		_animation.Sample();
 	}
 
-	public override IEnumerator ClearThrowAngle(int equipmentIndex, bool fire)
+	public virtual IEnumerator ClearThrowAngle(int equipmentIndex, bool fire)
 	{
 		if (fire)
 		{
@@ -813,7 +812,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		zapping = false;
 	}
 
-	public override void SetBowAngle(float angle, int equipmentIndex)
+	public virtual void SetBowAngle(float angle, int equipmentIndex)
 	{
 		zapping = true;
 		faceDirection = Vector3.RotateTowards(faceDirection,
@@ -842,7 +841,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		_animation.Sample();
 	}
 
-	public override void ClearBowAngle(int equipmentIndex)
+	public virtual void ClearBowAngle(int equipmentIndex)
 	{
 		zapping = false;
 		if (equipmentIndex >= 0)
@@ -852,14 +851,14 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		}
 	}
 
-	public override void SetCastSelf()
+	public virtual void SetCastSelf()
 	{
 		zapping = true;
 		if (string.IsNullOrEmpty(zapSelfAnim)) return;
 		CrossFadeAnimation(zapSelfAnim);
 	}
 
-	public override void SetCastAngle(float angle)
+	public virtual void SetCastAngle(float angle)
 	{
 		zapping = true;
 		faceDirection = Vector3.RotateTowards(faceDirection,
@@ -881,12 +880,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		_animation.Sample();
 	}
 
-	public override void ClearCastAngle() => zapping = false;
+	public virtual void ClearCastAngle() => zapping = false;
 	
 	/// <summary>
 	/// A creature is non-healing exactly when the clamped recovery rate is 0.
 	/// </summary>
-	public override bool NonHealing() => !(MonsterRecover(xpLevel, (int)regeneration.Value()) > 0);
+	public virtual bool NonHealing() => !(MonsterRecover(xpLevel, (int)regeneration.Value()) > 0);
 
 	/// <summary>
 	/// The recovery rate is (level + 2.5*regeneration + 1)/30, clamped to 0..0.5. For example,

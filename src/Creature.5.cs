@@ -7,10 +7,19 @@ using Random = UnityEngine.Random;
 
 public partial class Creature : MonoBehaviour, SimpleIndexable
 {
+    public IEnumerator Ragdollize(Vector3 killforce) { return new al(killforce, this).GetEnumerator(); }
+
     internal sealed partial class al : Boo.Lang.GenericGenerator<object>
     {
+        internal Vector3 acc; internal Creature acd;
+        public al(Vector3 killforce, Creature self_) { acc = killforce; acd = self_; }
+        public override System.Collections.Generic.IEnumerator<object> GetEnumerator() { return new am(acc, acd); }
+
         internal sealed partial class am : Boo.Lang.GenericGeneratorEnumerator<object>, IEnumerator
         {
+            internal Vector3 acc; internal Creature acd;
+            public am(Vector3 killforce, Creature self_) { acc = killforce; acd = self_; }
+
             /// <summary>
             /// Generator step for the death visuals. State 1 means a previous pass already
             /// ragdolled the body, so the next resume ends the coroutine.
@@ -335,120 +344,4 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
         }
     }
 
-    [Serializable]
-    internal sealed partial class an : Boo.Lang.GenericGenerator<YieldInstruction>
-    {
-        internal string ace;
-
-        internal Creature acf;
-
-        internal Vector3 acg;
-
-        internal Creature ach;
-
-        /// <summary>
-        /// This captures the death arguments. Each enumeration creates a new enumerator from them,
-        /// so the generator can be iterated more than once.
-        /// </summary>
-        public an(string cause, Creature attacker, Vector3 killforce, Creature self_)
-        {
-            ace = cause;
-            acf = attacker;
-            acg = killforce;
-            ach = self_;
-        }
-
-        public override System.Collections.Generic.IEnumerator<YieldInstruction> GetEnumerator() => new ao(ace, acf, acg, ach);
-
-        [Serializable]
-        internal sealed partial class ao : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
-        {
-            internal float aci;
-
-            internal bool acj;
-
-            internal bool ack;
-
-            internal int acl;
-
-            internal float acm;
-
-            internal bool acn;
-
-            internal Creature aco;
-
-            internal bool acp;
-
-            internal string acq;
-
-            internal Item acr;
-
-            internal string acs;
-
-            internal string acu;
-
-            internal IntrinsicState acv;
-
-            internal GameObject acw;
-
-            internal Room acx;
-
-            internal Creature acy;
-
-            internal Item[] acz;
-
-            internal Item ada;
-
-            internal float adb;
-
-            internal int adc;
-
-            internal int ade;
-
-            internal Item adf;
-
-            internal bool adg;
-
-            internal string adh;
-
-            internal YieldInstruction adi;
-
-            internal bool adj;
-
-            internal int adk;
-
-            internal Creature[] adl;
-
-            internal int adm;
-
-            internal int adn;
-
-            internal IntrinsicState[] ado;
-
-            internal int adp;
-
-            internal int adq;
-
-            internal Item[] adr;
-
-            internal int ads;
-
-            internal string adt;
-
-            internal Creature adu;
-
-            internal Vector3 adv;
-
-            internal Creature adw;
-
-            public ao(string cause, Creature attacker, Vector3 killforce, Creature self_)
-            {
-                adt = cause;
-                adu = attacker;
-                adv = killforce;
-                adw = self_;
-            }
-
-        }
-    }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-[System.Serializable]
 public partial class Creature : MonoBehaviour, SimpleIndexable {
 	/// <summary>
 	/// Coroutine run when a creature's HP is gone. It can end early in several places: a belief
@@ -520,15 +519,6 @@ public partial class Creature : MonoBehaviour, SimpleIndexable {
 		}
 	}
 
-	[System.Serializable]
-	public enum StartRoomMode {
-		NotVisible,
-		Wait,
-		WalkAway,
-		StepUp,
-		GoDownStairs,
-		PetGoDownStairs
-	}
 	
 	public IEnumerator AppearEffect () {
 		Vector3 movefrom = transform.position;

@@ -181,23 +181,6 @@ float attackAnimationSpeed;
 public float pushPower = 2.0f;
 UnityEngine.CharacterController controller;
 UnityEngine.Animation _animation;
-enum CharacterState {
-
-Idle = 0,
-Walking = 1,
-Jumping = 2,
-Ascending = 3,
-Descending = 4,
-PushingBlock = 5,
-Flying = 6,
-Preparing = 7,
-Attacking = 8,
-Dying = 9,
-Dead = 10,
-Driving = 11,
-}
-
-;
 private CharacterState _characterState;
 // These are settings for tweaking in the editor
 public float  walkSpeed = 2.0f;
@@ -267,7 +250,6 @@ GameObject sweep = null;
 [
     System.NonSerialized]
     static UnityEngine.Transform sweepParent = null;
-bool noSweeps = false;
 [
     System.NonSerialized]
     public UnityEngine.Vector2 control = Vector2.zero;
@@ -328,7 +310,7 @@ public bool showHits;
 [
     System.NonSerialized]
     public GameObject standingOnObject;
-class RagdollInfo {
+partial class RagdollInfo {
 public GameObject gameObject;
 public Rigidbody  rigidbody;
 public Collider   collider;
@@ -340,13 +322,6 @@ public GameObject deathReplacement;
 public bool deathReplacementKeepChildren = true;
 public GameObject killedEffect;
 private float ragdolledTime = -100.0f;
-public enum RagdollJointType {
-
-Skeletal = 0,
-Hinged = 1,
-}
-
-;
 public RagdollJointType ragdollJointType = RagdollJointType.Skeletal;
 public int ragdollSwingLimit = 20;
 public float ragdollSpringForce = 100.0f;
@@ -387,12 +362,6 @@ public Mesh helmedHair;
     public Transform helmedHairT;
 Visibility roomVis = Visibility.Light;
 AlternateMaterials[]    alternateMaterials;
-enum SpecialVisualization {
-
-None = 0,
-Invisible = 1,
-Polymorphing = 2,
-}
 
 private SpecialVisualization specialVisualization = SpecialVisualization.None;
 Renderer[] otherRenderers;
@@ -413,7 +382,7 @@ public RandomColorSpec[] randomizedColors;
     System.NonSerialized]
     public int randomMaterialIndex = 0;
 public Renderer randomizedRenderer;
-public struct NameAndMaterial {
+public partial struct NameAndMaterial {
 
 public string name;
 public Material material;
@@ -739,8 +708,6 @@ public static string[][] statTutes = new string[][] {
         "Charisma helps you interact well with other beings. But I discovered we are all ugly on the inside."
     }
 };
-public static bool firstDeadPet = true;
-public static Vector3 petStartOffset = new Vector3(0, -1.1f, 0.5f);
 public static float maxSpellKnowledgeTime = 7200.0f;
 public static float spellKnowledgeIncrement = 4000.0f;
 public Room currentRoom;
@@ -751,10 +718,6 @@ Item lastSkillMessageItem;
 Item lastTwoHandPenaltyWeapon;
 bool gaveStuckMessage;
 Transform hsHead;
-StartRoomMode startRoomMode = StartRoomMode.Wait;
-[
-    System.NonSerialized]
-    public float startRoomForwardness;
 public Attitude attitude = Attitude.Normal;
 [
     System.NonSerialized]

@@ -46,21 +46,21 @@ public partial class Dungeon : MonoBehaviour {
 	/// Entry 0 is "None", so a picker index of 0 means no monster, and index n means monsterTypes[n
 	/// - 1]. The item, trap and special wall lists below use the same offset.
 	/// </summary>
-	public override GUIContent[] MonsterNameList () {
+	public virtual GUIContent[] MonsterNameList () {
 		var l = new GUIContent[1 + monsterTypes.Length];
 		l[0] = new GUIContent("None");
 		for (var i = 0; i < monsterTypes.Length; i++) l[1+i] = new GUIContent(monsterTypes[i].Label1());
 		return l;
 	}
 
-	public override GUIContent[] ItemTypeNameList () {
+	public virtual GUIContent[] ItemTypeNameList () {
 		var l = new GUIContent[1 + itemTypes.Length];
 		l[0] = new GUIContent("None");
 		for (var i = 0; i < itemTypes.Length; i++) l[1+i] = new GUIContent(itemTypes[i].Label(true, false, true));
 		return l;
 	}
 
-	public override GUIContent[] TrapsNameList () {
+	public virtual GUIContent[] TrapsNameList () {
 		// Only the first special wall whose prefab carries a TrapWall is used. At least one such
 		// prefab must exist for this list to build.
 		TrapWall trapPrefab = null;
@@ -75,7 +75,7 @@ public partial class Dungeon : MonoBehaviour {
 		return l;
 	}
 
-	public override GUIContent[] SpecialWallsNameList () {
+	public virtual GUIContent[] SpecialWallsNameList () {
 		var l = new GUIContent[1 + specialWalls.specials.Length];
 		l[0] = new GUIContent("None");
 		// Each label is the prefab name followed by its map label in brackets, for example "Name

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 public partial class Dungeon : MonoBehaviour {
-	IEnumerator DungeonCoro(GenerationState state) {
+	IEnumerator GenerateMainDungeon(GenerationState state) {
 		dungeonParts.branch = Branch.Main;
 		dungeonParts.SetCurrentParent(gameObject);
 
@@ -347,7 +347,7 @@ public partial class Dungeon : MonoBehaviour {
         }
     }
 
-	IEnumerator TowerCoro(GenerationState state) {
+	IEnumerator GenerateFortLudios(GenerationState state) {
 		var customParts = fortLudios.customParts;
 		customParts.branch = Branch.FortLudios;
 		customParts.Fallback (dungeonParts);

@@ -6,11 +6,16 @@ using System.Linq;
 public partial class Dungeon : MonoBehaviour
 {
     
+    IEnumerator Start()
+	{
+		return StartGameRoutine();
+	}
+
     /// <summary>
     /// Generation runs as a coroutine so it can yield to keep frames going; generationProgress
     /// climbs 0 to 1 and generationGood is set only when every stage finishes.
     /// </summary>
-    IEnumerator Start()
+    IEnumerator GenerateRoomsOtherVersion()
 	{
         var allRooms = new GenerationState();
         allRooms.allRoomsArray = new UnityScript.Lang.Array();

@@ -29,7 +29,7 @@ public class Egg : Food
 	/// EE eggs are the item types whose identified name starts with 'c'; they carry no hatchling
 	/// and are tinted by SetRandomizedColors.
 	/// </summary>
-	override public bool IsEE() { return type.identifiedName[0] == "c"[0]; }
+	public virtual bool IsEE() { return type.identifiedName[0] == "c"[0]; }
 
 	override public void FirstCreated(Room room)
 	{
@@ -210,7 +210,7 @@ public class Egg : Food
 		}
 	}
 	
-	public override void Hatch()
+	public virtual void Hatch()
 	{
 		if(IsEE())
 		{
@@ -295,7 +295,7 @@ public class Egg : Food
 		}
 	}
 	
-	public override void Incubate(float towardHatch)
+	public virtual void Incubate(float towardHatch)
 	{
 		float f = Freshness();
 		// Sets the expiry so freshness becomes 0.3 + (f-0.3)*(1-towardHatch). For example, f=0.5

@@ -116,7 +116,7 @@ public class Equipment : Item {
 			IdentifyType();
 	}
 	
-	public override bool DoAction(string action, bool giveNegativeFeedback) {
+	public override bool DoAction(string action, bool giveNegativeFeedback = true) {
 		bool result;
 		if (action.StartsWith("Equip")) {
 			EquipmentSlotSpecial special = EquipmentSlotSpecial.NotSpecial;

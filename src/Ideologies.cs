@@ -111,7 +111,7 @@ public class NoGods : Belief
 		var destroyed = false;
 		// If the stat change is refused, thinking costs nothing and can't destroy INT permanently
 		// below.
-		if (!believer.ChangeStat(Stats.INT,damage,false))
+		if (!believer.ChangeStat(StatType.INT,damage,false))
 			damage = 0;
 		// On a loss there is a 1-in-3 chance the peak INT also drops for good.
 		if (damage < 0 && believer.rnd.Next(3) == 0)

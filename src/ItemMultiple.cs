@@ -31,7 +31,7 @@ public class ItemMultiple : Item
         }
     }
 
-    override public void UpdateVisual()
+    public virtual void UpdateVisual()
     {
         // A count of zero or less is shown as 4 so an empty or unset stack still has a visual.
         if (cn <= 0) cn = 4;

@@ -119,14 +119,14 @@ public class Mushroom : Food
 		}
 	}
 
-	public override bool IsBlue()
+	public virtual bool IsBlue()
 	{
 		// Colour is read from the first letter of the identified type name, which must not be
 		// empty.
 		return type.identifiedName[0] == 'b';
 	}
 
-	public override bool IsNearbyUnspawnedMushroom(Item i) {
+	public virtual bool IsNearbyUnspawnedMushroom(Item i) {
 		if(i.type.category != ItemCategory.Food)
 			return false;
 		Mushroom other = i as Mushroom;

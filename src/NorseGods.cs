@@ -61,7 +61,7 @@ public class NorseGods : Belief {
 		// neutral one. Freyr is offered only to females and Freya only to males. The food gods
 		// need hunger worse than Hungry and a player diet that suits them. Bragi needs an equipped
 		// musical instrument and Skaði an equipped launcher.
-		return !(n == "Odin" && !believer.IsLawful ()) && !(n == "Loki" && !believer.IsChaotic ()) && !(n == "Tyr" && !believer.IsNeutral ()) && !(n == "Freyr" && believer.sex != Sex.Female) && !(n == "Freya" && believer.sex != Sex.Male) && !(n == "Andhrímnir" && (believer.HungerStatus () <= HungerClock.Status.Hungry || believer.IsPlayer () && (!Player.creature.TagBoolean("non-vegetarian") || Player.creature.TagBoolean("non-carnivore")))) && !(n == "Sif" && (believer.HungerStatus () <= HungerClock.Status.Hungry || believer.IsPlayer () && !Player.creature.TagBoolean("non-carnivore"))) && !(n == "Bragi" && !(believer.FirstEquipped (ItemCategory.Weapon) as MusicalInstrument)) && !(n == "Skaði" && (!believer.FirstEquipped (ItemCategory.Weapon) || !believer.FirstEquipped (ItemCategory.Weapon).IsLauncher ()));
+		return !(n == "Odin" && !believer.IsLawful ()) && !(n == "Loki" && !believer.IsChaotic ()) && !(n == "Tyr" && !believer.IsNeutral ()) && !(n == "Freyr" && believer.sex != Sex.Female) && !(n == "Freya" && believer.sex != Sex.Male) && !(n == "Andhrímnir" && (believer.HungerStatus () <= Hunger.Hungry || believer.IsPlayer () && (!Player.creature.TagBoolean("non-vegetarian") || Player.creature.TagBoolean("non-carnivore")))) && !(n == "Sif" && (believer.HungerStatus () <= Hunger.Hungry || believer.IsPlayer () && !Player.creature.TagBoolean("non-carnivore"))) && !(n == "Bragi" && !(believer.FirstEquipped (ItemCategory.Weapon) as MusicalInstrument)) && !(n == "Skaði" && (!believer.FirstEquipped (ItemCategory.Weapon) || !believer.FirstEquipped (ItemCategory.Weapon).IsLauncher ()));
 	}
 
 	public override string Description (Creature believer) {
@@ -283,7 +283,7 @@ public class NorseGods : Belief {
 			} else if (believer.INT.Value () < 5)
 				GivePlayerMessage (believer, "%d laughs at " + believer.My () + " stupidity.", god);
 			else {
-				believer.DecreaseStat (Feature.INT, false);
+				believer.DecreaseStat (StatType.INT, false);
 				GivePlayerMessage (believer, "%d burns " + believer.My () + " brain!", god);
 			}
 		} else if (god == "Loki") {
@@ -456,7 +456,7 @@ public class NorseGods : Belief {
 			if (!weaponEquipped)
 				return;
 			if (good) {
-				if (believer.IsPlayer () && Player.SkillWith (weaponEquipped.type) < Skill.Master) {
+				if (believer.IsPlayer () && Player.SkillWith (weaponEquipped.type) < SkillLevel.Master) {
 					Player.GainSkillLevel (weaponEquipped.type.skillRequired);
 					GivePlayerMessage (believer, "%d taught " + believer.Me () + " better marksmanship!", god);
 				} else if (weaponEquipped.enchantment < 6 || weaponEquipped.enchantment == 7) {

@@ -214,6 +214,8 @@ public partial class Player : MonoBehaviour
         }
     }
 
+    public virtual IEnumerator<YieldInstruction> PetInteraction(Creature[] cs) { return new kt(cs, this).GetEnumerator(); }
+
     [System.Serializable]
     internal sealed class kt : Boo.Lang.GenericGenerator<YieldInstruction>
     {
@@ -678,7 +680,7 @@ public partial class Player : MonoBehaviour
     }
 
     [System.Serializable]
-    internal sealed partial class le : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed partial class _OneActionOnSomething_c__Iterator3F : Boo.Lang.GenericGenerator<YieldInstruction>
     {
         internal string bqx;
 

@@ -2,6 +2,8 @@ using Events = System.Collections.IEnumerator;
 
 public partial class Player : UnityEngine.MonoBehaviour
 {
+	public virtual System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> OneActionOnSomething(string title, string action, string noneMessage, float time) { return new _OneActionOnSomething_c__Iterator3F(title, action, noneMessage, time).GetEnumerator(); }
+
 	internal sealed partial class _OneActionOnSomething_c__Iterator3F :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
@@ -668,6 +670,8 @@ public partial class Player : UnityEngine.MonoBehaviour
 		}
 	}
 
+	public virtual System.Collections.Generic.IEnumerator<object> MoveLift(float liftTime, float dy) { return new _MoveLift_c__Iterator45(liftTime, dy, this).GetEnumerator(); }
+
 	[System.Serializable]
 	internal sealed class _MoveLift_c__Iterator45 :
 			Boo.Lang.GenericGenerator<object>
@@ -1203,34 +1207,4 @@ public partial class Player : UnityEngine.MonoBehaviour
 		}
 	}
 
-	[System.Serializable]
-	internal sealed partial class _OnActionSpecial2_c__Iterator49 :
-			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
-	{
-		internal Player _self__87;
-
-		public _OnActionSpecial2_c__Iterator49(Player self_)
-		{
-			_self__87 = self_;
-		}
-
-		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
-		{
-			return new Player._OnActionSpecial2_c__Iterator49._OnActionSpecial2_c__Iterator49_c__GeneratorEnumerator10(_self__87);
-		}
-
-		[System.Serializable]
-		internal sealed partial class _OnActionSpecial2_c__Iterator49_c__GeneratorEnumerator10 :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
-		{
-			internal string _prompt_88;
-
-			internal Player _self__89;
-
-			public _OnActionSpecial2_c__Iterator49_c__GeneratorEnumerator10(Player self_)
-			{
-				_self__89 = self_;
-			}
-		}
-	}
 }

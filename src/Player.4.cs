@@ -8,6 +8,8 @@ using UnityScript.Lang;
 
 public partial class Player : MonoBehaviour
 {
+public virtual IEnumerator<YieldInstruction> ReadSomething() { return new ma(this).GetEnumerator(); }
+
 internal sealed partial class ma : GenericGenerator<YieldInstruction>
 {
 internal sealed partial class mb : GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
@@ -252,6 +254,8 @@ Player.occupation.Interrupt(string.Empty);
 }
 }
 
+public virtual IEnumerator<YieldInstruction> TryEatNearby(bool prompt) { return new EatNearbyGenerator(prompt, this).GetEnumerator(); }
+
 [Serializable]
 internal sealed class EatNearbyGenerator : GenericGenerator<YieldInstruction>
 {
@@ -473,6 +477,8 @@ self.ThrowAnything();
 }
 }
 }
+
+public virtual IEnumerator<YieldInstruction> ChooseSpell(string title, int def, bool includeStaff, bool includeSpecialAttacks) { return new CastGenerator(title, def, includeStaff, includeSpecialAttacks, this).GetEnumerator(); }
 
 [Serializable]
 internal sealed class CastGenerator : GenericGenerator<YieldInstruction>
@@ -998,38 +1004,4 @@ WI.DoQuickMessage(target.LabelThe() + " remains blissfully unaware.");
 }
 }
 
-[Serializable]
-internal sealed partial class mx : GenericGenerator<Coroutine>
-{
-internal int bxg;
-
-internal Player bxh;
-
-public mx(int spellNumber, Player self_)
-{
-bxg = spellNumber;
-bxh = self_;
-}
-
-public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
-{
-return new Player.mx.my(bxg, bxh);
-}
-
-[Serializable]
-internal sealed partial class my : GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
-{
-internal ItemType bxi;
-
-internal int bxj;
-
-internal Player bxk;
-
-public my(int spellNumber, Player self_)
-{
-bxj = spellNumber;
-bxk = self_;
-}
-}
-}
 }

@@ -26,7 +26,7 @@ public partial class Player : MonoBehaviour
 		StartCoroutine_Auto(CastSpell(spell));
 	}
 	
-	IEnumerator<YieldInstruction> CastSpell(ItemType spell, Staff manaSource = null)
+	public IEnumerator<YieldInstruction> CastSpell(ItemType spell, Staff manaSource = null)
 	{
 		var effects = spell.effects;
 		var functions = effects.GetComponent<EffectFunctions> ();

@@ -287,7 +287,7 @@ public partial class Player : MonoBehaviour
 			item.DoAction ("Drop");
 	}
 	
-	IEnumerator ThrowItem (Item projectile, Item rewieldAfter)
+	public IEnumerator ThrowItem (Item projectile, Item rewieldAfter)
 	{
 		if (projectile.IsProjectile())
 		{

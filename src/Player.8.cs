@@ -143,6 +143,8 @@ public partial class Player : MonoBehaviour
             }
         }
     }
+    public static void DoQuitDialog() { instance.StartCoroutine_Auto(new px(instance).GetEnumerator()); }
+
     [System.Serializable]
     internal sealed class px : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
@@ -187,6 +189,8 @@ public partial class Player : MonoBehaviour
             }
         }
     }
+    public virtual IEnumerator<WWW> PostResult(string end) { return new pz(end, this).GetEnumerator(); }
+
     [System.Serializable]
     internal sealed class pz : Boo.Lang.GenericGenerator<UnityEngine.WWW>
     {
@@ -298,7 +302,7 @@ public partial class Player : MonoBehaviour
                         }
                         keySalt = "SCORE_KEY_PLACEHOLDER";
                         url = "/postresults";
-                        url = RuntimeServices.op_Addition("https://scores.example", url);
+                        url = RuntimeServices.op_Addition(AllipacaEngine.baseUrl, url);
                         form = new WWWForm();
                         form.AddField("key", (string)new MD5(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Player.creature.characterName, Player.score), keySalt)));
                         if (WI.LoggedIn())
@@ -333,6 +337,8 @@ public partial class Player : MonoBehaviour
             }
         }
     }
+    public virtual IEnumerator<YieldInstruction> DoGameOverUI(string cause) { return new qb(cause, this).GetEnumerator(); }
+
     [System.Serializable]
     internal sealed class qb : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
@@ -645,6 +651,8 @@ public partial class Player : MonoBehaviour
             }
         }
     }
+    public virtual IEnumerator<YieldInstruction> BindGem(Staff staff) { return new qh(staff, this).GetEnumerator(); }
+
     [System.Serializable]
     internal sealed class qh : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
@@ -770,36 +778,6 @@ public partial class Player : MonoBehaviour
                             "Skills..."
                         }));
                 }
-            }
-        }
-    }
-    [System.Serializable]
-    internal sealed partial class qn : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
-    {
-        internal Creature clj;
-        public qn(Creature c)
-        {
-            clj = c;
-        }
-        public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
-        {
-            return new Player.qn.qo(clj);
-        }
-        [System.Serializable]
-        internal sealed partial class qo : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
-        {
-            internal float clk;
-            internal string cll;
-            internal int clm;
-            internal bool cln;
-            internal Item clo;
-            internal string clp;
-            internal bool clq;
-            internal int clr;
-            internal Creature cls;
-            public qo(Creature c)
-            {
-                cls = c;
             }
         }
     }

@@ -4,27 +4,6 @@ using System.Linq;
 
 public partial class Player : MonoBehaviour 
 {
-	public static IEnumerator SelectItemType (string title, string message, CompilerGenerated.tj filter) 
-	{
-		int[] indexes = new int[] {};
-		string[] titles = new string[] {};
-		Texture[] textures = new Texture[] {};
-		for (int i=0; i<Dungeon.instance.itemTypes.Length; i++) 
-		{
-			ItemType it = Dungeon.instance.itemTypes[i];
-			// Types whose identified name starts with '-' are never offered.
-			if (it.identifiedName[0] != '-' && filter(it)) 
-			{
-				indexes = indexes.Concat(new int[] {i}).ToArray();
-				titles = titles.Concat(new string[] {it.Label()}).ToArray();
-				textures = textures.Concat(new Texture[] {it.Icon()}).ToArray();
-			}
-		}
-		yield return WI.DoList(titles, textures, title, message);
-		// The list shows only the filtered types, so the chosen row is mapped back to its index in
-		// Dungeon.instance.itemTypes; a negative answer (cancel) is passed through unchanged.
-		if (WI.messageAnswer >= 0) WI.messageAnswer = indexes[WI.messageAnswer];
-	}
 	public static IEnumerator KingOfGnomes (Creature creature) 
 	{
 		if (wineCellarKey == null) wineCellarKey = Dungeon.ItemTypeOnlyNamed("wine cellar key");

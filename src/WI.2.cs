@@ -61,16 +61,16 @@ public partial class WI : MonoBehaviour {
 					x += intrinsicIconRect.width + intrinsicIconSpacing;
 				}
 			}
-			// HungerStatus is ordered around NotHungry: values above it draw a Hunger icon, values
+			// Hunger is ordered around NotHungry: values above it draw a Hunger icon, values
 			// below draw Satiation, and the enum value doubles as the index into
 			// hungerStatusColor.
-			if (Player.creature.hungerStatus > HungerStatus.NotHungry) {
+			if (Player.creature.hungerStatus > Hunger.NotHungry) {
 				GUI.color = hungerStatusColor[(int) Player.creature.hungerStatus];
 				DrawIntrinsicIcon(x, "Hunger", Player.creature.hungerStatus + "");
 				iDisplayed = true;
 				x += intrinsicIconRect.width + intrinsicIconSpacing;
 				GUI.color = Color.white;
-			} else if (Player.creature.hungerStatus < HungerStatus.NotHungry) {
+			} else if (Player.creature.hungerStatus < Hunger.NotHungry) {
 				GUI.color = hungerStatusColor[(int) Player.creature.hungerStatus];
 				DrawIntrinsicIcon(x, "Satiation", Player.creature.hungerStatus + "");
 				iDisplayed = true;

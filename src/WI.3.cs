@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
+using Array = System.Array;
 
 public partial class WI : MonoBehaviour
 {
@@ -204,7 +205,7 @@ public partial class WI : MonoBehaviour
 					}
 					if (Player.creature && input.Button("Save & Quit"))
 					{
-						cum.SaveAndQuit();
+						SaveAndQuit();
 					}
 					GUILayout.Space(8);
 					GUILayout.BeginHorizontal(GUILayout.Width(360));

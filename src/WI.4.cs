@@ -113,6 +113,8 @@ public partial class WI : MonoBehaviour
 		StartLogin();
 	}
 
+	public static void FadeToTombstone(string cause) { instance.StartCoroutine(instance.IndicateFadingTombstone(cause)); }
+
 	public IEnumerator IndicateFadingTombstone(string cause)
 	{
 		yield return FadeTo(Color.black, 0.25f);
@@ -167,6 +169,8 @@ public partial class WI : MonoBehaviour
 		wwwGetUserServerInfo = null;
 	}
 
+	public static void InteractWithFriend(PlayerInfo friend) { instance.StartCoroutine(instance.PollInteractWithFriend(friend)); }
+
 	IEnumerator PollInteractWithFriend(PlayerInfo friend)
 	{
 		Debug.Log("PollInteractWithFriend");
@@ -200,7 +204,7 @@ public partial class WI : MonoBehaviour
 		GoInto(WMenu.FriendInteractLive);
 	}
 
-	IEnumerator TradeFriendYourOffer()
+	IEnumerator AddTradeItems()
 	{
 		var inventory = Player.creature.inventory;
 
@@ -236,7 +240,7 @@ public partial class WI : MonoBehaviour
 		GoInto(WMenu.FriendInteractLive);
 	}
 
-	IEnumerator GuildNicknameChange(string newnick)
+	IEnumerator TryChangeGuildNick(string newnick)
 	{
 		// Only the latest requested nick is stored. Calls made during the one-second wait just
 		// replace it, which debounces quick edits.
@@ -282,7 +286,7 @@ public partial class WI : MonoBehaviour
 	}
 
 
-	public IEnumerator UpdateGuildFriends(bool force)
+	public IEnumerator CheckFriendsWithServer(bool force)
 	{
 		if (!LoggedIn())
 			yield break;
@@ -348,7 +352,7 @@ public partial class WI : MonoBehaviour
 		wwwCheckFriendsWithServer = null;
 	}
 
-	IEnumerator DoUpdateGuildFriend(string n)
+	IEnumerator AddFriend(string n)
 	{
 		// shouldn't happen
 		if (n == guildNick)
@@ -382,7 +386,7 @@ public partial class WI : MonoBehaviour
 		gf.memberPending = false;
 	}
 
-	IEnumerator ServerGame(GameMode gameMode)
+	public IEnumerator InviteFriends(GameMode gameMode)
 	{
 		var wwwS = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + 222 }.Concat(LoginParams()).ToArray()));
 		yield return wwwS;
@@ -393,7 +397,7 @@ public partial class WI : MonoBehaviour
 		}
 	}
 
-	IEnumerator AcceptServerGameInviteCorou(GuildFriend fr)
+	IEnumerator UseFriendInvite(GuildFriend fr)
 	{
 		// Clears the menu while the request runs so it can't be used twice.
 		menu = WMenu.None;

@@ -97,7 +97,7 @@ public partial class WI : MonoBehaviour {
     public static bool messageAnswersVertical = false;
     
     [NonSerialized]
-    public static MessageExtra messageExtra = MessageExtra.None;
+    public static MessageExtra messageExtra = null;
     
     [NonSerialized]
     private static String[] messageAnswers;
@@ -1201,13 +1201,13 @@ public partial class WI : MonoBehaviour {
     private int logSelected;
     
     [NonSerialized]
-    public static Func<String,object> guiFunction = null;
+    public static CompilerGenerated.tb guiFunction = null;
     
     [NonSerialized]
-    public static Func<String,bool> guiFunctionAnswerValidator = null;
+    public static Func<int,bool> guiFunctionAnswerValidator = null;
     
     [NonSerialized]
-    public static Action<bool> guiConfirm = null;
+    public static Action<int> guiConfirm = null;
     
     /// <summary>
     /// When true, the Return key does not submit the current dialog.

@@ -6,7 +6,6 @@ using Boo.Lang.Runtime;
 
 public partial class WI : MonoBehaviour
 {
-	public bool debugNetwork = false;
 	public IEnumerator CheckGameSharing()
 	{
 		debugNetwork = false;
@@ -121,17 +120,13 @@ public partial class WI : MonoBehaviour
 		}
 	}
 
-	public int hsUser = 3000000;
 
-	public WishInfo[] wishes = null;
 
-	int wishesUp;
-	int wishesDown;
 
 	public IEnumerator GetWishList()
 	{
 		wishes = null;
-		var www = new WWW(welrevex.ScriptUrl("wishlist", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"op=list","fmt=simple"}, LoginParams())));
+		var www = new WWW(allipaca.ScriptUrl("wishlist", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"op=list","fmt=simple"}, LoginParams())));
 		yield return www;
 		if (!String.IsNullOrEmpty(www.error))
 		{
@@ -215,7 +210,7 @@ public partial class WI : MonoBehaviour
 		return (y.registered+y.up-y.down).CompareTo(x.registered+x.up-x.down);
 	}
 
-	public IEnumerator SavePastebin(string gamedata, string message)
+	public IEnumerator SendBugReportDirect(string gamedata, string message)
 	{
 		pastebin = null;
 		gamedata += ExtraSaveData();
@@ -223,7 +218,7 @@ public partial class WI : MonoBehaviour
 		yield return pastebin;
 	}
 
-	public IEnumerator SaveToUpload(string gamedata)
+	public IEnumerator PostGameFile(string gamedata)
 	{
 		var m = DoModalInputDialog("Upload Game", "Nick of use game to download.", "Cancel", "Upload");
 		inputText = Dungeon.lastLoadedUserID;
@@ -234,7 +229,7 @@ public partial class WI : MonoBehaviour
 		}
 	}
 
-	public IEnumerator RecordAndSendBug(string gamedata, bool screenshot)
+	public IEnumerator SendBugReport(string gamedata, bool screenshot)
 	{
 		var oldMode = mode;
 		var m = DoModalMultilineInputDialog("Bug Report", "What happened?",  "Cancel", "Send");
@@ -277,7 +272,7 @@ public partial class WI : MonoBehaviour
 				formPost.AddField("bug", pastebin.text);
 				Debug.Log("binarylength=" + screenshotbytes.Length);
 				formPost.AddBinaryData("screenshot", screenshotbytes, "screenshot.png", "image/png");
-				var www = new WWW(welrevex.ScriptUrl("screenshot"), formPost);
+				var www = new WWW(allipaca.ScriptUrl("screenshot"), formPost);
 
 				yield return www;
 				if (!String.IsNullOrEmpty(www.error)) Debug.LogError(www.error);
@@ -288,15 +283,13 @@ public partial class WI : MonoBehaviour
 		if (mode == UIMode.Menus) GoBackInMenu();
 	}
 
-	public WWW pastebin = null;
 
-	public WWW wwwGuildHighScores = null;
 
-	public IEnumerator GuildMaxDepth()
+	public IEnumerator RefreshGuildFriendHighScores()
 	{
 		if (LoggedIn())
 		{
-			wwwGuildHighScores = new WWW(welrevex.ScriptUrl("gamestats", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"guildfriends=on","fmt=simple"}, LoginParams())));
+			wwwGuildHighScores = new WWW(allipaca.ScriptUrl("gamestats", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"guildfriends=on","fmt=simple"}, LoginParams())));
 			yield return wwwGuildHighScores;
 			if (!String.IsNullOrEmpty(wwwGuildHighScores.error))
 			{
@@ -317,11 +310,11 @@ public partial class WI : MonoBehaviour
 		wwwGuildHighScores = null;
 	}
 	
-	public IEnumerator ViewUserScores()
+	public IEnumerator RefreshUserHighScores()
 	{
 		if (LoggedIn())
 		{
-			wwwGuildHighScores = new WWW(welrevex.ScriptUrl("gamestats", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"user=" + hsUser,"fmt=simple"}, LoginParams())));
+			wwwGuildHighScores = new WWW(allipaca.ScriptUrl("gamestats", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"user=" + hsUser,"fmt=simple"}, LoginParams())));
 			yield return wwwGuildHighScores;
 			if (!String.IsNullOrEmpty(wwwGuildHighScores.error))
 			{
@@ -339,13 +332,12 @@ public partial class WI : MonoBehaviour
 		wwwGuildHighScores = null;
 	}
 
-	public WWW wwwVote;
 
 	public IEnumerator Vote(string ballot, string vote)
 	{
 		if (LoggedIn())
 		{
-			wwwVote = new WWW(welrevex.ScriptUrl("vote", new string[]{"emailhash=" + GuildEmailHash(), "ballot=" + ballot, "vote=" + vote}));
+			wwwVote = new WWW(allipaca.ScriptUrl("vote", new string[]{"emailhash=" + GuildEmailHash(), "ballot=" + ballot, "vote=" + vote}));
 			yield return wwwVote;
 			if (!String.IsNullOrEmpty(wwwVote.error)) Debug.LogError(wwwVote.error);
 			else
@@ -357,14 +349,14 @@ public partial class WI : MonoBehaviour
 		wwwVote = null;
 	}
 
-	public IEnumerator PayPal(bool newwindow)
+	public IEnumerator DoPayPal(bool newwindow)
 	{
 		var wasFullscreen = Screen.fullScreen;
 		// Fullscreen is left so the payment page is visible; it is restored only after a
 		// successful login.
 		Screen.fullScreen = false;
 		paypalError = String.Empty;
-		var www = new WWW(welrevex.KeyGenUrl(newFriend));
+		var www = new WWW(allipaca.KeyGenUrl(newFriend));
 		yield return www;
 		if (!String.IsNullOrEmpty(www.error))
 		{
@@ -397,12 +389,12 @@ public partial class WI : MonoBehaviour
 			// all.
 			for (int i = 0; i < 600; i+=3)
 			{
-				yield return StartCoroutine(welrevex.LoginAnon(key));
-				if (welrevex.IsRegistered())
+				yield return StartCoroutine(allipaca.LoginAnon(key));
+				if (allipaca.IsRegistered())
 				{
 					// Be happy.
-					guildEmail = welrevex.loginNames[1];
-					guildNick = welrevex.loginNames[0];
+					guildEmail = allipaca.loginNames[1];
+					guildNick = allipaca.loginNames[0];
 					guildNickTry = guildNick;
 					PlayerPrefs.SetString("guildEmail", guildEmail);
 					PlayerPrefs.SetString("guildPassword", string.Empty);
@@ -420,7 +412,7 @@ public partial class WI : MonoBehaviour
 		}
 	}
 
-	public IEnumerator UploadFromPastebinToLocal()
+	public IEnumerator DownloadGame()
 	{
 		var m = WI.DoModalInputDialog("Download Game", "ID of game to download. Note: due to a bug, you need at least 1 saved game. It may be lost.", "Cancel", "Download");
 		yield return m;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 public partial class Creature : MonoBehaviour, SimpleIndexable
 {
-	[NonSerialized]public Hunger hungerStatus;
 	
 	public virtual IEnumerator Die(string cause,Creature attacker,Item item,Vector3 killforce)
 	{

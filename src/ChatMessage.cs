@@ -1,0 +1,8 @@
+/// <summary>
+/// One line of the co-op chat log.
+/// </summary>
+public class ChatMessage {
+	public string sender;
+	public string text;
+	public float time;
+}

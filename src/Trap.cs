@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Inspector data of a kind of trap placed in the map (TrapSpec, TrapWall); the placed trap item
+/// carries it.
+/// </summary>
+[Serializable]
+public class Trap
+{
+	public string label;
+}
