@@ -440,6 +440,8 @@ public partial class Dungeon : MonoBehaviour
             startRoomBelow.StartRoomBelow();
             startRoom.StartRoom();
             Player.DoCreateCharacter();
+            // The new game's loading screen ends: the player acts in the start room.
+            WI.mode = UIMode.None;
         }
 
         generationProgress = 1;

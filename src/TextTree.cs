@@ -102,7 +102,8 @@ public string GetText(string k) { return  UnescapeString(this.Get(k)) ;}
 /// </summary>
 public string  Get ( string k ) { return  this.subtree[k].value ; } public string[] GetCommaList(string k) { return this.subtree != null && this.subtree.ContainsKey(k)? this.Get(k).Split(","[0]) : new string[0];} public TextTree  Subtree( string  k ) { return subtree != null && this.subtree.ContainsKey(k)? this.subtree[k] : null ; } public void SetComment( string  c ) { comment = c ; } public bool  HasSubtree( ) { return null != subtree ; } public Dictionary<string, TextTree>.Enumerator GetEnumerator() {
 // Writes in 32-space chunks from a shared buffer, e.g. indent 70 writes 32, 32, then 6.
-return subtree.GetEnumerator(); } public string  Comment () { return  comment ;} public static void WriteIndent( int indent , StringWriter s )  { if (indent <= 32) s.Write(indentChars, 0, indent); else { int num1 = indent; while (num1 > 32) { s.Write(indentChars); num1 -= 32; }
+// A node saved with no children (an empty list) enumerates none.
+return (subtree ?? new Dictionary<string, TextTree>()).GetEnumerator(); } public string  Comment () { return  comment ;} public static void WriteIndent( int indent , StringWriter s )  { if (indent <= 32) s.Write(indentChars, 0, indent); else { int num1 = indent; while (num1 > 32) { s.Write(indentChars); num1 -= 32; }
 s.Write(indentChars, 0, num1); } } public static TextTree Read( string  s )  { StringReader r = new StringReader(s); return Read(r); } public static TextTree  Read ( TextReader s ) { return Read ( s , 9999999 ) ;} public static TextTree ReadHeader(TextReader s) { return Read(s, 10); } private static TextTree
 Read( TextReader s , int maxLines )
 {

@@ -126,7 +126,7 @@ public static class EngineHost {
 		pendingLoads.Clear(); additive.Clear(); scenes.Clear(); resources.Clear(); Scheduler.running.Clear();
 		level = 0; levelName = string.Empty; deferring = 0;
 		quitting = quitDone = buildingPrefabs = false;
-		Time.Reset(); Random.Reset(); PlayerPrefs.Forget();
+		Time.Reset(); Random.Reset(); PlayerPrefs.Forget(); Input.Reset(); GUI.Reset(); Physics.Reset();
 	}
 
 	// Live components on objects active in the hierarchy, in creation order.

@@ -37,6 +37,8 @@ public sealed class GUI {
 	// Text record of the Repaint pass, the last printed one, and the texts that `click` can name.
 	static List<string> lines = new List<string>(), printed = new List<string>(), clickable = new List<string>(), lastClickable = new List<string>();
 
+	internal static void Reset() { focused = string.Empty; printed.Clear(); lastClickable.Clear(); }
+
 	internal static void DoFrame(Action onGUI) {
 		var passes = new List<Event> { new Event(EventType.Layout) };
 		passes.AddRange(Input.events);

@@ -38,6 +38,12 @@ public sealed class Input {
 		pending.RemoveAt(0);
 	}
 
+	internal static void Reset() {
+		held.Clear(); up.Clear(); pending.Clear(); events.Clear(); EndFrame();
+		for (int i = 0; i < 3; i++) mouseHeld[i] = false;
+		mouse = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+	}
+
 	internal static void EndFrame() {
 		up.Clear();
 		for (int i = 0; i < 3; i++) mouseDown[i] = mouseUp[i] = false;

@@ -2,6 +2,7 @@
 //
 // One command a line; Apply returns how many frames the host runs next (-1 = quit):
 //   key NAME        press KeyCode NAME (e.g. Escape, F11, A, 1, UpArrow): down one frame, up the next  -> 2
+//   hold NAME N     hold KeyCode NAME down for N frames, then let it up  -> N + 1
 //   click TEXT      click the button or toggle drawn with that text (exact, else the first one whose text
 //                   starts with TEXT, any case; an empty text shows as its style name, e.g. "(MapButton)") -> 1
 //   type TEXT       type TEXT into the focused text field (the first one drawn if none has focus), or a
@@ -31,11 +32,15 @@ public static class InputCommands {
 		KeyCode key;
 		switch (cmd) {
 			case "key":
+			case "hold":
+				n = 1;
+				if (cmd == "hold" && (xy.Length != 2 || !int.TryParse(xy[1], out n) || n < 1)) break;
+				if (cmd == "hold") arg = xy[0];
 				if (arg.Length == 1 && char.IsDigit(arg[0])) arg = "Alpha" + arg;
 				if (!Enum.TryParse(arg, true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || char.IsDigit(arg[0])) break;
 				Input.Queue(0, new Event(EventType.KeyDown) { keyCode = key, character = key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0' });
-				Input.Queue(1, new Event(EventType.KeyUp) { keyCode = key });
-				return 2;
+				Input.Queue(n, new Event(EventType.KeyUp) { keyCode = key });
+				return n + 1;
 			case "click":
 				if (arg.Length == 0) break;
 				Input.Queue(0, new Event(EventType.MouseUp) { clickText = GUI.ResolveClick(arg) });

@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace UnityEngine {
 
-// The request starts in the constructor; a coroutine can yield it until isDone.
+// The request is answered in the constructor (headless frames take no real time, so a run stays the same each time).
 public sealed class WWW : IDisposable, IAsyncDone {
 	static readonly HttpClient client = new HttpClient();
 	readonly CancellationTokenSource cancel = new CancellationTokenSource();
@@ -31,9 +31,9 @@ public sealed class WWW : IDisposable, IAsyncDone {
 	public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 
 	public WWW(string url) : this(url, null) { }
-	public WWW(string url, WWWForm form) { this.url = url; Send(form); }
+	public WWW(string url, WWWForm form) { this.url = url; Send(form).Wait(); }
 
-	async void Send(WWWForm form) {
+	async System.Threading.Tasks.Task Send(WWWForm form) {
 		try {
 			HttpRequestMessage req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (form != null) req.Content = form.Content();

@@ -342,6 +342,7 @@ public static class Physics {
 	}
 
 	static Dictionary<long, Collider[]> inside = new Dictionary<long, Collider[]>();
+	internal static void Reset() { inside.Clear(); }
 
 	// Called by the frame loop after FixedUpdate: moves the bodies, then reports trigger overlaps that
 	// began or ended (a body or character controller must be on one side), then sends the messages.
