@@ -1,0 +1,73 @@
+// Drives the program as the example does: the two scenes, the frame loop and the text commands.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+	public static StringWriter output, log;
+	static System.Diagnostics.Process server;
+
+	/// <summary>The server stand-in, started once for the test run on a port of its own.</summary>
+	static void StartServer()
+	{
+		if (server != null) return;
+		var dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir);
+		server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet",
+			Path.Combine(dir, "stubs/Server/bin/Debug/net10.0/Server.dll") + " 8797") { RedirectStandardOutput = true });
+		AllipacaEngine.baseUrl = "http://127.0.0.1:8797";
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+		for (var i = 0; i < 100; i++)
+		{
+			try { new System.Net.Sockets.TcpClient("127.0.0.1", 8797).Dispose(); return; }
+			catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+		}
+	}
+
+	/// <summary>A fresh engine with the loader scene and its main menu drawn.</summary>
+	public static void Start()
+	{
+		StartServer();
+		EngineHost.Reset();
+		output = new StringWriter();
+		log = new StringWriter();
+		EngineHost.output = output;
+		EngineHost.log = log;
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+		EngineHost.RegisterScene(Levels.Loader, "Loader", Scenes.BuildLoader);
+		EngineHost.RegisterScene(Levels.Game, "Game", Scenes.BuildGame);
+		EngineHost.LoadScene(Levels.Loader);
+		Do("frames 3");
+	}
+
+	/// <summary>A new game, standing in the start room.</summary>
+	public static void NewGame()
+	{
+		Start();
+		Do("click Play", "frames 80");
+	}
+
+	public static void Do(params string[] commands)
+	{
+		EngineHost.Run(new StringReader(string.Join("\n", commands)));
+	}
+
+	/// <summary>The text of the last frame printed.</summary>
+	public static string Screen()
+	{
+		var s = output.ToString();
+		var i = s.LastIndexOf("--- frame ", StringComparison.Ordinal);
+		return i < 0 ? s : s.Substring(i);
+	}
+
+	public static void NoErrors()
+	{
+		var errors = log.ToString().Split('\n').Where(l => l.StartsWith("Error") || l.Contains("Exception")).ToArray();
+		Assert.True(errors.Length == 0, string.Join("\n", errors));
+	}
+}
