@@ -39,6 +39,10 @@ public static class Scenes {
 		WI wi = Add<WI>(new GameObject("WI"));
 		wi.skin = new GUISkin();
 		wi.buildVersion = new TextAsset("headless");
+		wi.versionNews = new TextAsset("Headless build: the game runs on an engine stand-in.");
+		wi.oldNews = new TextAsset(string.Empty);
+		wi.deleteGameColor = new Color(1, 0.5f, 0.5f);
+		wi.quickMessageRect = new Rect(10, 60, 600, 240);
 		wi.creatureGuiPrefab = Prefab("CreatureGUI", typeof(CreatureGUI)).gameObject;
 		wi.playerInfoPrefab = Prefab("PlayerInfo", typeof(NetworkView), typeof(PlayerInfo)).gameObject;
 		return wi;

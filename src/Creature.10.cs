@@ -214,7 +214,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	/// <summary>
 	/// Sets the burden level 0..5 from the carried weight and tells the player of a change.
 	/// </summary>
-	void RecalculateBurden()
+	public virtual void RecalculateBurden()
 	{
 		var cap = CarryCapacity();
 		var w = CarriedWeight();

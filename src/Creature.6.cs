@@ -472,6 +472,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable {
 				_animation [walkAnim].speed = -0.5f;
 				startRoomForwardness -= Time.deltaTime * 2;
 				CrossFadeAnimation (walkAnim);
+				// Off stage it leaves the game, as NotVisible does at the same depth.
+				if (startRoomForwardness < -2.3f) SetActive (false);
 				
 				if (!string.IsNullOrEmpty (stepBackState)) {
 					CrossFadeAnimation (stepBackState);

@@ -225,12 +225,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	}
 
 	/// <summary>
-	/// The tag's value, "" for a tag without one, or null when absent.
+	/// The tag's value, "" for a tag without one or when absent (TagBoolean tells them apart).
 	/// </summary>
 	public virtual string Tag(string name)
 	{
 		int i = TagPos(name);
-		if (i < 0) return null;
+		if (i < 0) return string.Empty;
 		return tags[i].Length > name.Length ? tags[i].Substring(name.Length + 1) : string.Empty;
 	}
 

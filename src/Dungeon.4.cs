@@ -438,7 +438,7 @@ public partial class Dungeon : MonoBehaviour
         if (!loadingGame)
         {
             startRoomBelow.StartRoomBelow();
-            startRoom.StartRoom();
+            yield return StartCoroutine(startRoom.StartRoom());
             Player.DoCreateCharacter();
             // The new game's loading screen ends: the player acts in the start room.
             WI.mode = UIMode.None;

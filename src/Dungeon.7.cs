@@ -163,7 +163,7 @@ public partial class Dungeon : MonoBehaviour
 		if (!loadingGame)
 		{
 			startRoomBelow.StartRoomBelow();
-			startRoom.StartRoom();
+			yield return StartCoroutine(startRoom.StartRoom());
 			Player.DoCreateCharacter();
 		}
 		

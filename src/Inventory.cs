@@ -72,6 +72,8 @@ public class Inventory
 	{
 		weight = 0;
 		foreach (var it in items) if (it) weight += it.Weight();
+		// A lighter or heavier pack changes the holder's burden too, e.g. after a drop.
+		if (owner && owner.inventory == this) owner.RecalculateBurden();
 	}
 
 	public virtual void SetFlags(int n)

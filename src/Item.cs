@@ -128,7 +128,8 @@ public class Item : MonoBehaviour, SimpleIndexable
 
 	/// <summary>
 	/// Parses "[count] [blessed|uncursed|cursed] [+n|-n] name", e.g. "2 blessed +1 steel arrow", into
-	/// one stack. A count of 0 or less, or an unknown name, gives nothing.
+	/// one stack. The name may also be the type's label, singular or plural ("scrolls of teleportation").
+	/// A count of 0 or less, or an unknown name, gives nothing.
 	/// </summary>
 	public static Item[] GenerateNamedItems(string spec, RandomStream rnd, Room room)
 	{
@@ -140,7 +141,8 @@ public class Item : MonoBehaviour, SimpleIndexable
 		float e = 0;
 		bool hasE = i < w.Length - 1 && (w[i][0] == '+' || w[i][0] == '-') && float.TryParse(w[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out e);
 		if (hasE) i++;
-		var t = n > 0 ? Dungeon.ItemTypeNamed(string.Join(" ", w, i, w.Length - i), rnd) : null;
+		var name = string.Join(" ", w, i, w.Length - i);
+		var t = n > 0 ? Dungeon.ItemTypeNamed(name, rnd) ?? Array.Find(Dungeon.instance.itemTypes, x => x.Label(true, false, false) == name || x.Label(true, true, false) == name) : null;
 		if (t == null) return new Item[0];
 		var it = t.GenerateInactive(room);
 		it.count = n;
@@ -469,6 +471,7 @@ public class Item : MonoBehaviour, SimpleIndexable
 		if (action == "Unwield") return DoAction("Unequip", giveNegativeFeedback);
 		Creature c = owner;
 		if (!c) return false;
+		if (action == "Unequip" && equipped) return c.Unequip(this);
 		if (action == "Drop")
 		{
 			if (equipped && !DoAction("Unequip", giveNegativeFeedback)) return false;

@@ -222,7 +222,7 @@ public partial class Player : MonoBehaviour
 	{
 		var changed = 0;
 		foreach (var it in (Item[])creature.inventory.items.Clone())
-			if (it.equipped && Array.IndexOf(es.items, it) < 0 && it.DoAction("Unequip", false)) changed++;
+			if (it.equipped && Array.IndexOf(es.items, it) < 0 && it.DoAction("Unequip", true)) changed++;
 		foreach (var it in es.items)
 			if (it && it.owner == creature && !it.equipped && it.DoAction("Equip", false)) changed++;
 		if (changed > 0) creature.UseTime(0.25f * changed);
@@ -293,10 +293,11 @@ public partial class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The create monster prompt also offers the last three requests as buttons.
+	/// The create monster prompt: its text field, and the last three requests as buttons.
 	/// </summary>
 	public virtual bool CreateMonsterGUI()
 	{
+		WI.inputText = WI.input.TextField(WI.inputText, 100, GUILayout.ExpandWidth(true));
 		for (int i = 2; i >= 0; i--)
 		{
 			var recent = PlayerPrefs.GetString("CM" + i, string.Empty);

@@ -225,12 +225,40 @@ public class Room : MonoBehaviour
 		extraItems.AddRange(items);
 	}
 
-	public virtual void StartRoom()
+	/// <summary>
+	/// Lights the start room and stands a candidate of each player class in it, facing the camera.
+	/// Unless Dungeon.prechooseClass names one, the player picks a class from a list and its
+	/// candidate steps up; Player.DoCreateCharacter then takes the one that stepped up.
+	/// </summary>
+	public virtual IEnumerator StartRoom()
 	{
 		teleportAllowed = false;
 		Enable();
 		ApplyVisibility(Visibility.Light);
 		if (!activeRooms.Contains(this)) activeRooms.Add(this);
+		var d = Dungeon.instance;
+		var candidates = new List<Creature>();
+		foreach (MonsterType mt in d.monsterTypes)
+		{
+			if (mt.PlayerClassInfo() == null) continue;
+			var c = mt.Generate(new Vector3(transform.position.x - 2 - 1.5f * candidates.Count, FloorY(), d.creatureZ + 1), new RandomStream(rnd.Next()), false);
+			if (!c) continue;
+			c.transform.parent = transform;
+			c.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+			var ai = c.GetComponent<MonsterAI>();
+			if (ai) ai.enabled = false;
+			// Bystanders, not foes: the player and the pet must not fight a class candidate.
+			c.peace.Set(true);
+			c.StartCoroutine(c.StartRoomBehavior(new Vector3(d.spacing.x, 0, d.creatureZ), mt.name == Dungeon.prechooseClass, true));
+			candidates.Add(c);
+		}
+		if (!string.IsNullOrEmpty(Dungeon.prechooseClass) || candidates.Count == 0) yield break;
+		var labels = candidates.ConvertAll(c => c.monsterType.Label1()).ToArray();
+		do yield return WI.DoList(labels, null, "Choose Your Class", string.Empty, new string[0]);
+		while (WI.messageAnswer < 0 || WI.messageAnswer >= labels.Length);
+		var chosen = candidates[WI.messageAnswer];
+		chosen.startRoomMode = Creature.StartRoomMode.StepUp;
+		while (chosen && chosen.startRoomForwardness < 1) yield return null;
 	}
 
 	public virtual void StartRoomBelow()

@@ -88,7 +88,9 @@ public static class Util {
 	/// "1 red mushroom", "3 red mushrooms".
 	/// </summary>
 	public static string PluralNumber(int n, string noun) {
-		return n + " " + (n == 1 ? noun : Plural(noun, true));
+		// The noun is the last word: "2 red mushrooms".
+		var sp = noun.LastIndexOf(' ') + 1;
+		return n + " " + (n == 1 ? noun : noun.Substring(0, sp) + Plural(noun.Substring(sp), true));
 	}
 
 	/// <summary>

@@ -1007,6 +1007,7 @@ public partial class WI : MonoBehaviour
 				}
 				if (input.Button("Your High Scores"))
 				{
+					highScores = Player.ParseHighScores(HackPrefs.GetString("HighScores"), false);
 					GoInto(WMenu.HighScores);
 				}
 				GUILayout.EndHorizontal();

@@ -20,7 +20,7 @@ public static class Play
 		while (!File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir);
 		server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet",
 			Path.Combine(dir, "stubs/Server/bin/Debug/net10.0/Server.dll") + " 8797") { RedirectStandardOutput = true });
-		AllipacaEngine.baseUrl = "http://127.0.0.1:8797";
+		Environment.SetEnvironmentVariable("GUILD_SERVER_URL", "http://127.0.0.1:8797");
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
 		for (var i = 0; i < 100; i++)
 		{
@@ -29,27 +29,41 @@ public static class Play
 		}
 	}
 
-	/// <summary>A fresh engine with the loader scene and its main menu drawn.</summary>
-	public static void Start()
+	/// <summary>The program started afresh (on the same PlayerPrefs file if keepPrefs), with its main menu drawn.</summary>
+	public static void Start(bool keepPrefs = false)
 	{
 		StartServer();
+		var prefs = PlayerPrefs.path;
 		EngineHost.Reset();
+		ResetStatics();
 		output = new StringWriter();
 		log = new StringWriter();
 		EngineHost.output = output;
 		EngineHost.log = log;
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+		PlayerPrefs.path = keepPrefs ? prefs : Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
 		EngineHost.RegisterScene(Levels.Loader, "Loader", Scenes.BuildLoader);
 		EngineHost.RegisterScene(Levels.Game, "Game", Scenes.BuildGame);
 		EngineHost.LoadScene(Levels.Loader);
 		Do("frames 3");
 	}
 
-	/// <summary>A new game, standing in the start room.</summary>
-	public static void NewGame()
+	/// <summary>The game's statics that a new process would start with and that a game leaves changed.</summary>
+	static void ResetStatics()
+	{
+		WI.GoBackTo(WMenu.Main);
+		WI.serverVersion = ServerVersion.Unknown;
+		WI.defaultPlayerName = string.Empty;
+		Dungeon.ClearSavedGameCache();
+		Dungeon.cheat = false;
+		Dungeon.prechooseClass = string.Empty;
+		PlayerInfo.all = new PlayerInfo[0];
+	}
+
+	/// <summary>A new game as the given class, standing in the start room.</summary>
+	public static void NewGame(string cls = "wizard")
 	{
 		Start();
-		Do("click Play", "frames 80");
+		Do("click Play", "frames 80", "click " + cls, "frames 60");
 	}
 
 	public static void Do(params string[] commands)
@@ -69,5 +83,19 @@ public static class Play
 	{
 		var errors = log.ToString().Split('\n').Where(l => l.StartsWith("Error") || l.Contains("Exception")).ToArray();
 		Assert.True(errors.Length == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>An item of the named type, put into the player's inventory.</summary>
+	public static Item Give(string name)
+	{
+		var it = Dungeon.ItemTypeOnlyNamed(name).GenerateInactive(Player.creature.CurrentRoom());
+		Player.creature.AddToInventory(it);
+		return it;
+	}
+
+	/// <summary>A monster of the named type, dx to the side of the player.</summary>
+	public static Creature Spawn(string name, float dx)
+	{
+		return Dungeon.instance.GenerateMonster(Player.creature.transform.position + new Vector3(dx, 0, 0), Dungeon.MonsterTypeNamedApprox(name));
 	}
 }

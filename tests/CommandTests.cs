@@ -1,0 +1,211 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The player's commands (jobs B-1..B-16), driven by keys, clicks and Player.DoCommand.</summary>
+public class CommandTests
+{
+	[Fact]
+	public void ArrowsJumpWalkAndFallIntoTheDungeon()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var p0 = c.transform.position;
+		float top = p0.y;
+		Play.Do("key UpArrow");
+		for (int i = 0; i < 20; i++) { Play.Do("frames 1"); top = Mathf.Max(top, c.transform.position.y); }
+		Assert.True(top > p0.y + 0.3f, "jumped to " + top);
+		Play.Do("frames 30");
+		Assert.Equal(p0.y, c.transform.position.y, 1);
+		Play.Do("hold RightArrow 10");
+		Assert.True(c.transform.position.x > p0.x + 0.3f);
+		Play.Do("frames 60");
+		Assert.True(c.transform.position.y < p0.y - 3);
+		Assert.NotEqual(Dungeon.instance.startRoom, c.CurrentRoom());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ClickingTheFloorWalksThere()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var target = c.transform.position + new Vector3(-2, 0, 0);
+		var sp = Camera.main.WorldToScreenPoint(target);
+		Play.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouseclick {0} {1}", sp.x, sp.y), "frames 60");
+		Assert.Equal(target.x, c.transform.position.x, 0);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void WalkingIntoAMonsterAttacksIt()
+	{
+		Play.NewGame();
+		var newt = Play.Spawn("newt", -1);
+		float hp = newt.hp;
+		Play.Do("hold LeftArrow 3", "frames 30");
+		Assert.Matches("you (bash|miss) the newt", Play.output.ToString());
+		Assert.True(newt.hp <= hp);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void SelectPicksUpTheItemOnTheFloor()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var ruby = Dungeon.ItemTypeOnlyNamed("ruby").Generate(c.transform.position, Quaternion.identity, c.CurrentRoom());
+		Play.Do("key Return", "frames 5");
+		Assert.Equal(c, ruby.owner);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void EquipWearsARingAndDropLeavesItOnTheFloor()
+	{
+		Play.NewGame();
+		var ring = Player.creature.inventory.FindFirst(ItemCategory.Ring);
+		Play.Do("key E", "click A jade ring", "click OK", "frames 3");
+		Assert.False(ring.equipped);
+		Assert.DoesNotContain(ring, Player.creature.equipmentSlots);
+		Play.Do("key E", "click A jade ring", "click OK", "frames 3");
+		Assert.True(ring.equipped);
+		Play.Do("key I", "click A jade ring", "click Drop", "frames 3");
+		Assert.Null(ring.owner);
+		Assert.DoesNotContain(ring, Player.creature.inventory.items);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void EatingAnAppleRaisesNutritionAndUsesItUp()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var apples = Play.Give("apple");
+		apples.count = 2;
+		float n = c.nutrition;
+		Play.Do("key I", "click 2 apples", "click Eat", "frames 60");
+		Assert.Equal(1, apples.count);
+		Assert.InRange(c.nutrition - n, 45, 51);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void QuaffingAPotionUsesItUp()
+	{
+		Play.NewGame();
+		var potion = Play.Give("healing");
+		Play.Do("key I", "click A murky potion", "click Quaff", "frames 30");
+		Assert.False(potion);
+		Assert.Null(Player.creature.inventory.FindFirst(ItemCategory.Potion));
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ReadingAScrollUsesItUp()
+	{
+		Play.NewGame();
+		var scroll = Play.Give("light");
+		Play.Do("key R", "frames 2", "click A " + scroll.Label(1, false, false), "frames 10");
+		Assert.False(scroll);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ZappingAWandAimsItAndUsesACharge()
+	{
+		Play.NewGame();
+		var wand = Player.creature.inventory.FindFirst(ItemCategory.Wand);
+		wand.enchantment = 3;
+		Play.Do("key Z", "click An oak wand", "frames 2");
+		Assert.Contains("Choose a direction.", Play.Screen());
+		Play.Do("click Fire", "frames 5");
+		Assert.Equal(2, wand.enchantment);
+		Assert.True(wand.equipped);
+		Assert.Equal(UIMode.None, WI.mode);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void CastingALearnedSpellSpendsMana()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		Assert.True(c.LearnSpell(Dungeon.ItemTypeOnlyNamed("force bolt"), 1000, null, null));
+		c.mana = 8;
+		Play.Do("key Q", "frames 2", "click force bolt", "frames 2", "click Fire", "frames 5");
+		Assert.Equal(3, c.mana, 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ThrowingARubyLandsItOnTheFloor()
+	{
+		Play.NewGame();
+		Player.DoCommand("throw");
+		Play.Do("frames 2", "click A ruby", "frames 2", "click Throw", "frames 60");
+		var ruby = Item.AllOfType(Dungeon.ItemTypeOnlyNamed("ruby")).Single();
+		Assert.Null(ruby.owner);
+		Assert.True(ruby.gameObject.activeInHierarchy);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TalkingToAPeacefulStrangerIsIgnored()
+	{
+		Play.NewGame();
+		var gnome = Play.Spawn("gnome", -1);
+		gnome.peace.Set(true);
+		Player.DoCommand("talk");
+		Play.Do("frames 2", "click the gnome", "frames 5");
+		Assert.Contains("the gnome ignores you.", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void FeedingThePetGivesItTheFood()
+	{
+		Play.NewGame();
+		var meat = Play.Give("meat");
+		meat.count = 2;
+		var pet = Creature.All(x => x.tame.On()).Single();
+		pet.transform.position = Player.creature.transform.position + new Vector3(0.5f, 0, 0);
+		Player.DoCommand("talk");
+		Play.Do("frames 2", "click Feed", "frames 2", "click 2 meats", "frames 30");
+		Assert.Equal(1, meat.count);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheGnomeKingGivesAFriendTheWineCellarKey()
+	{
+		Play.NewGame();
+		var king = Play.Spawn("gnome king", -1);
+		king.peace.Set(true);
+		king.sleep.Set(false);
+		king.alert.Set(true);
+		var key = Dungeon.ItemTypeOnlyNamed("wine cellar key").GenerateInactive(king.CurrentRoom());
+		king.AddToInventory(key);
+		Player.instance.StartCoroutine_Auto(Player.instance.InteractCreature(true, king));
+		Play.Do("frames 2", "click Yes", "frames 2");
+		Assert.Equal(Player.creature, key.owner);
+		Assert.Equal("y", king.Tag("quest"));
+		Assert.True(Dungeon.instance.gnomishMines.ruledByPlayer);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheLeprechaunImprovesTheBootsOfOneWhoSparedThree()
+	{
+		Play.NewGame();
+		var boots = Play.Give("high boots");
+		var lep = Play.Spawn("leprechaun", -1);
+		lep.peace.Set(true);
+		Player.creature.SetTag("mercy-Leprechaun", "3");
+		Player.instance.StartCoroutine_Auto(Player.instance.InteractCreature(true, lep));
+		Play.Do("frames 2", "click Improve", "frames 2", "click A high boots", "frames 2");
+		Assert.Equal(3, boots.enchantment);
+		Assert.False(lep);
+		Play.NoErrors();
+	}
+}

@@ -1,0 +1,119 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Creatures in the world: clock, AI, combat, hunger, gods, eggs, intrinsics, death.</summary>
+public class CreatureTests
+{
+	[Fact]
+	public void MonsterClockCatchesUpWithThePlayer()
+	{
+		Play.NewGame("knight");
+		var newt = Play.Spawn("newt", 3);
+		Assert.True(newt);
+		Play.Do("click Rest", "frames 30");
+		Assert.True(Player.creature.time > 0.5f);
+		Assert.InRange(newt.time, Player.creature.time - 1, Player.creature.time + 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void HostileMonsterComesAndAttacksThePlayer()
+	{
+		Play.NewGame("knight");
+		var jackal = Play.Spawn("jackal", 4);
+		jackal.sleep.Set(false);
+		jackal.peace.Set(false);
+		float hp = Player.creature.hp, x = jackal.transform.position.x;
+		Play.Do("click Rest", "frames 200");
+		Assert.True(jackal.transform.position.x < x || Player.creature.hp < hp);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void KillingAMonsterGivesXPAndLeavesItDead()
+	{
+		Play.NewGame("knight");
+		var newt = Play.Spawn("newt", 2);
+		var xp = Player.creature.xp;
+		newt.LoseHP(1000, "test", Player.creature);
+		Play.Do("frames 10");
+		Assert.True(newt.IsDead());
+		Assert.True(Player.creature.xp > xp);
+		Player.creature.AddHP(-1);
+		var hp = Player.creature.hp;
+		Player.creature.AddHP(100);
+		Assert.Equal(Player.creature.hpMax, Player.creature.hp);
+		Assert.True(Player.creature.hp > hp);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void HungerGrowsWithTimeAndEatingFeeds()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var n = c.nutrition;
+		c.UseTime(100);
+		Assert.True(c.nutrition < n);
+		c.nutrition = 10;
+		Assert.True(c.HungerStatus() >= Hunger.Weak);
+		Player.DoCommand("eat");
+		Play.Do("frames 5", "click 2 apples", "frames 100");
+		Assert.True(c.nutrition > 10);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void PlayerDeathEndsTheGameWithATombstone()
+	{
+		Play.NewGame("knight");
+		Player.creature.LoseHP(1000, "a test");
+		Play.Do("frames 100");
+		Assert.True(Player.gameOver);
+		Assert.True(Player.creature.IsDead());
+	}
+
+	[Fact]
+	public void EscapeWithoutTheAmuletIsRefused()
+	{
+		Play.NewGame("knight");
+		Player.DoCommand("escape");
+		Play.Do("frames 3");
+		Assert.Contains("You cannot leave without the Amulet", Play.Screen());
+		Assert.False(Player.gameOver);
+	}
+
+	[Fact]
+	public void LevelUpOffersUpgrades()
+	{
+		Play.NewGame("knight");
+		var level = Player.creature.xpLevel;
+		Player.creature.GainXP(5000);
+		Play.Do("frames 5");
+		Assert.True(Player.creature.xpLevel > level);
+		Assert.True(Player.skillUpgradesAvailable + Player.talentUpgradesAvailable > 0);
+	}
+
+	[Fact]
+	public void CoopHoldsTheLocalPlayer()
+	{
+		Play.NewGame("knight");
+		Assert.Single(PlayerInfo.all);
+		Assert.Empty(PlayerInfo.AllOthers());
+		Assert.False(PlayerInfo.AllDeadOrDying());
+		Player.creature.hp = 0;
+		Assert.True(PlayerInfo.AllDeadOrDying());
+	}
+
+	[Fact]
+	public void TimedIntrinsicWearsOff()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		c.levitation.AddTime(3);
+		Assert.True(c.levitation.On());
+		c.UseTime(5);
+		Assert.False(c.levitation.On());
+	}
+}
