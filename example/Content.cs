@@ -3,10 +3,11 @@
 // An array field gets a new element ("[path N]" sets element N); a component element is a new blank prefab.
 // "[prefab NAME]" starts a named blank prefab ("components = Types" adds its scripts), and in "[resources]"
 // each "path = Type" line adds a blank asset for Resources.Load. Below a header, "field = value" lines set
-// fields by reflection: dots go into sub-objects, a number is an array element, and on a GameObject a step
-// names a component; "Room/Child/... = Types" adds a child holding those components. A GameObject or
-// component value names a prefab or lists component types (a blank prefab); other values are numbers, enum
-// names, "x,y" vectors, strings ("\n" a line break) and comma lists for arrays.
+// fields (or properties, as a GameObject's layer) by reflection: dots go into sub-objects, a number is an
+// array element, and on a GameObject a step names a component; "Room/Child/... = Types" adds a child holding
+// those components. A GameObject or component value names a prefab or lists component types (a blank prefab);
+// other values are numbers, enum names, "x,y" or "x,y,z" vectors, blank materials or textures (by name),
+// strings ("\n" a line break) and comma lists for arrays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +99,8 @@ static class Content {
 		for (int i = 0; i < path.Length - 1; i++) o = Step(o, path[i], path[i + 1]);
 		if (o is GameObject && key == "components") { foreach (Type ct in Types(value)) Scenes.Add((GameObject)o, ct); return; }
 		FieldInfo f = o.GetType().GetField(path[path.Length - 1], Fields);
-		if (f == null && key == "name" && o is UnityEngine.Object) { ((UnityEngine.Object)o).name = value; return; }
+		PropertyInfo pr = f == null ? o.GetType().GetProperty(path[path.Length - 1]) : null;
+		if (pr != null && pr.CanWrite) { pr.SetValue(o, Parse(pr.PropertyType, value)); return; }
 		if (f == null) throw new Exception("no field " + key + " in " + o.GetType().Name);
 		Type t = f.FieldType;
 		if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) {
@@ -140,10 +142,11 @@ static class Content {
 		}
 		if (t == typeof(List<string>)) return new List<string>((string[])Parse(typeof(string[]), s));
 		if (t == typeof(string)) return s.Replace("\\n", "\n");
+		if (t == typeof(Material) || t == typeof(Texture) || t == typeof(Texture2D)) return Scenes.Blank(t, s, 0);
 		if (t.IsEnum) return Enum.Parse(t, s, true);
-		if (t == typeof(Vector2)) {
+		if (t == typeof(Vector2) || t == typeof(Vector3)) {
 			float[] v = Array.ConvertAll(s.Split(','), float.Parse);
-			return new Vector2(v[0], v[1]);
+			return t == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
 		}
 		return Convert.ChangeType(s, t);
 	}

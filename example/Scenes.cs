@@ -10,6 +10,8 @@ public static class Scenes {
 	public static string contentDir = Path.Combine(AppContext.BaseDirectory, "content");
 
 	public static void BuildLoader() {
+		// The project's layer collision matrix: creatures (layer 8) pass through each other.
+		Physics.IgnoreLayerCollision(8, 8);
 		Camera();
 		UIRoot();
 		Add<StartRoomDummy>(new GameObject("StartRoomDummy"));
@@ -73,7 +75,7 @@ public static class Scenes {
 	}
 
 	// AddComponent with the inspector's defaults: what Unity's serializer never leaves null (styles, arrays,
-	// serializable classes, strings), and blank art for textures and materials.
+	// serializable classes, strings, also inside those set by initialisers), and blank art for textures and materials.
 	static T Add<T>(GameObject g) where T : Component { return (T)Add(g, typeof(T)); }
 	public static Component Add(GameObject g, Type t) { Component c = g.GetComponent(t) ?? g.AddComponent(t); Fill(c, 0); return c; }
 	static void Fill(object o, int depth) {
@@ -81,6 +83,7 @@ public static class Scenes {
 			if (f.IsNotSerialized || f.IsInitOnly) continue;
 			object v = f.GetValue(o);
 			if (v == null) f.SetValue(o, v = Blank(f.FieldType, f.Name, depth));
+			else if (depth < 3 && !(v is string || v is UnityEngine.Object) && v.GetType().IsDefined(typeof(SerializableAttribute), false)) Fill(v, depth + 1);
 			Array a = v as Array;
 			if (a != null) for (int i = 0; i < a.Length; i++) if (a.GetValue(i) == null) a.SetValue(Blank(f.FieldType.GetElementType(), f.Name, depth), i);
 		}

@@ -35,7 +35,7 @@ public class ItemModificationTool : Item
 			return false;
 		}
 		enchantment--;
-		new EffectInput(owner, this, it).Activate(type.effects);
+		if (type.effects) new EffectInput(owner, this, it).Activate(type.effects);
 		return true;
 	}
 }

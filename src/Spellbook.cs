@@ -44,7 +44,13 @@ public class Spellbook : Item
                     if (owner.IsPlayer()) WI.DoQuickMessage("Your vision is too poor to read the book...");
                     return false;
                 }
-                if (owner.IsPlayer())
+                // A holy book promotes the belief its type's attack names.
+                if (owner.IsPlayer() && type.identifiedName == "belief")
+                {
+                    Belief b = Belief.Named(type.weaponAttack.name);
+                    if (b != null) Player.instance.StartCoroutine(new Player.ConvertBeliefGenerator(b.HolyBookTitle(), b).GetEnumerator());
+                }
+                else if (owner.IsPlayer())
                 {
                     Player.StartReadingSpellbook(this);
                 }

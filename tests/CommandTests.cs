@@ -112,39 +112,57 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void ZappingAWandAimsItAndUsesACharge()
+	public void ZappingAWandAimsItUsesAChargeAndHitsAMonster()
 	{
 		Play.NewGame();
 		var wand = Player.creature.inventory.FindFirst(ItemCategory.Wand);
 		wand.enchantment = 3;
 		Play.Do("key Z", "click An oak wand", "frames 2");
 		Assert.Contains("Choose a direction.", Play.Screen());
+		var newt = Aimed("newt");
+		float hp = newt.hp;
 		Play.Do("click Fire", "frames 5");
 		Assert.Equal(2, wand.enchantment);
+		Assert.True(newt.hp < hp, "newt hp " + newt.hp);
 		Assert.True(wand.equipped);
 		Assert.Equal(UIMode.None, WI.mode);
 		Play.NoErrors();
 	}
 
 	[Fact]
-	public void CastingALearnedSpellSpendsMana()
+	public void CastingALearnedSpellSpendsManaAndHitsAMonster()
 	{
 		Play.NewGame();
 		var c = Player.creature;
 		Assert.True(c.LearnSpell(Dungeon.ItemTypeOnlyNamed("force bolt"), 1000, null, null));
 		c.mana = 8;
-		Play.Do("key Q", "frames 2", "click force bolt", "frames 2", "click Fire", "frames 5");
+		Play.Do("key Q", "frames 2", "click force bolt", "frames 2");
+		var newt = Aimed("newt");
+		float hp = newt.hp;
+		Play.Do("click Fire", "frames 5");
 		Assert.Equal(3, c.mana, 1);
+		Assert.True(newt.hp < hp, "newt hp " + newt.hp);
 		Play.NoErrors();
+	}
+
+	/// <summary>A sleeping (easily hit) monster of the named type 1.5 along the aim, the pet moved out of the way.</summary>
+	static Creature Aimed(string name)
+	{
+		var p = Player.creature.transform.position;
+		var dx = WI.chosenLocation.x < p.x ? -1.5f : 1.5f;
+		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = p - new Vector3(2 * dx, 0, 0);
+		var c = Play.Spawn(name, dx);
+		c.sleep.Set(true);
+		return c;
 	}
 
 	[Fact]
 	public void ThrowingARubyLandsItOnTheFloor()
 	{
 		Play.NewGame();
+		var ruby = Player.creature.inventory.FindFirst(ItemCategory.Gem);
 		Player.DoCommand("throw");
 		Play.Do("frames 2", "click A ruby", "frames 2", "click Throw", "frames 60");
-		var ruby = Item.AllOfType(Dungeon.ItemTypeOnlyNamed("ruby")).Single();
 		Assert.Null(ruby.owner);
 		Assert.True(ruby.gameObject.activeInHierarchy);
 		Play.NoErrors();
@@ -171,7 +189,10 @@ public class CommandTests
 		var pet = Creature.All(x => x.tame.On()).Single();
 		pet.transform.position = Player.creature.transform.position + new Vector3(0.5f, 0, 0);
 		Player.DoCommand("talk");
-		Play.Do("frames 2", "click Feed", "frames 2", "click 2 meats", "frames 30");
+		Play.Do("frames 2");
+		// While the start room's other candidates are still walking away, they are listed too.
+		if (Play.Screen().Contains("Interact with what?")) Play.Do("click your pet", "frames 2");
+		Play.Do("click Feed", "frames 2", "click 2 meats", "frames 30");
 		Assert.Equal(1, meat.count);
 		Play.NoErrors();
 	}

@@ -13,7 +13,7 @@ public class InteractionTests
 		var room = Enumerable.Range(0, d.mapHeight).Select(Dungeon.GetMapLayer).Where(ml => ml != null).SelectMany(ml => ml.rooms).First(r => r && r.DoorLeft());
 		var door = room.DoorLeft();
 		Assert.True(Player.creature.TeleportTo(door.transform.position + new Vector3(1.2f, 0.1f, 0)));
-		Play.Do("frames 20");
+		Play.Settle(20);
 		door.SetOpen(false, Vector3.zero);
 		door.SetLocked(false);
 		Player.DoCommand("door");
@@ -88,7 +88,7 @@ public class InteractionTests
 		Play.Do("click OK", "frames 2");
 		var room = Dungeon.GetMapLayer(3).rooms.First(r => r && r.width > 10);
 		Assert.True(Player.creature.TeleportTo(room));
-		Play.Do("frames 10");
+		Play.Settle(10);
 		var x = Player.creature.transform.position.x;
 		Player.instance.StartCoroutine("DoChooseTeleport");
 		Play.Do("frames 2", "hold RightArrow 60", "click Teleport", "frames 10");

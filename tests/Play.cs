@@ -98,4 +98,11 @@ public static class Play
 	{
 		return Dungeon.instance.GenerateMonster(Player.creature.transform.position + new Vector3(dx, 0, 0), Dungeon.MonsterTypeNamedApprox(name));
 	}
+
+	/// <summary>Runs the frames, then answers OK to what happened meanwhile (a monster appearing, say).</summary>
+	public static void Settle(int frames)
+	{
+		Do("frames " + frames);
+		for (var i = 0; i < 5 && WI.mode == UIMode.Message; i++) Do("click OK", "frames 2");
+	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (headless): every collider is a world-space box (a capsule or character
 // controller by its bounds), queries are plain sweeps of those boxes, bodies fall and stop on colliders,
-// and trigger and collision messages are sent by name.
+// and trigger and collision messages are sent by name. Layer pairs set to ignore each other (the project's
+// layer collision matrix, set by the host) neither block nor touch; raycasts go by their masks only.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -68,7 +69,7 @@ public class CharacterController : Collider {
 	public CollisionFlags Move(Vector3 motion) {
 		Bounds b = bounds;
 		Vector3 lo = b.min, hi = b.max, start = lo;
-		List<Physics.Shape> obs = Physics.Solids(Physics.Shapes(Physics.AllLayers), transform, lo, hi, motion);
+		List<Physics.Shape> obs = Physics.Solids(Physics.Shapes(Physics.AllLayers), transform, gameObject.layer, lo, hi, motion);
 		CollisionFlags f = CollisionFlags.None;
 		foreach (int k in motion.y > 0 ? new[] { 1, 0, 2 } : new[] { 0, 2, 1 }) {
 			float d = Physics.Ax(motion, k);
@@ -146,7 +147,7 @@ public class Rigidbody : Component {
 				else { lo = Physics.Min(lo, b.min); hi = Physics.Max(hi, b.max); }
 			}
 		v += Physics.gravity * dt;
-		List<Physics.Shape> obs = (object)own == null || !detectCollisions ? new List<Physics.Shape>() : Physics.Solids(shapes, tr, lo, hi, v * dt);
+		List<Physics.Shape> obs = (object)own == null || !detectCollisions ? new List<Physics.Shape>() : Physics.Solids(shapes, tr, own.gameObject.layer, lo, hi, v * dt);
 		start = lo;
 		bool ground = false;
 		List<int> now = new List<int>();
@@ -290,9 +291,9 @@ public static class Physics {
 	}
 	// What mover (box lo..hi) can bump into moving by up to motion: solid colliders near its path and
 	// outside its own hierarchy.
-	internal static List<Shape> Solids(List<Shape> shapes, Transform mover, Vector3 lo, Vector3 hi, Vector3 motion) {
+	internal static List<Shape> Solids(List<Shape> shapes, Transform mover, int layer, Vector3 lo, Vector3 hi, Vector3 motion) {
 		Vector3 reach = Abs(motion) + Vector3.one * (1 + skin), rlo = lo - reach, rhi = hi + reach;
-		return shapes.FindAll(s => !s.c.isTrigger && Overlap(rlo, rhi, s.lo, s.hi, -1, 0)
+		return shapes.FindAll(s => !s.c.isTrigger && Overlap(rlo, rhi, s.lo, s.hi, -1, 0) && !GetIgnoreLayerCollision(layer, s.c.gameObject.layer)
 			&& !Under(s.c.transform, mover) && ((object)s.body == null || s.body.detectCollisions));
 	}
 	internal static bool Under(Transform t, Transform root) {
@@ -342,7 +343,15 @@ public static class Physics {
 	}
 
 	static Dictionary<long, Collider[]> inside = new Dictionary<long, Collider[]>();
-	internal static void Reset() { inside.Clear(); }
+	static int[] ignored = new int[32];   // bit j of ignored[i]: layers i and j do not collide
+	internal static void Reset() { inside.Clear(); ignored = new int[32]; }
+
+	public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+		int a = layer1 & 31, b = layer2 & 31;
+		if (ignore) { ignored[a] |= 1 << b; ignored[b] |= 1 << a; }
+		else { ignored[a] &= ~(1 << b); ignored[b] &= ~(1 << a); }
+	}
+	public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (ignored[layer1 & 31] & 1 << (layer2 & 31)) != 0; }
 
 	// Called by the frame loop after FixedUpdate: moves the bodies, then reports trigger overlaps that
 	// began or ended (a body or character controller must be on one side), then sends the messages.
@@ -358,6 +367,7 @@ public static class Physics {
 			if (!t.c.isTrigger) continue;
 			foreach (Shape o in (object)t.body != null || t.c is CharacterController ? shapes : movers) {
 				if (ReferenceEquals(o.c.gameObject, t.c.gameObject) || ((object)o.body != null && ReferenceEquals(o.body, t.body))) continue;
+				if (GetIgnoreLayerCollision(t.c.gameObject.layer, o.c.gameObject.layer)) continue;
 				if (!Overlap(t.lo, t.hi, o.lo, o.hi, -1, 0)) continue;
 				int ht = RuntimeHelpers.GetHashCode(t.c), ho = RuntimeHelpers.GetHashCode(o.c);
 				now[ht < ho ? (long)ht << 32 | (uint)ho : (long)ho << 32 | (uint)ht] = new[] { t.c, o.c };

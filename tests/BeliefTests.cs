@@ -1,0 +1,79 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Beliefs: converting through a holy book, and what the gods do for their believers.</summary>
+public class BeliefTests
+{
+	static Item HolyBook()
+	{
+		var book = Play.Give("belief");
+		book.enchantment = 3;
+		return book;
+	}
+
+	[Fact]
+	public void ReadingAHolyBookConvertsTheBeliever()
+	{
+		Play.NewGame();
+		var book = HolyBook();
+		Play.Do("key R", "frames 2", "click A " + book.Label(1, false, false), "frames 3");
+		Assert.Contains("This book promotes a belief in the Big Guy.", Play.Screen());
+		Play.Do("click Believe!", "frames 3");
+		Assert.Same(Belief.foodGod, Player.creature.belief);
+		Assert.Contains("You now believe in the Big Guy", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void IgnoringTheBookOrReadingItAgainChangesNothing()
+	{
+		Play.NewGame();
+		var book = HolyBook();
+		var label = "click A " + book.Label(1, false, false);
+		Play.Do("key R", "frames 2", label, "frames 3", "click Ignore", "frames 3");
+		Assert.Null(Player.creature.belief);
+		Player.creature.belief = Belief.foodGod;
+		Play.Do("key R", "frames 2", label, "frames 3");
+		Assert.Contains("This is already your belief.", Play.Screen());
+		Assert.DoesNotContain("Believe!", Play.Screen());
+		Play.Do("click OK", "frames 3");
+		Assert.Same(Belief.foodGod, Player.creature.belief);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheBigGuyCountsThanksAndAnswersAPrayerByUncursing()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		c.belief = Belief.foodGod;
+		Play.Give("apple");
+		Play.Do("key I", "click An apple", "click Eat", "frames 200");
+		Assert.InRange(c.TagInt("thankedCalories", 0), 50, 51);
+		c.SetTagInt("thankedCalories", 100000);
+		var ring = c.inventory.FindFirst(ItemCategory.Ring);
+		ring.buc = BUC.Cursed;
+		Play.Do("key Q", "frames 2", "click Pray to the Big Guy...", "frames 2", "click Pray", "frames 3");
+		Assert.Equal(BUC.Uncursed, ring.buc);
+		Assert.Equal(0, c.TagInt("thankedCalories", 0));
+		Assert.Contains("the Big Guy bestows blessings upon you", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AnAtheistThinksAwayIntelligenceForMana()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		c.belief = Belief.noGods;
+		c.alignment = Alignment.Neutral;
+		c.INT.valueBest = c.INT.valueBase = 14;
+		c.mana = 0;
+		Play.Do("key Q", "frames 2", "click Consider your options...", "frames 2", "click Think about mana conjury", "frames 3");
+		Assert.Equal(c.manaMax, c.mana);
+		Assert.Equal(12, c.INT.Value());
+		c.INT.valueBase = 9;
+		Assert.Empty(Belief.noGods.Prayers(c));
+		Play.NoErrors();
+	}
+}

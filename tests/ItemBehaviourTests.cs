@@ -1,0 +1,56 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Items that act by themselves: eggs (C-7), mushroom patches (C-8), attack stones (C-10).</summary>
+public class ItemBehaviourTests
+{
+	[Fact]
+	public void ALaidEggHatchesWhileCarried()
+	{
+		Play.NewGame("knight");
+		var mother = Play.Spawn("cave lizard", 2);
+		mother.paralysis.AddTime(1000);
+		mother.Reproduce();
+		var egg = Item.AllOfType(Dungeon.ItemTypeOnlyNamed("egg")).Single(e => e.FromMonster() == mother.monsterType);
+		Player.creature.AddToInventory(egg);
+		for (int i = 0; i < 60 && egg; i++) Player.creature.UseTime(5);
+		Play.Do("frames 10");
+		Assert.False(egg);
+		Assert.Equal(2, Creature.All(c => c.monsterType == mother.monsterType && c.IsAlive()).Count());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ThreeRedMushroomsLandingTogetherMakeAMonster()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var red = Dungeon.ItemTypeOnlyNamed("red mushroom");
+		var newts = Creature.All(x => x.monsterType.name == "newt").Count();
+		for (int i = 0; i < 3; i++) red.Generate(c.transform.position + new Vector3(-2 - 0.3f * i, 0.5f, 0), Quaternion.identity, c.CurrentRoom());
+		Play.Do("frames 30");
+		Assert.Equal(newts + 1, Creature.All(x => x.monsterType.name == "newt").Count());
+		Assert.Contains("appears in the huge mushroom patch!", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ADroppedForceStoneBlastsTheLivingInItsField()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		c.hp = c.hpMax = 100;
+		var stone = Play.Give("force stone");
+		stone.enchantment = 2;
+		var gnome = Play.Spawn("gnome", 1);
+		gnome.paralysis.AddTime(1000);
+		gnome.hp = gnome.hpMax = 100;
+		Play.Do("key I", "click A force stone", "click Drop", "frames 2", "click OK", "frames 2");
+		Assert.Null(stone.owner);
+		for (int i = 0; i < 20 && stone; i++) { c.UseTime(0.5f); Play.Do("frames 2"); }
+		Assert.False(stone);
+		Assert.True(gnome.hp <= 80, "gnome hp " + gnome.hp);
+		Play.NoErrors();
+	}
+}

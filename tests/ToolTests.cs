@@ -1,0 +1,80 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Tools applied to items, the lamp filled with oil, and the effects items send to creatures.</summary>
+public class ToolTests
+{
+	[Fact]
+	public void FillingALampWithOilAddsItAndUsesThePotion()
+	{
+		Play.NewGame();
+		var lamp = Play.Give("lamp");
+		var oil = Play.Give("oil");
+		lamp.enchantment = 500;
+		Play.Do("key I", "click A lamp", "click Fill", "frames 3", "click A potion of oil", "frames 3");
+		Assert.Equal(1300, lamp.enchantment);
+		Assert.False(oil);
+		Assert.Contains("Your lamp is fuller.", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AFullLampSpillsTheOilAndFumbles()
+	{
+		Play.NewGame();
+		var lamp = Play.Give("lamp");
+		var oil = Play.Give("oil");
+		lamp.enchantment = 2000;
+		Play.Do("key I", "click A lamp", "click Fill", "frames 3", "click A potion of oil", "frames 3");
+		Assert.Equal(2000, lamp.enchantment);
+		Assert.False(oil);
+		Assert.Contains("Oil pours everywhere. What a mess.", Play.output.ToString());
+		Assert.True(Player.creature.fumbling.On());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ApplyingAToolToAWeaponUsesOneUse()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var stone = Play.Give("whetstone");
+		stone.enchantment = 2;
+		var staff = c.inventory.FindFirst(ItemCategory.Weapon);
+		var time = c.time;
+		Play.Do("key I", "click A whetstone", "click Apply", "frames 3");
+		Assert.Contains("Apply the whetstone to...", Play.Screen());
+		Assert.DoesNotContain("ruby", Play.Screen());
+		Play.Do("click A quarterstaff", "click Apply", "frames 3");
+		Assert.Equal(1, stone.enchantment);
+		Assert.True(staff.lastInteractTime >= 2);
+		Assert.True(c.time > time);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AUsedUpToolAppliesToNothing()
+	{
+		Play.NewGame();
+		var stone = Play.Give("whetstone");
+		stone.enchantment = 0;
+		var staff = Player.creature.inventory.FindFirst(ItemCategory.Weapon);
+		var before = staff.lastInteractTime;
+		Play.Do("key I", "click A whetstone", "click Apply", "frames 3", "click A quarterstaff", "click Apply", "frames 3");
+		Assert.Contains("the whetstone is used up.", Play.output.ToString());
+		Assert.Equal(before, staff.lastInteractTime);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ACharmScrollTamesTheMonsterBesideTheReader()
+	{
+		Play.NewGame();
+		var newt = Play.Spawn("newt", 1);
+		var scroll = Play.Give("taming");
+		Play.Do("key R", "frames 2", "click A " + scroll.Label(1, false, false), "frames 10");
+		Assert.True(newt.tame.On());
+		Assert.True(Dungeon.ItemTypeOnlyNamed("taming").identified);
+		Play.NoErrors();
+	}
+}

@@ -1,0 +1,128 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The room features: shops, fountains, the Mines lift, traps.</summary>
+public class WallTests
+{
+	static T[] Walls<T>() where T : SpecialWalls
+	{
+		var d = Dungeon.instance;
+		return Enumerable.Range(0, d.mapHeight).Select(Dungeon.GetMapLayer).Where(ml => ml != null).SelectMany(ml => ml.rooms).Where(r => r)
+			.SelectMany(r => Enumerable.Range(0, 3).Select(r.SpecialWallsAtIndex)).OfType<T>().ToArray();
+	}
+
+	/// <summary>A new knight game with the player standing at the first wall of type T on layer 1 (its room entered).</summary>
+	static T At<T>() where T : SpecialWalls
+	{
+		Play.NewGame("knight");
+		var w = Walls<T>().OrderBy(s => s.room.depth).First();
+		Assert.True(Player.creature.TeleportTo(w.FrontPosition() + new Vector3(0.5f, 0.1f, 0)));
+		Play.Settle(20);
+		return w;
+	}
+
+	[Fact]
+	public void ShopBuysForStoreCreditAndSellsItsStockForCreditAndGold()
+	{
+		var shop = At<Shop>();
+		var cheap = shop.GetInventory().items.OrderBy(shop.Price).First();
+		var mine = cheap.type.GenerateInactive(shop.room);
+		Player.creature.AddToInventory(mine);
+		Player.creature.inventory.AddCoins(shop.Price(cheap));
+		int gold = Player.creature.inventory.TotalCoins();
+		Player.DoCommand("use");
+		Play.Do("frames 3");
+		Assert.Contains("to sell or to buy?", Play.Screen());
+		Play.Do("click Sell", "frames 3", "click " + mine.LabelA(), "click Sell", "frames 3");
+		Assert.Same(shop, mine.shopOwner);
+		Assert.Null(mine.owner);
+		int credit = shop.storeCredit;
+		Assert.True(credit > 0);
+		Player.DoCommand("use");
+		Play.Do("frames 3");
+		Assert.Contains("You have " + credit + " coins of store credit.", Play.Screen());
+		Play.Do("click Buy", "frames 3", "click " + cheap.LabelA(), "click Buy", "frames 3");
+		var bought = cheap.owner ? cheap : mine;
+		Assert.Same(Player.creature, bought.owner);
+		Assert.Null(bought.shopOwner);
+		Assert.Equal(0, shop.storeCredit);
+		Assert.Equal(gold - (shop.Price(bought) - credit), Player.creature.inventory.TotalCoins());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ShopRefusesWhatYouCannotAffordAndAnAngryKeeperDemandsPay()
+	{
+		var shop = At<Shop>();
+		var item = shop.GetInventory().items.OrderBy(shop.Price).Last();
+		Assert.True(shop.Price(item) > Player.creature.inventory.TotalCoins());
+		Player.DoCommand("use");
+		Play.Do("frames 3", "click Buy", "frames 3", "click " + item.LabelA(), "click Buy", "frames 3");
+		Assert.Contains("You cannot afford", Play.Screen());
+		Assert.Same(shop, item.shopOwner);
+		shop.shopKeeper.GetAngry();
+		Player.instance.StartCoroutine(Player.instance.InteractCreature(true, shop.shopKeeper));
+		Play.Do("frames 3");
+		Assert.Contains("Pay me 100 gold, or die!", Play.Screen());
+		Play.Do("click \"I don't have it!\"", "frames 3");
+		Assert.Contains("Too bad! Die, pauper!", Play.Screen());
+		Assert.True(shop.shopKeeper.peace.Off());
+		Assert.Equal(CustomerStatus.Bad, shop.customerStatus);
+		Player.creature.inventory.AddCoins(200);
+		Player.instance.StartCoroutine(Player.instance.InteractCreature(true, shop.shopKeeper));
+		Play.Do("frames 3");
+		Assert.Contains("Pay me 200 gold", Play.Screen());
+		Play.Do("click Pay", "frames 3");
+		Assert.True(shop.shopKeeper.peace.On());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void FountainIsDrunkUntilDryAndDipsAnItem()
+	{
+		var f = At<FountainWall>();
+		int charges = f.charges;
+		Player.DoCommand("use");
+		Play.Do("frames 3");
+		Assert.Contains("Drink from the fountain, or dip something into it?", Play.Screen());
+		Play.Do("click Drink", "frames 3");
+		Assert.Contains("You drink from the fountain.", Play.Screen());
+		Assert.Equal(charges - 1, f.charges);
+		Player.DoCommand("use");
+		Play.Do("frames 3", "click Dip", "frames 3", "click " + Player.creature.inventory.FindFirst(ItemCategory.Potion).LabelA(), "frames 3");
+		Assert.Contains("into the fountain", Play.Screen());
+		Assert.Equal(charges - 2, f.charges);
+		f.charges = 0;
+		Player.DoCommand("use");
+		Play.Do("frames 3");
+		Assert.Contains("The fountain is dry.", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ThreeSwordsMakeATrapThatTakesAPotion()
+	{
+		Play.NewGame("knight");
+		var sword = Player.creature.inventory.FindFirst(ItemCategory.Weapon);
+		Assert.DoesNotContain("Make Trap", sword.GetValidInventoryActions(true));
+		Player.talents[(int)Talent.Trapping].valueBase = 1;
+		Assert.Contains("Make Trap", sword.GetValidInventoryActions(true));
+		Play.Give("long sword");
+		sword.DoAction("Make Trap");
+		Play.Do("frames 3");
+		Assert.Contains("You need 3 the same to make a trap.", Play.Screen());
+		Play.Do("click OK", "frames 2");
+		var known = Play.Give("long sword");
+		known.enchantmentKnown = true;
+		var potion = Player.creature.inventory.FindFirst(ItemCategory.Potion);
+		sword.DoAction("Make Trap");
+		Play.Do("frames 3", "click A long sword", "click " + known.LabelA(), "click Make Trap", "frames 3", "click " + potion.LabelA(), "frames 3");
+		var trap = (TrapPlaced)Player.creature.inventory.items.Single(i => i is TrapPlaced);
+		Assert.Equal(sword.type, trap.weaponType);
+		Assert.Equal(0, Player.creature.inventory.Count(sword.type));
+		Assert.Same(potion, trap.compoundedItem);
+		Assert.Contains("is set into your trap", Play.Screen());
+		Play.NoErrors();
+	}
+}
