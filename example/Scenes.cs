@@ -29,10 +29,25 @@ public static class Scenes {
 		Add<Dungeon>(d);
 		Add<Player>(new GameObject("Player"));
 		Add<Minimap>(new GameObject("Minimap"));
-		new GameObject("MineLiftCage");
+		MineLiftCage();
 		Add<HelpTexts>(new GameObject("HtmlTexts"));
 		Add<GeneratedIcons>(new GameObject("GeneratedIcons"));
 		Content.Load(contentDir);
+	}
+
+	// The Mines lift cage (placed in the shaft by the generator) and its down and up buttons, trigger boxes inside it.
+	static void MineLiftCage() {
+		GameObject cage = new GameObject("MineLiftCage");
+		foreach (bool up in new[] { false, true }) {
+			GameObject b = Child(cage, up ? "Up" : "Down");
+			b.transform.localPosition = new Vector3(up ? 1 : -1, 0.5f, 0);
+			BoxCollider box = Add<BoxCollider>(b);
+			box.isTrigger = true;
+			box.size = new Vector3(0.5f, 1, 1);
+			LiftControl lc = Add<LiftControl>(b);
+			lc.up = up;
+			lc.lift = cage;
+		}
 	}
 
 	static void Camera() { Add<Camera>(new GameObject("Main Camera")); }

@@ -97,6 +97,8 @@ public partial class Dungeon : MonoBehaviour
 
         gnomishMines.lift = GameObject.Find("/MineLiftCage").transform;
         gnomishMines.mineShaftX = (int)(entryRoom.x + 18);
+        // The cage waits in the shaft on the entry floor, the lift's top stop.
+        gnomishMines.lift.position = new Vector3(gnomishMines.mineShaftX, FloorY(entryRoom), gnomishMines.lift.position.z);
 
         int left = maxX - width + 4;
         Room[] prevLayerRooms = null;

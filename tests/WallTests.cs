@@ -125,4 +125,47 @@ public class WallTests
 		Assert.Contains("is set into your trap", Play.Screen());
 		Play.NoErrors();
 	}
+
+	/// <summary>A new knight game with the player in the middle of the Mines lift cage, at its top or bottom stop.</summary>
+	static Transform InCage(bool bottom)
+	{
+		Play.NewGame("knight");
+		var cage = Dungeon.instance.gnomishMines.lift;
+		if (bottom) cage.position += new Vector3(0, -10 * (Dungeon.instance.gnomishMines.height - 2), 0);
+		Assert.True(Player.creature.TeleportTo(cage.position + new Vector3(0, 0.1f, 0)));
+		Play.Settle(20);
+		return cage;
+	}
+
+	[Fact]
+	public void TheDownButtonTakesTheCageAndThePlayerOneLayerDown()
+	{
+		var cage = InCage(false);
+		Assert.Equal(Dungeon.instance.gnomishMines.top + 1, Player.creature.CurrentRoom().depth);
+		float y = cage.position.y;
+		Play.Do("hold LeftArrow 30", "frames 150");
+		Assert.Equal(y - 10, cage.position.y, 2);
+		Assert.Equal(Dungeon.instance.gnomishMines.top + 2, Player.creature.CurrentRoom().depth);
+		Assert.True(LiftControl.InLift(Player.creature));
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheLiftRefusesAtTheBottomAndWhenACreatureBlocksTheCage()
+	{
+		var cage = InCage(true);
+		float y = cage.position.y;
+		Assert.True(Player.creature.TeleportTo(cage.position + new Vector3(-1, 0.1f, 0)));
+		Play.Do("frames 5");
+		Assert.Contains("You are already at the bottom.", Play.Screen());
+		Assert.Equal(y, cage.position.y);
+		cage = InCage(false);
+		y = cage.position.y;
+		var newt = Play.Spawn("newt", 2);
+		Assert.True(Player.creature.TeleportTo(cage.position + new Vector3(-1, 0.1f, 0)));
+		Play.Do("frames 5");
+		Assert.Contains(newt.LabelThe() + " is blocking the lift cage.", Play.Screen());
+		Assert.Equal(y, cage.position.y);
+		Play.NoErrors();
+	}
 }
