@@ -4,5 +4,4 @@
 public class ChatMessage {
 	public string sender;
 	public string text;
-	public float time;
 }

@@ -12,7 +12,6 @@ public static class CompilerGenerated
 	public delegate bool sq(Item item, string[] actions);
 	public delegate bool su(Item item, string action);
 	public delegate bool tb();
-	public delegate bool tj(ItemType type);
 
 	public static class uf
 	{

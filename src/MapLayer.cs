@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class MapLayer
 {
-	public int depth;
 	public Room[] rooms = new Room[0];
 	public Room[] passages = new Room[0];
 	public TrapPlaced[] traps = new TrapPlaced[0];
@@ -16,7 +15,6 @@ public class MapLayer
 
 	public MapLayer(int depth, RandomStream dungeonRnd)
 	{
-		this.depth = depth;
 		isTopOfSection = TopOfSection(depth) == depth;
 		rnd = new RandomStream(dungeonRnd.Next());
 	}

@@ -51,7 +51,6 @@ public partial class Player : MonoBehaviour
 	bool going;
 	Vector3 goingLocation;
 	string goingCommand;
-	float holdAttack;
 
 	public virtual void Awake()
 	{

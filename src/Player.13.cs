@@ -275,7 +275,7 @@ public partial class Player : MonoBehaviour
 		if (c.monsterType.name == "gnome king") { yield return StartCoroutine_Auto(KingOfGnomes(c)); yield break; }
 		if (c.monsterType.race == Race.Leprechaun)
 		{
-			yield return StartCoroutine_Auto(Leprechaun(new CreatureAndTime { creature = c, time = (float)c.time, deltaT = 1 }));
+			yield return StartCoroutine_Auto(Leprechaun(new CreatureAndTime { creature = c, deltaT = 1 }));
 			yield break;
 		}
 		if (c.IsAlive() && c.peace.Off() && (c.flee.On() || c.hp < c.hpMax * 0.25f))

@@ -71,11 +71,6 @@ public class RandomStream
 		return choices[Next(choices.Length)];
 	}
 
-	public virtual string PickOne(params string[] choices)
-	{
-		return Next(choices);
-	}
-
 	public virtual double NextDouble()
 	{
 		return (NextULong() >> 11) * (1.0 / 9007199254740992.0);

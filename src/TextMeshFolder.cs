@@ -8,7 +8,6 @@ public class TextMeshFolder : MonoBehaviour {
 	public int lineLength = 20;
 
 	public virtual string text {
-		get { return GetComponent<TextMesh>().text; }
 		set {
 			var folded = string.Empty;
 			var line = string.Empty;

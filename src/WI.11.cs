@@ -84,7 +84,6 @@ public partial class WI : MonoBehaviour {
 			var m = new ChatMessage();
 			m.sender = string.IsNullOrEmpty(guildNick) ? "You" : guildNick;
 			m.text = text;
-			m.time = Time.time;
 			chatLog.Add(m);
 			if (interactingWithFriend) networkPlayerInfo.SendChat(interactingWithFriend, text);
 			chatMessage = string.Empty;

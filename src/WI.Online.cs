@@ -222,7 +222,6 @@ public partial class WI : MonoBehaviour
 		var m = new ChatMessage();
 		m.sender = friend.playerName;
 		m.text = text;
-		m.time = Time.time;
 		chatLog.Add(m);
 		lastChatMessageTime = Time.time;
 	}

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine {
 
-public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+public enum ThreadPriority { Low = 0 }
 
 public sealed class Application {
 	public static bool isEditor { get { return false; } }
@@ -20,7 +20,6 @@ public sealed class Application {
 	public static ThreadPriority backgroundLoadingPriority { get; set; }
 	// LoadLevel happens at the end of the frame; the async forms load on the next frame.
 	public static void LoadLevel(int index) { EngineHost.QueueLoad(index, false, null); }
-	public static void LoadLevel(string name) { LoadLevel(EngineHost.SceneIndex(name)); }
 	public static AsyncOperation LoadLevelAsync(int index) { return EngineHost.QueueLoad(index, false, new AsyncOperation()); }
 	public static AsyncOperation LoadLevelAdditiveAsync(int index) { return EngineHost.QueueLoad(index, true, new AsyncOperation()); }
 	public static bool CanStreamedLevelBeLoaded(int index) { return EngineHost.scenes.ContainsKey(index); }
@@ -88,7 +87,6 @@ public sealed class PlayerPrefs {
 	public static int GetInt(string key) { return Get(key, 0); }
 	public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
 	public static void SetFloat(string key, float value) { Prefs[key] = value; }
-	public static float GetFloat(string key) { return Get(key, 0f); }
 	public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 	public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 	public static void DeleteKey(string key) { Prefs.Remove(key); }

@@ -18,8 +18,7 @@ public abstract class PropertyAttribute : Attribute { }
 
 [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 public class HeaderAttribute : PropertyAttribute {
-	public readonly string header;
-	public HeaderAttribute(string header) { this.header = header; }
+	public HeaderAttribute(string header) { }
 }
 
 public class ScriptableObject : Object { }

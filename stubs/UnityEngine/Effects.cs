@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-public enum AudioReverbPreset { Off, Generic, PaddedCell, Room, Bathroom, Livingroom, Stoneroom, Auditorium, Concerthall, Cave, Arena, Hangar, CarpettedHallway, Hallway, StoneCorridor, Alley, Forest, City, Mountains, Quarry, Plain, ParkingLot, SewerPipe, Underwater, Drugged, Dizzy, Psychic, User }
+public enum AudioReverbPreset { Off = 0, Room = 3, Hallway = 13 }
 
 // Live particles at time now: those born at rate per second in [from, to] within the last life
 // seconds, plus bursts that have not died yet.
@@ -92,9 +92,6 @@ public sealed class AudioListener : Behaviour {
 
 public sealed class AudioClip : Object {
 	public float length { get; private set; }
-	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
-		return new AudioClip { name = name, length = lengthSamples / (float)frequency };
-	}
 }
 
 public sealed class AudioSource : Behaviour {

@@ -34,10 +34,6 @@ public static class EngineHost {
 	static bool quitDone;
 
 	public static void RegisterScene(int index, string name, Action build) { scenes[index] = new KeyValuePair<string, Action>(name, build); }
-	internal static int SceneIndex(string name) {
-		foreach (KeyValuePair<int, KeyValuePair<string, Action>> s in scenes) if (s.Value.Key == name) return s.Key;
-		return -1;
-	}
 
 	// Loads at once. Non-additive: destroys every root object that is not DontDestroyOnLoad and not a prefab.
 	public static void LoadScene(int index, bool additive = false) {

@@ -24,7 +24,6 @@ public sealed class GUI {
 	public static Color color { get; set; } = Color.white;
 	public static bool enabled { get; set; } = true;
 	public static Matrix4x4 matrix { get; set; }
-	public static bool changed { get; set; }
 
 	// Keyboard focus: a control's key is its SetNextControlName name, else "#" and its order in the pass.
 	static string nextName, focused = string.Empty;
@@ -45,7 +44,7 @@ public sealed class GUI {
 		passes.Add(new Event(EventType.Repaint));
 		foreach (var e in passes) {
 			Event.current = e;
-			s_Skin = null; color = Color.white; enabled = true; changed = false; controlCount = 0; nextName = null;
+			s_Skin = null; color = Color.white; enabled = true; controlCount = 0; nextName = null;
 			GUILayoutUtility.Begin();
 			lines.Clear(); clickable.Clear();
 			onGUI();
@@ -89,7 +88,6 @@ public sealed class GUI {
 			&& (e.clickText != null ? e.clickText == text : ownRect && e.button == 0 && Inside(r, e.mousePosition))) {
 			hit = e.type == EventType.MouseUp;
 			e.Use();
-			if (hit) changed = true;
 		}
 		if (Event.current.type == EventType.Repaint && color.a > 0) clickable.Add(text);
 		Record(kind + Marks(key), text);
@@ -107,7 +105,6 @@ public sealed class GUI {
 				else if (e.keyCode == KeyCode.Backspace) text = text.Substring(0, Math.Max(0, text.Length - 1));
 				else text += e.character;
 				e.Use();
-				changed = true;
 			}
 		}
 		if (maxLength >= 0 && text.Length > maxLength) text = text.Substring(0, maxLength);
@@ -124,7 +121,6 @@ public sealed class GUI {
 			&& float.TryParse(e.typeText, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) {
 			value = Math.Max(Math.Min(left, right), Math.Min(Math.Max(left, right), v));
 			e.Use();
-			changed = true;
 		}
 		Func<float, string> f = x => x.ToString("0.###", CultureInfo.InvariantCulture);
 		Record("Slider" + Marks(key) + " " + f(value) + " " + f(left) + ".." + f(right), null);

@@ -2,7 +2,6 @@
 namespace UnityEngine {
 
 public class TextAsset : Object {
-	public TextAsset() : this(string.Empty) { }
 	public TextAsset(string text) { this.text = text; }
 	public string text { get; private set; }
 }

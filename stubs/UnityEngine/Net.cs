@@ -68,9 +68,9 @@ public sealed class WWWForm {
 	}
 }
 
-public enum NetworkConnectionError { InternalDirectConnectFailed = -5, EmptyConnectTarget = -4, IncorrectParameters = -3, CreateSocketOrThreadFailure = -2, AlreadyConnectedToAnotherServer = -1, NoError = 0, ConnectionFailed = 15 }
-public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
-public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
+public enum NetworkConnectionError { EmptyConnectTarget = -4, IncorrectParameters = -3, CreateSocketOrThreadFailure = -2, NoError = 0, ConnectionFailed = 15 }
+public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2 }
+public enum RPCMode { Others = 1, All = 2 }
 
 [AttributeUsage(AttributeTargets.Method)]
 public sealed class RPC : Attribute { }
@@ -82,17 +82,6 @@ public struct NetworkPlayer {
 	public override bool Equals(object o) { return o is NetworkPlayer && this == (NetworkPlayer)o; }
 	public override int GetHashCode() { return index; }
 	public override string ToString() { return index.ToString(); }
-}
-
-public struct NetworkViewID {
-	public NetworkPlayer owner { get { return Network.player; } }
-	public bool isMine { get { return true; } }
-}
-
-public struct NetworkMessageInfo {
-	public NetworkPlayer sender { get; internal set; }
-	public double timestamp { get; internal set; }
-	public NetworkView networkView { get; internal set; }
 }
 
 public sealed class HostData {
@@ -139,30 +128,20 @@ public sealed class MasterServer {
 }
 
 // All views belong to this only player. An RPC to All, the server or this player runs at once on this
-// object's scripts ([RPC] methods of that name, with a NetworkMessageInfo last if they take one).
+// object's scripts ([RPC] methods of that name).
 public class NetworkView : Behaviour {
-	public NetworkViewID viewID;
-	public bool isMine { get { return viewID.isMine; } }
-	public NetworkPlayer owner { get { return viewID.owner; } }
+	public NetworkPlayer owner { get { return Network.player; } }
 
-	public void RPC(string name, RPCMode mode, params object[] args) { if (mode != RPCMode.Others && mode != RPCMode.OthersBuffered) Call(name, args); }
+	public void RPC(string name, RPCMode mode, params object[] args) { if (mode != RPCMode.Others) Call(name, args); }
 	public void RPC(string name, NetworkPlayer target, params object[] args) { if (target == Network.player) Call(name, args); }
 
 	void Call(string name, object[] args) {
 		bool any = false;
 		foreach (MonoBehaviour c in gameObject.components.FindAll(x => x is MonoBehaviour))
 			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-				ParameterInfo[] ps = m.GetParameters();
-				if (m.Name != name || !m.IsDefined(typeof(RPC), true)) continue;
-				object[] a = args;
-				if (ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(NetworkMessageInfo)) {
-					a = new object[args.Length + 1];
-					args.CopyTo(a, 0);
-					a[args.Length] = new NetworkMessageInfo { sender = Network.player, timestamp = Time.time, networkView = this };
-				}
-				if (ps.Length != a.Length) continue;
+				if (m.Name != name || !m.IsDefined(typeof(RPC), true) || m.GetParameters().Length != args.Length) continue;
 				any = true;
-				try { IEnumerator e = m.Invoke(c, a) as IEnumerator; if (e != null) c.StartCoroutine(e); }
+				try { IEnumerator e = m.Invoke(c, args) as IEnumerator; if (e != null) c.StartCoroutine(e); }
 				catch (TargetInvocationException x) { EngineHost.LogException(x.InnerException); }
 			}
 		if (!any) Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to '" + gameObject.name + "'");

@@ -9,8 +9,8 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine {
 
 public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
+public enum ForceMode { Force = 0, VelocityChange = 2 }
+public enum ConfigurableJointMotion { Locked = 0, Limited = 1 }
 
 public class PhysicMaterial : Object { }
 
@@ -60,7 +60,6 @@ public class CharacterController : Collider {
 	public Vector3 center;
 	public float radius = 0.5f, height = 2, stepOffset = 0.3f;
 	public bool isGrounded { get; private set; }
-	public CollisionFlags collisionFlags { get; private set; }
 	internal override Vector3 Center { get { return center; } }
 	internal override Vector3 Size { get { return Physics.CapsuleSize(radius, height, 1); } }
 
@@ -88,7 +87,6 @@ public class CharacterController : Collider {
 			lo = l; hi = h;
 		}
 		transform.position += lo - start;
-		collisionFlags = f;
 		isGrounded = (f & CollisionFlags.Below) != 0;
 		return f;
 	}
@@ -109,17 +107,16 @@ public class Rigidbody : Component {
 	public Vector3 velocity { get { return v; } set { v = value; sleeping = false; } }
 	public bool IsSleeping() { return sleeping; }
 	public void MovePosition(Vector3 position) { transform.position = position; sleeping = false; }
-	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
-		velocity += mode == ForceMode.VelocityChange ? force : mode == ForceMode.Impulse ? force / mass
-			: mode == ForceMode.Acceleration ? force * Time.deltaTime : force * (Time.deltaTime / mass);
+	public void AddForce(Vector3 force, ForceMode mode) {
+		velocity += mode == ForceMode.VelocityChange ? force : force * (Time.deltaTime / mass);
 	}
 	// Pushes away from a point below position by upwardsModifier, fading to nothing at radius.
-	public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0, ForceMode mode = ForceMode.Force) {
+	public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) {
 		Vector3 c = transform.position;
 		float dist = (c - explosionPosition).magnitude;
 		if (explosionRadius > 0 && dist > explosionRadius) return;
 		Vector3 dir = (c - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
-		AddForce(dir * explosionForce * (explosionRadius > 0 ? 1 - dist / explosionRadius : 1), mode);
+		AddForce(dir * explosionForce * (explosionRadius > 0 ? 1 - dist / explosionRadius : 1), ForceMode.Force);
 	}
 
 	internal bool Free() {

@@ -9,21 +9,20 @@ using System.Text;
 
 namespace UnityEngine {
 
-public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
-public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
+public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1 }
+public enum LightType { Spot = 0, Point = 2 }
 public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
-public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 public class Shader : Object { }
 
 // Properties by name; the table is replaced, never changed in place, so memberwise copies stay apart.
 public class Material : Object {
-	public Shader shader;
 	internal Renderer owner;
 	Dictionary<string, object> props = new Dictionary<string, object>();
-	public Material(Shader shader) { this.shader = shader; }
-	public Material(Material source) { shader = source.shader; props = source.props; name = source.name; }
+	public Material(Shader shader) { }
+	public Material(Material source) { props = source.props; name = source.name; }
 
 	T Get<T>(string key) { object v; return props.TryGetValue(key, out v) ? (T)v : default(T); }
 	void Set(string key, object value) { props = new Dictionary<string, object>(props); props[key] = value; }
@@ -265,7 +264,7 @@ public class Light : Behaviour {
 
 // Perspective from fieldOfView (vertical, degrees) onto the whole screen; the camera looks along its +z.
 public class Camera : Behaviour {
-	public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+	public float fieldOfView = 60, nearClipPlane = 0.3f;
 	public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 	public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 

@@ -29,7 +29,7 @@ public sealed class SleepTimeout {
 	public const int SystemSetting = -2;
 }
 
-public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
+public enum QualityLevel { Good = 3 }
 
 public sealed class QualitySettings {
 	static string[] levels = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
