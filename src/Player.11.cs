@@ -121,7 +121,7 @@ public partial class Player : MonoBehaviour
 		var orig = originalCreature ? originalCreature : creature;
 		int gold = creature.inventory.TotalCoins();
 		int xp = Mathf.Max(orig.xp, creature.xp);
-		int depthPoints = 50 * deepest;
+		int depthPoints = 50 * Mathf.Max(0, deepest);
 		int killPoints = 0;
 		foreach (var mt in Dungeon.instance.monsterTypes) killPoints += mt.playerKills * (mt.difficulty + 1);
 		int winPoints = Won() ? 50000 : 0;

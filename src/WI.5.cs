@@ -190,7 +190,8 @@ public partial class WI : MonoBehaviour {
 	/// </summary>
 	public static QuickMessage DoQuickMessage(string text, float persistSeconds = -1) {
 		var qm = new QuickMessage();
-		qm.text = text;
+		// Messages often start with a label such as LabelThe() or I(), which are lower case.
+		qm.text = text = text.Capitalize();
 		if (!instance || instance.silent > 0) return qm;
 		var now = Player.creature ? Player.creature.time : Time.timeSinceLevelLoad;
 		qm.time = now + (persistSeconds > 0 ? persistSeconds - instance.quickMessagePersistTime : 0);

@@ -44,7 +44,7 @@ public class CommandTests
 		var newt = Play.Spawn("newt", -1);
 		float hp = newt.hp;
 		Play.Do("hold LeftArrow 3", "frames 30");
-		Assert.Matches("you (bash|miss) the newt", Play.output.ToString());
+		Assert.Matches("You (bash|miss) the newt", Play.output.ToString());
 		Assert.True(newt.hp <= hp);
 		Play.NoErrors();
 	}
@@ -176,7 +176,7 @@ public class CommandTests
 		gnome.peace.Set(true);
 		Player.DoCommand("talk");
 		Play.Do("frames 2", "click the gnome", "frames 5");
-		Assert.Contains("the gnome ignores you.", Play.output.ToString());
+		Assert.Contains("The gnome ignores you.", Play.output.ToString());
 		Play.NoErrors();
 	}
 

@@ -61,7 +61,7 @@ public class ToolTests
 		var staff = Player.creature.inventory.FindFirst(ItemCategory.Weapon);
 		var before = staff.lastInteractTime;
 		Play.Do("key I", "click A whetstone", "click Apply", "frames 3", "click A quarterstaff", "click Apply", "frames 3");
-		Assert.Contains("the whetstone is used up.", Play.output.ToString());
+		Assert.Contains("The whetstone is used up.", Play.output.ToString());
 		Assert.Equal(before, staff.lastInteractTime);
 		Play.NoErrors();
 	}

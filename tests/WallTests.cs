@@ -164,7 +164,7 @@ public class WallTests
 		var newt = Play.Spawn("newt", 2);
 		Assert.True(Player.creature.TeleportTo(cage.position + new Vector3(-1, 0.1f, 0)));
 		Play.Do("frames 5");
-		Assert.Contains(newt.LabelThe() + " is blocking the lift cage.", Play.Screen());
+		Assert.Contains(WI.Capitalize(newt.LabelThe()) + " is blocking the lift cage.", Play.Screen());
 		Assert.Equal(y, cage.position.y);
 		Play.NoErrors();
 	}
