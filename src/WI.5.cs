@@ -127,7 +127,12 @@ public partial class WI : MonoBehaviour {
 	/// </summary>
 	public static void DoMessage(string title, string text, Creature creature = null) {
 		if (mode == UIMode.None && messageQueue.length == 0) {
+			// A message has no answer to give: the last dialog's answer stays for the coroutine
+			// that is still to read it.
+			var answer = messageAnswer;
 			OpenDialog(UIMode.Message, title, text, new[] { "OK" });
+			messageAnswer = answer;
+			guiConfirm = a => { };
 			messageCreature = creature;
 			showingMessage = true;
 		} else {

@@ -36,7 +36,7 @@ public class ItemBehaviourTests
 	}
 
 	[Fact]
-	public void ADroppedForceStoneBlastsTheLivingInItsField()
+	public void AThrownForceStoneBlastsTheLivingInItsField()
 	{
 		Play.NewGame("knight");
 		var c = Player.creature;
@@ -46,7 +46,8 @@ public class ItemBehaviourTests
 		var gnome = Play.Spawn("gnome", 1);
 		gnome.paralysis.AddTime(1000);
 		gnome.hp = gnome.hpMax = 100;
-		Play.Do("key I", "click A force stone", "click Drop", "frames 2", "click OK", "frames 2");
+		// Its "pulses" message comes while the throw is aimed; the throw still goes.
+		Play.Do("key I", "click A force stone", "click Throw", "frames 3", "mouse 900 400", "click Throw", "frames 10", "click OK", "frames 2");
 		Assert.Null(stone.owner);
 		for (int i = 0; i < 20 && stone; i++) { c.UseTime(0.5f); Play.Do("frames 2"); }
 		Assert.False(stone);
