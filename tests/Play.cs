@@ -12,19 +12,20 @@ public static class Play
 	public static StringWriter output, log;
 	static System.Diagnostics.Process server;
 
-	/// <summary>The server stand-in, started once for the test run on a port of its own.</summary>
+	/// <summary>The server stand-in, started once for the test run on a port of its own (TEST_SERVER_PORT, else 8797).</summary>
 	static void StartServer()
 	{
 		if (server != null) return;
 		var dir = AppContext.BaseDirectory;
 		while (!File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir);
+		var port = Environment.GetEnvironmentVariable("TEST_SERVER_PORT") ?? "8797";
 		server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet",
-			Path.Combine(dir, "stubs/Server/bin/Debug/net10.0/Server.dll") + " 8797") { RedirectStandardOutput = true });
-		Environment.SetEnvironmentVariable("GUILD_SERVER_URL", "http://127.0.0.1:8797");
+			Path.Combine(dir, "stubs/Server/bin/Debug/net10.0/Server.dll") + " " + port) { RedirectStandardOutput = true });
+		Environment.SetEnvironmentVariable("GUILD_SERVER_URL", "http://127.0.0.1:" + port);
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
 		for (var i = 0; i < 100; i++)
 		{
-			try { new System.Net.Sockets.TcpClient("127.0.0.1", 8797).Dispose(); return; }
+			try { new System.Net.Sockets.TcpClient("127.0.0.1", int.Parse(port)).Dispose(); return; }
 			catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
 		}
 	}
