@@ -276,7 +276,7 @@ public partial class WI : MonoBehaviour
 			{
 				if (helpStack.Count == 0)
 				{
-					GoBackTo(WMenu.Main);
+					GoBackInMenu();
 				}
 				else
 				{
@@ -2384,6 +2384,8 @@ public partial class WI : MonoBehaviour
 				{
 					Dungeon.gameMode = gameMode;
 					Dungeon.testNoLoader = false;
+					Dungeon.ClearGameToLoad();
+					Dungeon.prechooseClass = String.Empty;
 				}
 				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 				GUILayout.Space(20);

@@ -47,6 +47,18 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void ASecondNewGameChoosesItsClassAndSavesToItsOwnSlot()
+	{
+		SavedKnight();
+		Play.Do("click New Game", "frames 80");
+		Assert.Contains("Choose Your Class", Play.Screen());
+		Play.Do("click wizard", "frames 60", "key Escape", "click Save & Quit", "frames 3", "click Continue Game...", "frames 2");
+		Assert.Contains("Level 1 knight", Play.Screen());
+		Assert.Contains("Level 1 wizard", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void ASaveWithABadChecksumIsFlagged()
 	{
 		SavedKnight();
