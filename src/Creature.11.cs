@@ -67,6 +67,15 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	}
 
 	/// <summary>
+	/// The player with teleport control chooses where to go; otherwise a random spot of the room.
+	/// </summary>
+	public virtual void Teleport()
+	{
+		if (IsPlayer() && teleportControl.On()) Player.instance.StartCoroutine("DoChooseTeleport");
+		else TeleportTo(CurrentRoom().Center() + new Vector3((float)(rnd.NextDouble() - 0.5) * CurrentRoom().width, 0, 0));
+	}
+
+	/// <summary>
 	/// Teleports to the best scoring room within a few connections; a score of 0 or less never wins.
 	/// </summary>
 	public virtual bool TeleportTo(Func<Room, float> score)

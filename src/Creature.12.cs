@@ -92,6 +92,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		form.belief = belief;
 		form.time = time;
 		form.nutrition = nutrition;
+		form.mana = mana;
+		form.manaMax = manaMax;
 		if (tame.Intrinsically()) form.tame.Set(true);
 		if (peace.On()) form.peace.Set(true);
 		form.unpolymorphTime = (float)time + 500 + rnd.Next(500);
@@ -143,7 +145,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	}
 
 	/// <summary>
-	/// Returns to the original body, which takes back the items, the time and the food.
+	/// Returns to the original body, which takes back the items, the time, the food and the mana.
 	/// </summary>
 	public virtual void Unpolymorph()
 	{
@@ -155,6 +157,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		orig.gameObject.SetActive(true);
 		orig.time = time;
 		orig.nutrition = nutrition;
+		orig.mana = mana;
 		foreach (var it in (Item[])inventory.items.Clone())
 		{
 			if (it.equipped) Unequip(it);

@@ -120,12 +120,13 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		}
 		if (teleportitis.On() && time > nextTeleportTime)
 		{
-			if (nextTeleportTime > 0 && CurrentRoom()) TeleportTo(CurrentRoom().Center() + new Vector3((float)(rnd.NextDouble() - 0.5) * CurrentRoom().width, 0, 0));
+			if (nextTeleportTime > 0 && CurrentRoom()) Teleport();
 			nextTeleportTime = (float)time + 50 + rnd.Next(100);
 		}
 		if (lycanthropeType != null && time > nextLycanthropicTime)
 		{
 			if (nextLycanthropicTime > 0 && (polymorphControl.Off() || !IsPlayer())) UncontrolledPolymorph();
+			else if (nextLycanthropicTime > 0) Player.instance.StartCoroutine("DoLycanthropyControl");
 			nextLycanthropicTime = (float)time + 200 + rnd.Next(300);
 		}
 	}

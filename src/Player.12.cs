@@ -89,12 +89,12 @@ public partial class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Forms the animal forms talent allows: levels up to its maximum.
+	/// Forms the animal forms talent allows: levels up to its maximum, other than the player's own.
 	/// </summary>
 	public static bool AnimalFormSelector(MonsterType mt)
 	{
 		var level = mt.LevelForPlayerAnimalForm();
-		return level >= 0 && level <= Dungeon.animalFormsMaxLevel[(int)animalForms.Value()] && mt != creature.monsterType;
+		return level >= 0 && level <= Dungeon.animalFormsMaxLevel[(int)animalForms.Value()] && mt != originalCreature.monsterType;
 	}
 
 	/// <summary>

@@ -57,42 +57,52 @@ public class InteractionTests
 	}
 
 	[Fact]
-	public void CreateMonsterMakesTheNamedCreature()
+	public void ZappingCreateMonsterMakesTheNamedCreatureBesideThePlayer()
 	{
 		Play.NewGame("knight");
+		var wand = Play.Give("create monster");
+		wand.enchantment = 1;
 		var newt = Dungeon.MonsterTypeNamedApprox("newt");
 		var n = newt.countGenerated;
-		Player.instance.StartCoroutine(Player.instance.CreateMonster(false, null));
-		Play.Do("frames 3", "type newt", "click Create!", "frames 5");
+		Play.Do("key Z", "click " + wand.LabelA(), "frames 3", "click Fire", "frames 5", "click OK", "frames 3", "type newt", "click Create!", "frames 5");
 		Assert.Equal(n + 1, newt.countGenerated);
+		Assert.Contains(Creature.All(c => c.monsterType == newt), c => Player.creature.DistanceTo(c) < 5);
 		Play.NoErrors();
 	}
 
 	[Fact]
-	public void PolymorphTurnsThePlayerIntoTheChosenForm()
+	public void AnimalFormsTalentCastsAFormAndBack()
 	{
-		Play.NewGame("knight");
-		Player.instance.StartCoroutine(Player.instance.UsePolymorph(m => m.name == "jackal"));
-		Play.Do("frames 3", "click Level", "frames 10");
+		Play.NewGame();
+		var wizard = Player.creature;
+		Player.animalForms.valueBase = 1;
+		Play.Do("key Q", "frames 3", "click take an animal form", "frames 5", "click Level 1 jackal", "frames 10");
 		Assert.Equal("jackal", Player.creature.monsterType.name);
+		Play.Do("key Q", "frames 3", "click return to your form", "frames 10");
+		Assert.Same(wizard, Player.creature);
 		Play.NoErrors();
 	}
 
 	[Fact]
-	public void ControlledTeleportIsRefusedInTheStartRoomAndMovesThePlayerElsewhere()
+	public void TeleportationWithControlMovesThePlayerToTheChosenPlaceAndIsRefusedInTheStartRoom()
 	{
 		Play.NewGame("knight");
-		Player.instance.StartCoroutine("DoChooseTeleport");
+		var c = Player.creature;
+		c.teleportControl.AddCause(null);
+		c.teleportitis.AddCause(null);
+		c.UseTime(1);
+		c.UseTime(200);
+		c.teleportitis.RemoveCause(null);
 		Play.Do("frames 3");
 		Assert.Contains("prevents you from teleporting", Play.Screen());
 		Play.Do("click OK", "frames 2");
 		var room = Dungeon.GetMapLayer(3).rooms.First(r => r && r.width > 10);
-		Assert.True(Player.creature.TeleportTo(room));
+		Assert.True(c.TeleportTo(room));
 		Play.Settle(10);
-		var x = Player.creature.transform.position.x;
-		Player.instance.StartCoroutine("DoChooseTeleport");
-		Play.Do("frames 2", "hold RightArrow 60", "click Teleport", "frames 10");
-		Assert.True(Player.creature.transform.position.x > x + 1);
+		var x = c.transform.position.x;
+		var scroll = Play.Give("teleportation");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3", "hold RightArrow 60", "click Teleport", "frames 10");
+		Assert.True(c.transform.position.x > x + 1);
 		Play.NoErrors();
 	}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -72,9 +73,48 @@ public class ToolTests
 		Play.NewGame();
 		var newt = Play.Spawn("newt", 1);
 		var scroll = Play.Give("taming");
-		Play.Do("key R", "frames 2", "click A " + scroll.Label(1, false, false), "frames 10");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 10");
 		Assert.True(newt.tame.On());
 		Assert.True(Dungeon.ItemTypeOnlyNamed("taming").identified);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AScrollOfIdentifyListsTheUnidentifiedItemsAndIdentifiesTheOneChosen()
+	{
+		Play.NewGame("knight");
+		var scroll = Play.Give("identify");
+		var ring = Play.Give("protection");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3", "click OK", "frames 3");
+		Assert.Contains("Identify an item...", Play.Screen());
+		Play.Do("click " + ring.LabelA(), "frames 3");
+		Assert.True(ring.IsFullyIdentified());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AScrollOfChargingChargesTheChosenWand()
+	{
+		Play.NewGame();
+		var scroll = Play.Give("charging");
+		scroll.buc = BUC.Uncursed;
+		var wand = Player.creature.inventory.FindFirst(ItemCategory.Wand);
+		var charges = wand.enchantment;
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3", "click An oak wand", "frames 3");
+		Assert.Equal(charges + 1, wand.enchantment);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AScrollOfMagicMappingMapsTheRoomsOfTheSection()
+	{
+		Play.NewGame("knight");
+		var room = Dungeon.GetMapLayer(3).rooms.First(r => r && r.width > 10);
+		Assert.True(Player.creature.TeleportTo(room));
+		Play.Settle(10);
+		var scroll = Play.Give("magic mapping");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3");
+		Assert.All(Dungeon.GetMapLayer(3).rooms.Where(r => r && r.branch == room.branch), r => Assert.True(r.magicMapped));
 		Play.NoErrors();
 	}
 }
