@@ -4,10 +4,10 @@
 // "[prefab NAME]" starts a named blank prefab ("components = Types" adds its scripts), and in "[resources]"
 // each "path = Type" line adds a blank asset for Resources.Load. Below a header, "field = value" lines set
 // fields (or properties, as a GameObject's layer) by reflection: dots go into sub-objects, a number is an
-// array element, and on a GameObject a step names a component; "Room/Child/... = Types" adds a child holding
-// those components. A GameObject or component value names a prefab or lists component types (a blank prefab);
-// other values are numbers, enum names, "x,y" or "x,y,z" vectors, blank materials or textures (by name),
-// strings ("\n" a line break) and comma lists for arrays.
+// array element, and on a GameObject a step names a child or a component; "Room/Child/... = Types" adds a child
+// holding those components. A GameObject or component value names a prefab or lists component types (a blank
+// prefab); other values are numbers, enum names, "x,y" or "x,y,z" vectors, blank materials (with a blank texture)
+// or textures (by name), strings ("\n" a line break) and comma lists for arrays (of prefabs, for GameObjects).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,10 +66,10 @@ static class Content {
 		return e;
 	}
 
-	// A field's object, made blank if unset; on a GameObject the step names a component.
+	// A field's object, made blank if unset; on a GameObject the step names a child or a component.
 	static object Step(object o, string name, string next = null) {
 		GameObject g = Unwrap(o) as GameObject;
-		if (g != null && !(o is Component && o.GetType().GetField(name, Fields) != null)) return g.GetComponent(Type(name));
+		if (g != null && !(o is Component && o.GetType().GetField(name, Fields) != null)) { Transform c = g.transform.Find(name); return c ? (object)c.gameObject : g.GetComponent(Type(name)); }
 		int at;
 		if (int.TryParse(name, out at)) {
 			Array a = (Array)o;
@@ -142,7 +142,9 @@ static class Content {
 		}
 		if (t == typeof(List<string>)) return new List<string>((string[])Parse(typeof(string[]), s));
 		if (t == typeof(string)) return s.Replace("\\n", "\n");
-		if (t == typeof(Material) || t == typeof(Texture) || t == typeof(Texture2D)) return Scenes.Blank(t, s, 0);
+		if (t == typeof(Material)) return new Material((Shader)null) { name = s, mainTexture = (Texture)Scenes.Blank(typeof(Texture), s, 0) };
+		if (t == typeof(Texture) || t == typeof(Texture2D)) return Scenes.Blank(t, s, 0);
+		if (t == typeof(GameObject)) return prefabs[s];
 		if (t.IsEnum) return Enum.Parse(t, s, true);
 		if (t == typeof(Vector2) || t == typeof(Vector3)) {
 			float[] v = Array.ConvertAll(s.Split(','), float.Parse);

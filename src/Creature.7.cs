@@ -167,12 +167,23 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		return a;
 	}
 
-	public virtual string I() { return LabelThe(); }
+	public virtual string I() { return Me(); }
 	public virtual string I(string verb) { return LabelThe() + " " + PluralVerb(verb); }
 	public virtual string Is() { return SecondOrPlural() ? "are" : "is"; }
 	public virtual string IAm() { return I() + " " + Is(); }
 	public virtual string IFeel(string how) { return I("feel") + " " + how; }
-	public virtual string Me() { return LabelThe(); }
+	/// <summary>
+	/// A creature that has just died (hp already 0 in Die) is named as it was: "You kill the newt."
+	/// </summary>
+	public virtual string Me()
+	{
+		if (hp > 0) return LabelThe();
+		var was = hp;
+		hp = 1;
+		var label = LabelThe();
+		hp = was;
+		return label;
+	}
 	public virtual string It() { return IsPlayer() ? "you" : sex == Sex.Male ? "he" : sex == Sex.Female ? "she" : sex == Sex.Plural ? "they" : "it"; }
 	public virtual string MeP() { return IsPlayer() ? "you" : sex == Sex.Male ? "him" : sex == Sex.Female ? "her" : sex == Sex.Plural ? "them" : "it"; }
 	public virtual string MyP() { return IsPlayer() ? "your" : sex == Sex.Male ? "his" : sex == Sex.Female ? "her" : sex == Sex.Plural ? "their" : "its"; }

@@ -174,8 +174,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			if (h >= Hunger.Hungry) WI.DoQuickMessage(h == Hunger.Hungry ? "You are beginning to feel hungry." : h == Hunger.Weak ? "You are beginning to feel weak." : h == Hunger.Fainting ? "You feel faint from hunger." : "You are starving!");
 			Player.Interrupt("hunger");
 		}
-		else if (h == Hunger.NotHungry) WI.DoQuickMessage("You only feel hungry now.");
-		else if (h == Hunger.Satiated) WI.DoQuickMessage("You feel full.");
+		else WI.DoQuickMessage(h == Hunger.Oversatiated ? "You are stuffed." : h == Hunger.Satiated ? "You feel full." : h == Hunger.NotHungry ? "You are no longer hungry." : h == Hunger.Hungry ? "You only feel hungry now." : h == Hunger.Weak ? "You only feel weak now." : "You only feel faint now.");
 	}
 
 	/// <summary>

@@ -62,7 +62,6 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		damage += a.damageBonus.Value();
 		if (special != null) damage += special.damageBonus;
 		if (weapon) damage += weapon.NetEnchantment();
-		if (attack.type == AttackType.Weapon || attack.type == AttackType.Bodily) damage += Mathf.Floor((a.STR.Value() - 16) / 2);
 		var critical = false;
 		if (a.IsPlayer())
 		{

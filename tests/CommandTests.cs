@@ -42,10 +42,9 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var newt = Play.Spawn("newt", -1);
-		float hp = newt.hp;
-		Play.Do("hold LeftArrow 3", "frames 30");
-		Assert.Matches("You (bash|miss) the newt", Play.output.ToString());
-		Assert.True(newt.hp <= hp);
+		Play.Do("hold LeftArrow 60", "frames 30");
+		Assert.True(newt.IsDead());
+		Assert.Contains("You kill the newt", Play.output.ToString());
 		Play.NoErrors();
 	}
 

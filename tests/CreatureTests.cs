@@ -26,7 +26,8 @@ public class CreatureTests
 		jackal.peace.Set(false);
 		float hp = Player.creature.hp, x = jackal.transform.position.x;
 		Play.Do("click Rest", "frames 200");
-		Assert.True(jackal.transform.position.x < x || Player.creature.hp < hp);
+		Assert.True(jackal.transform.position.x < x);
+		Assert.True(Player.creature.hp < hp);
 		Play.NoErrors();
 	}
 
@@ -57,10 +58,12 @@ public class CreatureTests
 		c.UseTime(100);
 		Assert.True(c.nutrition < n);
 		c.nutrition = 10;
-		Assert.True(c.HungerStatus() >= Hunger.Weak);
+		c.UseTime(1);
+		Assert.Equal(Hunger.Weak, c.hungerStatus);
 		Player.DoCommand("eat");
 		Play.Do("frames 5", "click 2 apples", "frames 100");
 		Assert.True(c.nutrition > 10);
+		Assert.Contains("You only feel hungry now.", Play.output.ToString());
 		Play.NoErrors();
 	}
 
