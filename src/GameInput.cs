@@ -22,6 +22,9 @@ public class GameInput {
 	public GameInputKey right = new GameInputKey("Right", KeyCode.RightArrow, KeyCode.D);
 	public GameInputKey up = new GameInputKey("Up", KeyCode.UpArrow, KeyCode.W);
 	public GameInputKey down = new GameInputKey("Down", KeyCode.DownArrow, KeyCode.S);
+	public GameInputKey equipSet1 = new GameInputKey("Equip Set 1", KeyCode.H, KeyCode.None);
+	public GameInputKey equipSet2 = new GameInputKey("Equip Set 2", KeyCode.J, KeyCode.None);
+	public GameInputKey equipSet3 = new GameInputKey("Equip Set 3", KeyCode.K, KeyCode.None);
 	public GameInputKey[] keys;
 
 	private const string focusName = "GameInputFocus";
@@ -35,7 +38,7 @@ public class GameInput {
 	private bool rebindingAlternative;
 
 	public GameInput() {
-		keys = new[] { back, select, menu, map, character, castSpell, zap, read, equip, inventory, rest, left, right, up, down };
+		keys = new[] { back, select, menu, map, character, castSpell, zap, read, equip, inventory, rest, left, right, up, down, equipSet1, equipSet2, equipSet3 };
 		foreach (var k in keys) {
 			k.key = (KeyCode)PlayerPrefs.GetInt("key" + k.name, (int)k.key);
 			k.alternative = (KeyCode)PlayerPrefs.GetInt("keyAlt" + k.name, (int)k.alternative);
@@ -44,13 +47,15 @@ public class GameInput {
 
 	/// <summary>
 	/// Starts an OnGUI pass: notes the mouse position and whether a joystick is in use (a joystick
-	/// button was pressed since the mouse last moved or clicked).
+	/// button was pressed since the mouse last moved or clicked), and takes the release of a key
+	/// whose press the game acted on.
 	/// </summary>
 	public virtual void BeginGUI() {
 		var e = Event.current;
 		WI.mousePosition = e.mousePosition;
 		if (e.type == EventType.KeyDown && e.keyCode >= KeyCode.JoystickButton0) joystick = true;
 		else if (e.isMouse && Input.GetMouseButton(0)) joystick = false;
+		foreach (var k in keys) if (k.pressTaken && e.type == EventType.KeyUp && k.Is(e.keyCode)) { k.pressTaken = false; e.Use(); }
 		ring = false;
 	}
 

@@ -16,6 +16,8 @@ public class GameInputKey {
 	public KeyCode alternative;
 	public KeyCode defaultKey;
 	public KeyCode defaultAlternative;
+	/// <summary>Set when the game acted on the key's press, so that its release answers no dialog.</summary>
+	public bool pressTaken;
 	private float lastMouseDown = -1;
 	private Event lastEvent;
 	private bool lastDown;

@@ -40,6 +40,7 @@ public partial class Player : MonoBehaviour
 	public float pickUpRange = 1.5f;
 	public float maxFiringRange = 8;
 	public float minThrowSpeed = 2;
+	public Vector3 viewOffset = new Vector3(0, 2, -12);
 	[NonSerialized] public EquipSet[] equipSets;
 	[NonSerialized] public int proposedEquipSet = -1;
 	[NonSerialized] public SpecialWalls currentSpecialWalls;
@@ -143,6 +144,18 @@ public partial class Player : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The view follows the player, but while a location or target is chosen in another room it shows
+	/// the middle of that room (the room last reentered); while freezeCamera holds it stays where it is.
+	/// </summary>
+	public virtual void LateUpdate()
+	{
+		if (freezeCamera || !creature) return;
+		var r = Room.viewed;
+		var looking = (WI.mode == UIMode.Location || WI.mode == UIMode.Target) && r != creature.CurrentRoom();
+		Camera.main.transform.position = (looking ? r.Center() : creature.transform.position) + viewOffset;
+	}
+
+	/// <summary>
 	/// Turns held direction keys into movement and the command keys into actions; with no keys a
 	/// pending click walks the player to its target. During a long action any key offers to stop it.
 	/// </summary>
@@ -179,8 +192,15 @@ public partial class Player : MonoBehaviour
 		else if (Pressed(input.zap)) StartCoroutine_Auto(OneActionOnSomething("Zap", "Zap", "You have nothing to zap.", -1));
 		else if (Pressed(input.equip)) StartCoroutine_Auto(EquipItem());
 		else if (Pressed(input.inventory)) StartCoroutine_Auto(UseInventory());
-		else if (Pressed(input.select)) DoCommand("Use");
+		else if (Pressed(input.select))
+		{
+			input.select.pressTaken = true;
+			DoCommand("Use");
+		}
 		else if (Pressed(input.back)) CancelClick();
+		else if (Pressed(input.equipSet1)) ChangeEquipmentSet(0);
+		else if (Pressed(input.equipSet2)) ChangeEquipmentSet(1);
+		else if (Pressed(input.equipSet3)) ChangeEquipmentSet(2);
 		else
 			for (int i = 1; i <= 9; i++)
 				if (DigitPressed(i) && i <= creature.spells.Length) { StartCoroutine_Auto(ChooseAndCastSpell(i)); break; }

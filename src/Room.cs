@@ -58,6 +58,8 @@ public class Room : MonoBehaviour
 	/// <summary>Creatures other than the player registered here by Dungeon.SetCreatureAt.</summary>
 	internal List<Creature> creatures = new List<Creature>();
 	static List<Room> activeRooms = new List<Room>();
+	/// <summary>The room the view belongs to: the one the player entered, or the one a location choice looks into.</summary>
+	[NonSerialized] public static Room viewed;
 
 	// --- links ---
 
@@ -508,6 +510,7 @@ public class Room : MonoBehaviour
 	{
 		if (this != Dungeon.instance.startRoom) global::StartRoom.finished = true;
 		visited = true;
+		viewed = this;
 		ActivateAround();
 		if (Minimap.instance && Player.creature) Minimap.instance.ShowRoom(this, 0, 1, 0, 1);
 	}
@@ -515,6 +518,7 @@ public class Room : MonoBehaviour
 	/// <summary>Shows and runs the rooms around this one as if the player stood here.</summary>
 	public virtual void FakePlayerReenter()
 	{
+		viewed = this;
 		ActivateAround();
 	}
 

@@ -186,7 +186,12 @@ public partial class WI : MonoBehaviour {
 			if ((inventorySpecialButtons & SpecialButtons.WeightSort) != 0 && input.Toggle(inventorySort != null, "By weight", inventorySpecialButtonStyle) != (inventorySort != null))
 				inventorySort = inventorySort == null ? (Comparison<Item>)((a, b) => b.Weight().CompareTo(a.Weight())) : null;
 			if ((inventorySpecialButtons & SpecialButtons.EquipSets) != 0)
-				for (var s = 0; s < 3; s++) if (input.Toggle(Player.instance.proposedEquipSet == s, "Set " + (s + 1), inventorySpecialButtonStyle)) Player.instance.proposedEquipSet = s;
+				for (var s = 0; s < 3; s++) if (input.Toggle(Player.instance.proposedEquipSet == s, "Set " + (s + 1), inventorySpecialButtonStyle) && Player.instance.proposedEquipSet != s) {
+					// Picking a set ticks its items, so that OK wears it.
+					Player.instance.proposedEquipSet = s;
+					var set = Player.instance.equipSets[s].items;
+					if (set.Length > 0) for (var i = 0; i < items.Length; i++) if (Offered(items[i])) inventory.flags[i] = Array.IndexOf(set, items[i]) >= 0 ? items[i].count : 0;
+				}
 			GUILayout.EndHorizontal();
 		}
 		sv.Begin();

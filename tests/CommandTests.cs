@@ -26,14 +26,19 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void ClickingTheFloorWalksThere()
+	public void InTheNextRoomClicksOnScreenWalkToTheFloorAndOpenThePetsMenu()
 	{
 		Play.NewGame();
 		var c = Player.creature;
-		var target = c.transform.position + new Vector3(-2, 0, 0);
-		var sp = Camera.main.WorldToScreenPoint(target);
-		Play.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouseclick {0} {1}", sp.x, sp.y), "frames 60");
+		Play.Do("hold LeftArrow 30", "hold RightArrow 40", "frames 30", "hold RightArrow 60", "frames 100");
+		Assert.NotEqual(Dungeon.instance.startRoom, c.CurrentRoom());
+		var target = c.transform.position + new Vector3(2, 0, 0);
+		Play.MouseAt("mouseclick", target);
+		Play.Do("frames 60");
 		Assert.Equal(target.x, c.transform.position.x, 0);
+		Play.MouseAt("mouseclick", Creature.All(x => x.tame.On()).Single().HotSpot());
+		Play.Do("frames 60");
+		Assert.Contains("your pet", Play.Screen());
 		Play.NoErrors();
 	}
 
@@ -73,6 +78,22 @@ public class CommandTests
 		Play.Do("key I", "click A jade ring", "click Drop", "frames 3");
 		Assert.Null(ring.owner);
 		Assert.DoesNotContain(ring, Player.creature.inventory.items);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void EquipmentSetsStoredInTheDialogAreWornByTheirKeys()
+	{
+		Play.NewGame();
+		var ring = Player.creature.inventory.FindFirst(ItemCategory.Ring);
+		Play.Do("key E", "click Set 1", "click OK", "frames 3", "key E", "click Set 2", "click A jade ring", "click OK", "frames 3");
+		Assert.False(ring.equipped);
+		Play.Do("key H", "frames 3");
+		Assert.True(ring.equipped);
+		Play.Do("key J", "frames 3");
+		Assert.False(ring.equipped);
+		Play.Do("key E", "click Set 1", "frames 2");
+		Assert.Contains("[Toggle x] A jade ring", Play.Screen());
 		Play.NoErrors();
 	}
 
@@ -145,14 +166,14 @@ public class CommandTests
 		Play.NoErrors();
 	}
 
-	/// <summary>A sleeping (easily hit) monster of the named type 1.5 along the aim, the pet moved out of the way.</summary>
+	/// <summary>A sleeping (easily hit) monster of the named type 1.5 to the left, the mouse aiming at it, the pet moved out of the way.</summary>
 	static Creature Aimed(string name)
 	{
 		var p = Player.creature.transform.position;
-		var dx = WI.chosenLocation.x < p.x ? -1.5f : 1.5f;
-		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = p - new Vector3(2 * dx, 0, 0);
-		var c = Play.Spawn(name, dx);
+		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = p + new Vector3(3, 0, 0);
+		var c = Play.Spawn(name, -1.5f);
 		c.sleep.Set(true);
+		Play.MouseAt("mouse", c.transform.position);
 		return c;
 	}
 

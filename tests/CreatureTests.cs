@@ -11,6 +11,8 @@ public class CreatureTests
 		Play.NewGame("knight");
 		var newt = Play.Spawn("newt", 3);
 		Assert.True(newt);
+		// A peaceful newt, so that seeing it does not stop the rest.
+		newt.peace.Set(true);
 		Play.Do("click Rest", "frames 30");
 		Assert.True(Player.creature.time > 0.5f);
 		Assert.InRange(newt.time, Player.creature.time - 1, Player.creature.time + 1);

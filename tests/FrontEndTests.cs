@@ -131,7 +131,9 @@ public class FrontEndTests
 		Play.Do("click Cancel", "frames 3", "key I", "frames 2");
 		Assert.Contains("A long sword (in use)", Play.Screen());
 		Assert.DoesNotContain("apple (in use)", Play.Screen());
-		Play.Do("click An apple", "frames 2", "click Throw", "frames 3", "mouse 900 400", "click Throw", "frames 10", "key I", "frames 2");
+		Play.Do("click An apple", "frames 2", "click Throw", "frames 3");
+		Play.MouseAt("mouse", Player.creature.transform.position + new Vector3(5, 0, 0));
+		Play.Do("click Throw", "frames 10", "key I", "frames 2");
 		Assert.Single(System.Text.RegularExpressions.Regex.Matches(Play.Screen(), "apple"));
 		Assert.Contains("A long sword (in use)", Play.Screen());
 		Play.NoErrors();

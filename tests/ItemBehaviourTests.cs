@@ -47,7 +47,9 @@ public class ItemBehaviourTests
 		gnome.paralysis.AddTime(1000);
 		gnome.hp = gnome.hpMax = 100;
 		// Its "pulses" message comes while the throw is aimed; the throw still goes.
-		Play.Do("key I", "click A force stone", "click Throw", "frames 3", "mouse 900 400", "click Throw", "frames 10", "click OK", "frames 2");
+		Play.Do("key I", "click A force stone", "click Throw", "frames 3");
+		Play.MouseAt("mouse", c.transform.position + new Vector3(5, 0, 0));
+		Play.Do("click Throw", "frames 10", "click OK", "frames 2");
 		Assert.Null(stone.owner);
 		for (int i = 0; i < 20 && stone; i++) { c.UseTime(0.5f); Play.Do("frames 2"); }
 		Assert.False(stone);

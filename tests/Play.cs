@@ -100,6 +100,14 @@ public static class Play
 		return Dungeon.instance.GenerateMonster(Player.creature.transform.position + new Vector3(dx, 0, 0), Dungeon.MonsterTypeNamedApprox(name));
 	}
 
+	/// <summary>A mouse command ("mouse" or "mouseclick") at the world point's place on the screen, which must be on it.</summary>
+	public static void MouseAt(string command, Vector3 world)
+	{
+		var sp = Camera.main.WorldToScreenPoint(world);
+		Assert.True(sp.x >= 0 && sp.x < UnityEngine.Screen.width && sp.y >= 0 && sp.y < UnityEngine.Screen.height, "off the screen at " + sp);
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2}", command, sp.x, sp.y));
+	}
+
 	/// <summary>Runs the frames, then answers OK to what happened meanwhile (a monster appearing, say).</summary>
 	public static void Settle(int frames)
 	{

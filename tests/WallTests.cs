@@ -31,8 +31,7 @@ public class WallTests
 		Player.creature.AddToInventory(mine);
 		Player.creature.inventory.AddCoins(shop.Price(cheap));
 		int gold = Player.creature.inventory.TotalCoins();
-		Player.DoCommand("use");
-		Play.Do("frames 3");
+		Play.Do("key Return", "frames 3");
 		Assert.Contains("to sell or to buy?", Play.Screen());
 		Play.Do("click Sell", "frames 3", "click " + mine.LabelA(), "click Sell", "frames 3");
 		Assert.Same(shop, mine.shopOwner);
