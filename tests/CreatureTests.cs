@@ -27,7 +27,8 @@ public class CreatureTests
 		jackal.sleep.Set(false);
 		jackal.peace.Set(false);
 		float hp = Player.creature.hp, x = jackal.transform.position.x;
-		Play.Do("click Rest", "frames 200");
+		// A hostile in sight stops each rest, so the player rests again.
+		for (var i = 0; i < 40; i++) Play.Do("key Period", "frames 5");
 		Assert.True(jackal.transform.position.x < x);
 		Assert.True(Player.creature.hp < hp);
 		Play.NoErrors();
