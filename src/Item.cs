@@ -122,7 +122,7 @@ public class Item : MonoBehaviour, SimpleIndexable
 				if (kv.Value.GetBoolean("equipped")) { it.equipped = true; o.EquipToSlot(it, kv.Value.GetInt("slot", -1)); }
 			}
 			else if (it.container) it.container.inventory.Add(it);
-			else if (!it.compoundedWith) it.SetActive(true);
+			else if (!it.compoundedWith) it.DropInPosition(it.transform.position, it.transform.rotation, Vector3.zero);
 		}
 	}
 
@@ -308,6 +308,9 @@ public class Item : MonoBehaviour, SimpleIndexable
 		SetActive(true);
 		var rb = GetComponent<Rigidbody>();
 		if (rb) { rb.isKinematic = false; rb.velocity = velocity; }
+		// A suspended room's floor is switched off with it, so the item rests where it is put.
+		Room room = Dungeon.instance.RoomAt(pos);
+		if (rb && room && room.suspended) rb.Sleep();
 	}
 
 	/// <summary>

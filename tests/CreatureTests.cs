@@ -67,11 +67,27 @@ public class CreatureTests
 	[Fact]
 	public void PlayerDeathEndsTheGameWithATombstone()
 	{
-		Play.NewGame("knight");
+		Play.NewGame();
+		Play.Do("hold LeftArrow 30", "hold RightArrow 40", "frames 30");
 		Player.creature.LoseHP(1000, "a test");
 		Play.Do("frames 100");
 		Assert.True(Player.gameOver);
 		Assert.True(Player.creature.IsDead());
+		// Dead on the first level (depth 0), the body lies on its floor.
+		Play.Do("frames 200", "click No", "frames 30");
+		Assert.StartsWith("died from a test, 0\nfeet down", GameObject.Find("Tombstone/Description").GetComponent<TextMesh>().text);
+	}
+
+	[Fact]
+	public void ThePetFollowsDownTheLadderAndAlongTheFloorBelow()
+	{
+		Play.NewGame("knight");
+		var pet = Object.FindObjectsOfType(typeof(Creature)).Cast<Creature>().First(c => c.tame.On());
+		// The player drops through the start room's hole and walks on; the pet climbs down the ladder.
+		Play.Do("hold LeftArrow 30", "hold RightArrow 40", "frames 30", "hold RightArrow 200", "hold LeftArrow 60", "frames 150");
+		Assert.Equal(Player.creature.CurrentRoom(), pet.CurrentRoom());
+		Assert.InRange(pet.transform.position.x - Player.creature.transform.position.x, -1.5f, 1.5f);
+		Play.NoErrors();
 	}
 
 	[Fact]

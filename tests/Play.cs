@@ -11,6 +11,9 @@ public static class Play
 {
 	public static StringWriter output, log;
 	static System.Diagnostics.Process server;
+	/// <summary>The tests' games are the same each run: the engine stand-in's random numbers start from RANDOM_SEED.</summary>
+	public const string seed = "12345";
+	static Play() { Environment.SetEnvironmentVariable("RANDOM_SEED", seed); }
 
 	/// <summary>The server stand-in, started once for the test run on a port of its own (TEST_SERVER_PORT, else 8797).</summary>
 	static void StartServer()

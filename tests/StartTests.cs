@@ -41,6 +41,25 @@ public class StartTests
 	}
 
 	[Fact]
+	public void EachStartMakesAnotherDungeonUnlessRandomSeedIsSet()
+	{
+		var seeds = new System.Collections.Generic.List<int>();
+		try
+		{
+			foreach (var s in new[] { "", "", "7", "7" })
+			{
+				System.Environment.SetEnvironmentVariable("RANDOM_SEED", s);
+				Play.Start();
+				Play.Do("click Play", "frames 80");
+				seeds.Add(Dungeon.instance.seed);
+			}
+		}
+		finally { System.Environment.SetEnvironmentVariable("RANDOM_SEED", Play.seed); }
+		Assert.NotEqual(seeds[0], seeds[1]);
+		Assert.Equal(seeds[2], seeds[3]);
+	}
+
+	[Fact]
 	public void TheClassIsChosenInTheStartRoomAndTheChoiceCannotBeDismissed()
 	{
 		Play.Start();

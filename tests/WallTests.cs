@@ -79,6 +79,19 @@ public class WallTests
 	}
 
 	[Fact]
+	public void LooseItemsStayOnTheFloorOfRunningAndSuspendedRooms()
+	{
+		var shop = At<Shop>();
+		var far = Enumerable.Range(0, 50).Select(Dungeon.instance.RoomAtIndex).First(r => r.suspended);
+		var ruby = Dungeon.ItemTypeOnlyNamed("ruby").Generate(new Vector3(far.x + 1, far.FloorY() + 0.3f, 0), Quaternion.identity, far);
+		Play.Settle(150);
+		Assert.NotEmpty(shop.GetInventory().items);
+		foreach (var it in shop.GetInventory().items) Assert.InRange(it.transform.position.y, shop.room.FloorY(), shop.room.FloorY() + 1);
+		Assert.InRange(ruby.transform.position.y, far.FloorY(), far.FloorY() + 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void FountainIsDrunkUntilDryAndDipsAnItem()
 	{
 		var f = At<FountainWall>();

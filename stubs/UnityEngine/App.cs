@@ -44,10 +44,14 @@ public sealed class Time {
 	internal static void Reset() { now = delta = real = levelLoad = 0; frameCount = 0; scale = 1; }
 }
 
+// Seeded anew at each start, as in Unity; the setting RANDOM_SEED fixes the seed (the same games each run).
 public sealed class Random {
-	internal const int defaultSeed = 12345;
-	static System.Random rng = new System.Random(defaultSeed);
-	internal static void Reset() { rng = new System.Random(defaultSeed); }
+	static System.Random rng = New();
+	internal static void Reset() { rng = New(); }
+	static System.Random New() {
+		string seed = Environment.GetEnvironmentVariable("RANDOM_SEED");
+		return string.IsNullOrEmpty(seed) ? new System.Random() : new System.Random(int.Parse(seed, CultureInfo.InvariantCulture));
+	}
 	// Unity's value and float Range include both ends.
 	public static float value { get { return (float)(rng.Next(0x1000001) / (double)0x1000000); } }
 	public static float Range(float min, float max) { return min + (max - min) * value; }

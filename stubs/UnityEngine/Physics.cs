@@ -1,7 +1,8 @@
 // Stand-in for Unity's physics (headless): every collider is a world-space box (a capsule or character
-// controller by its bounds), queries are plain sweeps of those boxes, bodies fall and stop on colliders,
-// and trigger and collision messages are sent by name. Layer pairs set to ignore each other (the project's
-// layer collision matrix, set by the host) neither block nor touch; raycasts go by their masks only.
+// controller by its bounds), queries are plain sweeps of those boxes, bodies are pushed out of still
+// colliders they were put into, fall and stop on colliders, and trigger and collision messages are sent
+// by name. Layer pairs set to ignore each other (the project's layer collision matrix, set by the host)
+// neither block nor touch; raycasts go by their masks only.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -64,17 +65,20 @@ public class CharacterController : Collider {
 	internal override Vector3 Size { get { return Physics.CapsuleSize(radius, height, 1); } }
 
 	// Up first, then sideways (stepping up onto ledges lower than stepOffset), then down, each axis
-	// stopping at solid colliders outside this object's own hierarchy.
+	// stopping at solid colliders outside this object's own hierarchy. Landed, it stands with its
+	// upright foot on what it stopped on, as anything set down there does, however it came there.
 	public CollisionFlags Move(Vector3 motion) {
 		Bounds b = bounds;
 		Vector3 lo = b.min, hi = b.max, start = lo;
 		List<Physics.Shape> obs = Physics.Solids(Physics.Shapes(Physics.AllLayers), transform, gameObject.layer, lo, hi, motion);
 		CollisionFlags f = CollisionFlags.None;
+		float floor = 0;
 		foreach (int k in motion.y > 0 ? new[] { 1, 0, 2 } : new[] { 0, 2, 1 }) {
 			float d = Physics.Ax(motion, k);
 			Vector3 l = lo, h = hi;
 			int hit, side, none;
 			float m = Physics.Push(ref l, ref h, k, d, obs, out hit);
+			if (hit >= 0 && k == 1 && d < 0) floor = obs[hit].hi.y;
 			if (hit >= 0 && k != 1 && isGrounded) {
 				// A blocked side move is tried again lifted by up to stepOffset, then set down.
 				Vector3 sl = lo, sh = hi;
@@ -86,8 +90,10 @@ public class CharacterController : Collider {
 			if (hit >= 0) f |= k != 1 ? CollisionFlags.Sides : d < 0 ? CollisionFlags.Below : CollisionFlags.Above;
 			lo = l; hi = h;
 		}
-		transform.position += lo - start;
+		Vector3 p = transform.position + (lo - start);
 		isGrounded = (f & CollisionFlags.Below) != 0;
+		if (isGrounded) p.y = floor - transform.lossyScale.y * (center.y - Size.y / 2);
+		transform.position = p;
 		return f;
 	}
 }
@@ -106,6 +112,7 @@ public class Rigidbody : Component {
 	public bool isKinematic { get { return kinematic; } set { kinematic = value; sleeping = false; } }
 	public Vector3 velocity { get { return v; } set { v = value; sleeping = false; } }
 	public bool IsSleeping() { return sleeping; }
+	public void Sleep() { sleeping = true; }
 	public void MovePosition(Vector3 position) { transform.position = position; sleeping = false; }
 	public void AddForce(Vector3 force, ForceMode mode) {
 		velocity += mode == ForceMode.VelocityChange ? force : force * (Time.deltaTime / mass);
@@ -128,9 +135,9 @@ public class Rigidbody : Component {
 		return true;
 	}
 
-	// One frame: gravity, then y, x and z moves that stop at solid colliders (no bounce), sliding
-	// friction while on the ground; first touches are queued as OnCollisionEnter for both sides.
-	// Returns whether it moved.
+	// One frame: gravity, out of what it was put into, then y, x and z moves that stop at solid colliders
+	// (no bounce), sliding friction while on the ground; first touches are queued as OnCollisionEnter for
+	// both sides. Returns whether it moved.
 	internal bool Step(float dt, List<Physics.Shape> shapes, List<Action> messages) {
 		if (!Free()) { sleeping = true; touching = new int[0]; return false; }
 		if (sleeping) return false;
@@ -146,6 +153,7 @@ public class Rigidbody : Component {
 		v += Physics.gravity * dt;
 		List<Physics.Shape> obs = (object)own == null || !detectCollisions ? new List<Physics.Shape>() : Physics.Solids(shapes, tr, own.gameObject.layer, lo, hi, v * dt);
 		start = lo;
+		Physics.PushOut(ref lo, ref hi, obs);
 		bool ground = false;
 		List<int> now = new List<int>();
 		foreach (int k in new[] { 1, 0, 2 }) {
@@ -299,21 +307,33 @@ public static class Physics {
 	}
 
 	// Moves box lo..hi by d along axis k, stopping a skin away from the first of obs in the way (hit is
-	// its index, or -1); returns the distance moved. Shapes it already overlaps do not stop it, so nothing
-	// stays stuck.
+	// its index, or -1); returns the distance moved. Within a skin counts as touching; shapes it already
+	// overlaps deeper do not stop it, so nothing stays stuck.
 	internal static float Push(ref Vector3 lo, ref Vector3 hi, int k, float d, List<Shape> obs, out int hit) {
 		hit = -1;
 		if (d == 0) return 0;
 		for (int i = 0; i < obs.Count; i++) {
 			Shape s = obs[i];
-			if (!Overlap(lo, hi, s.lo, s.hi, k, 0)) continue;
+			if (!Overlap(lo, hi, s.lo, s.hi, k, skin)) continue;
 			float gap = d > 0 ? Ax(s.lo, k) - Ax(hi, k) : Ax(lo, k) - Ax(s.hi, k);
-			if (gap < 0 || gap - skin >= Mathf.Abs(d)) continue;
+			if (gap < -skin || gap - skin >= Mathf.Abs(d)) continue;
 			d = d > 0 ? Mathf.Max(0, gap - skin) : -Mathf.Max(0, gap - skin);
 			hit = i;
 		}
 		lo = Add(lo, k, d); hi = Add(hi, k, d);
 		return d;
+	}
+	// As Unity does, moves a body's box lo..hi out of each still collider of obs that it overlaps deeper
+	// than a skin (an item placed partly in the floor, say), the shortest way, to lie against it.
+	internal static void PushOut(ref Vector3 lo, ref Vector3 hi, List<Shape> obs) {
+		foreach (Shape s in obs) {
+			if (((object)s.body != null && s.body.Free()) || !Overlap(lo, hi, s.lo, s.hi, -1, skin)) continue;
+			Vector3 m = Vector3.zero;
+			for (int k = 0; k < 3; k++)
+				foreach (float e in new[] { Ax(s.hi, k) - Ax(lo, k), Ax(s.lo, k) - Ax(hi, k) })
+					if (m == Vector3.zero || Mathf.Abs(e) < m.magnitude) m = Add(Vector3.zero, k, e);
+			lo += m; hi += m;
+		}
 	}
 	// Whether the boxes overlap by more than slack on every axis but skip.
 	static bool Overlap(Vector3 alo, Vector3 ahi, Vector3 blo, Vector3 bhi, int skip, float slack) {
