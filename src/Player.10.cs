@@ -56,6 +56,7 @@ public partial class Player : MonoBehaviour
 	public virtual void Awake()
 	{
 		instance = this;
+		freezeCamera = false;
 		if (equipSets == null) equipSets = new[] { new EquipSet(), new EquipSet(), new EquipSet() };
 		if (skills == null || talents == null) ResetCharacterStats();
 	}
