@@ -49,6 +49,8 @@ public partial class Dungeon : MonoBehaviour {
 					if (i == mapHeight-1 && !(x+28+16*spacing.x < maxX)) {
 						specialRoom = true;
 						layerRoom = dungeonParts.SpecialRoom(dragonsLairPrefab, x, i);
+						// The deepest room keeps the Amulet of Zaw, which the player escapes with.
+						layerRoom.AddItemsExtra(new[] {"Amulet of Zaw"});
 					} else layerRoom = dungeonParts.NormalRoom(x, i, (int)layerRoomW);
 					layerRoomsL.Add (layerRoom);
 					if (specialRoom) break;

@@ -17,6 +17,8 @@ public class DungeonParts
 	public GameObject doorPrefab;
 	/// <summary>Prefabs asked for by name, such as a special room's door ("DoorWineCellar").</summary>
 	public GameObject[] namedPrefabs = new GameObject[0];
+	/// <summary>Laid into the start room, from its origin at the hole: where the player leaves the dungeon.</summary>
+	public GameObject startRoomWayOut;
 	[NonSerialized] GameObject currentParent;
 
 	internal static float LayerHeight() { return Mathf.Abs(Dungeon.instance.spacing.y); }
@@ -74,6 +76,7 @@ public class DungeonParts
 		Box(r.gameObject, "Ceiling", new Vector3(0, h + 0.25f, zCenter), new Vector3(16, 0.5f, zSize), Layers.Wall, false);
 		Box(r.gameObject, "WallL", new Vector3(-8.5f, h / 2, zCenter), new Vector3(1, h, zSize), Layers.Wall, false);
 		Box(r.gameObject, "WallR", new Vector3(8.5f, h / 2, zCenter), new Vector3(1, h, zSize), Layers.Wall, false);
+		((GameObject)UnityEngine.Object.Instantiate(startRoomWayOut, r.transform.position, Quaternion.identity)).transform.parent = r.transform;
 		return r;
 	}
 

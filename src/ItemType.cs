@@ -69,7 +69,7 @@ public class ItemType
 		string s;
 		if (asKnown && !identified && appearance != null && !string.IsNullOrEmpty(appearance.name))
 			s = noun == null ? Plural(appearance.name, plural) : appearance.name + " " + Plural(noun, plural);
-		else if (noun != null && !identifiedName.StartsWith(noun))
+		else if (noun != null && !identifiedName.StartsWith(noun, StringComparison.OrdinalIgnoreCase))
 			s = Plural(noun, plural) + " of " + identifiedName;
 		else s = Plural(identifiedName, plural);
 		if (generic) s = s.Replace("%i ", string.Empty).Replace(" %i", string.Empty).Replace("%c ", string.Empty).Replace(" %c", string.Empty);

@@ -8,4 +8,6 @@ using System;
 public class Trap
 {
 	public string label;
+	/// <summary>What the trap does to the creature that sets it off (TrapPlaced.SpringOn).</summary>
+	public Attack attack;
 }

@@ -85,6 +85,23 @@ public class CreatureTests
 	}
 
 	[Fact]
+	public void CarryingTheAmuletOutOfTheStartRoomWinsTheGame()
+	{
+		Play.NewGame("knight");
+		Play.Give("Amulet of Zaw");
+		// Down the hole, then back up the ladder: its top is the start room's way out.
+		Play.Do("hold RightArrow 25", "frames 30", "hold UpArrow 200", "frames 400");
+		Assert.True(Player.Won());
+		Assert.Contains("escaped the dungeon with the Amulet of Zaw!", Play.Screen());
+		Assert.True(Player.score >= 50000);
+		Assert.True(Player.achieve.win.Achieved());
+		Play.Do("mouseclick 100 100", "frames 200");
+		Assert.Contains("Game Over", Play.Screen());
+		Assert.Contains("won!", HackPrefs.GetString("HighScores"));
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void LevelUpOffersUpgrades()
 	{
 		Play.NewGame("knight");

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Items that act by themselves: eggs (C-7), mushroom patches (C-8), attack stones (C-10).</summary>
+/// <summary>Items that act by themselves: eggs (C-7), mushroom patches (C-8), attack stones (C-10), traps (B-21).</summary>
 public class ItemBehaviourTests
 {
 	[Fact]
@@ -52,6 +52,28 @@ public class ItemBehaviourTests
 		for (int i = 0; i < 20 && stone; i++) { c.UseTime(0.5f); Play.Do("frames 2"); }
 		Assert.False(stone);
 		Assert.True(gnome.hp <= 80, "gnome hp " + gnome.hp);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AMadeTrapWithAPotionSpringsOnTheMonsterThatStepsOnIt()
+	{
+		Play.NewGame("knight");
+		foreach (var pet in Creature.All(x => x.tame.On() && !x.IsPlayer())) pet.paralysis.AddTime(1000);
+		Player.talents[(int)Talent.Trapping].SetInitial(1);
+		Play.Give("long sword");
+		Play.Give("long sword");
+		var potion = Play.Give("sleeping");
+		Play.Do("key I", "click A long sword", "click Make Trap", "frames 3", "click A long sword (in use)", "click A long sword", "click Make Trap", "frames 3", "click A " + potion.Label(1, false, false), "frames 3");
+		var trap = Player.creature.inventory.items.OfType<TrapPlaced>().Single();
+		Assert.True(trap.compoundedItem);
+		Play.Do("hold LeftArrow 30", "key I", "click A trap", "click Drop", "frames 3", "hold LeftArrow 45");
+		var newt = Play.Spawn("newt", 4.5f);
+		newt.hp = newt.hpMax = 100;
+		Play.Do("click Rest", "frames 200");
+		Assert.False(trap);
+		Assert.True(newt.sleep.On());
+		Assert.Matches("The newt sets off a trap!\\s+The newt (slashes|misses) the newt.\\s+The newt falls asleep.", Play.output.ToString());
 		Play.NoErrors();
 	}
 }
