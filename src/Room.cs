@@ -25,6 +25,8 @@ public class Room : MonoBehaviour
 	public string rightDoorPrefab;
 	public float forceLadderPos = -1;
 	public bool allowInitialSpawns = true;
+	/// <summary>Creatures a prebuilt room brings out when it is first filled, count of each.</summary>
+	public CreatureSpawn[] creatureSpawns = new CreatureSpawn[0];
 	public TeleportPrevention teleportPrevention;
 
 	[NonSerialized] public int index = -1;
@@ -564,7 +566,8 @@ public class Room : MonoBehaviour
 
 	/// <summary>
 	/// Runs the room. The first time (outside a load, which restores contents) it is filled: its
-	/// random contents, the extra creatures and items generation asked for, and its special walls.
+	/// random contents, the extra creatures and items generation asked for, its own creature
+	/// spawns and its special walls.
 	/// </summary>
 	void Enable()
 	{
@@ -584,6 +587,8 @@ public class Room : MonoBehaviour
 			foreach (string t in extraTags) c.AddTag(t);
 			if (!string.IsNullOrEmpty(extraAnim)) c.CrossFadeAnimation(extraAnim);
 		}
+		foreach (CreatureSpawn s in creatureSpawns)
+			for (int i = 0; i < s.count; i++) d.GenerateMonster(RandomFloorPosition(), Dungeon.MonsterTypeNamed(s.creature));
 		foreach (string n in extraItems)
 			foreach (Item it in Item.GenerateNamedItems(n, rnd, this)) if (it) it.DropNear(RandomFloorPosition(), rnd);
 		foreach (SpecialWalls w in walls) if (w) w.Populate();

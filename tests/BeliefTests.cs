@@ -1,12 +1,14 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Beliefs: converting through a holy book, and what the gods do for their believers.</summary>
 public class BeliefTests
 {
-	static Item HolyBook()
+	static Item HolyBook(string belief = "Foodism")
 	{
-		var book = Play.Give("belief");
+		var book = Dungeon.instance.itemTypes.Single(t => t.identifiedName == "belief" && t.weaponAttack.name == belief).GenerateInactive(Player.creature.CurrentRoom());
+		Player.creature.AddToInventory(book);
 		book.enchantment = 3;
 		return book;
 	}
@@ -61,11 +63,15 @@ public class BeliefTests
 	}
 
 	[Fact]
-	public void AnAtheistThinksAwayIntelligenceForMana()
+	public void TheBookOfAtheismConvertsAndTheAtheistThinksAwayIntelligenceForMana()
 	{
 		Play.NewGame();
 		var c = Player.creature;
-		c.belief = Belief.noGods;
+		var book = HolyBook("Atheism");
+		Play.Do("key R", "frames 2", "click A " + book.Label(1, false, false), "frames 3");
+		Assert.Contains("This book promotes the idea of not believing in any gods.", Play.Screen());
+		Play.Do("click Disbelieve!", "frames 3");
+		Assert.Same(Belief.noGods, c.belief);
 		c.alignment = Alignment.Neutral;
 		c.INT.valueBest = c.INT.valueBase = 14;
 		c.mana = 0;

@@ -198,33 +198,55 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void TheGnomeKingGivesAFriendTheWineCellarKey()
+	public void ThePetIsRiddenAndDismounted()
 	{
 		Play.NewGame();
-		var king = Play.Spawn("gnome king", -1);
-		king.peace.Set(true);
-		king.sleep.Set(false);
-		king.alert.Set(true);
-		var key = Dungeon.ItemTypeOnlyNamed("wine cellar key").GenerateInactive(king.CurrentRoom());
-		king.AddToInventory(key);
-		Player.instance.StartCoroutine_Auto(Player.instance.InteractCreature(true, king));
-		Play.Do("frames 2", "click Yes", "frames 2");
-		Assert.Equal(Player.creature, key.owner);
+		var pet = Creature.All(x => x.tame.On()).Single();
+		pet.transform.position = Player.creature.transform.position + new Vector3(0.5f, 0, 0);
+		Play.Do("click Talk", "frames 2");
+		if (Play.Screen().Contains("Interact with what?")) Play.Do("click your pet", "frames 2");
+		Play.Do("click Ride", "frames 3");
+		Assert.Same(pet, Player.creature.mount);
+		var x = pet.transform.position.x;
+		Play.Do("hold LeftArrow 20", "frames 2");
+		Assert.True(pet.transform.position.x < x - 0.3f);
+		Play.Do("click Talk", "frames 2", "click Dismount", "frames 3");
+		Assert.Null(Player.creature.mount);
+		Assert.Null(pet.rider);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheGnomeKingInHisThroneRoomGivesAFriendTheWineCellarKey()
+	{
+		Play.NewGame();
+		var throne = Enumerable.Range(0, Dungeon.instance.mapHeight).Select(Dungeon.GetMapLayer).Where(ml => ml != null).SelectMany(ml => ml.rooms).Single(r => r && r.name == "ThroneRoom");
+		Assert.True(Player.creature.TeleportTo(throne));
+		Play.Settle(10);
+		var king = Creature.All(c => c.monsterType.name == "gnome king").Single();
+		Assert.Same(throne, king.CurrentRoom());
+		Assert.True(Player.creature.TeleportTo(king.transform.position + new Vector3(0.5f, 0.1f, 0)));
+		Play.Settle(30);
+		Play.Do("click Talk", "frames 3", "click Yes", "frames 2");
+		var key = Player.creature.inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("wine cellar key"));
+		Assert.True(key);
 		Assert.Equal("y", king.Tag("quest"));
 		Assert.True(Dungeon.instance.gnomishMines.ruledByPlayer);
 		Play.NoErrors();
 	}
 
 	[Fact]
-	public void TheLeprechaunImprovesTheBootsOfOneWhoSparedThree()
+	public void AGeneratedLeprechaunIsPeacefulAndImprovesTheBootsOfOneWhoSparedThree()
 	{
 		Play.NewGame();
 		var boots = Play.Give("high boots");
-		var lep = Play.Spawn("leprechaun", -1);
-		lep.peace.Set(true);
+		var lep = Dungeon.instance.GenerateCreature(Player.creature.CurrentRoom(), false, m => m.name == "leprechaun");
+		Assert.True(lep.peace.On());
+		lep.transform.position = Player.creature.transform.position + new Vector3(-1, 0, 0);
 		Player.creature.SetTag("mercy-Leprechaun", "3");
-		Player.instance.StartCoroutine_Auto(Player.instance.InteractCreature(true, lep));
-		Play.Do("frames 2", "click Improve", "frames 2", "click A high boots", "frames 2");
+		Play.Do("click Talk", "frames 2");
+		if (Play.Screen().Contains("Interact with what?")) Play.Do("click the leprechaun", "frames 2");
+		Play.Do("click Improve", "frames 2", "click A high boots", "frames 2");
 		Assert.Equal(3, boots.enchantment);
 		Assert.False(lep);
 		Play.NoErrors();

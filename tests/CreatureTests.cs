@@ -31,6 +31,22 @@ public class CreatureTests
 	}
 
 	[Fact]
+	public void AMonkeysClawStealsFromThePlayer()
+	{
+		Play.NewGame();
+		var monkey = Play.Spawn("baby spider monkey", 1);
+		monkey.sleep.Set(false);
+		monkey.peace.Set(false);
+		var carried = Player.creature.inventory.items.Length;
+		Play.Do("click Rest");
+		for (int i = 0; i < 20 && monkey.inventory.items.Length == 0; i++) Play.Do("frames 10");
+		var stolen = monkey.inventory.items.Single();
+		Assert.Equal(carried - 1, Player.creature.inventory.items.Length);
+		Assert.Contains("The baby spider monkey steals " + stolen.LabelA() + "!", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void KillingAMonsterGivesXPAndLeavesItDead()
 	{
 		Play.NewGame("knight");

@@ -6,18 +6,15 @@ using Xunit;
 public class ItemBehaviourTests
 {
 	[Fact]
-	public void ALaidEggHatchesWhileCarried()
+	public void TheWizardsEggHatchesACaveLizardWhileCarried()
 	{
-		Play.NewGame("knight");
-		var mother = Play.Spawn("cave lizard", 2);
-		mother.paralysis.AddTime(1000);
-		mother.Reproduce();
-		var egg = Item.AllOfType(Dungeon.ItemTypeOnlyNamed("egg")).Single(e => e.FromMonster() == mother.monsterType);
-		Player.creature.AddToInventory(egg);
+		Play.NewGame();
+		var egg = (Egg)Player.creature.inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("egg"));
+		Assert.Equal("cave lizard", egg.FromMonster().name);
 		for (int i = 0; i < 60 && egg; i++) Player.creature.UseTime(5);
 		Play.Do("frames 10");
 		Assert.False(egg);
-		Assert.Equal(2, Creature.All(c => c.monsterType == mother.monsterType && c.IsAlive()).Count());
+		Assert.Single(Creature.All(c => c.monsterType.name == "cave lizard" && c.IsAlive()));
 		Play.NoErrors();
 	}
 

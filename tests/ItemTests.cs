@@ -71,6 +71,21 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void ADroppedPortalStoneIsAnActivePortalUntilPickedUp()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var stone = Play.Give("portal stone");
+		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
+		Play.Do("key I", "click A portal stone", "click Drop", "frames 3");
+		Assert.Same(stone, Dungeon.instance.NearestActivePortal(c.transform.position));
+		Play.Do("click Use", "frames 3");
+		Assert.Same(c, stone.owner);
+		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void ACursedRingCannotBeTakenOff()
 	{
 		Play.NewGame();

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The room features: shops, fountains, the Mines lift, traps.</summary>
+/// <summary>The room features: shops, fountains, kennels, idols, the Mines lift, traps.</summary>
 public class WallTests
 {
 	static T[] Walls<T>() where T : SpecialWalls
@@ -79,6 +79,18 @@ public class WallTests
 	}
 
 	[Fact]
+	public void TheShopLampDimsWhenItsRoomGoesDark()
+	{
+		var shop = At<Shop>();
+		var lamp = shop.GetComponentInChildren<Light>();
+		Assert.True(lamp.enabled && lamp.intensity > 0.5f, "lamp " + lamp.intensity);
+		shop.room.FadeInDark();
+		Play.Do("frames 20");
+		Assert.InRange(lamp.intensity, 0.05f, 0.5f);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void FountainIsDrunkUntilDryAndDipsAnItem()
 	{
 		var f = At<FountainWall>();
@@ -97,6 +109,36 @@ public class WallTests
 		Player.DoCommand("use");
 		Play.Do("frames 3");
 		Assert.Contains("The fountain is dry.", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AKennelLetsOutItsJackalsOnce()
+	{
+		At<SpawningWall>();
+		var jackals = Creature.All(x => x.monsterType.name == "jackal").Length;
+		Play.Do("click Use", "frames 3");
+		Assert.Contains("Open the kennel?", Play.Screen());
+		Play.Do("click Open", "frames 3");
+		Assert.Equal(jackals + 2, Creature.All(x => x.monsterType.name == "jackal").Length);
+		Assert.Contains("Jackals rush out of the kennel!", Play.output.ToString());
+		Play.Do("click Use", "frames 3", "click Open", "frames 3");
+		Assert.Contains("Nothing happens.", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheIdolTakesItsTollOnce()
+	{
+		At<InteractiveSpecialWalls>();
+		var cha = Player.creature.CHA.exercise;
+		Play.Do("click Use", "frames 3");
+		Assert.Contains("Touch the idol?", Play.Screen());
+		Play.Do("click Touch", "frames 3");
+		Assert.Equal(cha - 1, Player.creature.CHA.exercise);
+		Play.Do("click Use", "frames 3");
+		Assert.Contains("Nothing happens.", Play.Screen());
+		Assert.Equal(cha - 1, Player.creature.CHA.exercise);
 		Play.NoErrors();
 	}
 
