@@ -7,7 +7,7 @@
 // array element, and on a GameObject a step names a component; "Room/Child/... = Types" adds a child holding
 // those components. A GameObject or component value names a prefab or lists component types (a blank prefab);
 // other values are numbers, enum names, "x,y" or "x,y,z" vectors, blank materials or textures (by name),
-// strings ("\n" a line break) and comma lists for arrays.
+// strings ("\n" a line break) and comma lists for arrays (of prefab names, for GameObjects).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -141,6 +141,7 @@ static class Content {
 			return a;
 		}
 		if (t == typeof(List<string>)) return new List<string>((string[])Parse(typeof(string[]), s));
+		if (t == typeof(GameObject)) return prefabs[s];
 		if (t == typeof(string)) return s.Replace("\\n", "\n");
 		if (t == typeof(Material) || t == typeof(Texture) || t == typeof(Texture2D)) return Scenes.Blank(t, s, 0);
 		if (t.IsEnum) return Enum.Parse(t, s, true);

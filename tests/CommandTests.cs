@@ -65,12 +65,12 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var ring = Player.creature.inventory.FindFirst(ItemCategory.Ring);
-		Play.Do("key E", "click A jade ring", "click OK", "frames 3");
+		Play.Do("key E", "click " + ring.LabelA(), "click OK", "frames 3");
 		Assert.False(ring.equipped);
 		Assert.DoesNotContain(ring, Player.creature.equipmentSlots);
-		Play.Do("key E", "click A jade ring", "click OK", "frames 3");
+		Play.Do("key E", "click " + ring.LabelA(), "click OK", "frames 3");
 		Assert.True(ring.equipped);
-		Play.Do("key I", "click A jade ring", "click Drop", "frames 3");
+		Play.Do("key I", "click " + ring.LabelA(), "click Drop", "frames 3");
 		Assert.Null(ring.owner);
 		Assert.DoesNotContain(ring, Player.creature.inventory.items);
 		Play.NoErrors();
@@ -87,6 +87,8 @@ public class CommandTests
 		Play.Do("key I", "click 2 apples", "click Eat", "frames 60");
 		Assert.Equal(1, apples.count);
 		Assert.InRange(c.nutrition - n, 45, 51);
+		Assert.Contains("Not very meaty...", Play.output.ToString());
+		Assert.DoesNotContain("A bit meaty...", Play.output.ToString());
 		Play.NoErrors();
 	}
 
@@ -106,7 +108,7 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var scroll = Play.Give("light");
-		Play.Do("key R", "frames 2", "click A " + scroll.Label(1, false, false), "frames 10");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 10");
 		Assert.False(scroll);
 		Play.NoErrors();
 	}
@@ -117,7 +119,7 @@ public class CommandTests
 		Play.NewGame();
 		var wand = Player.creature.inventory.FindFirst(ItemCategory.Wand);
 		wand.enchantment = 3;
-		Play.Do("key Z", "click An oak wand", "frames 2");
+		Play.Do("key Z", "click " + wand.LabelA(), "frames 2");
 		Assert.Contains("Choose a direction.", Play.Screen());
 		var newt = Aimed("newt");
 		float hp = newt.hp;
@@ -130,18 +132,44 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void CastingALearnedSpellSpendsManaAndHitsAMonster()
+	public void ASpellLearnedFromTheBookSpendsManaAndHitsAMonsterUntilTheBookIsWorn()
 	{
 		Play.NewGame();
 		var c = Player.creature;
-		Assert.True(c.LearnSpell(Dungeon.ItemTypeOnlyNamed("force bolt"), 1000, null, null));
-		c.mana = 8;
+		var book = c.inventory.FindFirst(ItemCategory.Spellbook);
+		Play.Do("key R", "frames 2", "click " + book.LabelA(), "frames 30", "click OK", "frames 2");
+		Assert.True(c.SpellKnowledge(book.type) > 0);
+		c.mana = 50;
 		Play.Do("key Q", "frames 2", "click force bolt", "frames 2");
+		for (int i = 0; i < 9 && Play.Screen().Contains("Try Again"); i++) Play.Do("click Try Again", "frames 2");
 		var newt = Aimed("newt");
 		float hp = newt.hp;
 		Play.Do("click Fire", "frames 5");
-		Assert.Equal(3, c.mana, 1);
+		Assert.True(c.mana <= 45);
 		Assert.True(newt.hp < hp, "newt hp " + newt.hp);
+		book.enchantment = 0;
+		Play.Do("key R", "frames 2", "click " + book.LabelA(), "frames 3");
+		Assert.Contains("is too worn for you to read.", Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AnArrowFiredFromTheBowHitsAMonster()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var sword = c.inventory.FindFirst(ItemCategory.Weapon);
+		var bow = Play.Give("bow");
+		var arrows = Play.Give("arrow");
+		arrows.count = 3;
+		Play.Do("key E", "click " + sword.LabelA(), "click " + bow.LabelA(), "click " + arrows.LabelA(), "click OK", "click Got it", "frames 30", "click Got it");
+		Assert.True(bow.equipped && arrows.equipped);
+		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = c.transform.position + new Vector3(3, 0, 0);
+		var newt = Play.Spawn("newt", -1.5f);
+		newt.sleep.Set(true);
+		Play.Do("hold LeftArrow 2", "frames 3", "click Fire", "frames 5");
+		Assert.Contains("You shoot the newt", Play.output.ToString());
+		Assert.Equal(2, arrows.count);
 		Play.NoErrors();
 	}
 

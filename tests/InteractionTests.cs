@@ -53,6 +53,14 @@ public class InteractionTests
 		Play.Do("frames 3", "click murky", "frames 5");
 		Assert.Equal(0, Player.creature.inventory.Count(Dungeon.ItemTypeNamed("red mushroom", ItemCategory.Food)));
 		Assert.True(Player.creature.inventory.items.Count(i => i.type.category == ItemCategory.Potion) > potions);
+		// At the top level every recipe is offered: three of each colour make ink.
+		Player.mycology.valueBase = 3;
+		m = Play.Give("red mushroom");
+		m.count = 3;
+		Play.Give("blue mushroom").count = 3;
+		m.DoAction("Make...", true);
+		Play.Do("frames 3", "click potion of ink", "frames 5");
+		Assert.Equal(1, Player.creature.inventory.Count(Dungeon.ItemTypeOnlyNamed("ink")));
 		Play.NoErrors();
 	}
 

@@ -11,6 +11,7 @@ public class ItemTests
 		Play.NewGame();
 		var potion = Play.Give("healing");
 		potion.count = 2;
+		potion.buc = BUC.Uncursed;
 		Assert.Equal("2 murky potions", potion.Label(2, false, true));
 		Assert.Equal("2 uncursed potions of healing", potion.Label(2, true, true));
 		potion.IdentifyType();
@@ -76,12 +77,33 @@ public class ItemTests
 		Play.NewGame();
 		var ring = Player.creature.inventory.FindFirst(ItemCategory.Ring);
 		ring.buc = BUC.Cursed;
-		Play.Do("key E", "click A jade ring", "click OK", "frames 3");
+		Play.Do("key E", "click " + ring.LabelA(), "click OK", "frames 3");
 		Assert.True(ring.equipped);
 		Assert.True(ring.bucKnown);
-		Assert.Contains("can't take off your jade ring - it is cursed!", Play.output.ToString());
+		Assert.Contains("can't take off your " + ring.Label(1, false, false) + " - it is cursed!", Play.output.ToString());
 		Assert.False(ring.DoAction("Drop"));
 		Assert.Equal(Player.creature, ring.owner);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void APotionsIntrinsicShowsOnTheSheetForItsTimeAndARingsWhileItIsWorn()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var potion = Play.Give("speed");
+		Play.Do("key I", "click " + potion.LabelA(), "click Quaff", "frames 5", "key C", "frames 2");
+		Assert.Contains("Speed", Play.Screen());
+		c.UseTime(200);
+		Play.Do("frames 2");
+		Assert.DoesNotContain("Speed", Play.Screen());
+		Assert.Contains("You feel yourself slow down.", Play.output.ToString());
+		var ring = c.inventory.FindFirst(ItemCategory.Ring);
+		Play.Do("key C", "key E", "click " + ring.LabelA(), "click OK", "frames 3", "key E", "click " + ring.LabelA(), "click OK", "frames 3", "key C", "frames 2");
+		Assert.Contains("Protection", Play.Screen());
+		Assert.True(ring.type.identified);
+		Play.Do("key C", "key E", "click " + ring.LabelA(), "click OK", "frames 3", "key C", "frames 2");
+		Assert.DoesNotContain("Protection", Play.Screen());
 		Play.NoErrors();
 	}
 

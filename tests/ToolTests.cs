@@ -11,11 +11,11 @@ public class ToolTests
 		Play.NewGame();
 		var lamp = Play.Give("lamp");
 		var oil = Play.Give("oil");
-		lamp.enchantment = 500;
+		Assert.Equal(1500, lamp.enchantment);
 		Play.Do("key I", "click A lamp", "click Fill", "frames 3", "click A potion of oil", "frames 3");
-		Assert.Equal(1300, lamp.enchantment);
+		Assert.Equal(2300, lamp.enchantment);
 		Assert.False(oil);
-		Assert.Contains("Your lamp is fuller.", Play.output.ToString());
+		Assert.Contains("Your lamp is full.", Play.output.ToString());
 		Play.NoErrors();
 	}
 
@@ -40,14 +40,15 @@ public class ToolTests
 		Play.NewGame();
 		var c = Player.creature;
 		var stone = Play.Give("whetstone");
-		stone.enchantment = 2;
+		var uses = stone.enchantment;
+		Assert.True(uses > 0);
 		var staff = c.inventory.FindFirst(ItemCategory.Weapon);
 		var time = c.time;
 		Play.Do("key I", "click A whetstone", "click Apply", "frames 3");
 		Assert.Contains("Apply the whetstone to...", Play.Screen());
 		Assert.DoesNotContain("ruby", Play.Screen());
 		Play.Do("click A quarterstaff", "click Apply", "frames 3");
-		Assert.Equal(1, stone.enchantment);
+		Assert.Equal(uses - 1, stone.enchantment);
 		Assert.True(staff.lastInteractTime >= 2);
 		Assert.True(c.time > time);
 		Play.NoErrors();
@@ -64,6 +65,39 @@ public class ToolTests
 		Play.Do("key I", "click A whetstone", "click Apply", "frames 3", "click A quarterstaff", "click Apply", "frames 3");
 		Assert.Contains("The whetstone is used up.", Play.output.ToString());
 		Assert.Equal(before, staff.lastInteractTime);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void PlayingTheFluteAtAMonsterPutsItToSleep()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var flute = Play.Give("magic flute");
+		Play.Do("key E", "click " + c.inventory.FindFirst(ItemCategory.Weapon).LabelA(), "click " + flute.LabelA(), "click OK", "click Got it", "frames 30");
+		Assert.True(flute.equipped);
+		var newt = Play.Spawn("newt", -1.5f);
+		for (int i = 0; i < 10 && newt.sleep.Off(); i++) Play.Do("hold LeftArrow 2", "frames 20");
+		Assert.True(newt.sleep.On());
+		Assert.Contains("You play a tune for the newt.", Play.output.ToString());
+		Assert.Contains("The newt falls asleep.", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void WritingOnABlankScrollWithInkCopiesAScroll()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		Play.Give("magic marker");
+		var ink = Play.Give("ink");
+		var blank = Play.Give("blank paper");
+		var light = Play.Give("light");
+		Play.Do("key I", "click " + blank.LabelA(), "click Write", "frames 3", "click " + light.LabelA(), "frames 3");
+		Assert.False(ink);
+		Assert.False(blank);
+		Assert.Equal(2, c.inventory.Count(light.type));
+		Assert.Contains("You write a", Play.Screen());
 		Play.NoErrors();
 	}
 
@@ -100,7 +134,7 @@ public class ToolTests
 		scroll.buc = BUC.Uncursed;
 		var wand = Player.creature.inventory.FindFirst(ItemCategory.Wand);
 		var charges = wand.enchantment;
-		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3", "click An oak wand", "frames 3");
+		Play.Do("key R", "frames 2", "click " + scroll.LabelA(), "frames 3", "click " + wand.LabelA(), "frames 3");
 		Assert.Equal(charges + 1, wand.enchantment);
 		Play.NoErrors();
 	}

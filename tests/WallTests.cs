@@ -33,7 +33,7 @@ public class WallTests
 		int gold = Player.creature.inventory.TotalCoins();
 		Player.DoCommand("use");
 		Play.Do("frames 3");
-		Assert.Contains("to sell or to buy?", Play.Screen());
+		Assert.Contains("for services, to sell, or to buy?", Play.Screen());
 		Play.Do("click Sell", "frames 3", "click " + mine.LabelA(), "click Sell", "frames 3");
 		Assert.Same(shop, mine.shopOwner);
 		Assert.Null(mine.owner);
@@ -48,6 +48,22 @@ public class WallTests
 		Assert.Null(bought.shopOwner);
 		Assert.Equal(0, shop.storeCredit);
 		Assert.Equal(gold - (shop.Price(bought) - credit), Player.creature.inventory.TotalCoins());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ShopIdentifiesForAFee()
+	{
+		var shop = At<Shop>();
+		var c = Player.creature;
+		var potion = Play.Give("speed");
+		int gold = c.inventory.TotalCoins();
+		Player.DoCommand("use");
+		Play.Do("frames 3", "click Services", "frames 3", "click identify (15 gold)", "frames 3");
+		Assert.Contains("Identify an item...", Play.Screen());
+		Play.Do("click " + potion.LabelA(), "frames 3");
+		Assert.True(potion.IsFullyIdentified());
+		Assert.Equal(gold - 15, c.inventory.TotalCoins());
 		Play.NoErrors();
 	}
 
@@ -86,13 +102,22 @@ public class WallTests
 		Player.DoCommand("use");
 		Play.Do("frames 3");
 		Assert.Contains("Drink from the fountain, or dip something into it?", Play.Screen());
+		var c = Player.creature;
+		var newt = Dungeon.MonsterTypeNamedApprox("newt");
+		var n = newt.countGenerated;
 		Play.Do("click Drink", "frames 3");
 		Assert.Contains("You drink from the fountain.", Play.Screen());
 		Assert.Equal(charges - 1, f.charges);
+		// The water gives sight of the unseen or telepathy, or asks what monster comes.
+		if (Play.Screen().Contains("What creature do you wish to create?")) Play.Do("type newt", "click Create!", "frames 5");
+		Assert.True(c.seeInvisible.On() || c.telepathy.On() || newt.countGenerated == n + 1);
+		n = newt.countGenerated;
 		Player.DoCommand("use");
-		Play.Do("frames 3", "click Dip", "frames 3", "click " + Player.creature.inventory.FindFirst(ItemCategory.Potion).LabelA(), "frames 3");
-		Assert.Contains("into the fountain", Play.Screen());
+		Play.Do("frames 3", "click Dip", "frames 3", "click " + c.inventory.FindFirst(ItemCategory.Potion).LabelA(), "frames 3");
+		Assert.Contains("into the fountain", Play.output.ToString());
 		Assert.Equal(charges - 2, f.charges);
+		Play.Do("type newt", "click Create!", "frames 5");
+		Assert.Equal(n + 1, newt.countGenerated);
 		f.charges = 0;
 		Player.DoCommand("use");
 		Play.Do("frames 3");
