@@ -85,14 +85,14 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var ring = Player.creature.inventory.FindFirst(ItemCategory.Ring);
-		Play.Do("key E", "click Set 1", "click OK", "frames 3", "key E", "click Set 2", "click A jade ring", "click OK", "frames 3");
+		Play.Do("key E", "click Set 1", "click OK", "frames 3", "key E", "click Set 2", "click " + ring.LabelA(), "click OK", "frames 3");
 		Assert.False(ring.equipped);
 		Play.Do("key H", "frames 3");
 		Assert.True(ring.equipped);
 		Play.Do("key J", "frames 3");
 		Assert.False(ring.equipped);
 		Play.Do("key E", "click Set 1", "frames 2");
-		Assert.Contains("[Toggle x] A jade ring", Play.Screen());
+		Assert.Contains("[Toggle x] " + ring.LabelA(), Play.Screen(), System.StringComparison.OrdinalIgnoreCase);
 		Play.NoErrors();
 	}
 
@@ -184,9 +184,7 @@ public class CommandTests
 		arrows.count = 3;
 		Play.Do("key E", "click " + sword.LabelA(), "click " + bow.LabelA(), "click " + arrows.LabelA(), "click OK", "click Got it", "frames 30", "click Got it");
 		Assert.True(bow.equipped && arrows.equipped);
-		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = c.transform.position + new Vector3(3, 0, 0);
-		var newt = Play.Spawn("newt", -1.5f);
-		newt.sleep.Set(true);
+		Aimed("newt");
 		Play.Do("hold LeftArrow 2", "frames 3", "click Fire", "frames 5");
 		Assert.Contains("You shoot the newt", Play.output.ToString());
 		Assert.Equal(2, arrows.count);

@@ -76,9 +76,9 @@ public class ToolTests
 		var flute = Play.Give("magic flute");
 		Play.Do("key E", "click " + c.inventory.FindFirst(ItemCategory.Weapon).LabelA(), "click " + flute.LabelA(), "click OK", "click Got it", "frames 30");
 		Assert.True(flute.equipped);
-		var newt = Play.Spawn("newt", -1.5f);
-		for (int i = 0; i < 10 && newt.sleep.Off(); i++) Play.Do("hold LeftArrow 2", "frames 20");
-		Assert.True(newt.sleep.On());
+		Play.Spawn("newt", -1.5f);
+		// The pet may kill the sleeping newt at once, so its messages tell.
+		for (int i = 0; i < 10 && !Play.output.ToString().Contains("The newt falls asleep."); i++) Play.Do("hold LeftArrow 2", "frames 20");
 		Assert.Contains("You play a tune for the newt.", Play.output.ToString());
 		Assert.Contains("The newt falls asleep.", Play.output.ToString());
 		Play.NoErrors();
