@@ -26,7 +26,7 @@ public static class Play
 			Path.Combine(dir, "stubs/Server/bin/Debug/net10.0/Server.dll") + " " + port) { RedirectStandardOutput = true });
 		Environment.SetEnvironmentVariable("GUILD_SERVER_URL", "http://127.0.0.1:" + port);
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
-		for (var i = 0; i < 100; i++)
+		for (var i = 0; i < 600; i++)
 		{
 			try { new System.Net.Sockets.TcpClient("127.0.0.1", int.Parse(port)).Dispose(); return; }
 			catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
