@@ -10,8 +10,10 @@ public static class Scenes {
 	public static string contentDir = Path.Combine(AppContext.BaseDirectory, "content");
 
 	public static void BuildLoader() {
-		// The project's layer collision matrix: creatures (layer 8) pass through each other.
+		// The project's layer collision matrix: creatures (layer 8) pass through each other and through loose
+		// items (layer 19), so that they walk over what lies on the floor.
 		Physics.IgnoreLayerCollision(8, 8);
+		Physics.IgnoreLayerCollision(8, 19);
 		Camera();
 		UIRoot();
 		Add<StartRoomDummy>(new GameObject("StartRoomDummy"));
@@ -92,7 +94,8 @@ public static class Scenes {
 	// AddComponent with the inspector's defaults: what Unity's serializer never leaves null (styles, arrays,
 	// serializable classes, strings, also inside those set by initialisers), and blank art for textures and materials.
 	static T Add<T>(GameObject g) where T : Component { return (T)Add(g, typeof(T)); }
-	public static Component Add(GameObject g, Type t) { Component c = g.GetComponent(t) ?? g.AddComponent(t); Fill(c, 0); return c; }
+	// An item's prefab lies on the loose items' layer 19 (Layers.AllItems).
+	public static Component Add(GameObject g, Type t) { Component c = g.GetComponent(t) ?? g.AddComponent(t); Fill(c, 0); if (c is Item) g.layer = 19; return c; }
 	static void Fill(object o, int depth) {
 		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
 			if (f.IsNotSerialized || f.IsInitOnly) continue;

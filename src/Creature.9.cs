@@ -19,6 +19,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		if (hp <= 0 || attack == null) return false;
 		var see = Player.CanSee(this) || (attacker && Player.CanSee(attacker));
 		var a = attacker ? attacker : this;
+		// With no attacker (a trap that springs), the messages name the weapon as the one that attacks.
+		bool byWeapon = !attacker && weapon;
+		var by = byWeapon ? weapon.LabelThe() : a.I();
+		var third = byWeapon || !(a.IsPlayer() || a.sex == Sex.Plural);
 		var helpless = sleep.On() || paralysis.On() || frozen.On();
 		Wake();
 		if (attacker && attacker != this && !IsPlayer())
@@ -29,7 +33,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		AttackSpecials special = null;
 		if (attack.specials != null) foreach (var sp in attack.specials) if (sp != null && sp.AppliesToTarget(this)) { special = sp; break; }
 
-		var verb = attack.PluralVerb(!(a.IsPlayer() || a.sex == Sex.Plural));
+		var verb = attack.PluralVerb(third);
 		if (attack.type != AttackType.Irresistable)
 		{
 			var chance = 60 + 5 * (a.xpLevel - xpLevel) + 5 * a.toHit.Value() + 3 * (a.DEX.Value() - 10)
@@ -46,12 +50,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			var missed = a.rnd.Next(100) >= Mathf.Clamp(chance, 5, 95);
 			if (!missed && displacement.On() && a.rnd.Next(3) == 0)
 			{
-				if (see) WI.DoQuickMessage(a.I() + " " + verb.Replace("something", "the displaced image of " + Me()) + ".");
+				if (see) WI.DoQuickMessage(by + " " + verb.Replace("something", "the displaced image of " + Me()) + ".");
 				return false;
 			}
 			if (missed)
 			{
-				if (see) WI.DoQuickMessage(a.I("miss") + " " + Me() + ".");
+				if (see) WI.DoQuickMessage(by + " " + Util.Plural("miss", third) + " " + Me() + ".");
 				return false;
 			}
 		}
@@ -80,7 +84,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			if (critical && FirstEquipped(ItemCategory.Shield)) critical = a.rnd.NextDouble() < Dungeon.shieldCriticalMultiplier[(int)Player.talents[(int)Talent.ShieldParry].Value()];
 		}
 		if (critical) damage *= 2;
-		if (see) WI.DoQuickMessage(a.I() + " " + verb.Replace("something", Me()) + (critical ? "!" : "."));
+		if (see) WI.DoQuickMessage(by + " " + verb.Replace("something", Me()) + (critical ? "!" : "."));
 		var form = (int)attack.form;
 		if (form >= 0 && form < attackFormResistance.Length && attackFormResistance[form] != null && attackFormResistance[form].On())
 		{

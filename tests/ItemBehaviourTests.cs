@@ -72,7 +72,19 @@ public class ItemBehaviourTests
 		Play.Do("click Rest", "frames 200");
 		Assert.False(trap);
 		Assert.True(newt.sleep.On());
-		Assert.Matches("The newt sets off a trap!\\s+The newt (slashes|misses) the newt.\\s+The newt falls asleep.", Play.output.ToString());
+		Assert.Matches("The newt sets off a trap!\\s+The trap (slashes|misses) the newt.\\s+The newt falls asleep.", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void APlayerWalkingOntoATrapOfTheMapSetsItOff()
+	{
+		Play.NewGame("knight");
+		var trap = Enumerable.Range(0, Dungeon.instance.mapHeight).Select(Dungeon.GetMapLayer).Where(ml => ml != null).SelectMany(ml => ml.traps).First();
+		Assert.True(Player.creature.TeleportTo(trap.transform.position + new Vector3(-1.5f, 0.1f, 0)));
+		Play.Do("frames 30", "hold RightArrow 40");
+		Assert.False(trap.gameObject.activeSelf);
+		Assert.Contains("You set off a " + trap.trap.label + "!", Play.output.ToString());
 		Play.NoErrors();
 	}
 }
