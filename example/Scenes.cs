@@ -59,6 +59,7 @@ public static class Scenes {
 		wi.versionNews = new TextAsset("Headless build: the game runs on an engine stand-in.");
 		wi.oldNews = new TextAsset(string.Empty);
 		wi.deleteGameColor = new Color(1, 0.5f, 0.5f);
+		wi.mapColor = Color.white;
 		wi.quickMessageRect = new Rect(10, 60, 600, 240);
 		wi.creatureGuiPrefab = Prefab("CreatureGUI", typeof(CreatureGUI)).gameObject;
 		wi.playerInfoPrefab = Prefab("PlayerInfo", typeof(NetworkView), typeof(PlayerInfo)).gameObject;

@@ -272,8 +272,9 @@ public partial class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Steers toward the clicked thing and acts on it once in reach: clicking oneself uses what
-	/// is around, a door is opened or closed.
+	/// Steers toward the clicked thing and acts on it once in reach (a creature not to be attacked
+	/// is walked up to, to be talked to): clicking oneself uses what is around, a door is opened or
+	/// closed.
 	/// </summary>
 	void FollowClick()
 	{
@@ -282,7 +283,7 @@ public partial class Player : MonoBehaviour
 		var c = goingObject ? goingObject.GetComponent<Creature>() : null;
 		var item = goingObject ? goingObject.GetComponent<Item>() : null;
 		var door = goingObject && !c && !item ? Util.GetComponentInParent(goingObject.transform, typeof(Door)) as Door : null;
-		float reach = c ? Mathf.Max(creature.AttackRange(c), 1) : item ? pickUpRange : door ? 1.5f : 0.2f;
+		float reach = c ? (creature.WillAttack(c) ? Mathf.Max(creature.AttackRange(c), 1) : 0) : item ? pickUpRange : door ? 1.5f : 0.2f;
 		float d = c ? creature.DistanceTo(c) : item ? creature.DistanceTo(item) : Mathf.Abs(target.x - creature.transform.position.x);
 		if (d > reach)
 		{

@@ -126,7 +126,7 @@ public partial class WI : MonoBehaviour {
 	/// creature, its character sheet is shown above the text.
 	/// </summary>
 	public static void DoMessage(string title, string text, Creature creature = null) {
-		if (mode == UIMode.None && messageQueue.length == 0) {
+		if (mode == UIMode.None) {
 			// A message has no answer to give: the last dialog's answer stays for the coroutine
 			// that is still to read it.
 			var answer = messageAnswer;

@@ -63,6 +63,31 @@ public class BeliefTests
 	}
 
 	[Fact]
+	public void TheNorseBookConvertsAndThorOdinAndLokiAnswerPrayers()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		var book = HolyBook("Norse Gods");
+		Play.Do("key R", "frames 2", "click A " + book.Label(1, false, false), "frames 3", "click Believe!", "frames 3");
+		Assert.IsType<NorseGods>(c.belief);
+		Play.Do("key Q", "frames 2", "click Pray to the Norse gods...", "frames 2", "click Pray to Thor", "frames 3");
+		Assert.Contains("zaps you", Play.Screen());
+		// Pleased, Odin teaches a lawful believer a spell and Loki gives a chaotic one a trap with a potion.
+		Dungeon.instance.debugBeliefsForceGood = true;
+		c.alignment = Alignment.LawfulGood;
+		c.belief.DoPrayer(c, "Pray to Odin");
+		c.alignment = Alignment.ChaoticGood;
+		c.belief.DoPrayer(c, "Pray to Loki");
+		Assert.Single(c.spells);
+		Assert.Contains(Item.All(i => i is TrapPlaced), t => t.compoundedItem is Potion);
+		// Their messages, queued behind Thor's, show one after another.
+		Play.Settle(2);
+		Assert.Contains("Odin grants you the ability to cast the " + c.spells[0].type.identifiedName + " spell!", Play.output.ToString());
+		Assert.Contains("Loki creates a trap.", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void TheBookOfAtheismConvertsAndTheAtheistThinksAwayIntelligenceForMana()
 	{
 		Play.NewGame();

@@ -248,15 +248,14 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var pet = Creature.All(x => x.tame.On()).Single();
-		pet.transform.position = Player.creature.transform.position + new Vector3(0.5f, 0, 0);
-		Play.Do("click Talk", "frames 2");
-		if (Play.Screen().Contains("Interact with what?")) Play.Do("click your pet", "frames 2");
-		Play.Do("click Ride", "frames 3");
+		Play.MouseAt("mouseclick", pet.transform.position);
+		Play.Do("frames 20", "click Ride", "frames 3");
 		Assert.Same(pet, Player.creature.mount);
 		var x = pet.transform.position.x;
 		Play.Do("hold LeftArrow 20", "frames 2");
 		Assert.True(pet.transform.position.x < x - 0.3f);
-		Play.Do("click Talk", "frames 2", "click Dismount", "frames 3");
+		Play.MouseAt("mouseclick", pet.transform.position);
+		Play.Do("frames 3", "click Dismount", "frames 3");
 		Assert.Null(Player.creature.mount);
 		Assert.Null(pet.rider);
 		Play.NoErrors();
@@ -271,9 +270,10 @@ public class CommandTests
 		Play.Settle(10);
 		var king = Creature.All(c => c.monsterType.name == "gnome king").Single();
 		Assert.Same(throne, king.CurrentRoom());
-		Assert.True(Player.creature.TeleportTo(king.transform.position + new Vector3(0.5f, 0.1f, 0)));
+		Assert.True(Player.creature.TeleportTo(king.transform.position + new Vector3(3, 0.1f, 0)));
 		Play.Settle(30);
-		Play.Do("click Talk", "frames 3", "click Yes", "frames 2");
+		Play.MouseAt("mouseclick", king.transform.position);
+		Play.Do("frames 60", "click Yes", "frames 2");
 		var key = Player.creature.inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("wine cellar key"));
 		Assert.True(key);
 		Assert.Equal("y", king.Tag("quest"));
@@ -288,11 +288,10 @@ public class CommandTests
 		var boots = Play.Give("high boots");
 		var lep = Dungeon.instance.GenerateCreature(Player.creature.CurrentRoom(), false, m => m.name == "leprechaun");
 		Assert.True(lep.peace.On());
-		lep.transform.position = Player.creature.transform.position + new Vector3(-1, 0, 0);
+		lep.transform.position = Player.creature.transform.position + new Vector3(-2.5f, 0, 0);
 		Player.creature.SetTag("mercy-Leprechaun", "3");
-		Play.Do("click Talk", "frames 2");
-		if (Play.Screen().Contains("Interact with what?")) Play.Do("click the leprechaun", "frames 2");
-		Play.Do("click Improve", "frames 2", "click A high boots", "frames 2");
+		Play.MouseAt("mouseclick", lep.transform.position);
+		Play.Do("frames 40", "click Improve", "frames 2", "click A high boots", "frames 2");
 		Assert.Equal(3, boots.enchantment);
 		Assert.False(lep);
 		Play.NoErrors();

@@ -72,17 +72,20 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void ADroppedPortalStoneIsAnActivePortalUntilPickedUp()
+	public void ADroppedPortalStoneIsAnActivePortalOnTheMapUntilPickedUp()
 	{
 		Play.NewGame();
 		var c = Player.creature;
 		var stone = Play.Give("portal stone");
+		Play.Do("hold RightArrow 40", "frames 30");
 		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
 		Play.Do("key I", "click A portal stone", "click Drop", "frames 3");
 		Assert.Same(stone, Dungeon.instance.NearestActivePortal(c.transform.position));
-		Play.Do("click Use", "frames 3");
+		Assert.Contains("[Image] " + stone.Icon().name, Play.Screen());
+		Play.Do("key Return", "frames 3");
 		Assert.Same(c, stone.owner);
 		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
+		Assert.DoesNotContain("[Image] " + stone.Icon().name, Play.Screen());
 		Play.NoErrors();
 	}
 

@@ -154,12 +154,12 @@ public class WallTests
 	{
 		At<SpawningWall>();
 		var jackals = Creature.All(x => x.monsterType.name == "jackal").Length;
-		Play.Do("click Use", "frames 3");
+		Play.Do("key Return", "frames 3");
 		Assert.Contains("Open the kennel?", Play.Screen());
 		Play.Do("click Open", "frames 3");
 		Assert.Equal(jackals + 2, Creature.All(x => x.monsterType.name == "jackal").Length);
 		Assert.Contains("Jackals rush out of the kennel!", Play.output.ToString());
-		Play.Do("click Use", "frames 3", "click Open", "frames 3");
+		Play.Do("key Return", "frames 3", "click Open", "frames 3");
 		Assert.Contains("Nothing happens.", Play.Screen());
 		Play.NoErrors();
 	}
@@ -169,11 +169,11 @@ public class WallTests
 	{
 		At<InteractiveSpecialWalls>();
 		var cha = Player.creature.CHA.exercise;
-		Play.Do("click Use", "frames 3");
+		Play.Do("key Return", "frames 3");
 		Assert.Contains("Touch the idol?", Play.Screen());
 		Play.Do("click Touch", "frames 3");
 		Assert.Equal(cha - 1, Player.creature.CHA.exercise);
-		Play.Do("click Use", "frames 3");
+		Play.Do("key Return", "frames 3");
 		Assert.Contains("Nothing happens.", Play.Screen());
 		Assert.Equal(cha - 1, Player.creature.CHA.exercise);
 		Play.NoErrors();
