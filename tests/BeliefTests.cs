@@ -63,7 +63,7 @@ public class BeliefTests
 	}
 
 	[Fact]
-	public void TheNorseBookConvertsAndThorOdinAndLokiAnswerPrayers()
+	public void TheNorseBookConvertsAndItsGodsAnswerPrayers()
 	{
 		Play.NewGame();
 		var c = Player.creature;
@@ -78,8 +78,13 @@ public class BeliefTests
 		c.belief.DoPrayer(c, "Pray to Odin");
 		c.alignment = Alignment.ChaoticGood;
 		c.belief.DoPrayer(c, "Pray to Loki");
+		// Tyr sends Fenrir bound by Gleipnir, Sif sends bread.
+		c.belief.DoPrayer(c, "Pray to Tyr");
+		c.belief.DoPrayer(c, "Pray to Sif");
 		Assert.Single(c.spells);
 		Assert.Contains(Item.All(i => i is TrapPlaced), t => t.compoundedItem is Potion);
+		Assert.True(Creature.AllWithTag("Fenrir")[0].inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("Gleipnir")).equipped);
+		Assert.True(c.inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("loaf of bread")));
 		// Their messages, queued behind Thor's, show one after another.
 		Play.Settle(2);
 		Assert.Contains("Odin grants you the ability to cast the " + c.spells[0].type.identifiedName + " spell!", Play.output.ToString());
