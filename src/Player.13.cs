@@ -273,15 +273,16 @@ public partial class Player : MonoBehaviour
 			yield break;
 		}
 		if (c.monsterType.name == "gnome king") { yield return StartCoroutine_Auto(KingOfGnomes(c)); yield break; }
-		if (c.monsterType.race == Race.Leprechaun)
-		{
-			yield return StartCoroutine_Auto(Leprechaun(new CreatureAndTime { creature = c, deltaT = 1 }));
-			yield break;
-		}
+		// A beaten enemy, a leprechaun too, may be spared (the leprechauns count the mercies).
 		if (c.IsAlive() && c.peace.Off() && (c.flee.On() || c.hp < c.hpMax * 0.25f))
 		{
 			var ransom = c.inventory.FindFirst(ItemCategory.Coin);
 			yield return StartCoroutine_Auto(new pr(c, ransom, "\"Spare me!\"" + (ransom ? " " + c.I("offer") + " " + ransom.LabelA() + "." : string.Empty), c.LabelThe() + " thanks you.", this).GetEnumerator());
+			yield break;
+		}
+		if (c.monsterType.race == Race.Leprechaun)
+		{
+			yield return StartCoroutine_Auto(Leprechaun(new CreatureAndTime { creature = c, deltaT = 1 }));
 			yield break;
 		}
 		if (larceny.Value() > 0 && c.IsAlive() && (c.sleep.On() || c.alert.Off()) && creature.DistanceTo(c) < 1.5f)

@@ -286,10 +286,18 @@ public class CommandTests
 	{
 		Play.NewGame();
 		var boots = Play.Give("high boots");
+		// A beaten hostile one asks to be spared, and the mercy counts.
+		Player.creature.SetTag("mercy-Leprechaun", "2");
+		var beaten = Play.Spawn("leprechaun", 1.5f);
+		beaten.peace.Set(false);
+		beaten.flee.Set(true);
+		Play.Do("click Talk", "frames 2");
+		if (Play.Screen().Contains("Interact with what?")) Play.Do("click " + beaten.LabelThe(), "frames 2");
+		Play.Do("click Have Mercy", "frames 3");
+		Assert.Equal(3, Player.creature.TagInt("mercy-Leprechaun", 0));
 		var lep = Dungeon.instance.GenerateCreature(Player.creature.CurrentRoom(), false, m => m.name == "leprechaun");
 		Assert.True(lep.peace.On());
 		lep.transform.position = Player.creature.transform.position + new Vector3(-2.5f, 0, 0);
-		Player.creature.SetTag("mercy-Leprechaun", "3");
 		Play.MouseAt("mouseclick", lep.transform.position);
 		Play.Do("frames 40", "click Improve", "frames 2", "click A high boots", "frames 2");
 		Assert.Equal(3, boots.enchantment);
