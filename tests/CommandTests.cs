@@ -184,21 +184,22 @@ public class CommandTests
 		arrows.count = 3;
 		Play.Do("key E", "click " + sword.LabelA(), "click " + bow.LabelA(), "click " + arrows.LabelA(), "click OK", "click Got it", "frames 30", "click Got it");
 		Assert.True(bow.equipped && arrows.equipped);
-		Aimed("newt");
-		Play.Do("hold LeftArrow 2", "frames 3", "click Fire", "frames 5");
+		var newt = Aimed("newt");
+		Play.MouseAt("mouseclick", newt.HotSpot() + new Vector3(0, 0.3f, 0));
+		Play.Do("frames 3", "click Fire", "frames 5");
 		Assert.Contains("You shoot the newt", Play.output.ToString());
 		Assert.Equal(2, arrows.count);
 		Play.NoErrors();
 	}
 
-	/// <summary>A sleeping (easily hit) monster of the named type 1.5 to the left, the mouse aiming at it, the pet moved out of the way.</summary>
+	/// <summary>A sleeping (easily hit) monster of the named type 7 to the right, the mouse on its body above the middle, the pet moved out of the way.</summary>
 	static Creature Aimed(string name)
 	{
 		var p = Player.creature.transform.position;
-		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = p + new Vector3(3, 0, 0);
-		var c = Play.Spawn(name, -1.5f);
+		foreach (var pet in Creature.All(x => x.tame.On())) pet.transform.position = p + new Vector3(-3, 0, 0);
+		var c = Play.Spawn(name, 7);
 		c.sleep.Set(true);
-		Play.MouseAt("mouse", c.transform.position);
+		Play.MouseAt("mouse", c.HotSpot() + new Vector3(0, 0.3f, 0));
 		return c;
 	}
 
