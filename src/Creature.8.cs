@@ -254,7 +254,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	/// <summary>
 	/// Rolls the six attributes of a new creature from its stat basis in Dungeon's tables: each
 	/// starts at its minimum and the rest of the basis total is spread at random below the maxima.
-	/// Then health and mana follow from level and attributes, and the type's innate intrinsics are set.
+	/// Then the type's level (1 at least) is the creature's, health and mana follow from it and the
+	/// attributes, and the type's innate intrinsics are set.
 	/// </summary>
 	void RollStats()
 	{
@@ -273,6 +274,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			left--;
 		}
 		for (int i = 0; i < nNormalStats; i++) stats[i].SetInitial(v[i]);
+		xpLevel = xpLevelBest = Mathf.Max(1, monsterType.level);
 		hpMax = Mathf.Max(1, monsterType.level * 8 + rnd.Next(8) + 1 + Mathf.FloorToInt((CON.Value() - 12) / 2));
 		hp = hpMax;
 		manaMax = Mathf.Max(0, Mathf.FloorToInt((INT.Value() + WIS.Value()) / 4 + monsterType.level * 2));

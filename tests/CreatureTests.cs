@@ -60,6 +60,10 @@ public class CreatureTests
 		Play.Do("frames 10");
 		Assert.True(newt.IsDead());
 		Assert.True(Player.creature.xp > xp);
+		// A monster is worth its type's level: the level 2 rat more than the newt.
+		var rat = Play.Spawn("huge rat", 2);
+		Assert.Equal(2, rat.xpLevel);
+		Assert.True(rat.XPValue() > newt.XPValue());
 		Player.creature.AddHP(-1);
 		var hp = Player.creature.hp;
 		Player.creature.AddHP(100);
