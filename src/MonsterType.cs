@@ -127,10 +127,14 @@ public class MonsterType
 		return m != null && Array.IndexOf(canRide, m.name) >= 0;
 	}
 
-	/// <summary>The level shown and checked when the player picks an animal form.</summary>
+	/// <summary>The level shown and checked when the player picks an animal form; -1 for what is no animal.</summary>
 	public virtual int LevelForPlayerAnimalForm()
 	{
-		return Mathf.Max(1, level);
+		switch (race)
+		{
+			case Race.Canine: case Race.Feline: case Race.Rodent: case Race.Bird: case Race.Bat: case Race.Quadruped: case Race.Primate: case Race.Snake: case Race.Aquator: case Race.Insect: case Race.Arachnid: return Mathf.Max(1, level);
+		}
+		return -1;
 	}
 
 	/// <summary>Gnomes follow the player once the player rules the Gnomish Mines.</summary>

@@ -84,7 +84,9 @@ public class InteractionTests
 		Play.NewGame();
 		var wizard = Player.creature;
 		Player.animalForms.valueBase = 1;
-		Play.Do("key Q", "frames 3", "click take an animal form", "frames 5", "click Level 1 jackal", "frames 10");
+		Play.Do("key Q", "frames 3", "click take an animal form", "frames 5");
+		Assert.DoesNotContain("gnome", Play.Screen());
+		Play.Do("click Level 1 jackal", "frames 10");
 		Assert.Equal("jackal", Player.creature.monsterType.name);
 		Play.Do("key Q", "frames 3", "click return to your form", "frames 10");
 		Assert.Same(wizard, Player.creature);
