@@ -101,7 +101,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		var killforce = push.normalized * Mathf.Max(1, damage * 0.5f);
 		if (damage > 0)
 		{
-			var cause = (attack.name == "bite" ? "a bite from " : "a hit from ") + (a == this ? "yourself" : a.LabelKiller());
+			var cause = (attack.name == "bite" ? "a bite from " : "a hit from ") + (byWeapon ? weapon.LabelA() : a == this ? "yourself" : a.LabelKiller());
 			LoseHP(Mathf.Max(1, damage), cause, attacker, weapon, killforce);
 		}
 		if (attack.effect && hp > 0)
