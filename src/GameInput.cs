@@ -55,7 +55,8 @@ public class GameInput {
 		WI.mousePosition = e.mousePosition;
 		if (e.type == EventType.KeyDown && e.keyCode >= KeyCode.JoystickButton0) joystick = true;
 		else if (e.isMouse && Input.GetMouseButton(0)) joystick = false;
-		foreach (var k in keys) if (k.pressTaken && e.type == EventType.KeyUp && k.Is(e.keyCode)) { k.pressTaken = false; e.Use(); }
+		var up = e.type == EventType.KeyUp;
+		foreach (var k in keys) if (k.pressTaken && up && k.Is(e.keyCode)) { k.pressTaken = false; e.Use(); }
 		ring = false;
 	}
 
@@ -256,6 +257,7 @@ public class GameInput {
 				else rebinding.key = e.keyCode;
 			}
 			rebinding = null;
+			foreach (var k in keys) if (k.Is(e.keyCode)) k.pressTaken = true;
 			e.Use();
 		}
 		foreach (var k in keys) {

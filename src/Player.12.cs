@@ -140,6 +140,7 @@ public partial class Player : MonoBehaviour
 	public static void StartEating(Food food)
 	{
 		if (!food || !creature) return;
+		if (food.count > 1) food = food.Unmerge(1) as Food;
 		var label = food.LabelThe();
 		var total = food.TimeToEatBy(creature);
 		float eaten = 0;

@@ -97,7 +97,7 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void EatingAnAppleRaisesNutritionAndUsesItUp()
+	public void EatingApplesOneByOneRaisesNutritionEachTimeAndUsesThemUp()
 	{
 		Play.NewGame();
 		var c = Player.creature;
@@ -109,6 +109,11 @@ public class CommandTests
 		Assert.InRange(c.nutrition - n, 45, 51);
 		Assert.Contains("Not very meaty...", Play.output.ToString());
 		Assert.DoesNotContain("A bit meaty...", Play.output.ToString());
+		// The apple left was not eaten with the first: it feeds as much again.
+		n = c.nutrition;
+		Play.Do("key I", "click An apple", "click Eat", "frames 60");
+		Assert.False(apples);
+		Assert.InRange(c.nutrition - n, 45, 51);
 		Play.NoErrors();
 	}
 

@@ -67,6 +67,20 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void AControlIsReboundByTheNextKeyAndEscapeKeepsItOnTheControlsScreen()
+	{
+		Play.Start();
+		Play.Do("click Options", "click Controls", "frames 2", "click Map: M", "frames 2", "key N", "frames 2");
+		Assert.Contains("[Button] Map: N\n", Play.Screen());
+		Play.Do("click Map: N", "frames 2", "key Escape", "frames 2");
+		Assert.Contains("[Button] Map: N\n", Play.Screen());
+		Assert.Equal(WMenu.OptionsControls, WI.menu);
+		Play.Do("key Escape", "frames 2");
+		Assert.NotEqual(WMenu.OptionsControls, WI.menu);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void HelpShowsTheIndexFollowsALinkAndGoesBack()
 	{
 		Play.Start();

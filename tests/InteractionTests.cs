@@ -36,6 +36,28 @@ public class InteractionTests
 	}
 
 	[Fact]
+	public void TheWineCellarDoorOpensOnlyWithTheGnomeKingsKey()
+	{
+		Play.NewGame("knight");
+		var door = Dungeon.instance.gnomishMines.wineCellar.DoorRight();
+		Assert.True(Player.creature.TeleportTo(door.transform.position + new Vector3(1.2f, 0.1f, 0)));
+		Play.Settle(20);
+		Assert.True(door.locked);
+		Play.Give("lock pick");
+		Player.DoCommand("door");
+		Play.Do("frames 3");
+		Assert.DoesNotContain("Pick the lock", Play.Screen());
+		Play.Do("click No", "frames 3");
+		Assert.True(door.locked && !door.isOpen);
+		Play.Give("wine cellar key");
+		Player.DoCommand("door");
+		Play.Do("frames 3", "click Unlock", "frames 5");
+		Assert.True(!door.locked && door.isOpen);
+		Assert.Contains("You unlock the door with the wine cellar key", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void MycologyBrewsHealingFromTwoRedMushrooms()
 	{
 		Play.NewGame("knight");

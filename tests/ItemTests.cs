@@ -79,13 +79,35 @@ public class ItemTests
 		var stone = Play.Give("portal stone");
 		Play.Do("hold RightArrow 40", "frames 30");
 		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
-		Play.Do("key I", "click A portal stone", "click Drop", "frames 3");
+		// Dropped underfoot, the stone offers its portal at once.
+		Play.Do("key I", "click A portal stone", "click Drop", "frames 3", "click Cancel", "frames 2");
 		Assert.Same(stone, Dungeon.instance.NearestActivePortal(c.transform.position));
 		Assert.Contains("[Image] " + stone.Icon().name, Play.Screen());
 		Play.Do("key Return", "frames 3");
 		Assert.Same(c, stone.owner);
 		Assert.Null(Dungeon.instance.NearestActivePortal(c.transform.position));
 		Assert.DoesNotContain("[Image] " + stone.Icon().name, Play.Screen());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void SteppingOntoALyingPortalStoneOffersItsChoiceAndRunsTheOptionChosen()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		Play.Give("portal stone");
+		Play.Do("hold RightArrow 40", "frames 30", "key I", "click A portal stone", "click Drop", "frames 3");
+		Assert.Contains("The portal stone glows.", Play.Screen());
+		var at = c.transform.position;
+		Play.Do("click Cancel", "frames 5");
+		Assert.True((c.transform.position - at).magnitude < 0.5f);
+		Assert.False(c.CurrentRoom().magicMapped);
+		Play.Do("hold LeftArrow 60", "frames 5");
+		Assert.DoesNotContain("The portal stone glows.", Play.Screen());
+		Play.Do("hold RightArrow 60", "frames 10");
+		Assert.Contains("The portal stone glows.", Play.Screen());
+		Play.Do("click Look", "frames 5");
+		Assert.True(c.CurrentRoom().magicMapped);
 		Play.NoErrors();
 	}
 
