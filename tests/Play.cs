@@ -45,6 +45,7 @@ public static class Play
 		EngineHost.output = output;
 		EngineHost.log = log;
 		PlayerPrefs.path = keepPrefs ? prefs : Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+		WI.input = new GameInput();
 		EngineHost.RegisterScene(Levels.Loader, "Loader", Scenes.BuildLoader);
 		EngineHost.RegisterScene(Levels.Game, "Game", Scenes.BuildGame);
 		EngineHost.LoadScene(Levels.Loader);
