@@ -601,10 +601,10 @@ public partial class Dungeon : MonoBehaviour {
         }
 		
         tree = tree.Subtree("WazHack");
-        string build = tree.Get("build");
+        string build = tree != null ? tree.Get("build") : null;
 
         // Embedded logs and the user id are read only in the editor.
-        if (Application.isEditor) {
+        if (Application.isEditor && tree != null) {
             Debug.Log("Loaded for build " + build);
             if (tree.GetBoolean("logs")) {
                 TextTree logsTree = tree.Subtree("logs");

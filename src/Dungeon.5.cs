@@ -198,10 +198,9 @@ public partial class Dungeon : MonoBehaviour
 
         t = t.Subtree("WazHack");
 
-        // Read before the null check below, so a missing "WazHack" subtree fails here rather than
-        // producing the corruption message.
-        string build = t.Get("build");
-        if (Application.isEditor)
+        // A missing "WazHack" subtree leaves build unread and gives the corruption message below.
+        string build = t != null ? t.Get("build") : null;
+        if (Application.isEditor && t != null)
         {
             Debug.Log("Loaded for build "+build);
             if (t.GetBoolean("logs"))

@@ -86,6 +86,19 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void ASaveWithoutItsGameTreeIsReportedAndKept()
+	{
+		SavedKnight();
+		// The slot changes after the menu listed it: the text parses, but holds no game.
+		HackPrefs.SetString("Save0", "Saved\n version 222\n");
+		Play.Do("click Continue", "frames 90");
+		Assert.Equal(WMenu.Error, WI.menu);
+		Assert.Contains("Corrupted Save File", Play.Screen());
+		Assert.False(Dungeon.loadingGame);
+		Assert.Equal("Saved\n version 222\n", HackPrefs.GetString("Save0"));
+	}
+
+	[Fact]
 	public void ChoosingAmongSavesCanBeCancelled()
 	{
 		SavedKnight();
