@@ -111,7 +111,8 @@ Read( TextReader s , int maxLines )
   // num1 counts lines read; num2 caps nesting depth at 49 levels.
   int num1 = 0, num2 = 50;
   TextTree[] textTrees = new TextTree[num2];
-  int index = 0; textTrees[0] = new TextTree(); int num3 = 0;
+  // A keyless root writes an empty line and its children at depth 1, so depth 1 starts as the root.
+  int index = 0; textTrees[0] = textTrees[1] = new TextTree(); int num3 = 0;
   try {
     for (string readLine = s.ReadLine(); readLine != null; readLine = s.ReadLine()) {
       // Stops after maxLines, so ReadHeader parses only the first 10 lines.
