@@ -47,7 +47,7 @@ return v != def ?  Add ( k , v.ToString ( CultureInfo.InvariantCulture ) ) : nul
   /// </summary>
   public TextTree  Add ( string k ) { return Add ( k , string.Empty ) ; } public TextTree AddText ( string  k , string  v ) { return Add ( k , EscapeString ( v ) ) ; } public static string  EscapeString ( string  v ) { return v.Replace (
 "\\" , "\\\\" ).Replace ( "\n" , "\\n" ).Replace( "\r" , "\\r" ); } public static string UnescapeString ( string v ) { return
-v.Replace ( "\\r" , "\r" ).Replace ( "\\n" , "\n" ).Replace( "\\\\" , "\\" ); } public TextTree  Add ( string  k  , string v )
+System.Text.RegularExpressions.Regex.Replace ( v , "\\\\([\\\\nr])" , m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : "\\" ); } public TextTree  Add ( string  k  , string v )
 {
 // Duplicate keys throw from Dictionary.Add, which makes Read return null for the whole file.
 if ( subtree == null ) subtree = new Dictionary<string , TextTree > (); TextTree textTree = new TextTree ( k , v ) ; subtree.Add ( k , textTree ) ; return textTree ; }
