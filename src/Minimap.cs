@@ -115,10 +115,13 @@ public class Minimap : MonoBehaviour {
 
     /// <summary>
     /// Replaces every stored section; the 2x3 size is a placeholder because LoadImage resizes the
-    /// texture to the PNG it reads.
+    /// texture to the PNG it reads. Clearing texture makes StartSection take the loaded section.
     /// </summary>
     public static void Deserialize (TextTree t) {
+        foreach (Texture2D old in instance.sectionMaps.Values) Destroy (old);
         instance.sectionMaps.Clear ();
+        instance.texture = null;
+        instance.needApply = false;
         foreach (KeyValuePair<string, TextTree> entry in t) {
             string i = entry.Key;
             // int.Parse throws on a non-numeric key, leaving the sections cleared so far.
@@ -270,6 +273,8 @@ public class Minimap : MonoBehaviour {
     public static void ForgetCurrentWalls () {
         Room current = Player.creature.CurrentRoom ();
         instance.texture = null;
+        Texture2D old;
+        if (instance.sectionMaps.TryGetValue (MapKey (current), out old)) Destroy (old);
         instance.sectionMaps.Remove (MapKey (current));
         instance.UpdatePlayerSection ();
     }
