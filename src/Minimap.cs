@@ -340,10 +340,10 @@ public class Minimap : MonoBehaviour {
         float width = r.width * sw;
 
         Color[] pix = null;
-        bool recalculate = false;
+        // A repeat call for the same room comes when a door or neighbour changed, so the room's
+        // pixel block is rebuilt each call; only its buffer is kept.
+        bool recalculate = true;
 
-        // The room's pixel block is cached and only rebuilt when the room changes; a repeat call
-        // for the same room reuses it as is.
         if (r != lastRoom || lastRoomPix == null) {
             // The buffer only grows; a smaller room reuses a larger array and indexes it with its
             // own width.
