@@ -126,6 +126,7 @@ public partial class WI : MonoBehaviour
 	public IEnumerator GetWishList()
 	{
 		wishes = null;
+		wishesUp = wishesDown = 0;
 		var www = new WWW(allipaca.ScriptUrl("wishlist", (string[])RuntimeServices.AddArrays(typeof(string), new string[]{"op=list","fmt=simple"}, LoginParams())));
 		yield return www;
 		if (!String.IsNullOrEmpty(www.error))
