@@ -246,7 +246,7 @@ public partial class Dungeon : MonoBehaviour {
 	[NonSerialized]
 	public static int[] furyToHitBonus = new[] {0, 2, 2, 2};
 	[NonSerialized]
-	public static int[] furyToDamageBonus = new[] {0, 0, 2, 0};
+	public static int[] furyToDamageBonus = new[] {0, 0, 2, 2};
 	[NonSerialized]
 	public static bool[] furyCritical = new[] {false, false, false, true};
 	/// <summary>
