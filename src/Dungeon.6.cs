@@ -34,9 +34,9 @@ public partial class Dungeon : MonoBehaviour {
 			while (tries > 0) {
 				int x = (int)(lastRoomX + rnd.Next (5) * 2 * spacing.x);
 				int w = (int)((12+rnd.Next (6)+rnd.Next (6)+rnd.Next (6)+rnd.Next (6))*2 * spacing.x);
-				// The clamp is measured from lastRoomX, not x, so that the row ends by mapWidth -
-				// 2.
-				if (lastRoomX+w > mapWidth - 2) w = (int)(mapWidth - 2 - lastRoomX);
+				// The clamp is measured from x, where the row starts, so that maxX stays by
+				// mapWidth - 2.
+				if (x+w > mapWidth - 2) w = (int)(mapWidth - 2 - x);
 				int maxX = x + w;
 				var layerRoomsL = new UnityScript.Lang.Array ();
 				while (x+6*spacing.x < maxX) {
