@@ -85,8 +85,8 @@ public partial class Dungeon : MonoBehaviour
                 for (int i = 0; i < mls.Length && temps.Count < max; i++)
                 {
                     // Maps the index onto 0.005..0.955. With a single candidate the divisor is
-                    // zero, so the float result is infinite or NaN rather than throwing.
-                    prewarmingProgress = .95f * i / (mls.Length-1) +.005f;
+                    // kept at 1, not zero.
+                    prewarmingProgress = .95f * i / Mathf.Max(mls.Length-1, 1) +.005f;
                     mt = monsterTypes[mls[i]];
                     // Only types the player has killed at least as often as they were generated
                     // are warmed; the two named types are always excluded.

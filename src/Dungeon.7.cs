@@ -257,8 +257,8 @@ public partial class Dungeon : MonoBehaviour
 				int[] selection = MonsterLikelySelection(room.branch, room.depth);
 				for (int i = 0; i < selection.Length && instances.Count < maxInstances; i++)
 				{
-					// With one selection entry this divides by zero.
-					prewarmingProgress = 0.95f * i / (selection.Length - 1) + 0.005f;
+					// With one selection entry the divisor is kept at 1, not zero.
+					prewarmingProgress = 0.95f * i / Mathf.Max(selection.Length - 1, 1) + 0.005f;
 					MonsterType type = monsterTypes[selection[i]];
 					if (type.name != "winged gargoyle" && type.name != "pixie" && type.kills >= type.countGenerated)
 					{
