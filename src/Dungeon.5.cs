@@ -123,8 +123,11 @@ public partial class Dungeon : MonoBehaviour
             {
                 prewarmingProgress += .99f / towarm;
                 pf = m.GetPrefab();
-                temp = Instantiate(pf) as GameObject;
-                Destroy(temp);
+                if (pf)
+                {
+                    temp = Instantiate(pf) as GameObject;
+                    Destroy(temp);
+                }
                 yield return null;
             }
             System.GC.Collect();

@@ -295,8 +295,11 @@ public partial class Dungeon : MonoBehaviour
 				{
 					prewarmingProgress += 0.99f / easyCount;
 					GameObject prefab = type.GetPrefab();
-					GameObject instance = Instantiate<GameObject>(prefab);
-					Destroy(instance);
+					if (prefab)
+					{
+						GameObject instance = Instantiate<GameObject>(prefab);
+						Destroy(instance);
+					}
 					yield return null;
 				}
 			}
