@@ -285,7 +285,7 @@ public partial class Dungeon : MonoBehaviour
 
     static public AudioReverbPreset ReverbAt(Vector3 pos)
     {
-        return ReverbAt(instance.RoomAt(pos));
+        return ReverbAt(instance ? instance.RoomAt(pos) : null);
     }
 
     public virtual IEnumerator GenerateRooms()
