@@ -73,7 +73,7 @@ public partial class Dungeon : MonoBehaviour {
             }
         }
 
-        if (Player.creature) {
+        if (Player.creature && Player.creature.CurrentRoom()) {
             float pi = Player.creature.transform.position.x / debugImageXscale;
             int depth = Player.creature.CurrentRoom().depth;
             // The player's pixel uses the same flip as the layer rows.
