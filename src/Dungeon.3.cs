@@ -483,7 +483,12 @@ public partial class Dungeon : MonoBehaviour {
     public virtual void RestartGame() {
         string str = null;
         if (loadFromFile)
-            str = loadFromFile.text;
+            if (loadFromFile.name.EndsWith(".64z")) {
+                PlayerPrefs.SetString("tmp.gz", loadFromFile.text);
+                str = HackPrefs.GetString("tmp");
+            } else {
+                str = loadFromFile.text;
+            }
         else if (!string.IsNullOrEmpty(loadFromString)) {
             str = loadFromString;
         } else {
