@@ -117,6 +117,9 @@ public class Door : MonoBehaviour
 		broken = yes;
 		if (yes) {
 			SetLocked(false);
+			// SetOpen does nothing to a door already open, so it takes its broken pose here.
+			if (isOpen && this.gameObject.activeInHierarchy) { StopCoroutine("AnimateDoor"); StartCoroutine("AnimateDoor"); }
+			else if (isOpen) PositionDoorImmediate();
 			SetOpen(true, from);
 		}
 		else
