@@ -84,7 +84,7 @@ public partial class WI : MonoBehaviour {
 			// Message age is measured in the creature's game time when a player exists, else in
 			// time since level load, so messages do not expire while game time is stopped.
 			var currentTime = !Player.creature ? Time.timeSinceLevelLoad : Player.creature.time;
-			while (quickMessages.Length > 0 && quickMessages[quickMessages.Length-1].time < currentTime - quickMessagePersistTime) quickMessages = new QuickMessage[0];
+			while (quickMessages.Length > 0 && quickMessages[0].time < currentTime - quickMessagePersistTime) quickMessages = UtilCS.ArrayRemoveItemAt(quickMessages, 0);
 			if (quickMessages.Length > 0) {
 				var needMessageDrop = false;
 				// Five passes draw each message at the shadowOffset positions; shiftFactor is 0
