@@ -73,7 +73,7 @@ public partial class Dungeon : MonoBehaviour {
             }
         }
 
-        if (Player.creature) {
+        if (Player.creature && Player.creature.CurrentRoom()) {
             float pi = Player.creature.transform.position.x / debugImageXscale;
             int depth = Player.creature.CurrentRoom().depth;
             // The player's pixel uses the same flip as the layer rows.
@@ -483,7 +483,12 @@ public partial class Dungeon : MonoBehaviour {
     public virtual void RestartGame() {
         string str = null;
         if (loadFromFile)
-            str = loadFromFile.text;
+            if (loadFromFile.name.EndsWith(".64z")) {
+                PlayerPrefs.SetString("tmp.gz", loadFromFile.text);
+                str = HackPrefs.GetString("tmp");
+            } else {
+                str = loadFromFile.text;
+            }
         else if (!string.IsNullOrEmpty(loadFromString)) {
             str = loadFromString;
         } else {
@@ -601,10 +606,10 @@ public partial class Dungeon : MonoBehaviour {
         }
 		
         tree = tree.Subtree("WazHack");
-        string build = tree.Get("build");
+        string build = tree != null ? tree.Get("build") : null;
 
         // Embedded logs and the user id are read only in the editor.
-        if (Application.isEditor) {
+        if (Application.isEditor && tree != null) {
             Debug.Log("Loaded for build " + build);
             if (tree.GetBoolean("logs")) {
                 TextTree logsTree = tree.Subtree("logs");

@@ -85,8 +85,8 @@ public partial class Dungeon : MonoBehaviour
                 for (int i = 0; i < mls.Length && temps.Count < max; i++)
                 {
                     // Maps the index onto 0.005..0.955. With a single candidate the divisor is
-                    // zero, so the float result is infinite or NaN rather than throwing.
-                    prewarmingProgress = .95f * i / (mls.Length-1) +.005f;
+                    // kept at 1, not zero.
+                    prewarmingProgress = .95f * i / Mathf.Max(mls.Length-1, 1) +.005f;
                     mt = monsterTypes[mls[i]];
                     // Only types the player has killed at least as often as they were generated
                     // are warmed; the two named types are always excluded.
@@ -123,8 +123,11 @@ public partial class Dungeon : MonoBehaviour
             {
                 prewarmingProgress += .99f / towarm;
                 pf = m.GetPrefab();
-                temp = Instantiate(pf) as GameObject;
-                Destroy(temp);
+                if (pf)
+                {
+                    temp = Instantiate(pf) as GameObject;
+                    Destroy(temp);
+                }
                 yield return null;
             }
             System.GC.Collect();
@@ -198,10 +201,9 @@ public partial class Dungeon : MonoBehaviour
 
         t = t.Subtree("WazHack");
 
-        // Read before the null check below, so a missing "WazHack" subtree fails here rather than
-        // producing the corruption message.
-        string build = t.Get("build");
-        if (Application.isEditor)
+        // A missing "WazHack" subtree leaves build unread and gives the corruption message below.
+        string build = t != null ? t.Get("build") : null;
+        if (Application.isEditor && t != null)
         {
             Debug.Log("Loaded for build "+build);
             if (t.GetBoolean("logs"))

@@ -115,10 +115,13 @@ public class Minimap : MonoBehaviour {
 
     /// <summary>
     /// Replaces every stored section; the 2x3 size is a placeholder because LoadImage resizes the
-    /// texture to the PNG it reads.
+    /// texture to the PNG it reads. Clearing texture makes StartSection take the loaded section.
     /// </summary>
     public static void Deserialize (TextTree t) {
+        foreach (Texture2D old in instance.sectionMaps.Values) Destroy (old);
         instance.sectionMaps.Clear ();
+        instance.texture = null;
+        instance.needApply = false;
         foreach (KeyValuePair<string, TextTree> entry in t) {
             string i = entry.Key;
             // int.Parse throws on a non-numeric key, leaving the sections cleared so far.
@@ -270,6 +273,8 @@ public class Minimap : MonoBehaviour {
     public static void ForgetCurrentWalls () {
         Room current = Player.creature.CurrentRoom ();
         instance.texture = null;
+        Texture2D old;
+        if (instance.sectionMaps.TryGetValue (MapKey (current), out old)) Destroy (old);
         instance.sectionMaps.Remove (MapKey (current));
         instance.UpdatePlayerSection ();
     }
@@ -335,10 +340,10 @@ public class Minimap : MonoBehaviour {
         float width = r.width * sw;
 
         Color[] pix = null;
-        bool recalculate = false;
+        // A repeat call for the same room comes when a door or neighbour changed, so the room's
+        // pixel block is rebuilt each call; only its buffer is kept.
+        bool recalculate = true;
 
-        // The room's pixel block is cached and only rebuilt when the room changes; a repeat call
-        // for the same room reuses it as is.
         if (r != lastRoom || lastRoomPix == null) {
             // The buffer only grows; a smaller room reuses a larger array and indexes it with its
             // own width.

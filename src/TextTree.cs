@@ -47,7 +47,7 @@ return v != def ?  Add ( k , v.ToString ( CultureInfo.InvariantCulture ) ) : nul
   /// </summary>
   public TextTree  Add ( string k ) { return Add ( k , string.Empty ) ; } public TextTree AddText ( string  k , string  v ) { return Add ( k , EscapeString ( v ) ) ; } public static string  EscapeString ( string  v ) { return v.Replace (
 "\\" , "\\\\" ).Replace ( "\n" , "\\n" ).Replace( "\r" , "\\r" ); } public static string UnescapeString ( string v ) { return
-v.Replace ( "\\r" , "\r" ).Replace ( "\\n" , "\n" ).Replace( "\\\\" , "\\" ); } public TextTree  Add ( string  k  , string v )
+System.Text.RegularExpressions.Regex.Replace ( v , "\\\\([\\\\nr])" , m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : "\\" ); } public TextTree  Add ( string  k  , string v )
 {
 // Duplicate keys throw from Dictionary.Add, which makes Read return null for the whole file.
 if ( subtree == null ) subtree = new Dictionary<string , TextTree > (); TextTree textTree = new TextTree ( k , v ) ; subtree.Add ( k , textTree ) ; return textTree ; }
@@ -111,7 +111,8 @@ Read( TextReader s , int maxLines )
   // num1 counts lines read; num2 caps nesting depth at 49 levels.
   int num1 = 0, num2 = 50;
   TextTree[] textTrees = new TextTree[num2];
-  int index = 0; textTrees[0] = new TextTree(); int num3 = 0;
+  // A keyless root writes an empty line and its children at depth 1, so depth 1 starts as the root.
+  int index = 0; textTrees[0] = textTrees[1] = new TextTree(); int num3 = 0;
   try {
     for (string readLine = s.ReadLine(); readLine != null; readLine = s.ReadLine()) {
       // Stops after maxLines, so ReadHeader parses only the first 10 lines.
