@@ -482,7 +482,7 @@ public class Food : Item
 					}
 					
 					// Lose some health
-					if(messageRequired)	by.LoseHP(2+freshness*4, "eating rotten food");
+					if(messageRequired)	by.LoseHP(2-freshness*4, "eating rotten food");
 				}
 			}
 			

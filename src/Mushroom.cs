@@ -25,7 +25,7 @@ public class Mushroom : Food
 	public override void Deserialize(TextTree t)
 	{
 		base.Deserialize(t);
-		shapeSeed = (int)t.GetFloat("shapeSeed");
+		shapeSeed = t.GetInt("shapeSeed");
 		spawned = t.GetBoolean("spawned");
 		// A loaded mushroom stays kinematic so it rests where it was saved; dropping it turns
 		// physics back on.
@@ -99,7 +99,7 @@ public class Mushroom : Food
 				// the mushroom in place.
 				if((contact.point - transform.position).sqrMagnitude < 0.05f) {
 					GetComponent<Rigidbody>().isKinematic = true;
-					transform.rotation.SetLookRotation(contact.normal, transform.up);
+					transform.rotation = Quaternion.LookRotation(contact.normal, transform.up);
 					transform.position = contact.point;
 					// Sparkles and the patch check run only for mushrooms that have not yet
 					// spawned a monster and that are in a room whose visibility is known.

@@ -87,4 +87,45 @@ public class ItemBehaviourTests
 		Assert.Contains("You set off a " + trap.trap.label + "!", Play.output.ToString());
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void BadlyRottenFoodHurtsMoreThanFoodJustGoneOff()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		c.hp = c.hpMax = 100;
+		// Meat made to age as an egg does: at freshness -0.9 its first bite costs 2+0.9*4 hp.
+		var meat = Dungeon.ItemTypeOnlyNamed("meat");
+		meat.enchantStyle = EnchantStyle.Freshness;
+		meat.enchantmentExpect = 100;
+		var food = Play.Give("meat");
+		food.enchantment = (float)c.time - 190;
+		Play.Do("key I", "click " + food.LabelA(), "click Eat", "frames 60");
+		Assert.Contains("Yuck! Rotten food!", Play.output.ToString());
+		Assert.True(c.hp <= 100 - 5.6f, "hp " + c.hp);
+		Play.NoErrors();
+	}
+
+	static string Shape(Item m)
+	{
+		return string.Join(" ", new[] { "1", "1/2", "1/2/3" }.Select(p => m.transform.Find("MushroomArmature/Bone/" + p))
+			.Select(b => b.localRotation.eulerAngles + " " + b.localPosition + " " + b.localScale));
+	}
+
+	[Fact]
+	public void ALandedMushroomFacesTheFloorAndKeepsItsShapeWhenLoaded()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var m = Dungeon.ItemTypeOnlyNamed("red mushroom").Generate(c.transform.position + new Vector3(-2, 0.5f, 0), Quaternion.identity, c.CurrentRoom());
+		Play.Do("frames 30");
+		Assert.True(Vector3.Angle(m.transform.forward, Vector3.up) < 1, "forward " + m.transform.forward);
+		var shape = Shape(m);
+		var at = m.transform.position;
+		Play.Do("key Escape", "click Save & Quit", "frames 3", "click Continue", "frames 90");
+		var loaded = Item.All(i => i is Mushroom).OrderBy(i => (i.transform.position - at).sqrMagnitude).First();
+		Assert.Equal(at, loaded.transform.position);
+		Assert.Equal(shape, Shape(loaded));
+		Play.NoErrors();
+	}
 }
