@@ -109,7 +109,7 @@ public class FoodGod : Belief {
 				} else ex = it.GenerateInactive(believer.CurrentRoom());
 				if (ex) {
 					GivePlayerMessage(believer, "%d gives "+believer.Me()+" a gift!");
-					var already = ex.owner.FirstEquipped(ItemCategory.Weapon);
+					var already = ex.owner ? ex.owner.FirstEquipped(ItemCategory.Weapon) : null;
 					// The current weapon of the sword's present owner is unequipped before the
 					// sword moves to the believer.
 					if (already) ex.owner.Unequip(already);
@@ -145,7 +145,8 @@ public class FoodGod : Belief {
 					return;
 				}
 			}
-			if (believer.CureAllIntrinsics() || believer.CureAllDeadly() || believer.Stuck()) {
+			// Single bars, so that each kind of ailment is cured, not only the first found.
+			if (believer.CureAllIntrinsics() | believer.CureAllDeadly() | believer.Stuck()) {
 				believer.Unstick();
 				GivePlayerMessage(believer, "%d helps "+believer.Me());
 				return;

@@ -564,11 +564,11 @@ public class DarkGod : Belief
 		else if (s.StartsWith("Take this loyal"))
 		{
 			var other = FindTribute(believer);
-			// This message is built before the null check. FindTribute can return null if the
-			// tribute left range after the prayer list was shown.
-			GivePlayerMessage(believer, "%d takes " + other.LabelThe() + ".");
+			// FindTribute can return null if the tribute left range after the prayer list was
+			// shown.
 			if (other)
 			{
+				GivePlayerMessage(believer, "%d takes " + other.LabelThe() + ".");
 				// Dying credits a kill, so monsterType.kills becomes nonzero. The same creature
 				// type can then no longer be offered as tribute.
 				other.LoseHP(other.hp, "given to the Darkness", believer);

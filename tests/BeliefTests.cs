@@ -112,4 +112,47 @@ public class BeliefTests
 		Assert.Empty(Belief.noGods.Prayers(c));
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void TheBigGuyCuresEveryAilmentAtOnceAndGivesTheSwordInASanctuary()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		c.belief = Belief.foodGod;
+		c.hp = c.hpMax;
+		c.confusion.AddTime(100);
+		c.sickness.AddTime(100);
+		c.SetTagInt("thankedCalories", 100000);
+		var pray = new[] { "key Q", "frames 2", "click Pray to the Big Guy...", "frames 2", "click Pray", "frames 3" };
+		Play.Do(pray);
+		Assert.False(c.confusion.On());
+		Assert.False(c.sickness.On());
+		// In a shop called Sanctuary the gift is the sword, made anew as none exists yet.
+		var shop = Enumerable.Range(0, Dungeon.instance.mapHeight).Select(Dungeon.GetMapLayer).Where(ml => ml != null).SelectMany(ml => ml.rooms).Where(r => r)
+			.SelectMany(r => Enumerable.Range(0, 3).Select(r.SpecialWallsAtIndex)).OfType<Shop>().OrderBy(s => s.room.depth).First();
+		Assert.True(c.TeleportTo(shop.FrontPosition() + new Vector3(0.5f, 0.1f, 0)));
+		Play.Settle(20);
+		shop.description = "Sanctuary";
+		c.SetTagInt("thankedCalories", 100000);
+		Play.Do(pray);
+		Assert.True(c.inventory.FindFirst(Dungeon.ItemTypeOnlyNamed("Excalibur")).equipped);
+		Assert.Contains("the Big Guy gives you a gift!", Play.output.ToString());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void TheDarknessTakesNoTributeThatIsGoneWhenThePrayerIsChosen()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		c.belief = Belief.darkGod;
+		Play.Do("key Q", "frames 2", "click " + c.belief.PrayVerb(c), "frames 2");
+		Assert.Contains("Take this loyal", Play.Screen());
+		// The pet dies while the list is shown.
+		for (Creature t; (t = Belief.darkGod.FindTribute(c)) != null; ) t.LoseHP(t.hp, "old age");
+		Play.Do("click \"Take this loyal", "frames 3");
+		Assert.DoesNotContain("Take this", Play.Screen());
+		Assert.DoesNotContain("The Darkness takes", Play.output.ToString());
+		Play.NoErrors();
+	}
 }
