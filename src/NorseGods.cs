@@ -233,24 +233,28 @@ public class NorseGods : Belief {
 		// previous prayer to this god.
 		var lastHarm = believer.Tag (god + "Last") == "harmed you";
 		if (good) {
-			WI.DoQuickMessage (god + " is pleased.");
+			if (believer.IsPlayer ())
+				WI.DoQuickMessage (god + " is pleased.");
 			// The answering god is reset to now plus a long wait; every other god's own deadline
 			// is pushed back by a short one. This is why praying to any god delays the rest.
 			foreach (var ng in gods)
 				believer.SetTagInt (ng.name + "Time", ng.name == god ? Mathf.FloorToInt ((float)believer.time) + MoreTime (believer, annoyTime, annoyTimeRnd) : GodTime (believer, ng.name) + MoreTime (believer, disturbTime, disturbTimeRnd));
 			believer.SetTag (god + "Last", "helped you");
 		} else if (bad) {
-			WI.DoQuickMessage (god + " decides to mess with you.");
+			if (believer.IsPlayer ())
+				WI.DoQuickMessage (god + " decides to mess with you.");
 			believer.SetTag (god + "Last", "messed with you");
 		} else {
 			// A god already angered by the last prayer returns here with no further penalty, no
 			// added anger time and no extra time use. Removing this would stack anger time on
 			// every repeated prayer.
 			if (lastHarm) {
-				WI.DoQuickMessage (god + " is still angry.");
+				if (believer.IsPlayer ())
+					WI.DoQuickMessage (god + " is still angry.");
 				return;
 			}
-			WI.DoQuickMessage (god + " is angry.");
+			if (believer.IsPlayer ())
+				WI.DoQuickMessage (god + " is angry.");
 			believer.IncTag (god + "Time", MoreTime (believer, angerTime, 0));
 			believer.SetTag (god + "Last", "harmed you");
 		}
@@ -296,9 +300,9 @@ public class NorseGods : Belief {
 					GivePlayerMessage (believer, "%d admires " + believer.My () + " collection of traps.", god);
 				else {
 					var item = trapType.GenerateInactive (believer.CurrentRoom ());
-					item.DropNear (believer);
 
 					if (item) {
+						item.DropNear (believer);
 						var trapSpells = new string[] { "confusion", "blindness",
 							"paralysis", "sleeping", "sickness", "speed"
 						};
@@ -374,7 +378,7 @@ public class NorseGods : Belief {
 						gleipnir.UseUp ();
 					fenrir.tame.Set (false);
 				}
-			} else
+			} else if (believer.IsPlayer ())
 				Player.QuickNothingHappens ();
 
 		} else if (god == "Thor") {
