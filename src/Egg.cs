@@ -265,8 +265,8 @@ public class Egg : Food
 					if(Player.CanSee(creature))
 					{
 						string s = null;
-						// owner was cleared by the DropNear above, so this usually reads "the".
-						if(owner == null) s = "the";
+						// owner was cleared by the DropNear above, so the owner from before it is named.
+						if(oldOwner == null) s = "the";
 						else s = oldOwner.My();
 						
 						WI.DoQuickMessage(creature.LabelA() + " hatches from " + s + " egg!");
