@@ -156,9 +156,9 @@ public class Charming : MonoBehaviour
 				}
 			}
 		}
-		if (success) input.item.IdentifyType();
+		if (success) { if (input.item) input.item.IdentifyType(); }
 		else if (resist){
-			if (!input.item.type.identified) input.item.type.knowledge = "a monster resisted it";
+			if (input.item && !input.item.type.identified) input.item.type.knowledge = "a monster resisted it";
 		}
 		else if (showFailureMessage) Player.NothingHappens(input.item);
 	}

@@ -46,10 +46,10 @@ public class ClothCreatureColliders : MonoBehaviour
 			if (!creature)
 			{
 				// use Player is possible for more predictable AI timing
-				if (InterestingCreature(Player.creature))
+				if (InterestingUnknownCreature(Player.creature))
 					creature = Player.creature;
 				else
-					creature = room.CreatureNearest(transform.position, null, InterestingCreature);
+					creature = room.CreatureNearest(transform.position, null, InterestingUnknownCreature);
 				colliderCreatures[i] = creature;
 			}
 			if (creature)

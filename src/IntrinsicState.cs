@@ -147,9 +147,9 @@ public class IntrinsicState : NoBoolean {
 	
 	
 	public override void RemoveCause( Item it ) {
-		// A cause is removed only while the effect is on, which keeps the count from going below
+		// A cause is removed only while one is counted, which keeps the count from going below
 		// zero.
-		if (On()) {
+		if (extrinsicCauses>0) {
 			--extrinsicCauses;
 			if (Off() || RelevantTotal()) creature.LostIntrinsic( intrinsic, it, Change.Cause );
 		}

@@ -349,7 +349,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 				courageReduction *= loss / Dungeon.courageManaValue[(int)c];
 				if(courageReduction > mana)
 				{
-					loss += courageReduction * Dungeon.courageManaValue[(int)c];
+					loss += (courageReduction - mana) * Dungeon.courageManaValue[(int)c];
 					courageReduction = mana;
 				}
 				if(courageReduction > 0) mana -= courageReduction;

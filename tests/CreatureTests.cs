@@ -174,5 +174,72 @@ public class CreatureTests
 		Assert.True(c.levitation.On());
 		c.UseTime(5);
 		Assert.False(c.levitation.On());
+		// An item cause removed while only the timer holds the effect on owes nothing to a later one.
+		c.levitation.AddTime(3);
+		c.levitation.RemoveCause(null);
+		c.UseTime(5);
+		c.levitation.AddCause(null);
+		Assert.True(c.levitation.On());
+	}
+
+	[Fact]
+	public void ACharmFromNoItemTamesOrIsResisted()
+	{
+		Play.NewGame("knight");
+		var taming = Dungeon.ItemTypeOnlyNamed("taming").effects;
+		// A newt is tamed; then a rare kind (a leprechaun), charmed before the tame newt, resists.
+		var newt = Play.Spawn("newt", 1);
+		newt.peace.Set(false);
+		new EffectInput(Player.creature).ActivateOnce(taming);
+		Assert.True(newt.tame.On());
+		var lep = Play.Spawn("leprechaun", 1);
+		lep.peace.Set(false);
+		new EffectInput(Player.creature).ActivateOnce(taming);
+		Assert.False(lep.tame.On());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void CourageSpendsWhatManaThereIsOnAHeavyHit()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		Player.courage.valueBase = 1;
+		float Hit(float mana)
+		{
+			c.hp = c.hpMax;
+			c.mana = mana;
+			c.LoseHP(c.hpMax * 0.9f, "a test");
+			return c.hpMax - c.hp;
+		}
+		var bare = Hit(0);
+		Assert.True(Hit(1) < bare);
+		Assert.Equal(0, c.mana);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ClothCollidersTrackEachCreatureNearby()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		var newt = Play.Spawn("newt", 1);
+		newt.peace.Set(true);
+		// Cloth between the player and the newt, with two colliders to place on creatures.
+		var cloth = new GameObject("Cloth");
+		cloth.transform.parent = c.CurrentRoom().transform;
+		cloth.transform.position = c.transform.position + new Vector3(0.5f, 0, 0);
+		for (var i = 0; i < 2; i++)
+		{
+			var col = new GameObject("Collider").AddComponent<CapsuleCollider>();
+			col.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			col.transform.parent = cloth.transform;
+		}
+		cloth.AddComponent<ClothCreatureColliders>();
+		Play.Do("frames 2");
+		var at = cloth.GetComponentsInChildren<CapsuleCollider>(true).Select(x => x.transform.position.x).OrderBy(x => x).ToArray();
+		Assert.Equal(c.transform.position.x, at[0], 2);
+		Assert.Equal(newt.transform.position.x, at[1], 2);
+		Play.NoErrors();
 	}
 }
