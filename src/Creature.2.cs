@@ -92,8 +92,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
     {
       if (special == EquipmentSlotSpecial.Secondary)
       {
-        if (monsterType.equipmentSlots[i].special != special) res = EquipResult.FullSlot;
-        continue;
+        if (monsterType.equipmentSlots[i].special != special)
+        {
+          res = EquipResult.FullSlot;
+          continue;
+        }
       }
       bool isMatchingSlot = true;
       // With AnyHand, weapon slots are taken only if their body part name ends in "hand"; slot

@@ -235,8 +235,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					// flying
 					jumpReachedApex = true;
 			    	// Vertical-only input in a climb zone gets a small sideways pull toward the
-			    	// climb line; it is the absolute distance, so it always points right.
-			    	if (climbZone && horizontal == 0 && vertical != 0) horizontal = Mathf.Abs(climbZoneX - transform.position.x) * 0.1f;
+			    	// climb line.
+			    	if (climbZone && horizontal == 0 && vertical != 0) horizontal = (climbZoneX - transform.position.x) * 0.1f;
 					if (m_CharacterTargetDirection == Vector3.zero) _characterState = CharacterState.Idle;
 					else _characterState = CharacterState.Walking;
 			        moveDirection = new Vector3(horizontal, vertical, 0);

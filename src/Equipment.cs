@@ -415,7 +415,7 @@ public class Equipment : Item {
 	/// set before sorting. Because of this shared static field, the method is not reentrant.
 	/// </summary>
 	public static int ByDistanceFromTLoc(RaycastHit a, RaycastHit b) {
-		return (int)Mathf.Sign((a.point-tLoc).sqrMagnitude - (b.point-tLoc).sqrMagnitude);
+		return Math.Sign((a.point-tLoc).sqrMagnitude - (b.point-tLoc).sqrMagnitude);
 	}
 	public static Hit[] GetAreaHits(Vector3 location, float radius, Creature exclude, Room nearRoom) {
 		location.z = Dungeon.instance.creatureZ;

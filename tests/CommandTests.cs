@@ -26,6 +26,23 @@ public class CommandTests
 	}
 
 	[Fact]
+	public void AFlyerRisingBesideTheLadderDriftsTowardsIt()
+	{
+		Play.NewGame();
+		var c = Player.creature;
+		Play.Do("hold LeftArrow 30", "hold RightArrow 40", "frames 30");
+		var ladder = c.CurrentRoom().GetComponentsInChildren<ClimbZone>(true).Single().GetComponent<Collider>().bounds;
+		// A flying form, right of the ladder's middle, holds Up only.
+		c.gravity = 0;
+		Assert.True(c.TeleportTo(new Vector3(ladder.center.x + 0.4f, ladder.min.y + 1, c.transform.position.z)));
+		Play.Do("frames 2");
+		var x = c.transform.position.x;
+		Play.Do("hold UpArrow 30");
+		Assert.True(c.transform.position.x < x, c.transform.position.x + " from " + x);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void InTheNextRoomClicksOnScreenWalkToTheFloorAndOpenThePetsMenu()
 	{
 		Play.NewGame();

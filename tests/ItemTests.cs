@@ -148,6 +148,19 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void ALightWeaponIsWieldedInASecondarySlot()
+	{
+		Play.NewGame("knight");
+		var c = Player.creature;
+		// The left hand holds a second weapon, as a dual wielder's does.
+		c.monsterType.equipmentSlots[1].special = EquipmentSlotSpecial.Secondary;
+		var sword = Play.Give("long sword");
+		Assert.True(sword.DoAction("Equip Secondary"));
+		Assert.Same(sword, c.equipmentSlots[1]);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void HeavyLoadsBurdenAndDroppingThemLightens()
 	{
 		Play.NewGame();
