@@ -61,7 +61,7 @@ public partial class Player : MonoBehaviour
 							else 
 							{
 								yield return WI.DoModalDialog(creature.LabelThe(), message, new string[] {"No", "Yes"});
-								if (WI.messageAnswer == 1 && key) 
+								if (WI.messageAnswer == 1) 
 								{
 									Player.creature.inventory.RemoveCoins(1000);
 									creature.inventory.AddCoins(1000);
@@ -87,7 +87,11 @@ public partial class Player : MonoBehaviour
 						int coins = 0;
 						if (gnomesKilled >= 30) 
 						{
-							if (!beastsKilled) WI.DoMessage(creature.LabelThe(), "You! Guards!");
+							if (!beastsKilled) 
+							{
+								WI.DoMessage(creature.LabelThe(), "You! Guards!");
+								attack = true;
+							}
 							else 
 							{
 								WI.DoMessage(creature.LabelThe(), "So, the beasts are dead. Now begone before I tire of you.");
@@ -227,7 +231,7 @@ public partial class Player : MonoBehaviour
 				}
 				if (removeLepr) 
 				{
-					if (ct.creature.deathReplacement) Object.Instantiate(ct.creature.deathReplacement, transform.position, transform.rotation);
+					if (ct.creature.deathReplacement) Object.Instantiate(ct.creature.deathReplacement, ct.creature.transform.position, ct.creature.transform.rotation);
 					ct.creature.DestroyGameObject();
 				}
 			}

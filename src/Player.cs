@@ -79,7 +79,7 @@ public partial class Player : MonoBehaviour
 					else
 					{
 						yield return WI.DoModalDialog(c.LabelThe(), msg, new string[] { "No", "Yes" });
-						if (WI.messageAnswer == 1 && key)
+						if (WI.messageAnswer == 1)
 						{
 							creature.inventory.RemoveCoins(1000);
 							c.inventory.AddCoins(1000);
@@ -118,6 +118,7 @@ public partial class Player : MonoBehaviour
 					if (!beastsKilled)
 					{
 						WI.DoMessage(c.LabelThe(), "You! Guards!");
+						attack = true;
 					}
 					else
 					{
