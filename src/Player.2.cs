@@ -648,12 +648,13 @@ public partial class Player : MonoBehaviour
             {
                 Player.didInteract = true;
                 string reply = "Just as well.";
+                int shortfall = 0;
                 // A good customer holding at least a quarter of the price pays what they have, and
-                // the shortfall is charged against store credit. Example: price 200, coins 60:
-                // credit drops by 140.
+                // the shortfall is charged against store credit. Example: credit -50, price 200,
+                // coins 60: credit ends at -140.
                 if (coins < price && shop.customerStatus == CustomerStatus.Good && coins >= price / 4)
                 {
-                    shop.storeCredit = shop.storeCredit - (price - coins);
+                    shortfall = price - coins;
                     price = coins;
                     reply = "Okay, I'll take what you've got.";
                 }
@@ -665,10 +666,11 @@ public partial class Player : MonoBehaviour
                 {
                     Player.creature.inventory.RemoveCoins(price);
                     shopkeeper.inventory.AddCoins(price);
-                    // Credit pushed negative by a partial payment is clamped back to zero once
-                    // paid.
+                    // The price covers a debt, which is cleared once paid; a shortfall is then
+                    // owed.
                     if (shop.storeCredit < 0)
                         shop.storeCredit = 0;
+                    shop.storeCredit -= shortfall;
                     shopkeeper.peace.Set(true);
                 }
                 WI.DoQuickMessage("\"" + reply + "\"");

@@ -109,7 +109,7 @@ public partial class Player : MonoBehaviour
                         UnityEngine.Time.timeScale = 1f;
                         Player.creature.Unpolymorph();
                         Player.creature.blindness.Set(false);
-                        owner.StartCoroutine_Auto(Player.creature.DoWinBehaviour());
+                        Player.creature.StartCoroutine("DoWinBehaviour");
                         WI.mode = UIMode.FadeTo;
                         WI.fadeToColor = new Color(1f, 1f, 1f, 0f);
                         return Yield(2, new UnityEngine.WaitForSeconds(2.5f));
