@@ -714,8 +714,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
           WI.RedrawPlayerPortrait();
           Player.avatarChangedForNet = true;
         }
-        // Compares the creature itself with lastSkillMessageItem, not the item being removed.
-        if (this == lastSkillMessageItem) lastSkillMessageItem = null;
+        if (item == lastSkillMessageItem) lastSkillMessageItem = null;
         return true;
       }
     }

@@ -497,7 +497,7 @@ public class MonsterAI : MonoBehaviour
                                                     creature.control.y = -1;
                                                 else creature.control.x = 0;
                                             }
-                                            else if (targetLocation.y > position.y - 0.01f)
+                                            else if (targetLocation.y > position.y + 0.01f)
                                                 if (canClimb) creature.control.y = 1;
                                                 else creature.control.x = 0;
 

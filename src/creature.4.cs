@@ -273,7 +273,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					
 					CureAllDeadly();
 					
-					AddHP(20,0);
+					hp = Mathf.Min(20,hpMax);
 					
 					if(Player.CanSee(this)) WI.DoQuickMessage(IFeel("much better")+"!");
 					yield break;
