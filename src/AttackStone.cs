@@ -147,7 +147,7 @@ public class AttackStone : Item
             {
                 // Targets must be at least 0.4 inside the field edge, and none are sought until
                 // the field reaches minExplodeRadius.
-                Creature[] cs = Creature.AllInRange(transform.position, (float)(size - 0.4f), new CompilerGenerated.si(Attackable));
+                Creature[] cs = Creature.AllInRange(transform.position, (float)(size - 0.4f), Attackable);
                 if (attacking)
                 {
                     double timeLo = 0;
@@ -238,7 +238,7 @@ public class AttackStone : Item
         // Needs at least one charge; an empty stone only reveals its enchantment.
         if (enchantment > 0)
         {
-            Creature[] cs = Creature.AllInRange(transform.position, radius * 0.5f, new CompilerGenerated.si(Attackable));
+            Creature[] cs = Creature.AllInRange(transform.position, radius * 0.5f, Attackable);
             if (cs.Length > 0)
             {
                 enchantment--;

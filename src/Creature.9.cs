@@ -365,11 +365,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
 	// --- range queries and orderings ---
 
-	public static Creature[] All(CompilerGenerated.si filter) { return AllInRange(Vector3.zero, Mathf.Infinity, filter); }
+	public static Creature[] All(Func<Creature, bool> filter) { return AllInRange(Vector3.zero, Mathf.Infinity, filter); }
 
 	public static Creature[] AllInRange(Vector3 pos, float range) { return AllInRange(pos, range, null); }
 
-	public static Creature[] AllInRange(Vector3 pos, float range, CompilerGenerated.si filter)
+	public static Creature[] AllInRange(Vector3 pos, float range, Func<Creature, bool> filter)
 	{
 		var r = new List<Creature>();
 		foreach (var c in creatureIndex.All())
@@ -383,7 +383,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
 	public virtual Creature[] OthersInRange(float range) { return OthersInRange(range, null); }
 
-	public virtual Creature[] OthersInRange(float range, CompilerGenerated.si filter)
+	public virtual Creature[] OthersInRange(float range, Func<Creature, bool> filter)
 	{
 		var r = new List<Creature>();
 		foreach (var c in creatureIndex.All())

@@ -34,7 +34,7 @@ public class Inventory
 	/// <summary>
 	/// Every item held or lying within range of pos (2-d) that passes the filter.
 	/// </summary>
-	public static Inventory FilteredInRange(Vector3 pos, float range, CompilerGenerated.sh filter)
+	public static Inventory FilteredInRange(Vector3 pos, float range, Func<Item, bool> filter)
 	{
 		var inv = new Inventory(null);
 		inv.items = Item.All(it => (it.owner || (it.gameObject.activeInHierarchy && !it.compoundedWith)) && ((Vector2)(it.HotSpot() - pos)).magnitude <= range && filter(it));
@@ -159,7 +159,7 @@ public class Inventory
 	/// <summary>
 	/// Counts whole stacks, so 3 arrows in one stack count 3.
 	/// </summary>
-	public virtual int Count(CompilerGenerated.sh filter)
+	public virtual int Count(Func<Item, bool> filter)
 	{
 		int n = 0;
 		foreach (var it in items) if (it && filter(it)) n += it.count;

@@ -65,7 +65,7 @@ public class Item : MonoBehaviour, SimpleIndexable
 	/// <summary>
 	/// Every live item that passes the filter, carried or not.
 	/// </summary>
-	public static Item[] All(CompilerGenerated.sh filter)
+	public static Item[] All(Func<Item, bool> filter)
 	{
 		var r = new List<Item>();
 		foreach (var it in itemIndex.All()) if (it && filter(it)) r.Add(it);

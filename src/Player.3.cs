@@ -74,7 +74,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 				}
 				// Only items that have this action are listed. The single action name is passed as
 				// the filter argument to ItemHasAction.
-				_selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, _title_7, new CompilerGenerated.sq(Player.ItemHasAction), new string[]{_action_8}, new CompilerGenerated.su(Player.DoAction));
+				_selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, _title_7, Player.ItemHasAction, new string[]{_action_8}, Player.DoAction);
 				// A null selection means the menu did not open. That happens when no item matches,
 				// so the "none" message is shown in its place.
 				if (_selection != null)
@@ -103,15 +103,15 @@ public partial class Player : UnityEngine.MonoBehaviour
 	{
 		internal string _title_11;
 
-		internal CompilerGenerated.sh _filter_12;
+		internal System.Func<Item, bool> _filter_12;
 
-		internal CompilerGenerated.sm _fn_13;
+		internal System.Action<Item> _fn_13;
 
 		internal string _noneMessage_14;
 
 		internal float _time_15;
 
-		public _OneActionOnSomethingFiltered_c__Iterator40(string title, CompilerGenerated.sh filter, CompilerGenerated.sm fn, string noneMessage, float time)
+		public _OneActionOnSomethingFiltered_c__Iterator40(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 		{
 			_title_11 = title;
 			_filter_12 = filter;
@@ -133,15 +133,15 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal string _title_16;
 
-			internal CompilerGenerated.sh _filter_17;
+			internal System.Func<Item, bool> _filter_17;
 
-			internal CompilerGenerated.sm _fn_18;
+			internal System.Action<Item> _fn_18;
 
 			internal string _noneMessage_19;
 
 			internal float _time_20;
 
-			public _OneActionOnSomethingFiltered_c__Iterator40_c__GeneratorEnumerator1(string title, CompilerGenerated.sh filter, CompilerGenerated.sm fn, string noneMessage, float time)
+			public _OneActionOnSomethingFiltered_c__Iterator40_c__GeneratorEnumerator1(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 			{
 				_title_16 = title;
 				_filter_17 = filter;
@@ -311,7 +311,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						return false;
 				}
 				_i_26 = Player.creature.inventory;
-				_selection = WI.DoInventorySelectMultipleFiltered(_i_26, _title_29, _action_30, new CompilerGenerated.sq(Player.ItemHasAction), new string[]{_action_30});
+				_selection = WI.DoInventorySelectMultipleFiltered(_i_26, _title_29, _action_30, Player.ItemHasAction, new string[]{_action_30});
 				// The extra inventory buttons are set after the menu is requested, because they
 				// apply to the menu that was just opened.
 				WI.SetInventoryButtons(_sb_33);
@@ -472,7 +472,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 							YieldDefault(1);
 							return false;
 						}
-						return Yield(3, WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Dip into Fountain", new CompilerGenerated.sh(_self__42.ItemIsDippable)));
+						return Yield(3, WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Dip into Fountain", _self__42.ItemIsDippable));
 					case 3:
 						if (!WI.inventorySelectedItem)
 						{
@@ -486,7 +486,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						{
 							// The multi-select list is filtered to this one item, so the first
 							// flagged slot found in state 4 is that item.
-							return Yield(4, WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Dip into Fountain", "Dip", CompilerGenerated.uf.Adapt(new CompilerGenerated.sh(_drip_38.IsThis))));
+							return Yield(4, WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Dip into Fountain", "Dip", _drip_38.IsThis));
 						}
 						break;
 					case 4:
@@ -624,7 +624,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 				}
 				// Any creature within 3 units that BlockingLift accepts stops the lift, the player
 				// included.
-				_others_46 = Creature.AllInRange(_pos_45, 3, new CompilerGenerated.si(_lc_49.BlockingLift));
+				_others_46 = Creature.AllInRange(_pos_45, 3, _lc_49.BlockingLift);
 				if (_others_46.Length > 0)
 				{
 					// The player is reported first; one creature is named; two or more get a
@@ -644,7 +644,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 					_lc_49.TurnOff();
 					return false;
 				}
-				_creaturesInCage_47 = Creature.AllInRange(_pos_45, 3, new CompilerGenerated.si(LiftControl.InLift));
+				_creaturesInCage_47 = Creature.AllInRange(_pos_45, 3, LiftControl.InLift);
 				if (System.Array.IndexOf(_creaturesInCage_47, Player.creature) < 0)
 				{
 					WI.DoQuickMessage("You're not in the lift cage!");
@@ -745,7 +745,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						// The creatures in the cage and their start positions are captured once,
 						// so the same set moves together for the whole ride.
 						_pos_54 = Dungeon.instance.gnomishMines.lift.position;
-						_creaturesInCage_55 = Creature.AllInRange(_pos_54, 3, new CompilerGenerated.si(LiftControl.InLift));
+						_creaturesInCage_55 = Creature.AllInRange(_pos_54, 3, LiftControl.InLift);
 						_origPositions_56 = new UnityEngine.Vector3[_creaturesInCage_55.Length];
 						_n_57 = 0;
 						while (_n_57 < _creaturesInCage_55.Length)
@@ -1193,7 +1193,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 				_inventory_85 = Player.creature.inventory;
 				// Only items the shop will buy are listed, and items it already owns start out
 				// flagged.
-				_selection = WI.DoInventorySelectMultipleFilteredInitialized(_inventory_85, _s_86.shopKeeper.LabelA(), "Sell", CompilerGenerated.uf.Adapt(new CompilerGenerated.sh(_s_86.WillBuy)), new CompilerGenerated.sh(_s_86.OwnsItem));
+				_selection = WI.DoInventorySelectMultipleFilteredInitialized(_inventory_85, _s_86.shopKeeper.LabelA(), "Sell", _s_86.WillBuy, _s_86.OwnsItem);
 				if (_selection != null)
 				{
 					WI.inventoryShop = _s_86;

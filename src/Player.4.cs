@@ -93,7 +93,7 @@ return false;
 
 private IEnumerator<YieldInstruction> Run()
 {
-selection = WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Apply " + tool.LabelThe() + " to...", "Apply", CompilerGenerated.uf.Adapt(new CompilerGenerated.sh(tool.ItemApplicable)));
+selection = WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Apply " + tool.LabelThe() + " to...", "Apply", tool.ItemApplicable);
 if (selection == null)
 {
 WI.DoQuickMessage("You have nothing to which to apply " + tool.LabelThe());
@@ -177,7 +177,7 @@ private IEnumerator<YieldInstruction> Run()
 {
 yield return null;
 dialog = WI.DoModalInputDialog(title, string.Empty, null, null);
-WI.guiFunction = new CompilerGenerated.tb(newBelief.BookGUI);
+WI.guiFunction = newBelief.BookGUI;
 WI.input.SetFocus(-1);
 yield return dialog;
 if (WI.messageAnswer == 1)
@@ -312,7 +312,7 @@ if (Player.creature.levitation.On() && !Player.creature.climbZone)
 {
 yield break;
 }
-food = Inventory.FilteredInRange(Player.creature.transform.position, self.pickUpRange + 0.5f, new CompilerGenerated.sh(self.ItemIsFood));
+food = Inventory.FilteredInRange(Player.creature.transform.position, self.pickUpRange + 0.5f, self.ItemIsFood);
 if (food.items.Length <= 0)
 {
 yield break;
@@ -459,7 +459,7 @@ return false;
 
 private IEnumerator<YieldInstruction> Run()
 {
-selection = WI.DoInventorySelectOneFilteredExtraButton(Player.creature.inventory, "Throw", new CompilerGenerated.sh(self.ItemCommonlyThrown), "More...");
+selection = WI.DoInventorySelectOneFilteredExtraButton(Player.creature.inventory, "Throw", self.ItemCommonlyThrown, "More...");
 if (selection == null)
 {
 self.ThrowAnything();
@@ -965,7 +965,7 @@ return false;
 private IEnumerator<YieldInstruction> Run()
 {
 yield return null;
-selection = WI.DoInventorySelectOneFiltered(target.inventory, "Steal", new CompilerGenerated.sh(self.CanSteal));
+selection = WI.DoInventorySelectOneFiltered(target.inventory, "Steal", self.CanSteal);
 if (selection == null)
 {
 WI.DoQuickMessage(target.LabelThe() + " has nothing you can steal.");

@@ -693,7 +693,7 @@ public partial class Player : MonoBehaviour
                         YieldDefault(1);
                         return false;
                     default:
-                        selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, RuntimeServices.op_Addition("Bind to ", staff.LabelYour()), new CompilerGenerated.sh(owner.IsBindableGem));
+                        selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, RuntimeServices.op_Addition("Bind to ", staff.LabelYour()), owner.IsBindableGem);
                         return Yield(2, selection);
                 }
             }

@@ -251,7 +251,7 @@ public partial class Player : MonoBehaviour
 	{
 		yield return null;
 		int n = 3;
-		CompilerGenerated.sh IsNeededType = item => item.type == from1.type && item != from1;
+		System.Func<Item, bool> IsNeededType = item => item.type == from1.type && item != from1;
 		int superlike = Player.creature.inventory.Count(IsNeededType);
 		int alternative = Player.creature.inventory.Count(IsTrappablePotion);
 		// The weapon being used counts toward the total, so 2 more of the same type are needed to

@@ -414,7 +414,7 @@ public class Room : MonoBehaviour
 		return l;
 	}
 
-	public virtual Creature CreatureNearest(Vector3 pos, Creature exclude, CompilerGenerated.si predicate)
+	public virtual Creature CreatureNearest(Vector3 pos, Creature exclude, Func<Creature, bool> predicate)
 	{
 		Creature best = null;
 		float bestD = float.PositiveInfinity;

@@ -44,11 +44,7 @@ public partial class WI : MonoBehaviour {
 		return WaitForClose();
 	}
 
-	private static Func<Item,bool> Filter(CompilerGenerated.sh filter) {
-		return item => filter(item);
-	}
-
-	private static Func<Item,bool> Filter(CompilerGenerated.sq filter, string[] args) {
+	private static Func<Item,bool> Filter(Func<Item, string[], bool> filter, string[] args) {
 		return item => filter(item, args);
 	}
 
@@ -56,29 +52,29 @@ public partial class WI : MonoBehaviour {
 		return InventoryDialog(inv, title, null, SelectionType.Single, null, null, true);
 	}
 
-	public static YieldInstruction DoInventorySelectOneFiltered(Inventory inv, string title, CompilerGenerated.sh filter) {
-		return InventoryDialog(inv, title, null, SelectionType.Single, Filter(filter), null, true);
+	public static YieldInstruction DoInventorySelectOneFiltered(Inventory inv, string title, Func<Item, bool> filter) {
+		return InventoryDialog(inv, title, null, SelectionType.Single, filter, null, true);
 	}
 
 	/// <summary>
 	/// A single pick that cannot be cancelled.
 	/// </summary>
-	public static YieldInstruction DoInventorySelectAlwaysOneFiltered(Inventory inv, string title, CompilerGenerated.sh filter) {
-		return InventoryDialog(inv, title, null, SelectionType.Single, Filter(filter), null, false);
+	public static YieldInstruction DoInventorySelectAlwaysOneFiltered(Inventory inv, string title, Func<Item, bool> filter) {
+		return InventoryDialog(inv, title, null, SelectionType.Single, filter, null, false);
 	}
 
 	/// <summary>
 	/// A single pick with one more button: pressing it picks nothing and answers 1.
 	/// </summary>
-	public static YieldInstruction DoInventorySelectOneFilteredExtraButton(Inventory inv, string title, CompilerGenerated.sh filter, string extraButton) {
-		return InventoryDialog(inv, title, extraButton, SelectionType.Single, Filter(filter), null, true);
+	public static YieldInstruction DoInventorySelectOneFilteredExtraButton(Inventory inv, string title, Func<Item, bool> filter, string extraButton) {
+		return InventoryDialog(inv, title, extraButton, SelectionType.Single, filter, null, true);
 	}
 
 	/// <summary>
 	/// A single pick among the items that have one of the actions; each item also offers a menu of
 	/// its other actions, and running one of those through doAction picks nothing.
 	/// </summary>
-	public static YieldInstruction DoInventorySelectOneFilteredOptionalMenu(Inventory inv, string title, CompilerGenerated.sq filter, string[] actions, CompilerGenerated.su doAction) {
+	public static YieldInstruction DoInventorySelectOneFilteredOptionalMenu(Inventory inv, string title, Func<Item, string[], bool> filter, string[] actions, Func<Item, string, bool> doAction) {
 		var wait = InventoryDialog(inv, title, null, SelectionType.Single, Filter(filter, actions), null, true);
 		inventoryFilterArgs = actions;
 		inventoryCallBackGetActions = item => item.GetValidInventoryActions(true);
@@ -90,11 +86,11 @@ public partial class WI : MonoBehaviour {
 		return InventoryDialog(inv, title, button, SelectionType.Multiple, null, null, true);
 	}
 
-	public static YieldInstruction DoInventorySelectMultipleFiltered(Inventory inv, string title, string button, CompilerGenerated.sh filter) {
-		return InventoryDialog(inv, title, button, SelectionType.Multiple, Filter(filter), null, true);
+	public static YieldInstruction DoInventorySelectMultipleFiltered(Inventory inv, string title, string button, Func<Item, bool> filter) {
+		return InventoryDialog(inv, title, button, SelectionType.Multiple, filter, null, true);
 	}
 
-	public static YieldInstruction DoInventorySelectMultipleFiltered(Inventory inv, string title, string button, CompilerGenerated.sq filter, string[] args = null) {
+	public static YieldInstruction DoInventorySelectMultipleFiltered(Inventory inv, string title, string button, Func<Item, string[], bool> filter, string[] args = null) {
 		var wait = InventoryDialog(inv, title, button, SelectionType.Multiple, Filter(filter, args), null, true);
 		inventoryFilterArgs = args;
 		return wait;
@@ -103,12 +99,8 @@ public partial class WI : MonoBehaviour {
 	/// <summary>
 	/// A multiple pick that starts with the items passing initially already picked.
 	/// </summary>
-	public static YieldInstruction DoInventorySelectMultipleFilteredInitialized(Inventory inv, string title, string button, CompilerGenerated.sh filter, CompilerGenerated.sh initially) {
-		return InventoryDialog(inv, title, button, SelectionType.Multiple, Filter(filter), Filter(initially), true);
-	}
-
-	public static YieldInstruction DoInventorySelectMultipleFilteredInitialized(Inventory inv, string title, string button, CompilerGenerated.sq filter, CompilerGenerated.sh initially) {
-		return InventoryDialog(inv, title, button, SelectionType.Multiple, Filter(filter, null), Filter(initially), true);
+	public static YieldInstruction DoInventorySelectMultipleFilteredInitialized(Inventory inv, string title, string button, Func<Item, bool> filter, Func<Item, bool> initially) {
+		return InventoryDialog(inv, title, button, SelectionType.Multiple, filter, initially, true);
 	}
 
 	/// <summary>

@@ -1201,7 +1201,7 @@ public partial class WI : MonoBehaviour {
     private int logSelected;
     
     [NonSerialized]
-    public static CompilerGenerated.tb guiFunction = null;
+    public static Func<bool> guiFunction = null;
     
     [NonSerialized]
     public static Func<int,bool> guiFunctionAnswerValidator = null;
