@@ -55,8 +55,8 @@ public class GameInput {
 		WI.mousePosition = e.mousePosition;
 		if (e.type == EventType.KeyDown && e.keyCode >= KeyCode.JoystickButton0) joystick = true;
 		else if (e.isMouse && Input.GetMouseButton(0)) joystick = false;
-		var up = e.type == EventType.KeyUp;
-		foreach (var k in keys) if (k.pressTaken && up && k.Is(e.keyCode)) { k.pressTaken = false; e.Use(); }
+		var keyUp = e.type == EventType.KeyUp;
+		foreach (var k in keys) if (k.pressTaken && keyUp && k.Is(e.keyCode)) { k.pressTaken = false; e.Use(); }
 		ring = false;
 	}
 
