@@ -8,7 +8,7 @@ public class Debuggery {
     /// <summary>
     /// Lets code build debug entries directly, beside the inspector.
     /// </summary>
-    public Debuggery(Vector3 pt1, Vector3 pt2, float ra, Color c){
-        p1 = pt1;  p2 = pt2;  r = ra;  color = c;
+    public Debuggery(Vector3 p1, Vector3 p2, float r, Color color){
+        this.p1 = p1;  this.p2 = p2;  this.r = r;  this.color = color;
     }
 }
