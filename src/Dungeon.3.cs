@@ -715,7 +715,7 @@ public partial class Dungeon : MonoBehaviour {
             if (mt.playerKills > 0)
                 killsAry[count++] = mt.playerKills + " " + mt.LabelPlural(mt.playerKills>1);
         // Entries begin with the kill count, which is what the sort uses, largest first.
-        Array.Sort(killsAry, Util.ByNumberPrefixDescreasing);
+        Array.Sort(killsAry, Util.ByNumberPrefixDecreasing);
         return killsAry;
     }
 

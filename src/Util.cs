@@ -67,7 +67,7 @@ public static class Util {
 		return n;
 	}
 
-	public static int ByNumberPrefixDescreasing(string a, string b) {
+	public static int ByNumberPrefixDecreasing(string a, string b) {
 		return NumberPrefix(b).CompareTo(NumberPrefix(a));
 	}
 
