@@ -8,7 +8,7 @@ using System;
 [Serializable]
 public class ItemMultiple : Item
 {
-    int cn = -1;
+    int shownCount = -1;
     override public void SetActive(bool on)
     {
         base.SetActive(on);
@@ -24,9 +24,9 @@ public class ItemMultiple : Item
     override public void Update()
     {
         // The visual is rebuilt only when the count changes, not every frame.
-        if (count != cn)
+        if (count != shownCount)
         {
-            cn = count;
+            shownCount = count;
             UpdateVisual();
         }
     }
@@ -34,8 +34,8 @@ public class ItemMultiple : Item
     public virtual void UpdateVisual()
     {
         // A count of zero or less is shown as 4 so an empty or unset stack still has a visual.
-        if (cn <= 0) cn = 4;
-        int vn = 0;
+        if (shownCount <= 0) shownCount = 4;
+        int shownTotal = 0;
         foreach (Transform child in transform)
         {
             child.gameObject.SetActive(false);
@@ -52,7 +52,7 @@ public class ItemMultiple : Item
                     // Only inactive children with numeric names no larger than the remaining count
                     // qualify, so each child is used at most once; e.g. count 7 with children
                     // "1","2","5" activates 5 then 2.
-                    if (int.TryParse(child.name, out childVal) && childVal > bestVal && cn - vn >= childVal)
+                    if (int.TryParse(child.name, out childVal) && childVal > bestVal && shownCount - shownTotal >= childVal)
                     {
                         bestTransform = child;
                         bestVal = childVal;
@@ -62,7 +62,7 @@ public class ItemMultiple : Item
             if (bestTransform)
             {
                 bestTransform.gameObject.SetActive(true);
-                vn += bestVal;
+                shownTotal += bestVal;
             }
             if (!bestTransform) break;
         }

@@ -93,7 +93,7 @@ public class Mushroom : Food
 	public override void OnCollisionEnter(Collision collision)
 	{
 		base.OnCollisionEnter(collision);
-		if(collision.gameObject.layer == 9) {
+		if(collision.gameObject.layer == Layers.Wall) {
 			foreach(ContactPoint contact in collision.contacts) {
 				// Only contacts within about 0.22 units of the pivot (0.05 squared distance) pin
 				// the mushroom in place.
