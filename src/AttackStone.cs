@@ -90,7 +90,7 @@ public class AttackStone : Item
                 time = (float)(Player.creature.time - 0.3f);
                 if (Player.CanSee(this))
                 {
-                    WI.DoMessage(type.Label(true, false, true), Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(LabelThe(), " pulses and generates "), fieldDescription));
+                    WI.DoMessage(type.Label(true, false, true), LabelThe() + " pulses and generates " + fieldDescription);
                     IdentifyType();
                 }
             }
@@ -99,7 +99,7 @@ public class AttackStone : Item
                 enchantment = -1;
                 if (type.identified && Player.CanSee(this))
                 {
-                    WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(LabelThe(), " glows briefly, then fades."));
+                    WI.DoQuickMessage(LabelThe() + " glows briefly, then fades.");
                     enchantmentKnown = true;
                 }
             }
@@ -178,7 +178,7 @@ public class AttackStone : Item
                                     {
                                         if (type.identified && Player.CanSee(this))
                                         {
-                                            WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(LabelThe(), " glows briefly, then fades."));
+                                            WI.DoQuickMessage(LabelThe() + " glows briefly, then fades.");
                                             enchantmentKnown = true;
                                         }
                                     }

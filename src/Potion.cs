@@ -6,7 +6,7 @@ public class Potion : Item
 {
     override public string[] GetValidInventoryActions(bool userActionsOnly)
     {
-        return (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])base.GetValidInventoryActions(userActionsOnly)), (new string[] { "Quaff", "Pour" }) });
+        return (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { base.GetValidInventoryActions(userActionsOnly), (new string[] { "Quaff", "Pour" }) });
     }
 
     override public bool IsTrappable()
@@ -20,13 +20,13 @@ public class Potion : Item
         float gast = Player.gastronomy.Value();
         if (gast > 0)
         {
-            returnString = string.IsNullOrEmpty(returnString) ? string.Empty : Boo.Lang.Runtime.RuntimeServices.op_Addition(returnString, ", ");
+            returnString = string.IsNullOrEmpty(returnString) ? string.Empty : returnString + ", ";
             if (gast > 2)
-                returnString = Boo.Lang.Runtime.RuntimeServices.op_Addition(returnString, Mathf.Ceil(type.nutrition));
+                returnString += Mathf.Ceil(type.nutrition);
             else
-                returnString = Boo.Lang.Runtime.RuntimeServices.op_Addition(returnString, Boo.Lang.Runtime.RuntimeServices.op_Addition("about ", Util.NumberApproximate((int)(type.nutrition))));
-            returnString = Boo.Lang.Runtime.RuntimeServices.op_Addition(returnString, " calories");
-            if (n > 1) returnString = Boo.Lang.Runtime.RuntimeServices.op_Addition(returnString, " each");
+                returnString += "about " + Util.NumberApproximate((int)(type.nutrition));
+            returnString += " calories";
+            if (n > 1) returnString += " each";
         }
         return returnString;
     }
@@ -93,9 +93,9 @@ public class Potion : Item
         }
         else if (type.identifiedName == "sickness" && it as Weapon)
         {
-            WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(it.LabelThe(), " "), it.count <= 1 ? "is" : "are"), " now covered in a "), it.buffPoisoned == 0 ? string.Empty : "thicker "), "layer of poison"));
+            WI.DoQuickMessage(it.LabelThe() + " " + (it.count <= 1 ? "is" : "are") + " now covered in a " + (it.buffPoisoned == 0 ? string.Empty : "thicker ") + "layer of poison");
             // Poison layers stack: blessed adds 21, uncursed 14, cursed 7.
-            it.buffPoisoned += (int)(buc == BUC.Blessed ? 14 : buc == BUC.Cursed ? 0 : 7) + 7;
+            it.buffPoisoned += (buc == BUC.Blessed ? 14 : buc == BUC.Cursed ? 0 : 7) + 7;
             IdentifyType();
             return;
         }
@@ -140,12 +140,12 @@ public class Potion : Item
                 // Strangulation blocks drinking before nutrition or the potion is used up.
                 if (owner.strangulation.On())
                 {
-                    if (giveNegativeFeedback) WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(owner.I(), " can't get anything down "), owner.MyP()), " constricted throat!"));
+                    if (giveNegativeFeedback) WI.DoQuickMessage(owner.I() + " can't get anything down " + owner.MyP() + " constricted throat!");
                     return false;
                 }
                 if (Player.CanSee(owner))
                 {
-                    if (!owner.IsPlayer() && !owner.IsDead()) WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(owner.I(), " drinks "), LabelA()));
+                    if (!owner.IsPlayer() && !owner.IsDead()) WI.DoQuickMessage(owner.I() + " drinks " + LabelA());
                     Sound.potionDrink.Play(owner.HotSpot("Head"));
                 }
                 owner.GainNutrition(this, type.nutrition);

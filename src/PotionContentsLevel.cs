@@ -21,7 +21,7 @@ public class PotionContentsLevel : MonoBehaviour
             // only the upright model.
             for (int n = 15; n <= 105; n += 15)
             {
-                GameObject go = transform.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition("Contents", n)).gameObject;
+                GameObject go = transform.Find("Contents" + n).gameObject;
                 DestroyImmediate(go);
             }
             Destroy(this);
@@ -39,11 +39,11 @@ public class PotionContentsLevel : MonoBehaviour
         // Index is angle / 15, so "Contents45" goes to slot 3; the 8 slots cover 0 to 105.
         for (int n = 0; n <= 105; n += 15)
         {
-            Transform t = transform.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition("Contents", n));
+            Transform t = transform.Find("Contents" + n);
             if (t)
             {
                 GameObject go = t.gameObject;
-                contents[(int)(n / 15)] = go;
+                contents[n / 15] = go;
                 if (n != 0) go.SetActive(false);
             }
         }
@@ -67,8 +67,8 @@ public class PotionContentsLevel : MonoBehaviour
             foreach (GameObject obj in contents) obj.SetActive(false);
         }
         // The clamp to 106 keeps the index at most 7, the last slot.
-        float ang1 = Mathf.Clamp(Vector3.Angle(transform.up, Vector3.up), 0, 106);
-        int newIndex = (int)(ang1 / 15);
+        float tilt = Mathf.Clamp(Vector3.Angle(transform.up, Vector3.up), 0, 106);
+        int newIndex = (int)(tilt / 15);
         if (newIndex != current)
         {
             if (current >= 0) contents[current].SetActive(false);

@@ -16,10 +16,10 @@ public class Scroll : Item
         if (isBlank)
         {
             if (owner && owner.FirstInventoryItem(typeof(WritingImplement)))
-                actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])actions), (new string[] { "Write" }) });
+                actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { actions, (new string[] { "Write" }) });
         }
         else
-            actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])actions), (new string[] { "Read" }) });
+            actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { actions, (new string[] { "Read" }) });
         return actions;
     }
 
@@ -56,8 +56,8 @@ public class Scroll : Item
                     {
                         if (owner.confusion.On() || IsBurnt())
                             WI.DoQuickMessage(!IsBurnt() ?
-                                Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Being confused, ", owner.I("mispronounce")), " the magic words...") :
-                                Boo.Lang.Runtime.RuntimeServices.op_Addition(owner.I("misread"), " the burnt magic words..."));
+                                "Being confused, " + owner.I("mispronounce") + " the magic words..." :
+                                owner.I("misread") + " the burnt magic words...");
                     }
                 }
             }
@@ -70,7 +70,7 @@ public class Scroll : Item
             Potion ink = Player.FindInk();
             // Assumes the owner still carries a writing implement, as checked when "Write" was
             // offered.
-            Player.DoWrite(((Component)owner.FirstInventoryItem(typeof(WritingImplement))).GetComponent<WritingImplement>(), this, ink);
+            Player.DoWrite(owner.FirstInventoryItem(typeof(WritingImplement)).GetComponent<WritingImplement>(), this, ink);
             return true;
         }
         else

@@ -6,7 +6,7 @@ public class Spellbook : Item
 {
     override public string[] GetValidInventoryActions(bool userActionsOnly)
     {
-        return (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])base.GetValidInventoryActions(userActionsOnly)), (new string[] { "Read" }) });
+        return (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { base.GetValidInventoryActions(userActionsOnly), (new string[] { "Read" }) });
     }
 
     override public Vector3 IconCenter()
@@ -33,7 +33,7 @@ public class Spellbook : Item
             // A book at enchantment 0 or below is too worn to read but still counts as read.
             if (enchantment <= 0)
             {
-                if (owner.IsPlayer()) WI.DoQuickMessage(Boo.Lang.Runtime.RuntimeServices.op_Addition(LabelThe(), " is too worn for you to read."));
+                if (owner.IsPlayer()) WI.DoQuickMessage(LabelThe() + " is too worn for you to read.");
             }
             else
             {
