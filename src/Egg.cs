@@ -29,7 +29,7 @@ public class Egg : Food
 	/// EE eggs are the item types whose identified name starts with 'c'; they carry no hatchling
 	/// and are tinted by SetRandomizedColors.
 	/// </summary>
-	public virtual bool IsEE() { return type.identifiedName[0] == "c"[0]; }
+	public virtual bool IsEE() { return type.identifiedName[0] == 'c'; }
 
 	override public void FirstCreated(Room room)
 	{
@@ -152,7 +152,7 @@ public class Egg : Food
 
 		// Until identified, the label is only the material name plus a space, e.g. "blue ", or
 		// empty when there is no egg material.
-		return !mt.eggMaterial ? string.Empty : ((UnityEngine.Object)mt.eggMaterial).name + " ";
+		return !mt.eggMaterial ? string.Empty : mt.eggMaterial.name + " ";
 	}
 
 	override public string TypeLabel(Possessive possession, bool plural)
@@ -163,7 +163,7 @@ public class Egg : Food
 			return base.TypeLabel(possession, plural);
 
 		// Add a color description for egg types
-		return (!mt.eggMaterial ? string.Empty : ((UnityEngine.Object)mt.eggMaterial).name + " ") + type.Label(true, plural, true);
+		return (!mt.eggMaterial ? string.Empty : mt.eggMaterial.name + " ") + type.Label(true, plural, true);
 	}
 	
 	// Update the eggs color display

@@ -166,7 +166,7 @@ public class FoodGod : Belief {
 		var thanked = believer.TagInt("thankedCalories", 0);
 		// The random half calorie before rounding makes a fractional remainder of .5 or more round
 		// up more often.
-		believer.SetTagInt("thankedCalories", (int)UnityEngine.Mathf.RoundToInt(thanked+calories+believer.rnd.NextSingle()*0.5f));
+		believer.SetTagInt("thankedCalories", UnityEngine.Mathf.RoundToInt(thanked+calories+believer.rnd.NextSingle()*0.5f));
 	}
 
 	public override int EatTimeMultiplier ()

@@ -330,7 +330,7 @@ public class NorseGods : Belief {
 				}
 				var m = Dungeon.instance.GenerateMonster (believer.transform.position, Dungeon.MonsterTypeNamed ("coyote"), false);
 				if (m)
-					GivePlayerMessage (believer, "%d sends a coyote" + (!(bool)target ? "." : " to help " + target.Me () + "!"), god);
+					GivePlayerMessage (believer, "%d sends a coyote" + (!target ? "." : " to help " + target.Me () + "!"), god);
 				else if (believer.IsPlayer ())
 					Player.QuickNothingHappens();
 			}
@@ -436,7 +436,7 @@ public class NorseGods : Belief {
 				believer.AddHP (1 + believer.xpLevel * blessing * 6);
 				GivePlayerMessage (believer, "%d heals " + believer.Me () + "!", god);
 			} else {
-				var n = believer.OthersInRange ((float)5);
+				var n = believer.OthersInRange (5);
 				Creature target = null;
 				if (n.Length > 0) {
 					// The nearest injured non-friend is the one healed.
@@ -451,7 +451,7 @@ public class NorseGods : Belief {
 						GivePlayerMessage (believer, "%d heals " + target.Me () + (!bad ? "!" : " for fun!"), god);
 					}
 				} else
-					GivePlayerMessage (believer, "%d trims " + (bad && (bool)target ? target.My () : "her") + " toenails.", god);
+					GivePlayerMessage (believer, "%d trims " + (bad && target ? target.My () : "her") + " toenails.", god);
 			}
 		} else if (god == "Skaði") {
 			var weaponEquipped = believer.FirstEquipped (ItemCategory.Weapon);

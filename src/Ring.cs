@@ -17,10 +17,10 @@ public class Ring : Equipment
 
     override public string[] GetValidInventoryActions(bool userActionsOnly)
     {
-        string[] actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])base.GetValidInventoryActions(userActionsOnly)), (new string[] { (equipped ? "Take off" : "Wear") }) });
+        string[] actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { base.GetValidInventoryActions(userActionsOnly), (new string[] { (equipped ? "Take off" : "Wear") }) });
         // "Equip", "Unequip" and "Charge" are offered only when the list is not restricted to user
         // actions.
-        if (!userActionsOnly) actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { ((string[])actions), (new string[] { (equipped ? "Unequip" : "Equip"), "Charge" }) });
+        if (!userActionsOnly) actions = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), new string[][] { actions, (new string[] { (equipped ? "Unequip" : "Equip"), "Charge" }) });
         return actions;
     }
 
