@@ -84,8 +84,8 @@ public class EggInLoader : MonoBehaviour
 					rb.AddExplosionForce(550, pos, radius, 3.0f);
 			}
 			
-			GameObject gg = (GameObject)Instantiate(gasCloud, transform.position, transform.rotation);
-			gg.transform.localScale = this.transform.localScale;
+			GameObject cloud = (GameObject)Instantiate(gasCloud, transform.position, transform.rotation);
+			cloud.transform.localScale = this.transform.localScale;
 		}
 		
 		// The short delay lets this frame's work finish before the egg is destroyed.

@@ -101,7 +101,6 @@ public class Equipment : Item {
 		// announced only to the player.
 		if (Player.CanSee(owner)) if (!String.IsNullOrEmpty(curseEquipMessage)) {
 			if (buc == BUC.Cursed) {
-				string name = LabelThe();
 				string msg = LabelThe() + (!bucKnown ? " is cursed - it " : " ") + curseEquipMessage;
 				if (owner == Player.creature) WI.DoMessage("Cursed!", msg);
 				else WI.DoQuickMessage(msg);

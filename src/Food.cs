@@ -243,18 +243,16 @@ public class Food : Item
 	
 	override public string TypeLabel(Possessive possession, bool plural)
 	{
-		Food f = this;
-
 		// If we tell tell what its made of
 		if(IngredientsKnown() && fromItem != null)
 			return fromMonster == null ?
 				type.Label(false,plural,true).Replace("%i",fromItem.Label(false,false,true)) : // secondary specified?
-				type.Label(false,plural,true).Replace("%i",f.MonsterSimpleLabel()); // primary
+				type.Label(false,plural,true).Replace("%i",MonsterSimpleLabel()); // primary
 		else if(IngredientsKnown() && fromMonster != null)
 			// Don't show it off if we own it
 			return possession != Possessive.None && owner != null && owner.monsterType == fromMonster ?
 				type.Label(true,plural,true) :
-				type.Label(false,plural,true).Replace("%c",f.MonsterSimpleLabel());
+				type.Label(false,plural,true).Replace("%c",MonsterSimpleLabel());
 		else
 			return type.Label(true,plural,true);
 	}
