@@ -75,17 +75,17 @@ public class Food : Item
 		bool ingredients = IngredientsKnown();
 		float partiallyEaten = this.partiallyEaten;
 		
-		Food nI = base.Polymorph(to) as Food;
+		Food food = base.Polymorph(to) as Food;
 		
-		if(nI)
+		if(food)
 		{
-			nI.SetFromMonster(fromMonster);
-			nI.fromItem = fromItem;
-			nI.ingredientsKnown = ingredients;
-			nI.partiallyEaten = partiallyEaten;
+			food.SetFromMonster(fromMonster);
+			food.fromItem = fromItem;
+			food.ingredientsKnown = ingredients;
+			food.partiallyEaten = partiallyEaten;
 		}
 		
-		return nI;
+		return food;
 	}
 	
 	override public void Burn(Creature attacker)
