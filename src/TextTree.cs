@@ -103,43 +103,43 @@ public string GetText(string k) { return  UnescapeString(this.Get(k)) ;}
 public string  Get ( string k ) { return  this.subtree[k].value ; } public string[] GetCommaList(string k) { return this.subtree != null && this.subtree.ContainsKey(k)? this.Get(k).Split(","[0]) : new string[0];} public TextTree  Subtree( string  k ) { return subtree != null && this.subtree.ContainsKey(k)? this.subtree[k] : null ; } public void SetComment( string  c ) { comment = c ; } public bool  HasSubtree( ) { return null != subtree ; } public Dictionary<string, TextTree>.Enumerator GetEnumerator() {
 // Writes in 32-space chunks from a shared buffer, e.g. indent 70 writes 32, 32, then 6.
 // A node saved with no children (an empty list) enumerates none.
-return (subtree ?? new Dictionary<string, TextTree>()).GetEnumerator(); } public string  Comment () { return  comment ;} public static void WriteIndent( int indent , StringWriter s )  { if (indent <= 32) s.Write(indentChars, 0, indent); else { int num1 = indent; while (num1 > 32) { s.Write(indentChars); num1 -= 32; }
-s.Write(indentChars, 0, num1); } } public static TextTree Read( string  s )  { StringReader r = new StringReader(s); return Read(r); } public static TextTree  Read ( TextReader s ) { return Read ( s , 9999999 ) ;} public static TextTree ReadHeader(TextReader s) { return Read(s, 10); } private static TextTree
+return (subtree ?? new Dictionary<string, TextTree>()).GetEnumerator(); } public string  Comment () { return  comment ;} public static void WriteIndent( int indent , StringWriter s )  { if (indent <= 32) s.Write(indentChars, 0, indent); else { int remaining = indent; while (remaining > 32) { s.Write(indentChars); remaining -= 32; }
+s.Write(indentChars, 0, remaining); } } public static TextTree Read( string  s )  { StringReader r = new StringReader(s); return Read(r); } public static TextTree  Read ( TextReader s ) { return Read ( s , 9999999 ) ;} public static TextTree ReadHeader(TextReader s) { return Read(s, 10); } private static TextTree
 Read( TextReader s , int maxLines )
 {
-  string str = null;
-  // num1 counts lines read; num2 caps nesting depth at 49 levels.
-  int num1 = 0, num2 = 50;
-  TextTree[] textTrees = new TextTree[num2];
+  string lastLine = null;
+  // lineNumber counts lines read; maxDepth caps nesting depth at 49 levels.
+  int lineNumber = 0, maxDepth = 50;
+  TextTree[] textTrees = new TextTree[maxDepth];
   // A keyless root writes an empty line and its children at depth 1, so depth 1 starts as the root.
-  int index = 0; textTrees[0] = textTrees[1] = new TextTree(); int num3 = 0;
+  int index = 0; textTrees[0] = textTrees[1] = new TextTree(); int charsRead = 0;
   try {
     for (string readLine = s.ReadLine(); readLine != null; readLine = s.ReadLine()) {
       // Stops after maxLines, so ReadHeader parses only the first 10 lines.
-      num3 += readLine.Length+1; str = readLine; ++num1; if (num1 > maxLines) break;
+      charsRead += readLine.Length+1; lastLine = readLine; ++lineNumber; if (lineNumber > maxLines) break;
       if (readLine.Length != 0) {
-        int num4 = 0; for (; num4 < readLine.Length && readLine[num4] == " "[0]; ++num4) { }
-        if (num4 != readLine.Length && readLine[num4] != "#"[0]) {
-          int length = readLine.IndexOf(" "[0], num4);
-          string key, str1;
-          if (length > 0) { key = readLine.Substring(num4, length - num4); str1 = readLine.Substring(length + 1); }
-          else { key = readLine.Substring(num4); str1 = string.Empty; }
+        int indent = 0; for (; indent < readLine.Length && readLine[indent] == " "[0]; ++indent) { }
+        if (indent != readLine.Length && readLine[indent] != "#"[0]) {
+          int space = readLine.IndexOf(" "[0], indent);
+          string key, value;
+          if (space > 0) { key = readLine.Substring(indent, space - indent); value = readLine.Substring(space + 1); }
+          else { key = readLine.Substring(indent); value = string.Empty; }
           // Indent width is the depth: a line with n spaces becomes a child of the last node read
           // at depth n.
-          index = num4;
-          if (index + 1 >= num2) { Debug.LogError(num1 + ": depth exceeded"); return null; }
+          index = indent;
+          if (index + 1 >= maxDepth) { Debug.LogError(lineNumber + ": depth exceeded"); return null; }
           // Duplicate top-level keys are logged and dropped; deeper duplicates throw and abort the
           // read.
           if (index == 1 && textTrees[index].GetBoolean(key)) {
             // Text after the first space is the value; a key-only line gets an empty value.
-            Debug.LogError("Ignore dup: " + key + " = " + str1);
+            Debug.LogError("Ignore dup: " + key + " = " + value);
           }
-          else textTrees[index + 1] = textTrees[index].Add(key, str1);
+          else textTrees[index + 1] = textTrees[index].Add(key, value);
         }
       }
     }
   }
-  catch (Exception ex) { Debug.LogError(num1 + ": " + "<" + str + ">" + ex.ToString()+": "+str); return null; }
+  catch (Exception ex) { Debug.LogError(lineNumber + ": " + "<" + lastLine + ">" + ex.ToString()+": "+lastLine); return null; }
   // Any parse exception logs the failing line and returns null instead of a partial tree.
   if (textTrees[0] == null) Debug.LogError("No save data"); return textTrees[0];
 }
