@@ -9,19 +9,18 @@ public partial class Dungeon : MonoBehaviour {
 
     public virtual string DebugInfo() {
         string s = string.Empty;
-        int monsterCount = 0;
+        int specialWallCount = 0;
         foreach (SpecialWallsInfo special in specialWalls.specials) {
             s += special.count + "/" + special.maxCount + " " + special.prefab.name + "\n";
-            monsterCount += special.count;
+            specialWallCount += special.count;
         }
-        s += monsterCount + " special walls out of target " + specialWalls.targetCount + "\n";
+        s += specialWallCount + " special walls out of target " + specialWalls.targetCount + "\n";
         int roomCount = 0;
         int trapCount = 0;
         if (mapLayer != null) {
             for (int i = 0; i < mapLayer.Length; i++) {
                 MapLayer m = mapLayer[i];
                 for (int j = 0; j < m.rooms.Length; j++) {
-                    Room r = m.rooms[j];
                     roomCount++;
                 }
                 trapCount += m.traps.Length;
@@ -60,24 +59,24 @@ public partial class Dungeon : MonoBehaviour {
 
                 // Has no upper bound. It stops at the first index where SpecialWallsAtIndex
                 // returns nothing, drawing one pixel per special wall from the room's left edge.
-                for (int siwi = 0; ; siwi++) {
-                    SpecialWalls spi = r.SpecialWallsAtIndex(siwi);
-                    if (!spi) break;
-                    debugImage.SetPixel((int)(firstx+siwi), iflip, specialWallColor);
+                for (int wallIndex = 0; ; wallIndex++) {
+                    SpecialWalls wall = r.SpecialWallsAtIndex(wallIndex);
+                    if (!wall) break;
+                    debugImage.SetPixel((int)(firstx+wallIndex), iflip, specialWallColor);
                 }
             }
 
             for (int j = 0; j < m.traps.Length; j++) {
-                float pi = m.traps[j].transform.position.x / debugImageXscale;
-                debugImage.SetPixel((int)pi, iflip, new Color(1,0.5f,0,1));
+                float px = m.traps[j].transform.position.x / debugImageXscale;
+                debugImage.SetPixel((int)px, iflip, new Color(1,0.5f,0,1));
             }
         }
 
         if (Player.creature && Player.creature.CurrentRoom()) {
-            float pi = Player.creature.transform.position.x / debugImageXscale;
+            float px = Player.creature.transform.position.x / debugImageXscale;
             int depth = Player.creature.CurrentRoom().depth;
             // The player's pixel uses the same flip as the layer rows.
-            debugImage.SetPixel((int)pi, mapHeight-1-depth, Color.white);
+            debugImage.SetPixel((int)px, mapHeight-1-depth, Color.white);
         }
 
         debugImage.Apply();
@@ -106,14 +105,14 @@ public partial class Dungeon : MonoBehaviour {
 
     public virtual string GenerateGameSaveID() {
         // The first free slot among Save0 to Save2 wins before any slot is overwritten.
-        for ( int i = 0; i < 3; i ++)
+        for ( int i = 0; i < maxSavedGames; i ++)
             if (!HackPrefs.HasKey("Save"+i))
                 return "Save"+i;
         // all taken
         int lastSaveID = PlayerPrefs.GetInt("LastGeneratedSaveID");
         // Once all three slots are used, the slots are overwritten in turn. For example, a stored
         // 2 gives (2+1)%3 = 0, so "Save0" is reused next.
-        lastSaveID = (lastSaveID+1)%3;
+        lastSaveID = (lastSaveID+1)%maxSavedGames;
         PlayerPrefs.SetInt("LastGeneratedSaveID", lastSaveID);
         return "Save"+lastSaveID;
     }
@@ -146,7 +145,7 @@ public partial class Dungeon : MonoBehaviour {
 		// the next call rebuilds it.
 		if (savedGames == null) {
 			savedGames = new GameInfo[0];
-			for (int i = 0; i < 3 ; i++) {
+			for (int i = 0; i < maxSavedGames; i++) {
 				if (HackPrefs.HasKey("Save"+i)) {
 					GameInfo ginfo = DeserializeHeaderFromString(HackPrefs.GetString("Save"+i));
 					if (ginfo != null) {
@@ -213,7 +212,7 @@ public partial class Dungeon : MonoBehaviour {
 		TextTree sub = t.Add("branches");
 		// Walks all seven Branch values. The lowercase enum name is the key, and DeserializeEarly
 		// uses the same scheme, so renaming a Branch value breaks old saves.
-		for (int i = 0; i < 7; i ++) {
+		for (int i = 0; i < nBranch; i ++) {
 			Branch br = (Branch) i;
 			BranchInfo bi = BranchInfoFor(br);
 			if (bi != null) {
@@ -293,7 +292,7 @@ public partial class Dungeon : MonoBehaviour {
             yield break;
         }
 		TextTree sub = t.Subtree("branches");
-		for (int i = 0; i < 7; i ++) {
+		for (int i = 0; i < nBranch; i ++) {
 			Branch br = (Branch) i;
 			BranchInfo bi = BranchInfoFor(br);
 			if (bi != null) {
@@ -413,10 +412,9 @@ public partial class Dungeon : MonoBehaviour {
     }
 
     public virtual string CurrentGameSaveData() {
-        Dungeon d = this;
         string s = null;
         try {
-            s = d.SerializeToString();
+            s = SerializeToString();
         } catch (Exception e) {
             // If serialization throws, the error text replaces the slot's contents, and the
             // previous save in that slot is lost.
@@ -457,7 +455,6 @@ public partial class Dungeon : MonoBehaviour {
 	}
 
     public virtual void Load() {
-        Dungeon d = this;
         string str = null;
         if (loadFromFile)
             if (loadFromFile.name.EndsWith(".64z")) {
@@ -477,7 +474,7 @@ public partial class Dungeon : MonoBehaviour {
             savedGames = null;
         }
         loadingGame = true;
-        StartCoroutine(d.DeserializeFromString(str));
+        StartCoroutine(DeserializeFromString(str));
     }
 
     public virtual void RestartGame() {
@@ -690,15 +687,15 @@ public partial class Dungeon : MonoBehaviour {
     }
 
 	public static MonsterType RandomHatchlingForRoom(Room r) {
-		int i = instance.eggHatchlingTypes.Length;
-		int ri = r.rnd.Next(i);
-		for (int ii = 0; ii < i; ii++) {
+		int count = instance.eggHatchlingTypes.Length;
+		int start = r.rnd.Next(count);
+		for (int i = 0; i < count; i++) {
 			// The search starts at a random offset and wraps around, so every type is tried once.
-			// For example, with 4 types and ri = 2 the order is 2, 3, 0, 1. It returns null if
+			// For example, with 4 types and start = 2 the order is 2, 3, 0, 1. It returns null if
 			// none qualify.
-			MonsterType mi = instance.eggHatchlingTypes[(ii+ri)%i];
-            if (mi.frequency > 0 && mi.countGenerated < mi.maxGenerated && MapLayer.MonsterEasyEnoughForRoom(mi, r, 5))
-				return mi;
+			MonsterType type = instance.eggHatchlingTypes[(i+start)%count];
+            if (type.frequency > 0 && type.countGenerated < type.maxGenerated && MapLayer.MonsterEasyEnoughForRoom(type, r, 5))
+				return type;
 		}
 		return null;
 	}
@@ -773,7 +770,6 @@ public partial class Dungeon : MonoBehaviour {
         GUIContent[] content = new GUIContent[1];
         content[0] = new GUIContent(string.Empty);
         string prefix = "Misc/";
-        int ssi = 1;
         for (int i = 0; i < d.itemTypes.Length; i++)
             if (d.itemTypes[i].identifiedName[0] == "-"[0])
                 prefix = d.itemTypes[i].identifiedName.Replace("-", string.Empty)+"/";
@@ -827,18 +823,18 @@ public partial class Dungeon : MonoBehaviour {
                     if (r.x < minx)
                         minx = (int) r.x;
                     // The right edge is one past the room's last column.
-                    float iri = r.x + r.width + 1;
-                    if (iri > maxx)
-                        maxx = (int) iri;
+                    float right = r.x + r.width + 1;
+                    if (right > maxx)
+                        maxx = (int) right;
                 }
             rs = instance.mapLayer[lfirst+i].passages;
             foreach (Room r in rs)
                 if (r.branch == b) {
                     if (r.x < minx)
                         minx = (int) r.x;
-                    float iri = r.x + r.width + 1;
-                    if (iri > maxx)
-                        maxx = (int) iri;
+                    float right = r.x + r.width + 1;
+                    if (right > maxx)
+                        maxx = (int) right;
                 }
         }
         if (minx > maxx) Debug.LogError("No "+b+" at depth "+depth);
