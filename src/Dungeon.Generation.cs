@@ -18,7 +18,7 @@ public partial class Dungeon : MonoBehaviour
 
         // This stays true unless the loop finds a window, so an exhausted search ends generation.
         generationBad = true;
-        int maxX = new int();
+        int maxX = 0;
         int top = gnomishMines.depth;
 
         while (top < mapHeight - height)
@@ -26,13 +26,13 @@ public partial class Dungeon : MonoBehaviour
             // A window is rejected if any layer's first room starts more than 8 left of layer
             // top+1's first room. maxX takes the smallest first-room x, so the branch fits left of
             // every layer in the window.
-            float minMaxX = mapLayer[top + 1].rooms[ /*par*/0].x - 8;
+            float minMaxX = mapLayer[top + 1].rooms[0].x - 8;
             bool good = true;
             maxX = mapWidth;
-            for (int ppart = top; good && ppart < top + height; ppart ++)
+            for (int depth = top; good && depth < top + height; depth ++)
             {
-                Room[] rooms = mapLayer[ppart].rooms;
-                Room r = rooms[ /*par*/0];
+                Room[] rooms = mapLayer[depth].rooms;
+                Room r = rooms[0];
                 if (r.HasLeftOnlySpecialWalls() || r.x < minMaxX)
                 {
                     good = false;
@@ -92,7 +92,7 @@ public partial class Dungeon : MonoBehaviour
         state.allRoomsArray.Add(entryRoom);
         IndexRoom(entryRoom);
         ml = mapLayer[top + 1];
-        state.connectionsArray.Add(new RoomConnection(entryRoom, ml.rooms[ /*par*/0], 1)); 
+        state.connectionsArray.Add(new RoomConnection(entryRoom, ml.rooms[0], 1)); 
         ml.rooms = (Room[]) RuntimeServices.AddArrays(typeof(Room), new Room[] { entryRoom }, ml.rooms);
 
         gnomishMines.lift = GameObject.Find("/MineLiftCage").transform;
@@ -111,7 +111,7 @@ public partial class Dungeon : MonoBehaviour
                 yield return null;
 
             Room[] layerRooms = null;
-            int x = new int();
+            int x = 0;
             Array layerRoomsArray = new Array();
             bool addMineFace = true;
             int rw;

@@ -186,11 +186,11 @@ public partial class Dungeon : MonoBehaviour
 
     public virtual IEnumerator LoadRoutine(string str)
     {
-        StringReader tin = new StringReader(str);
+        StringReader reader = new StringReader(str);
         // Yields once before parsing, giving the UI a frame to update.
         yield return null;
 
-        TextTree t = TextTree.Read(tin);
+        TextTree t = TextTree.Read(reader);
         if (t == null)
         {
             RevertFailedLoad(str);
@@ -296,7 +296,7 @@ public partial class Dungeon : MonoBehaviour
 
     public IEnumerator StartGameRoutine()
     {
-        if (WI.mobile && Application.loadedLevel == (int)Levels.Game)
+        if (WI.mobile && Application.loadedLevel == Levels.Game)
             while (!generatedIcons) yield return null;
 
         if (!loadFromFile && WI.mode == UIMode.Menus)
@@ -339,11 +339,11 @@ public partial class Dungeon : MonoBehaviour
                 // string.GetHashCode is not guaranteed to be stable across runtimes.
                 if (WI.defaultPlayerName.StartsWith("Waz the Cheater"))
                 {
-                    string ws2 = WI.defaultPlayerName;
-                    int i = ws2.IndexOf(';');
-                    if (i<0) i = ws2.IndexOf(',');
-                    if (i>=0) ws2 = ws2.Substring(0,i);
-                    seed = ws2.GetHashCode();
+                    string seedText = WI.defaultPlayerName;
+                    int i = seedText.IndexOf(';');
+                    if (i<0) i = seedText.IndexOf(',');
+                    if (i>=0) seedText = seedText.Substring(0,i);
+                    seed = seedText.GetHashCode();
                 }
                 else seed = UnityEngine.Random.Range(1,999999999);
                 if (gameMode != GameMode.Single) StartCoroutine(WI.instance.InviteFriends(gameMode));
