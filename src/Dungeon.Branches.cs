@@ -10,9 +10,9 @@ public partial class Dungeon : MonoBehaviour {
 		// Integer division rounds 2/5 of the width down to a multiple of 16. For example, mapWidth
 		// 200 gives 400/5=80, 80/16=5, 5*16=80, and the next line gives 112. These are the left
 		// and right limits of the random walk for lastRoomX.
-		int roomsWide = mapWidth * 2 / 5 / 16 * 16;
-		int roomsWide2 = mapWidth * 3 / 5 / 16 * 16;
-		float lastRoomX = ((roomsWide/4) + rnd.Next ((int)(mapWidth/2/spacing.x/4))*2) * spacing.x;
+		int walkLeft = mapWidth * 2 / 5 / 16 * 16;
+		int walkRight = mapWidth * 3 / 5 / 16 * 16;
+		float lastRoomX = ((walkLeft/4) + rnd.Next ((int)(mapWidth/2/spacing.x/4))*2) * spacing.x;
 		for (int i = 0; i < mapHeight ; i++) {
 			if (generationProgress < 0.25f) generationProgress = 0.25f * i / mapHeight;
 			// Yields every third layer so generation spreads over frames until the start room is
@@ -20,10 +20,10 @@ public partial class Dungeon : MonoBehaviour {
 			if (i % 3 == 0 && !global::StartRoom.finished && !debugProfileDungeonBuild) yield return null;
 			if (rnd.Next (2) != 0) {
 				lastRoomX -= (rnd.Next(5))*2 * spacing.x;
-				if (lastRoomX < roomsWide) lastRoomX = roomsWide;
+				if (lastRoomX < walkLeft) lastRoomX = walkLeft;
 			} else {
 				lastRoomX += (rnd.Next(5))*2 * spacing.x;
-				if (lastRoomX > roomsWide2) lastRoomX = Mathf.FloorToInt(roomsWide2 / spacing.x / 2)*2 * spacing.x;
+				if (lastRoomX > walkRight) lastRoomX = Mathf.FloorToInt(walkRight / spacing.x / 2)*2 * spacing.x;
 			}
 			Room[] layerRooms = null;
 			UnityScript.Lang.Array connectionArrayL = null;
@@ -167,7 +167,7 @@ public partial class Dungeon : MonoBehaviour {
         customParts.Fallback(dungeonParts);
         customParts.SetCurrentParent(gameObject);
         int gnomeLayers = gnomishMines.height;
-        int roomsWide = gnomishMines.width;
+        int mineWidth = gnomishMines.width;
         // Stays bad unless a stack of gnomeLayers usable layers is found.
         generationBad = true;
         int entryX = default(int);
@@ -176,16 +176,16 @@ public partial class Dungeon : MonoBehaviour {
             // Rooms in a layer are kept sorted, so rooms[0] is the leftmost one. A layer is
             // refused if its leftmost room starts more than 8 to the left of the first room in
             // layerTop+1.
-            var level0MinimumEditable = mapLayer[layerTop + 1].rooms[0].x - 8;
+            var minLeftX = mapLayer[layerTop + 1].rooms[0].x - 8;
             bool levelLegit = true;
             entryX = mapWidth;
             for (int i = layerTop; i < layerTop + gnomeLayers; i++) {
                 var layerRooms = mapLayer[i].rooms;
-                var leftWall = layerRooms[0];
-                if (leftWall.HasLeftOnlySpecialWalls() || leftWall.x < level0MinimumEditable) {
+                var leftmost = layerRooms[0];
+                if (leftmost.HasLeftOnlySpecialWalls() || leftmost.x < minLeftX) {
                     levelLegit = false; break;
                 }
-                if (leftWall.x < entryX) entryX = (int)leftWall.x;
+                if (leftmost.x < entryX) entryX = (int)leftmost.x;
             }
             if (levelLegit) {
                 generationBad = false;
@@ -196,15 +196,15 @@ public partial class Dungeon : MonoBehaviour {
         gnomishMines.top = layerTop;
         entryX -= 8;
         gnomishMines.townDepth = MapLayer.TopOfSection(layerTop + gnomeLayers / 2);
-        if (entryX <= roomsWide) {
+        if (entryX <= mineWidth) {
             Debug.Log("Too narrow for Gnomish Mines: " + entryX);
             generationBad = true;
             yield break;
         }
-        Room entryRoom = ((BranchInfo)gnomishMines).SpecialRoomNamed("Entry");
-        Room entryAboveRoom = ((BranchInfo)gnomishMines).SpecialRoomNamed("EntryAbove");
-        Room mineFaceRoom = ((BranchInfo)gnomishMines).SpecialRoomNamed("MineFace");
-        Room throneRoom = ((BranchInfo)gnomishMines).SpecialRoomNamed("ThroneRoom");
+        Room entryRoom = gnomishMines.SpecialRoomNamed("Entry");
+        Room entryAboveRoom = gnomishMines.SpecialRoomNamed("EntryAbove");
+        Room mineFaceRoom = gnomishMines.SpecialRoomNamed("MineFace");
+        Room throneRoom = gnomishMines.SpecialRoomNamed("ThroneRoom");
         var entry = customParts.SpecialRoom(entryRoom, (entryX - entryRoom.width), layerTop + 1);
         var entryCavity = customParts.SpecialRoom(entryAboveRoom, (entryX - entryRoom.width), layerTop);
         // GameObject and Transform lookups by name return null when not found, so the entry prefab
@@ -214,25 +214,25 @@ public partial class Dungeon : MonoBehaviour {
         entryCavity.knownSet = state.roomNumber++;
         state.allRoomsArray.Add(entryCavity);
         IndexRoom(entryCavity);
-        var layer0Experimental = mapLayer[layerTop];
+        var layer = mapLayer[layerTop];
         state.connectionsArray.Add(new RoomConnection(entryCavity, entry, 1));
         // The entry rooms are put at the front so index 0 is still the leftmost room.
-        layer0Experimental.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), new Room[] { entryCavity }, layer0Experimental.rooms);
+        layer.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), new Room[] { entryCavity }, layer.rooms);
         entry.SetRandom(new RandomStream(rnd.Next()));
         entry.knownSet = state.roomNumber++;
         state.allRoomsArray.Add(entry);
         IndexRoom(entry);
-        layer0Experimental = mapLayer[layerTop + 1];
-        // layer0Experimental.rooms[0] is still the old leftmost main room here, because the
+        layer = mapLayer[layerTop + 1];
+        // layer.rooms[0] is still the old leftmost main room here, because the
         // prepend comes after this line.
-        state.connectionsArray.Add(new RoomConnection(entry, layer0Experimental.rooms[0], 1));
-        layer0Experimental.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), new Room[] { entry }, layer0Experimental.rooms);
+        state.connectionsArray.Add(new RoomConnection(entry, layer.rooms[0], 1));
+        layer.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), new Room[] { entry }, layer.rooms);
         gnomishMines.lift = GameObject.Find("/MineLiftCage").transform;
         gnomishMines.mineShaftX = (int)(entry.x + 18);
 
-        // The mine covers x from roomsMain up to entryX. For example, entryX 200 and width 60 give
+        // The mine covers x from mineLeft up to entryX. For example, entryX 200 and width 60 give
         // 144.
-        var roomsMain = entryX - roomsWide + 4;
+        var mineLeft = entryX - mineWidth + 4;
 
         // The top two mine layers hold only the entry cavity and the entry.
         for (int depth = layerTop + 2; depth < layerTop + gnomeLayers; depth++) {
@@ -240,16 +240,16 @@ public partial class Dungeon : MonoBehaviour {
             Room[] layerRooms = null;
             int x = default(int);
             var layerRoomsL = new UnityScript.Lang.Array();
-            var throneRight = true;
+            var addMineFace = true;
             if (MapLayer.SameSectionDepth(gnomishMines.townDepth, depth)) {
                 var roomW = 16;
                 var midW = 0;
                 // Placed so that columns 1 and 2 sit directly above the two rooms that follow the
                 // throne room on the next layer.
-                x = (int)(roomsMain + throneRoom.width - roomW);
-                // m1[j] is the same column in the layer above, because mine rooms are put at the
+                x = (int)(mineLeft + throneRoom.width - roomW);
+                // roomsAbove[j] is the same column in the layer above, because mine rooms are put at the
                 // front of each layer.
-                var m1 = mapLayer[depth - 1].rooms;
+                var roomsAbove = mapLayer[depth - 1].rooms;
                 if (depth - gnomishMines.townDepth == 0) {
                     for (int j = 0; j < 3; j++) {
                         var layerRoom = customParts.NormalRoom(x, depth, roomW);
@@ -258,7 +258,7 @@ public partial class Dungeon : MonoBehaviour {
                         x += roomW + midW;
                     }
                 } else if (depth - gnomishMines.townDepth == 1) {
-                    x = (int)(roomsMain);
+                    x = mineLeft;
                     var layerRoom = customParts.SpecialRoom(throneRoom, x, depth);
                     layerRoomsL.Add(layerRoom);
                     x += (int)layerRoom.width;
@@ -266,26 +266,26 @@ public partial class Dungeon : MonoBehaviour {
                         layerRoom = customParts.NormalRoom(x, depth, roomW);
                         layerRoom.parts = dungeonParts;
                         layerRoomsL.Add(layerRoom);
-                        if (m1[j].DownAllowed() && layerRoom.UpAllowed())
-                            state.connectionsArray.Add(new RoomConnection(m1[j], layerRoom,
+                        if (roomsAbove[j].DownAllowed() && layerRoom.UpAllowed())
+                            state.connectionsArray.Add(new RoomConnection(roomsAbove[j], layerRoom,
                                 (float)(rnd.NextDouble() * 2f)));
                         x += roomW + midW;
                     }
-                    throneRight = false;
+                    addMineFace = false;
                 } else {
                     for (int j = 0; j < 3; j++) {
                         var layerRoom = customParts.NormalRoom(x, depth, roomW);
                         layerRoom.parts = dungeonParts;
                         layerRoomsL.Add(layerRoom);
                         // Column 0 gets no link up.
-                        if (j > 0 && m1[j].DownAllowed() && layerRoom.UpAllowed())
-                            state.connectionsArray.Add(new RoomConnection(m1[j], layerRoom,
+                        if (j > 0 && roomsAbove[j].DownAllowed() && layerRoom.UpAllowed())
+                            state.connectionsArray.Add(new RoomConnection(roomsAbove[j], layerRoom,
                                 (float)(rnd.NextDouble() * 2f)));
                         x += roomW + midW;
                     }
                 }
             } else if (depth == layerTop + gnomeLayers - 1) {
-                x = roomsMain;
+                x = mineLeft;
                 var roomW = 12;
                 var midW = 0;
                 for (int j = 0; j <= 3; j++) {
@@ -305,12 +305,12 @@ public partial class Dungeon : MonoBehaviour {
                     }
                     x += roomW + midW;
                 }
-                throneRight = false;
+                addMineFace = false;
             } else {
-                x = roomsMain + (rnd.Next(8) * 4);
+                x = mineLeft + (rnd.Next(8) * 4);
             }
-            if (throneRight) {
-                var layerRoom = customParts.SpecialRoom(mineFaceRoom, (float)x, depth);
+            if (addMineFace) {
+                var layerRoom = customParts.SpecialRoom(mineFaceRoom, x, depth);
                 layerRoomsL.Add(layerRoom);
                 x += (int)(layerRoom.width + 4);
             }
@@ -364,11 +364,11 @@ public partial class Dungeon : MonoBehaviour {
 			entryX = 0;
 			for (int i = layerTop; i < layerTop+fortLayers; i++) {
 				var layerRooms = mapLayer[i].rooms;
-				var rightWall = layerRooms[layerRooms.Length-1];
-				if (rightWall.HasRightOnlySpecialWalls()) { levelLegit = false; break; }
+				var rightmost = layerRooms[layerRooms.Length-1];
+				if (rightmost.HasRightOnlySpecialWalls()) { levelLegit = false; break; }
 				// entryX becomes the right edge that sticks out furthest over all the tower's
 				// layers.
-				if (rightWall.x + rightWall.width > entryX) entryX = (int)(rightWall.x + rightWall.width);
+				if (rightmost.x + rightmost.width > entryX) entryX = (int)(rightmost.x + rightmost.width);
 			}
 			if (levelLegit) {
 				generationBad = false;
@@ -383,10 +383,10 @@ public partial class Dungeon : MonoBehaviour {
 		entry.knownSet = state.roomNumber++;
 		state.allRoomsArray.Add(entry);
 		IndexRoom(entry);
-		var layer0 = mapLayer[layerTop+fortLayers-1];
-		state.connectionsArray.Add (new RoomConnection (layer0.rooms[layer0.rooms.Length-1], entry, (float)(rnd.NextDouble () * 2f)));
+		var entryLayer = mapLayer[layerTop+fortLayers-1];
+		state.connectionsArray.Add (new RoomConnection (entryLayer.rooms[entryLayer.rooms.Length-1], entry, (float)(rnd.NextDouble () * 2f)));
 		// The entry is added at the end so the last index is still the rightmost room.
-		layer0.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), layer0.rooms, new Room[] { entry });
+		entryLayer.rooms = (Room[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Room), entryLayer.rooms, new Room[] { entry });
 		entryX += (int)entry.width;
 		Room bacchusRoom = fortLudios.SpecialRoomNamed("Bacchus");
 		var lastRoomX = entryX;
