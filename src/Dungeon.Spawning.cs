@@ -17,29 +17,29 @@ public partial class Dungeon : MonoBehaviour
     /// </summary>
     IEnumerator GenerateRoomsOtherVersion()
 	{
-        var allRooms = new GenerationState();
-        allRooms.allRoomsArray = new UnityScript.Lang.Array();
-        allRooms.connectionsArray = new UnityScript.Lang.Array();
+        var state = new GenerationState();
+        state.allRoomsArray = new UnityScript.Lang.Array();
+        state.connectionsArray = new UnityScript.Lang.Array();
 		generationBad = false;
 		generationProgress = 0.0f;
-		yield return StartCoroutine(GenerateMainDungeon(allRooms));
+		yield return StartCoroutine(GenerateMainDungeon(state));
 		// A failed stage sets generationBad; stopping here leaves generationGood false.
 		if (generationBad) yield break;
-		yield return StartCoroutine(GenerateGnomishMines(allRooms));
+		yield return StartCoroutine(GenerateGnomishMines(state));
 		if (generationBad) yield break;
-		yield return StartCoroutine(GenerateFortLudios(allRooms));
+		yield return StartCoroutine(GenerateFortLudios(state));
 		if (generationBad) yield break;
 		
 		generationProgress = 0.25f;
 		
-		var arrays = allRooms.allRoomsArray.ToBuiltin(typeof(Room)) as Room[];
-		var connections = allRooms.connectionsArray.ToBuiltin(typeof(RoomConnection)) as RoomConnection[];
+		var rooms = state.allRoomsArray.ToBuiltin(typeof(Room)) as Room[];
+		var connections = state.connectionsArray.ToBuiltin(typeof(RoomConnection)) as RoomConnection[];
 		// Connections are walked in sorted order, so that order decides which links join room sets
 		// first.
 		SortRoomConnections(connections);
 		
         var parts = dungeonParts;
-		var createdRooms = new List<Room>();
+		var passages = new List<Room>();
 		
 		for (int i = 0; i < connections.Length; i++)
 		{
@@ -50,9 +50,9 @@ public partial class Dungeon : MonoBehaviour
 			var connection = connections[i];
 			// A connection is used when it joins two separate room sets, which keeps every set
 			// reachable; about one in ten of the rest are also used to add loops.
-			if (FindRoomSet(arrays, connection.a.knownSet) != FindRoomSet(arrays, connection.b.knownSet) || rnd.Next(10) == 0)
+			if (FindRoomSet(rooms, connection.a.knownSet) != FindRoomSet(rooms, connection.b.knownSet) || rnd.Next(10) == 0)
 			{
-				MergeRoomSets(arrays, connection.a.knownSet, connection.b.knownSet);
+				MergeRoomSets(rooms, connection.a.knownSet, connection.b.knownSet);
 				connection.used = true;
 				connection.h = false;
 				if (connection.a.depth == connection.b.depth)
@@ -69,20 +69,20 @@ public partial class Dungeon : MonoBehaviour
 						// dungeonParts.
 						if (connection.a.parts != connection.b.parts) parts = dungeonParts; else parts = connection.a.parts;
 						parts.SetCurrentParent(gameObject);
-						var sroom = parts.PassageRoom(cpos, connection.a.depth, (int) cgap);
-						sroom.parts = parts;
-						parts.SetCurrentParent(sroom.gameObject);
-						sroom.SetRandom(new RandomStream(rnd.Next()));
-						mapLayer[connection.a.depth].passages = mapLayer[connection.a.depth].passages.Concat(new Room[] { sroom }).ToArray();
-						sroom.SetLeftPath(connection.a);
-						connection.a.SetRightPath(sroom);
-						sroom.SetRightPath(connection.b);
-						connection.b.SetLeftPath(sroom);
-						createdRooms.Add(sroom);
-						IndexRoom(sroom);
-						sroom.CalculatePositionInfo();
+						var passage = parts.PassageRoom(cpos, connection.a.depth, (int) cgap);
+						passage.parts = parts;
+						parts.SetCurrentParent(passage.gameObject);
+						passage.SetRandom(new RandomStream(rnd.Next()));
+						mapLayer[connection.a.depth].passages = mapLayer[connection.a.depth].passages.Concat(new Room[] { passage }).ToArray();
+						passage.SetLeftPath(connection.a);
+						connection.a.SetRightPath(passage);
+						passage.SetRightPath(connection.b);
+						connection.b.SetLeftPath(passage);
+						passages.Add(passage);
+						IndexRoom(passage);
+						passage.CalculatePositionInfo();
 						// Rooms start inactive unless debugging, and are enabled later.
-						if (!debugAllActive) sroom.gameObject.SetActive(false);
+						if (!debugAllActive) passage.gameObject.SetActive(false);
 					}
 					else
 					{
@@ -109,14 +109,14 @@ public partial class Dungeon : MonoBehaviour
 			}
 		}
 		
-		for (int i = 0; i < arrays.Length; i++)
+		for (int i = 0; i < rooms.Length; i++)
 		{
 			// This loop takes progress from 0.5 to 0.98.
-			generationProgress = 0.5f + 0.48f * i / arrays.Length;
+			generationProgress = 0.5f + 0.48f * i / rooms.Length;
 			if ((i % 6 == 0) && !global::StartRoom.finished && !debugProfileDungeonBuild)
 				yield return null;
 			
-			Room r = arrays[i];
+			Room r = rooms[i];
 			parts = r.parts;
 			parts.SetCurrentParent(r.gameObject);
 			
@@ -134,17 +134,17 @@ public partial class Dungeon : MonoBehaviour
 				// neighbour shares the same door object.
 				if (!r.DoorLeft() && r.HasPathLeft() && r.ForceDoorLeft())
 				{
-					var tmpdoor = parts.MakeBuiltDoor(LeftFloorPos(r) - 1*spacing.x, r.depth);
-					tmpdoor.SetLocked(r.ForceDoorLeftLocked() || RandomDoorLockAtDepth(r.depth));
-					r.SetLeftDoor(tmpdoor);
-					r.PathLeft().SetRightDoor(tmpdoor);
+					var door = parts.MakeBuiltDoor(LeftFloorPos(r) - 1*spacing.x, r.depth);
+					door.SetLocked(r.ForceDoorLeftLocked() || RandomDoorLockAtDepth(r.depth));
+					r.SetLeftDoor(door);
+					r.PathLeft().SetRightDoor(door);
 				}
 				if (!r.DoorRight() && r.HasPathRight() && r.ForceDoorRight())
 				{
-					var tmpdoor = parts.MakeBuiltDoor(RightFloorPos(r) + 3*spacing.x, r.depth);
-					tmpdoor.SetLocked(r.ForceDoorRightLocked() || RandomDoorLockAtDepth(r.depth));
-					r.SetRightDoor(tmpdoor);
-					r.PathRight().SetLeftDoor(tmpdoor);
+					var door = parts.MakeBuiltDoor(RightFloorPos(r) + 3*spacing.x, r.depth);
+					door.SetLocked(r.ForceDoorRightLocked() || RandomDoorLockAtDepth(r.depth));
+					r.SetRightDoor(door);
+					r.PathRight().SetLeftDoor(door);
 				}
 				r.InitSpecialRoom();
 				r.CalculatePositionInfo();
@@ -152,12 +152,12 @@ public partial class Dungeon : MonoBehaviour
 			if (!debugAllActive) r.gameObject.SetActive(false);
 		}
 		// Passage rooms are filled only after every room has its paths and doors set.
-		foreach (Room r in createdRooms)
+		foreach (Room r in passages)
 		{
 			GenerateRoomParts(r.parts, r, false);
 		}
 		
-        for (int i = 0; i < arrays.Length; i++) if (debugAllActive) arrays[i].SetEnabledForDebug();
+        for (int i = 0; i < rooms.Length; i++) if (debugAllActive) rooms[i].SetEnabledForDebug();
         
 		// On a loaded game the start rooms and character already exist.
 		if (!loadingGame)
