@@ -25,7 +25,7 @@ public class AnimateUVStepped : MonoBehaviour
 			m = GetComponent<Renderer>().material;
 		
 		// Loop ends once this component is destroyed.
-		while((bool)this) {
+		while(this) {
 			
 			m.mainTextureOffset += step;		
 		

@@ -33,7 +33,7 @@ public class Decoration : MonoBehaviour
 				// Vector3.one means the scale is left unchanged.
 				if (scaleOnAttack!=Vector3.one)
 					this.transform.localScale = scaleOnAttack;
-				var rb = this.gameObject.AddComponent<Rigidbody>();
+				this.gameObject.AddComponent<Rigidbody>();
 				StartCoroutine(DestroyEventually());
 			}
 		}

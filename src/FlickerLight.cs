@@ -121,7 +121,7 @@ public class FlickerLight : MonoBehaviour
 		var br = baseRange;
 		
 		if (Camera.main.actualRenderingPath != RenderingPath.VertexLit && !WI.mobile)
-			targetPos = basePosition + Vector3.Scale(movement, new Vector3((float) SimplexNoise.Noise(uniqueVector, 100 + time * movementSpeed),  (float) SimplexNoise.Noise(uniqueVector, 200 + time * movementSpeed), (float) SimplexNoise.Noise(uniqueVector, 300 + time * movementSpeed)));
+			targetPos = basePosition + Vector3.Scale(movement, new Vector3(SimplexNoise.Noise(uniqueVector, 100 + time * movementSpeed),  SimplexNoise.Noise(uniqueVector, 200 + time * movementSpeed), SimplexNoise.Noise(uniqueVector, 300 + time * movementSpeed)));
 		else
 		{
 			targetPos = basePosition;
@@ -136,7 +136,7 @@ public class FlickerLight : MonoBehaviour
 		}
 		
 		// Flicker is noise scaled by r around the base intensity, then scaled by dim.
-		targetI = (float) (dim * (i + r * SimplexNoise.Noise(uniqueVector, time * speed)));
+		targetI = dim * (i + r * SimplexNoise.Noise(uniqueVector, time * speed));
 		targetR = br;
 		
 		if (WI.mobile && isFront)

@@ -38,8 +38,8 @@ public class Pulsate : MonoBehaviour
 	{
 			// A random start phase keeps several pulsing objects out of step.
 			pulse = global::UnityEngine.Random.value;
-			_light = this.GetComponent<Light>() as global::UnityEngine.Light;
-			if ((UnityEngine.Object) _light)
+			_light = this.GetComponent<Light>();
+			if (_light)
 			{
 				initialRange = _light.range;
 				initialIntensity = _light.intensity;
@@ -47,8 +47,8 @@ public class Pulsate : MonoBehaviour
 				// finalRange 0.1 gives 0.02.
 				finalIntensity = finalRange * _light.intensity / initialRange;
 			}
-			_renderer = (Renderer) this.GetComponent<Renderer>();
-			if ((UnityEngine.Object) _renderer) initialColor = _renderer.material.GetColor(pulsedColor);
+			_renderer = this.GetComponent<Renderer>();
+			if (_renderer) initialColor = _renderer.material.GetColor(pulsedColor);
 	}
 	
 	public virtual new void Update()
@@ -58,8 +58,8 @@ public class Pulsate : MonoBehaviour
 			// final values.
 			float a = global::UnityEngine.Mathf.Cos(6.2831855f * pulse) * 0.5f + 0.5f;
 			// Pulses intensity when WI.mobile is set or rendering is vertex-lit, otherwise range.
-			if ((UnityEngine.Object) _light) if (WI.mobile || global::UnityEngine.Camera.main.actualRenderingPath == global::UnityEngine.RenderingPath.VertexLit) _light.intensity = global::UnityEngine.Mathf.Lerp(initialIntensity, finalIntensity, a); else _light.range = global::UnityEngine.Mathf.Lerp(initialRange, finalRange, a);
-			if ((UnityEngine.Object) _renderer) _renderer.material.SetColor(pulsedColor, global::UnityEngine.Color.Lerp(initialColor, finalColor, a));
+			if (_light) if (WI.mobile || global::UnityEngine.Camera.main.actualRenderingPath == global::UnityEngine.RenderingPath.VertexLit) _light.intensity = global::UnityEngine.Mathf.Lerp(initialIntensity, finalIntensity, a); else _light.range = global::UnityEngine.Mathf.Lerp(initialRange, finalRange, a);
+			if (_renderer) _renderer.material.SetColor(pulsedColor, global::UnityEngine.Color.Lerp(initialColor, finalColor, a));
 	}
 	
 	public virtual void Main()

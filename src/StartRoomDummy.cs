@@ -7,4 +7,4 @@ using UnityEngine;
 /// </summary>
 [System.Serializable] public class StartRoomDummy : MonoBehaviour { [System.NonSerialized] public static GameObject persistentGameObject; 
    public Vector3 initialCameraPosition = new Vector3 ( 2 , - 2 , 8 ) ;
-public virtual void Start () { if (( bool ) persistentGameObject) UnityEngine.Object.Destroy ( persistentGameObject ) ; if ( ! WI .mobile ) { persistentGameObject = this.gameObject ; 	UnityEngine.Object.DontDestroyOnLoad ( this.gameObject ); } }  public virtual void Main () { } }
+public virtual void Start () { if (persistentGameObject) UnityEngine.Object.Destroy ( persistentGameObject ) ; if ( ! WI .mobile ) { persistentGameObject = this.gameObject ; 	UnityEngine.Object.DontDestroyOnLoad ( this.gameObject ); } }  public virtual void Main () { } }

@@ -62,21 +62,21 @@ public class TriggerEffect : MonoBehaviour
 	public virtual void TriggerEnter(Creature c)
 	{
 		// A creature already inside is ignored, so repeated enters fire the effect once.
-		int i = System.Array.IndexOf((System.Array)(inside),c);
+		int i = System.Array.IndexOf(inside,c);
 		
 		if(i >= 0)
 			return;
 		
 		// check open slots (in order)
-		i = System.Array.IndexOf((System.Array)(inside),(Creature)null);
+		i = System.Array.IndexOf(inside,(Creature)null);
 		if(i < 0)
-			inside = (Creature[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Creature), (System.Array)(inside), (System.Array)(new Creature[] {c}));
+			inside = (Creature[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(Creature), inside, new Creature[] {c});
 		else
 			inside[i] = c;
 					
 		// Occupancy is still tracked while a game loads, but no effect fires.
 		if(!Dungeon.loadingGame
-				&& (bool)onEnterEffect) {
+				&& onEnterEffect) {
 			
 			new EffectInput(c).Activate(onEnterEffect);
 		}
@@ -85,7 +85,7 @@ public class TriggerEffect : MonoBehaviour
 	
 	public virtual void TriggerExit(Creature c)
 	{
-		int i = System.Array.IndexOf((System.Array)(inside),c);
+		int i = System.Array.IndexOf(inside,c);
 		
 		if(i < 0)
 			return;
@@ -93,7 +93,7 @@ public class TriggerEffect : MonoBehaviour
 		inside[i] = null;
 		
 		if(!Dungeon.loadingGame
-				&& (bool)onExitEffect) {
+				&& onExitEffect) {
 			
 			new EffectInput(c).Activate(onExitEffect);
 		}
@@ -102,7 +102,7 @@ public class TriggerEffect : MonoBehaviour
 	
 	public virtual bool Contains(Creature c)
 	{
-		int i = System.Array.IndexOf((System.Array)(inside),c);
+		int i = System.Array.IndexOf(inside,c);
 		
 		return (i >= 0);
 	}
