@@ -42,8 +42,8 @@ public class Minimap : MonoBehaviour {
     /// 2002. Assumes depth/3 stays below 1000 so branch and depth do not collide.
     /// </summary>
     public static int MapKey (Room r) {
-        int bra = (int) r.branch;
-        return r.depth / 3 + bra * 1000;
+        int branch = (int) r.branch;
+        return r.depth / 3 + branch * 1000;
     }
 
     public static int[] MapKeys () {
@@ -64,12 +64,12 @@ public class Minimap : MonoBehaviour {
         float y2 = -Mathf.Infinity;
 
         foreach (KeyValuePair<int, Texture2D> kp in instance.sectionMaps) {
-            int bra = kp.Key / 1000;
+            int branch = kp.Key / 1000;
             // Undoes MapKey: key 2002 gives branch 2 and subdepth 6, the first depth of that
             // section.
-            int subdepth = (kp.Key - bra * 1000) * 3;
+            int subdepth = (kp.Key - branch * 1000) * 3;
 
-            Rect r = Dungeon.MapLayerSectionBounds ((Branch)bra, subdepth);
+            Rect r = Dungeon.MapLayerSectionBounds ((Branch)branch, subdepth);
 
             if (r.xMin < x1) x1 = r.xMin;
             if (r.xMax > x2) x2 = r.xMax;
@@ -87,23 +87,23 @@ public class Minimap : MonoBehaviour {
     }
 
     public static int MapDepth (int key) {
-        int bra = key / 1000;
-        return (key - bra * 1000) * 3;
+        int branch = key / 1000;
+        return (key - branch * 1000) * 3;
     }
 
     public static Branch MapBranch (int key) {
-        int bra = key / 1000;
-        return (Branch)bra;
+        int branch = key / 1000;
+        return (Branch)branch;
     }
 
     public static Vector2 MapOffset (int key) {
-        int bra = key / 1000;
-        int subdepth = (key - bra * 1000) * 3;
+        int branch = key / 1000;
+        int subdepth = (key - branch * 1000) * 3;
 
         // Y is subdepth * h, not the section's yMin, so this offset lines up with how
         // WorldToMapPoint scales world depth.
         return new Vector2( 
-            Dungeon.MapLayerSectionBounds ((Branch)bra, subdepth).xMin * instance.sw,
+            Dungeon.MapLayerSectionBounds ((Branch)branch, subdepth).xMin * instance.sw,
             subdepth * instance.h);
     }
 
@@ -193,11 +193,11 @@ public class Minimap : MonoBehaviour {
             sectionMaps [key] = texture;
             // A new texture starts uninitialised, so every row is cleared to transparent before
             // any room is drawn.
-            Color[] hallway = new Color[texture.width];
+            Color[] blankRow = new Color[texture.width];
             for (int x = 0; x < texture.width; x++)
-                hallway [x] = blank;
+                blankRow [x] = blank;
             for (int y = 0; y < texture.height; y++)
-                texture.SetPixels (0, y, texture.width, 1, hallway);
+                texture.SetPixels (0, y, texture.width, 1, blankRow);
             texture.Apply ();
         }
         UpdateSpecialWalls ();
