@@ -333,11 +333,11 @@ public partial class Dungeon : MonoBehaviour
             {
                 MergeRoomSets(rooms, c.a.knownSet, c.b.knownSet);
                 c.used = true;
-                c.h = false;
+                c.horizontal = false;
 
                 if (c.a.depth == c.b.depth)
                 {
-                    c.h = true;
+                    c.horizontal = true;
                     // Assumes c.a lies left of c.b. A gap of zero or less joins the rooms
                     // directly.
                     float pwidth = c.b.x - c.a.x - c.a.width;

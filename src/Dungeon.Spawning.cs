@@ -54,10 +54,10 @@ public partial class Dungeon : MonoBehaviour
 			{
 				MergeRoomSets(rooms, connection.a.knownSet, connection.b.knownSet);
 				connection.used = true;
-				connection.h = false;
+				connection.horizontal = false;
 				if (connection.a.depth == connection.b.depth)
 				{
-					connection.h = true;
+					connection.horizontal = true;
 					
 					// Gap between the right edge of a and the left edge of b on the same depth; a
 					// positive gap needs a passage room to fill it.

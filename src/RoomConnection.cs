@@ -7,7 +7,7 @@ public class RoomConnection
 	public Room a;
 	public Room b;
 	public float weight;
-	public bool h;
+	public bool horizontal;
 	public bool used;
 
 	public RoomConnection(Room a, Room b, float weight)
