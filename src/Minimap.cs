@@ -22,8 +22,8 @@ public class Minimap : MonoBehaviour {
     /// Pixels per room unit across and per depth row down; every map/world conversion below scales
     /// by these two.
     /// </summary>
-    readonly int sw = 3;
-    readonly int h = 14;
+    readonly int pixelsPerUnit = 3;
+    readonly int rowHeight = 14;
     readonly Color blank = new Color(0, 0, 0, 0);
     Dictionary<int, Texture2D> sectionMaps = new Dictionary<int, Texture2D>();
     [NonSerialized]
@@ -78,8 +78,8 @@ public class Minimap : MonoBehaviour {
             if (r.yMax > y2) y2 = r.yMax;
         }
 
-        return Rect.MinMaxRect (x1 * instance.sw,
-            y1 * instance.h, x2 * instance.sw, y2 * instance.h);
+        return Rect.MinMaxRect (x1 * instance.pixelsPerUnit,
+            y1 * instance.rowHeight, x2 * instance.pixelsPerUnit, y2 * instance.rowHeight);
     }
 
     public static Texture2D MapTexture (int key) {
@@ -100,11 +100,11 @@ public class Minimap : MonoBehaviour {
         int branch = key / 1000;
         int subdepth = (key - branch * 1000) * 3;
 
-        // Y is subdepth * h, not the section's yMin, so this offset lines up with how
+        // Y is subdepth * rowHeight, not the section's yMin, so this offset lines up with how
         // WorldToMapPoint scales world depth.
         return new Vector2( 
-            Dungeon.MapLayerSectionBounds ((Branch)branch, subdepth).xMin * instance.sw,
-            subdepth * instance.h);
+            Dungeon.MapLayerSectionBounds ((Branch)branch, subdepth).xMin * instance.pixelsPerUnit,
+            subdepth * instance.rowHeight);
     }
 
     public static void SerializeTo (TextTree t) {
@@ -182,10 +182,10 @@ public class Minimap : MonoBehaviour {
 
         float widthInRooms = rMaxX - rMinX + 1;
 
-        usedWidth = (int)(sw * widthInRooms);
-        // A section always spans three depth rows of h pixels each, matching the three layers in
+        usedWidth = (int)(pixelsPerUnit * widthInRooms);
+        // A section always spans three depth rows of rowHeight pixels each, matching the three layers in
         // MapKey.
-        usedHeight = 3 * h;
+        usedHeight = 3 * rowHeight;
         if (sectionMaps.ContainsKey (key)) {
             texture = sectionMaps [key];
         } else {
@@ -238,16 +238,16 @@ public class Minimap : MonoBehaviour {
         // invert each other.
         float off = 0.8f;
         return new Vector2 (
-            (w.x - offset.x) * sw,
-            (w.y / Dungeon.instance.spacing.y - offset.y + off) * h);
+            (w.x - offset.x) * pixelsPerUnit,
+            (w.y / Dungeon.instance.spacing.y - offset.y + off) * rowHeight);
     }
 
     public virtual Vector2 WorldToMapPoint (Vector3 w, int key) {
         float off = 0.8f;
         Vector2 o = MapOffset (key);
         return new Vector2 (
-            w.x * sw - o.x,
-            (w.y / Dungeon.instance.spacing.y + off) * h - o.y);
+            w.x * pixelsPerUnit - o.x,
+            (w.y / Dungeon.instance.spacing.y + off) * rowHeight - o.y);
     }
 
     /// <summary>
@@ -257,8 +257,8 @@ public class Minimap : MonoBehaviour {
         Rect b = MapBounds ();
         float off = 0.8f;
         return new Vector3 (
-            (m.x + b.xMin) / instance.sw,
-            ((m.y + b.yMin) / instance.h - off) * Dungeon.instance.spacing.y);
+            (m.x + b.xMin) / instance.pixelsPerUnit,
+            ((m.y + b.yMin) / instance.rowHeight - off) * Dungeon.instance.spacing.y);
     }
 
     public virtual void UpdatePlayerSection () {
@@ -337,7 +337,7 @@ public class Minimap : MonoBehaviour {
 
         UpdatePlayerSection ();
 
-        float width = r.width * sw;
+        float width = r.width * pixelsPerUnit;
 
         Color[] pix = null;
         // A repeat call for the same room comes when a door or neighbour changed, so the room's
@@ -347,8 +347,8 @@ public class Minimap : MonoBehaviour {
         if (r != lastRoom || lastRoomPix == null) {
             // The buffer only grows; a smaller room reuses a larger array and indexes it with its
             // own width.
-            if (lastRoomPix == null || lastRoomPix.Length < width * h)
-                lastRoomPix = new Color[(int)(width * h)];
+            if (lastRoomPix == null || lastRoomPix.Length < width * rowHeight)
+                lastRoomPix = new Color[(int)(width * rowHeight)];
             //store last
             lastRoom = r;
 
@@ -457,7 +457,7 @@ public class Minimap : MonoBehaviour {
                 // the last exit.
                 while (r.up [td] != null) {
                     // find the up-exit
-                    int ex = (int)((r.up [td].holePos - r.x) * sw + 5);
+                    int ex = (int)((r.up [td].holePos - r.x) * pixelsPerUnit + 5);
                     for (int y = 0; y <= 2; y++) {
                         pix [(int)(ex + width * y)] = passageColor;
                         pix [(int)(ex + 2 + width * y)] = passageColor;
@@ -476,7 +476,7 @@ public class Minimap : MonoBehaviour {
                 td = 0;
                 while (r.down [td] != null) {
                     // find the down-exit
-                    int ex = (int)((r.down [td].holePos - r.x) * sw + 5);
+                    int ex = (int)((r.down [td].holePos - r.x) * pixelsPerUnit + 5);
                     // Opens the wall in row 11 above the down exit so the passage joins the room
                     // interior.
                     pix [(int)(ex + width * 11)] = roomColor;
@@ -500,15 +500,15 @@ public class Minimap : MonoBehaviour {
         }
 
         if (x1f >= 0 && y1f >= 0 && x2f <= 1 && y2f <= 1)
-            texture.SetPixels ((int)((r.x - offset.x) * sw),
-                               (int)((r.depth - offset.y) * h),
-                               (int)width, h, pix);
+            texture.SetPixels ((int)((r.x - offset.x) * pixelsPerUnit),
+                               (int)((r.depth - offset.y) * rowHeight),
+                               (int)width, rowHeight, pix);
         else {
             //trim
             int x1 = (int)(width * -x1f / (x2f - x1f));
             int x2 = (int)(x1 + width / (x2f - x1f));
-            int y1 = (int)(h * -y1f / (y2f - y1f));
-            int y2 = (int)(y1 + h / (y2f - y1f));
+            int y1 = (int)(rowHeight * -y1f / (y2f - y1f));
+            int y2 = (int)(y1 + rowHeight / (y2f - y1f));
 
             if (x1 < 0)
                 x1 = 0;
@@ -516,16 +516,16 @@ public class Minimap : MonoBehaviour {
                 y1 = 0;
             if (x2 >= width)
                 x2 = (int)width - 1;
-            if (y2 >= h)
-                y2 = h - 1;
+            if (y2 >= rowHeight)
+                y2 = rowHeight - 1;
 
             int w = x2 - x1 + 1;
             int height = y2 - y1 + 1;
             
             // Flips the row range vertically, since fraction y and texture row y run in opposite
             // directions.
-            int flippedY1 = h - y2 - 1;
-            y2 = h - y1 - 1;
+            int flippedY1 = rowHeight - y2 - 1;
+            y2 = rowHeight - y1 - 1;
             y1 = flippedY1;
 
             if (w < 0 || height < 0) {
@@ -540,8 +540,8 @@ public class Minimap : MonoBehaviour {
                     trimmedPix [x + w * y] = pix [(int)(x + x1 + width * (y + y1))];
                 }
 
-            texture.SetPixels ((int)((r.x - offset.x) * sw + x1),
-                               (int)((r.depth - offset.y) * h + y1),
+            texture.SetPixels ((int)((r.x - offset.x) * pixelsPerUnit + x1),
+                               (int)((r.depth - offset.y) * rowHeight + y1),
                                w,
                                height,
                                trimmedPix);
@@ -567,10 +567,10 @@ public class Minimap : MonoBehaviour {
     void ShowRoomWallsMagically (Room r) {
         r.magicMapped = true;
 
-        float width = r.width * sw;
-        Color[] pix = texture.GetPixels ((int)((r.x - offset.x) * sw),
-                                         (int)((r.depth - offset.y) * h),
-                                         (int)width, h);
+        float width = r.width * pixelsPerUnit;
+        Color[] pix = texture.GetPixels ((int)((r.x - offset.x) * pixelsPerUnit),
+                                         (int)((r.depth - offset.y) * rowHeight),
+                                         (int)width, rowHeight);
 
         // Unlike ShowRoom, a closed unlocked door is shown with doorColor even if never opened.
         Color leftDoor =
@@ -639,7 +639,7 @@ public class Minimap : MonoBehaviour {
             int td = 0;
             while (r.up [td] != null) {
                 // find the up-exit
-                int ex = (int)((r.up [td].holePos - r.x) * sw + 5);
+                int ex = (int)((r.up [td].holePos - r.x) * pixelsPerUnit + 5);
                 if (r.up [td].ladder) {
                     for (int y = 0; y <= 9; y++) {
                         pix [(int)(ex + 1 + width * y)] = ladderColor; 
@@ -650,7 +650,7 @@ public class Minimap : MonoBehaviour {
             td = 0;
             while (r.down [td] != null) {
                 // find the down-exit
-                int ex = (int)((r.down [td].holePos - r.x) * sw + 5);
+                int ex = (int)((r.down [td].holePos - r.x) * pixelsPerUnit + 5);
                 if (r.down [td].ladder) {
                     for (int y = 8; y <= 13; y++) {
                         pix [(int)(ex + 1 + width * y)] = ladderColor;
@@ -660,9 +660,9 @@ public class Minimap : MonoBehaviour {
             }
         }
 
-        texture.SetPixels ((int)((r.x - offset.x) * sw),
-                           (int)((r.depth - offset.y) * h),
-                           (int)width, h, pix);
+        texture.SetPixels ((int)((r.x - offset.x) * pixelsPerUnit),
+                           (int)((r.depth - offset.y) * rowHeight),
+                           (int)width, rowHeight, pix);
         needApply = true;
         
         int i = 0;
