@@ -70,7 +70,7 @@ public partial class Dungeon : MonoBehaviour
         // between means another pass is still under way, so this call exits immediately.
         if (prewarmingProgress != 1 && prewarmingProgress != 0) yield break;
         prewarmingProgress = 0.005f;
-        GameObject pf = null;
+        GameObject prefab = null;
         GameObject temp = null;
         MonsterType mt = null;
 
@@ -81,24 +81,24 @@ public partial class Dungeon : MonoBehaviour
             List<GameObject> temps = new List<GameObject>(max);
             if (WI.preloadAssets)
             {
-                int[] mls = MonsterLikelySelection(room.branch, room.depth);
-                for (int i = 0; i < mls.Length && temps.Count < max; i++)
+                int[] likely = MonsterLikelySelection(room.branch, room.depth);
+                for (int i = 0; i < likely.Length && temps.Count < max; i++)
                 {
                     // Maps the index onto 0.005..0.955. With a single candidate the divisor is
                     // kept at 1, not zero.
-                    prewarmingProgress = .95f * i / Mathf.Max(mls.Length-1, 1) +.005f;
-                    mt = monsterTypes[mls[i]];
+                    prewarmingProgress = .95f * i / Mathf.Max(likely.Length-1, 1) +.005f;
+                    mt = monsterTypes[likely[i]];
                     // Only types the player has killed at least as often as they were generated
                     // are warmed; the two named types are always excluded.
                     if (mt.name!="winged gargoyle" && mt.name!="pixie" && mt.kills >= mt.countGenerated)
                     {
-                        pf = mt.GetPrefab();
-                        if (pf)
+                        prefab = mt.GetPrefab();
+                        if (prefab)
                         {
                             // Spawned far above the map, with Creature and MonsterAI removed, so
                             // the copies never act in the game; they stay alive until unloading
                             // and collection have run.
-                            temp = Instantiate(pf, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+                            temp = Instantiate(prefab, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
                             Destroy(temp.GetComponent(typeof(Creature)));
                             Destroy(temp.GetComponent(typeof(MonsterAI)));
                             temps.Add(temp);
@@ -122,10 +122,10 @@ public partial class Dungeon : MonoBehaviour
             foreach (MonsterType m in monsterTypes) if (m.difficulty <= 3 && m.race != Race.Human)
             {
                 prewarmingProgress += .99f / towarm;
-                pf = m.GetPrefab();
-                if (pf)
+                prefab = m.GetPrefab();
+                if (prefab)
                 {
-                    temp = Instantiate(pf) as GameObject;
+                    temp = Instantiate(prefab) as GameObject;
                     Destroy(temp);
                 }
                 yield return null;
@@ -153,21 +153,21 @@ public partial class Dungeon : MonoBehaviour
 
     public virtual PortalStone NearestActivePortal(Vector3 pos)
     {
-        PortalStone ret = null;
+        PortalStone nearest = null;
         // Squared distances are compared, which gives the same order without square roots. Returns
         // null when no portal is active.
-        float mins = float.PositiveInfinity;
+        float minSqrDistance = float.PositiveInfinity;
         foreach (PortalStone ps in allPortalStones)
         {
             if (!ps.IsActive()) continue;
-            float sd = (ps.transform.position - pos).sqrMagnitude;
-            if (sd < mins)
+            float sqrDistance = (ps.transform.position - pos).sqrMagnitude;
+            if (sqrDistance < minSqrDistance)
             {
-                ret = ps;
-                mins = sd;
+                nearest = ps;
+                minSqrDistance = sqrDistance;
             }
         }
-        return ret;
+        return nearest;
     }
 
     public virtual IEnumerator SaveRoutine()
@@ -223,7 +223,7 @@ public partial class Dungeon : MonoBehaviour
             yield break;
         }
 
-        TextTree dun;
+        TextTree dungeon;
         try
         {
             int version = t.GetInt("version");
@@ -235,7 +235,7 @@ public partial class Dungeon : MonoBehaviour
                 loadingGame = false;
                 yield break;
             }
-            dun = t.Subtree("dungeon");
+            dungeon = t.Subtree("dungeon");
         }
         catch (Exception e)
         {
@@ -248,7 +248,7 @@ public partial class Dungeon : MonoBehaviour
 
         // DeserializeEarly reports failure through failedDeserializeEarly instead of throwing
         // outside the editor.
-        yield return StartCoroutine(DeserializeEarly(dun));
+        yield return StartCoroutine(DeserializeEarly(dungeon));
         if (failedDeserializeEarly)
         {
             RevertFailedLoad(str);
@@ -259,20 +259,20 @@ public partial class Dungeon : MonoBehaviour
 
         // Order matters: creatures and player early state, then items, then the late passes that
         // can refer to both.
-        TextTree cr,pl;
+        TextTree creatures,player;
         try
         {
-            cr = t.Subtree("creatures");
-            Creature.DeserializeAllEarly(cr);
-            pl = t.Subtree("player");
-            Player.DeserializeEarlyFrom(pl);
+            creatures = t.Subtree("creatures");
+            Creature.DeserializeAllEarly(creatures);
+            player = t.Subtree("player");
+            Player.DeserializeEarlyFrom(player);
 
             Item.DeserializeAll(t.Subtree("items"));
 
-            Creature.DeserializeAllLate(cr);
+            Creature.DeserializeAllLate(creatures);
             Minimap.Deserialize(t.Subtree("minimap"));
-            DeserializeLate(dun);
-            Player.DeserializeLateFrom(pl);
+            DeserializeLate(dungeon);
+            Player.DeserializeLateFrom(player);
             Player.creature.CurrentRoom().PlayerEnter();
         }
         catch (Exception e)
@@ -310,11 +310,11 @@ public partial class Dungeon : MonoBehaviour
             // none, a new game starts instead.
             if (loadingGame && string.IsNullOrEmpty(gameSaveID))
             {
-                GameInfo[] gis = SavedGames();
+                GameInfo[] games = SavedGames();
                 if (!loadFromFile)
                 {
-                    if (gis.Length == 0) loadingGame = false;
-                    else gameSaveID = "Save"+gis[0].id;
+                    if (games.Length == 0) loadingGame = false;
+                    else gameSaveID = "Save"+games[0].id;
                 }
             }
         }
