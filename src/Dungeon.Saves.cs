@@ -45,30 +45,30 @@ public partial class Dungeon : MonoBehaviour {
 
         for (int i = 0; i < mapLayer.Length; i++) {
             // Rows are flipped so layer 0 is drawn at the top of the texture.
-            int iflip = mapHeight-1-i;
+            int row = mapHeight-1-i;
             // Clears the row to black before drawing rooms, special walls and traps over it.
-            debugImage.SetPixels(0, iflip, mapWidth / debugImageXscale, 1, blackRow);
+            debugImage.SetPixels(0, row, mapWidth / debugImageXscale, 1, blackRow);
             MapLayer m = mapLayer[i];
 
             for (int j = 0; j < m.rooms.Length; j++) {
                 Room r = m.rooms[j];
                 float firstx = r.x / debugImageXscale;
                 float rw = r.width / debugImageXscale;
-                for (int wi = 0; wi < rw; wi++)
-                    debugImage.SetPixel((int)(firstx + wi), iflip, Minimap.instance.roomColor);
+                for (int dx = 0; dx < rw; dx++)
+                    debugImage.SetPixel((int)(firstx + dx), row, Minimap.instance.roomColor);
 
                 // Has no upper bound. It stops at the first index where SpecialWallsAtIndex
                 // returns nothing, drawing one pixel per special wall from the room's left edge.
                 for (int wallIndex = 0; ; wallIndex++) {
                     SpecialWalls wall = r.SpecialWallsAtIndex(wallIndex);
                     if (!wall) break;
-                    debugImage.SetPixel((int)(firstx+wallIndex), iflip, specialWallColor);
+                    debugImage.SetPixel((int)(firstx+wallIndex), row, specialWallColor);
                 }
             }
 
             for (int j = 0; j < m.traps.Length; j++) {
                 float px = m.traps[j].transform.position.x / debugImageXscale;
-                debugImage.SetPixel((int)px, iflip, new Color(1,0.5f,0,1));
+                debugImage.SetPixel((int)px, row, new Color(1,0.5f,0,1));
             }
         }
 
