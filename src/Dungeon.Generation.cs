@@ -114,18 +114,18 @@ public partial class Dungeon : MonoBehaviour
             int x = 0;
             Array layerRoomsArray = new Array();
             bool addMineFace = true;
-            int rw;
-            int pw;
+            int roomWidth;
+            int passageWidth;
             int tr;
             Room room;
             
             if (MapLayer.SameSectionDepth(gnomishMines.townDepth, y))
             {
-                rw = 16;
-                pw = 0;
+                roomWidth = 16;
+                passageWidth = 0;
                 // Town rows begin 16 before the throne room's right edge, so later rows line up
                 // with the throne row's normal rooms.
-                x = (int) (left + throneRoom.width - rw);
+                x = (int) (left + throneRoom.width - roomWidth);
                 Room[] roomsAbove = mapLayer[y - 1].rooms;
                 // Town rows are numbered from the top of their section. The first row has no
                 // ladders up.
@@ -133,10 +133,10 @@ public partial class Dungeon : MonoBehaviour
                 {
                     for (tr = 0; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                 }
                 else if (y - gnomishMines.townDepth == 1)
@@ -147,12 +147,12 @@ public partial class Dungeon : MonoBehaviour
                     x = (int) (x + room.width);
                     for (tr = 1; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
                         if (roomsAbove[tr].DownAllowed() && room.UpAllowed())
                             state.connectionsArray.Add(new RoomConnection(roomsAbove[tr], room, (float) (rnd.NextDouble() * 2)));
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                     addMineFace = false;
                 }
@@ -160,25 +160,25 @@ public partial class Dungeon : MonoBehaviour
                 {
                     for (tr = 0; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
                         // On lower town rows, index 0 of the row above is the throne room, so no
                         // ladder is made down from it.
                         if (tr > 0 && roomsAbove[tr].DownAllowed() && room.UpAllowed())
                             state.connectionsArray.Add(new RoomConnection(roomsAbove[tr], room, (float) (rnd.NextDouble() * 2)));
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                 }
             }
             else if (y == top + height - 1)
             {
                 x = left;
-                rw = 12;
-                pw = 0;
+                roomWidth = 12;
+                passageWidth = 0;
                 for (tr = 0; tr <= 3; tr ++)
                 {
-                    room = parts .NormalRoom(x, y, rw);
+                    room = parts .NormalRoom(x, y, roomWidth);
                     room.parts = dungeonParts;
                     layerRoomsArray.Add(room);
                     room.teleportPrevention = TeleportPrevention.This;
@@ -193,7 +193,7 @@ public partial class Dungeon : MonoBehaviour
                         room.SetRightDoorExtra(true, true, "DoorWineCellar");
                         gnomishMines.wineCellar = room;
                     }
-                    x += rw + pw;
+                    x += roomWidth + passageWidth;
                 }
                 addMineFace = false;
             }
@@ -214,21 +214,21 @@ public partial class Dungeon : MonoBehaviour
             {
                 // The width is an even multiple of spacing.x, from 4 to 14 times it. With
                 // spacing.x of 2 that gives 8 to 28.
-                rw = (int) ((2 + rnd.Next(6)) * 2 * spacing.x);
+                roomWidth = (int) ((2 + rnd.Next(6)) * 2 * spacing.x);
                 // Near maxX the last room takes the remaining space. If that space is over 32, the
                 // room is capped at 16.
-                if (x + rw + 16 >= maxX)
+                if (x + roomWidth + 16 >= maxX)
                 {
-                    rw = maxX - x;
-                    if (rw > 32)
-                        rw = 16;
+                    roomWidth = maxX - x;
+                    if (roomWidth > 32)
+                        roomWidth = 16;
                 }
-                room = parts .NormalRoom(x, y, rw);
+                room = parts .NormalRoom(x, y, roomWidth);
                 layerRoomsArray.Add(room);
-                pw = (int) ((1 + rnd.Next(3)) * 2 * spacing.x);
-                if (x + rw + pw + 12 >= maxX)
-                    pw = 4;
-                x += rw + pw;
+                passageWidth = (int) ((1 + rnd.Next(3)) * 2 * spacing.x);
+                if (x + roomWidth + passageWidth + 12 >= maxX)
+                    passageWidth = 4;
+                x += roomWidth + passageWidth;
             }
 
             layerRooms = layerRoomsArray.ToBuiltin(typeof(Room)) as Room[];
