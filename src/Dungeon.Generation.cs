@@ -18,7 +18,7 @@ public partial class Dungeon : MonoBehaviour
 
         // This stays true unless the loop finds a window, so an exhausted search ends generation.
         generationBad = true;
-        int maxX = new int();
+        int maxX = 0;
         int top = gnomishMines.depth;
 
         while (top < mapHeight - height)
@@ -26,13 +26,13 @@ public partial class Dungeon : MonoBehaviour
             // A window is rejected if any layer's first room starts more than 8 left of layer
             // top+1's first room. maxX takes the smallest first-room x, so the branch fits left of
             // every layer in the window.
-            float minMaxX = mapLayer[top + 1].rooms[ /*par*/0].x - 8;
+            float minMaxX = mapLayer[top + 1].rooms[0].x - 8;
             bool good = true;
             maxX = mapWidth;
-            for (int ppart = top; good && ppart < top + height; ppart ++)
+            for (int depth = top; good && depth < top + height; depth ++)
             {
-                Room[] rooms = mapLayer[ppart].rooms;
-                Room r = rooms[ /*par*/0];
+                Room[] rooms = mapLayer[depth].rooms;
+                Room r = rooms[0];
                 if (r.HasLeftOnlySpecialWalls() || r.x < minMaxX)
                 {
                     good = false;
@@ -92,7 +92,7 @@ public partial class Dungeon : MonoBehaviour
         state.allRoomsArray.Add(entryRoom);
         IndexRoom(entryRoom);
         ml = mapLayer[top + 1];
-        state.connectionsArray.Add(new RoomConnection(entryRoom, ml.rooms[ /*par*/0], 1)); 
+        state.connectionsArray.Add(new RoomConnection(entryRoom, ml.rooms[0], 1)); 
         ml.rooms = (Room[]) RuntimeServices.AddArrays(typeof(Room), new Room[] { entryRoom }, ml.rooms);
 
         gnomishMines.lift = GameObject.Find("/MineLiftCage").transform;
@@ -111,21 +111,21 @@ public partial class Dungeon : MonoBehaviour
                 yield return null;
 
             Room[] layerRooms = null;
-            int x = new int();
+            int x = 0;
             Array layerRoomsArray = new Array();
             bool addMineFace = true;
-            int rw;
-            int pw;
+            int roomWidth;
+            int passageWidth;
             int tr;
             Room room;
             
             if (MapLayer.SameSectionDepth(gnomishMines.townDepth, y))
             {
-                rw = 16;
-                pw = 0;
+                roomWidth = 16;
+                passageWidth = 0;
                 // Town rows begin 16 before the throne room's right edge, so later rows line up
                 // with the throne row's normal rooms.
-                x = (int) (left + throneRoom.width - rw);
+                x = (int) (left + throneRoom.width - roomWidth);
                 Room[] roomsAbove = mapLayer[y - 1].rooms;
                 // Town rows are numbered from the top of their section. The first row has no
                 // ladders up.
@@ -133,10 +133,10 @@ public partial class Dungeon : MonoBehaviour
                 {
                     for (tr = 0; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                 }
                 else if (y - gnomishMines.townDepth == 1)
@@ -147,12 +147,12 @@ public partial class Dungeon : MonoBehaviour
                     x = (int) (x + room.width);
                     for (tr = 1; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
                         if (roomsAbove[tr].DownAllowed() && room.UpAllowed())
                             state.connectionsArray.Add(new RoomConnection(roomsAbove[tr], room, (float) (rnd.NextDouble() * 2)));
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                     addMineFace = false;
                 }
@@ -160,25 +160,25 @@ public partial class Dungeon : MonoBehaviour
                 {
                     for (tr = 0; tr < 3; tr ++)
                     {
-                        room = parts .NormalRoom(x, y, rw);
+                        room = parts .NormalRoom(x, y, roomWidth);
                         room.parts = dungeonParts;
                         layerRoomsArray.Add(room);
                         // On lower town rows, index 0 of the row above is the throne room, so no
                         // ladder is made down from it.
                         if (tr > 0 && roomsAbove[tr].DownAllowed() && room.UpAllowed())
                             state.connectionsArray.Add(new RoomConnection(roomsAbove[tr], room, (float) (rnd.NextDouble() * 2)));
-                        x += rw + pw;
+                        x += roomWidth + passageWidth;
                     }
                 }
             }
             else if (y == top + height - 1)
             {
                 x = left;
-                rw = 12;
-                pw = 0;
+                roomWidth = 12;
+                passageWidth = 0;
                 for (tr = 0; tr <= 3; tr ++)
                 {
-                    room = parts .NormalRoom(x, y, rw);
+                    room = parts .NormalRoom(x, y, roomWidth);
                     room.parts = dungeonParts;
                     layerRoomsArray.Add(room);
                     room.teleportPrevention = TeleportPrevention.This;
@@ -193,7 +193,7 @@ public partial class Dungeon : MonoBehaviour
                         room.SetRightDoorExtra(true, true, "DoorWineCellar");
                         gnomishMines.wineCellar = room;
                     }
-                    x += rw + pw;
+                    x += roomWidth + passageWidth;
                 }
                 addMineFace = false;
             }
@@ -214,21 +214,21 @@ public partial class Dungeon : MonoBehaviour
             {
                 // The width is an even multiple of spacing.x, from 4 to 14 times it. With
                 // spacing.x of 2 that gives 8 to 28.
-                rw = (int) ((2 + rnd.Next(6)) * 2 * spacing.x);
+                roomWidth = (int) ((2 + rnd.Next(6)) * 2 * spacing.x);
                 // Near maxX the last room takes the remaining space. If that space is over 32, the
                 // room is capped at 16.
-                if (x + rw + 16 >= maxX)
+                if (x + roomWidth + 16 >= maxX)
                 {
-                    rw = maxX - x;
-                    if (rw > 32)
-                        rw = 16;
+                    roomWidth = maxX - x;
+                    if (roomWidth > 32)
+                        roomWidth = 16;
                 }
-                room = parts .NormalRoom(x, y, rw);
+                room = parts .NormalRoom(x, y, roomWidth);
                 layerRoomsArray.Add(room);
-                pw = (int) ((1 + rnd.Next(3)) * 2 * spacing.x);
-                if (x + rw + pw + 12 >= maxX)
-                    pw = 4;
-                x += rw + pw;
+                passageWidth = (int) ((1 + rnd.Next(3)) * 2 * spacing.x);
+                if (x + roomWidth + passageWidth + 12 >= maxX)
+                    passageWidth = 4;
+                x += roomWidth + passageWidth;
             }
 
             layerRooms = layerRoomsArray.ToBuiltin(typeof(Room)) as Room[];
@@ -333,11 +333,11 @@ public partial class Dungeon : MonoBehaviour
             {
                 MergeRoomSets(rooms, c.a.knownSet, c.b.knownSet);
                 c.used = true;
-                c.h = false;
+                c.horizontal = false;
 
                 if (c.a.depth == c.b.depth)
                 {
-                    c.h = true;
+                    c.horizontal = true;
                     // Assumes c.a lies left of c.b. A gap of zero or less joins the rooms
                     // directly.
                     float pwidth = c.b.x - c.a.x - c.a.width;
