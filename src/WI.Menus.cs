@@ -9,7 +9,6 @@ public partial class WI : MonoBehaviour
 {
 	private void DoMenus()
 	{
-		var cum = this;
 		if (menu == WMenu.None)
 		{
 			return;
@@ -63,7 +62,7 @@ public partial class WI : MonoBehaviour
 			{
 				area = new Rect(screenWidth/2 - width/2, 0, (float)width, 0);
 			}
-			cum.BeginPopup(title, area, align);
+			BeginPopup(title, area, align);
 			if ((((int)serverVersion) >= 2 && menu == WMenu.Main && !mobile) || menu == WMenu.News || (mobile && ((int)serverVersion) >= 2 && menu == WMenu.Options))
 			{
 				if (serverVersion == ServerVersion.Next)
@@ -226,7 +225,7 @@ public partial class WI : MonoBehaviour
 						GUILayout.BeginHorizontal(GUILayout.Width(360));
 						if (input.Button("Guild Hall", dualButtonStyleUnder))
 						{
-							cum.RefreshGuildHighScores();
+							RefreshGuildHighScores();
 							steamLeaderboardShowMe = true;
 							GoInto(WMenu.GuildHall);
 						}
@@ -234,7 +233,7 @@ public partial class WI : MonoBehaviour
 						GUILayout.FlexibleSpace();
 						if (input.Button("News", dualButtonStyleUnder))
 						{
-							cum.GetNews();
+							GetNews();
 							GoInto(WMenu.News);
 						}
 						GUILayout.EndHorizontal();
@@ -248,7 +247,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.FlexibleSpace();
 				if (input.Button("Help", dualButtonStyleUnder))
 				{
-					cum.DoHelp("index");
+					DoHelp("index");
 				}
 				GUILayout.EndHorizontal();
 				if (Application.loadedLevel != 0 || (!Application.isWebPlayer && !Application.isEditor))
@@ -479,7 +478,7 @@ public partial class WI : MonoBehaviour
 				}
 				if (BackButton())
 				{
-					cum.GoBackInMenu();
+					GoBackInMenu();
 				}
 			}
 			else if (e == WMenu.ChooseGame)
@@ -627,7 +626,7 @@ public partial class WI : MonoBehaviour
 												}
 												else
 												{
-													cum.StartCoroutine_Auto(UseFriendInvite(f));
+													StartCoroutine_Auto(UseFriendInvite(f));
 												}
 											}
 										}
@@ -675,13 +674,13 @@ public partial class WI : MonoBehaviour
 				if (input.Button(wwwCheckFriendsWithServer == null ? new GUIContent("Refresh") : new GUIContent("Refresh",
 						BusyIcon()), "UnspacedButton", GUILayout.Width(100)))
 				{
-					StartCoroutine_Auto(cum.CheckFriendsWithServer(true));
+					StartCoroutine_Auto(CheckFriendsWithServer(true));
 				}
 				GUI.enabled = true;
 				var backStyle = new GUIStyle(GUI.skin.GetStyle("UnspacedButton"));
 				if (input.Button("Help", backStyle))
 				{
-					cum.DoHelp("multiplayer");
+					DoHelp("multiplayer");
 				}
 				if (BackButton(backStyle))
 				{
@@ -736,7 +735,7 @@ public partial class WI : MonoBehaviour
 					GUILayout.Label(RuntimeServices.op_Addition(((Array)PlayerInfo.all).Length, " players connected"));
 					if (input.Button((!(Network.isServer) ? "Disconnect from Server" : "Stop Server")))
 					{
-						cum.StopNetwork();
+						StopNetwork();
 					}
 				}
 				else if (Dungeon.gameMode != GameMode.Single)
@@ -779,7 +778,7 @@ public partial class WI : MonoBehaviour
 				NetworkConnectionError error = NetworkConnectionError.NoError;
 				if (input.Button("Host"))
 				{
-					cum.StopNetwork();
+					StopNetwork();
 					const bool useNat = false;
 					error = Network.InitializeServer(32, serverPort, useNat);
 					if (error == NetworkConnectionError.NoError)
@@ -798,7 +797,7 @@ public partial class WI : MonoBehaviour
 				if (input.Button("Join"))
 				{
 					PlayerPrefs.SetString("serverAddr", serverAddr);
-					cum.StopNetwork();
+					StopNetwork();
 					var hostData = new HostData();
 					hostData.useNat = false;
 					hostData.ip = new[] { serverAddr };
@@ -944,7 +943,7 @@ public partial class WI : MonoBehaviour
 						if (!(RuntimeServices.EqualityOperator(t, playerImageUrl)))
 						{
 							playerImageUrl = t;
-							StartCoroutine_Auto(cum.GetPlayerImage());
+							StartCoroutine_Auto(GetPlayerImage());
 							playerImageChanged = true;
 						}
 					}
@@ -1195,7 +1194,7 @@ public partial class WI : MonoBehaviour
 						spTradeRight.End();
 						if (input.Button("Trade items..."))
 						{
-							StartCoroutine_Auto(cum.AddTradeItems());
+							StartCoroutine_Auto(AddTradeItems());
 						}
 						GUILayout.EndVertical();
 						GUILayout.EndHorizontal();
@@ -1271,7 +1270,7 @@ public partial class WI : MonoBehaviour
 					GUILayout.Space(10);
 					if (input.Button("Recheck", "UnspacedButton"))
 					{
-						StartCoroutine_Auto(cum.AddFriend(editFriend.nick));
+						StartCoroutine_Auto(AddFriend(editFriend.nick));
 					}
 					GUILayout.EndHorizontal();
 				}
@@ -1304,7 +1303,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.FlexibleSpace();
 				if (input.Button("Add", menuDualButtonStyle))
 				{
-					StartCoroutine_Auto(cum.AddFriend(newFriend));
+					StartCoroutine_Auto(AddFriend(newFriend));
 					GoBackInMenu();
 				}
 				GUILayout.EndHorizontal();
@@ -1345,7 +1344,7 @@ public partial class WI : MonoBehaviour
 						if (menu != WMenu.UserHighScores && GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, "OverButton"))
 						{
 							hsUser = score.user;
-							StartCoroutine_Auto(cum.RefreshUserHighScores());
+							StartCoroutine_Auto(RefreshUserHighScores());
 							GoInto(WMenu.UserHighScores);
 						}
 						GUILayout.Space(5);
@@ -2404,7 +2403,7 @@ public partial class WI : MonoBehaviour
 						Dungeon.loadingGame = (!(Dungeon.reloadingGame) && menu == WMenu.Loading);
 						if (mobile)
 						{
-							cum.StartCoroutine_Auto(LoadLevelNextFrame(Levels.Game));
+							StartCoroutine_Auto(LoadLevelNextFrame(Levels.Game));
 						}
 						else
 						{
@@ -2454,7 +2453,7 @@ public partial class WI : MonoBehaviour
 					preferredAlignment = preferredClass.alignments[preferredAlignmentIndex];
 				}
 			}
-			cum.EndPopup();
+			EndPopup();
 		}
 	}
 }
