@@ -1665,50 +1665,50 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				var optionLayout = new ButtonFolder(3);
 				GUILayout.BeginHorizontal();
-				var athis = input.Toggle(animateCloth, "Softbodies", menuTripleButtonStyle);
-				if (athis != animateCloth)
+				var newAnimateCloth = input.Toggle(animateCloth, "Softbodies", menuTripleButtonStyle);
+				if (newAnimateCloth != animateCloth)
 				{
-					animateCloth = athis;
-					PlayerPrefs.SetInt("animateCloth", !(athis) ? 0 : 1);
-					Creature.EnableClothAndHair(athis);
+					animateCloth = newAnimateCloth;
+					PlayerPrefs.SetInt("animateCloth", !(newAnimateCloth) ? 0 : 1);
+					Creature.EnableClothAndHair(newAnimateCloth);
 				}
 				optionLayout.Next();
 				if (!(WORKAROUND_NO_MSAA_ON_MOBILE && mobile))
 				{
-					var thethis = input.Toggle(antiAliasingChoice, "MSAA", menuTripleButtonStyle);
-					if (thethis != antiAliasingChoice)
+					var newAntiAliasing = input.Toggle(antiAliasingChoice, "MSAA", menuTripleButtonStyle);
+					if (newAntiAliasing != antiAliasingChoice)
 					{
-						antiAliasingChoice = thethis;
-						PlayerPrefs.SetInt("antiAliasing", !(thethis) ? 0 : 1);
+						antiAliasingChoice = newAntiAliasing;
+						PlayerPrefs.SetInt("antiAliasing", !(newAntiAliasing) ? 0 : 1);
 						StartCoroutine_Auto(UpdateQuality());
 					}
 					optionLayout.Next();
 				}
-				var thethiss = input.Toggle(vsyncChoice, "VSync", menuTripleButtonStyle);
-				if (thethiss != vsyncChoice)
+				var newVsync = input.Toggle(vsyncChoice, "VSync", menuTripleButtonStyle);
+				if (newVsync != vsyncChoice)
 				{
-					vsyncChoice = thethiss;
-					PlayerPrefs.SetInt("vsync", thethiss == false ? 0 : 1);
-					QualitySettings.vSyncCount = (thethiss == false ? 0 : 1);
+					vsyncChoice = newVsync;
+					PlayerPrefs.SetInt("vsync", newVsync == false ? 0 : 1);
+					QualitySettings.vSyncCount = (newVsync == false ? 0 : 1);
 				}
 				optionLayout.Next();
 				if (!mobile)
 				{
-					var hmm = input.Toggle(ssaoChoice, "SSAO", menuTripleButtonStyle);
-					if (hmm != ssaoChoice)
+					var newSsao = input.Toggle(ssaoChoice, "SSAO", menuTripleButtonStyle);
+					if (newSsao != ssaoChoice)
 					{
-						ssaoChoice = hmm;
-						PlayerPrefs.SetInt("ssao", !(hmm) ? 0 : 1);
+						ssaoChoice = newSsao;
+						PlayerPrefs.SetInt("ssao", !(newSsao) ? 0 : 1);
 						StartCoroutine_Auto(UpdateQuality());
 					}
 					optionLayout.Next();
 				}
-				var thethisss = input.Toggle(showFps, "Show FPS", menuTripleButtonStyle);
-				if (thethisss != showFps)
+				var newShowFps = input.Toggle(showFps, "Show FPS", menuTripleButtonStyle);
+				if (newShowFps != showFps)
 				{
-					showFps = thethisss;
+					showFps = newShowFps;
 					Application.targetFrameRate = (!(showFps) ? 60 : 500);
-					PlayerPrefs.SetInt("showFps", !(thethisss) ? 0 : 1);
+					PlayerPrefs.SetInt("showFps", !(newShowFps) ? 0 : 1);
 				}
 				if (!mobile)
 				{
@@ -1720,24 +1720,23 @@ public partial class WI : MonoBehaviour
 					optionLayout.Next();
 					var canGoHD = true;
 					GUI.enabled = canGoHD;
-					var comPact = input.Toggle(compactMode, "Compact", menuTripleButtonStyle);
-					if (!(comPact))
+					var newCompact = input.Toggle(compactMode, "Compact", menuTripleButtonStyle);
+					if (!(newCompact))
 					{
-						comPact = !(canGoHD);
+						newCompact = !(canGoHD);
 					}
-					var thethissss = comPact;
-					if (thethissss != compactMode)
+					if (newCompact != compactMode)
 					{
-						compactMode = thethissss;
+						compactMode = newCompact;
 						buttonBar = null;
 						PlayerPrefs.SetInt("compactMode", !(compactMode) ? 0 : 1);
 					}
 					GUI.enabled = true;
 					optionLayout.Next();
-					var thethisssss = input.Toggle(fastInventoryView, "Fast Popups", menuTripleButtonStyle);
-					if (thethisssss != fastInventoryView)
+					var newFastInventoryView = input.Toggle(fastInventoryView, "Fast Popups", menuTripleButtonStyle);
+					if (newFastInventoryView != fastInventoryView)
 					{
-						fastInventoryView = thethisssss;
+						fastInventoryView = newFastInventoryView;
 						PlayerPrefs.SetInt("fastInventoryView", !(fastInventoryView) ? 0 : 1);
 					}
 				}
