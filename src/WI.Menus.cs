@@ -48,7 +48,7 @@ public partial class WI : MonoBehaviour
 			var align = MenuAlign.Center;
 			if (Application.loadedLevel == 0 && menu != WMenu.Loading && menu != WMenu.Store && menu != WMenu.OptionsControls && menu != WMenu.MultiplayerSetup)
 			{
-				area = new Rect(screenWidth/2 - width/2, screenHeight/2, (float)width, Mathf.Max(450, screenHeight*0.6f));
+				area = new Rect(screenWidth/2 - width/2, screenHeight/2, width, Mathf.Max(450, screenHeight*0.6f));
 				if (mobile)
 				{
 					align = MenuAlign.Bottom;
@@ -60,7 +60,7 @@ public partial class WI : MonoBehaviour
 			}
 			else
 			{
-				area = new Rect(screenWidth/2 - width/2, 0, (float)width, 0);
+				area = new Rect(screenWidth/2 - width/2, 0, width, 0);
 			}
 			BeginPopup(title, area, align);
 			if ((((int)serverVersion) >= 2 && menu == WMenu.Main && !mobile) || menu == WMenu.News || (mobile && ((int)serverVersion) >= 2 && menu == WMenu.Options))
@@ -106,7 +106,7 @@ public partial class WI : MonoBehaviour
 					else
 					{
 						var games = Dungeon.SavedGames();
-						if (((Array)games).Length == 1)
+						if (games.Length == 1)
 						{
 							if (GameButton("Continue ", games[0]))
 							{
@@ -114,7 +114,7 @@ public partial class WI : MonoBehaviour
 							}
 							GUILayout.Space(8);
 						}
-						else if (((Array)games).Length > 1)
+						else if (games.Length > 1)
 						{
 							if (input.Button("Continue Game..."))
 							{
@@ -129,10 +129,10 @@ public partial class WI : MonoBehaviour
 								LoadCurrentVersion();
 							}
 						}
-						else if (input.Button((((Array)games).Length != 0 ? "New Game" : "Play")))
+						else if (input.Button((games.Length != 0 ? "New Game" : "Play")))
 						{
 							gameMode = GameMode.Single;
-							if (((Array)games).Length == 3)
+							if (games.Length == 3)
 							{
 								nextMenu = WMenu.Starting;
 								GoInto(WMenu.DeleteGame);
@@ -484,9 +484,9 @@ public partial class WI : MonoBehaviour
 			else if (e == WMenu.ChooseGame)
 			{
 				var games = Dungeon.SavedGames();
-				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*((Array)games).Length)));
+				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
 				var gameIndex = 0;
-				for (; gameIndex < ((Array)games).Length; gameIndex++)
+				for (; gameIndex < games.Length; gameIndex++)
 				{
 					var save = games[gameIndex];
 					if (serverVersion != ServerVersion.OldSave || save.version == 222)
@@ -552,7 +552,7 @@ public partial class WI : MonoBehaviour
 					}
 					GUI.enabled = false;
 				}
-				else if (guildFriends == null || ((Array)guildFriends).Length == 0)
+				else if (guildFriends == null || guildFriends.Length == 0)
 				{
 					if (wwwCheckFriendsWithServer != null)
 					{
@@ -591,7 +591,7 @@ public partial class WI : MonoBehaviour
 						gameMode = GameMode.CoOp;
 						GoInto(WMenu.MultiplayerSetup);
 					}
-					if (LoggedIn() && guildFriends != null && ((Array)guildFriends).Length > 0)
+					if (LoggedIn() && guildFriends != null && guildFriends.Length > 0)
 					{
 						spMultiplayer.Begin(GUILayout.Height(220));
 						var friends = guildFriends;
@@ -619,7 +619,7 @@ public partial class WI : MonoBehaviour
 												gameModeLabel[(int)f.invitetype]), " - "), f.nick)))
 											{
 												var games = Dungeon.SavedGames();
-												if (((Array)games).Length == 3)
+												if (games.Length == 3)
 												{
 													nextMenu = WMenu.Multiplayer;
 													GoInto(WMenu.DeleteGame);
@@ -702,7 +702,7 @@ public partial class WI : MonoBehaviour
 				var games = Dungeon.SavedGames();
 				if (input.Button("Start"))
 				{
-					if (((Array)games).Length == 3)
+					if (games.Length == 3)
 					{
 						nextMenu = WMenu.Starting;
 						GoInto(WMenu.DeleteGame);
@@ -726,13 +726,13 @@ public partial class WI : MonoBehaviour
 					GUILayout.Label("(requires Guild Membership)");
 					GUI.enabled = false;
 				}
-				if (Dungeon.gameMode != GameMode.Single && ((int)(serverid.Length)) > 8)
+				if (Dungeon.gameMode != GameMode.Single && serverid.Length > 8)
 				{
 					GUILayout.Label(RuntimeServices.op_Addition("Server ID: ", serverid.Substring(8)));
 				}
 				if (Network.isServer || Network.isClient)
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(((Array)PlayerInfo.all).Length, " players connected"));
+					GUILayout.Label(RuntimeServices.op_Addition(PlayerInfo.all.Length, " players connected"));
 					if (input.Button((!(Network.isServer) ? "Disconnect from Server" : "Stop Server")))
 					{
 						StopNetwork();
@@ -916,7 +916,7 @@ public partial class WI : MonoBehaviour
 					{
 						GUILayout.Label("Not Available", GUILayout.Width(100));
 					}
-					else if (((int)(guildNickTry.Length)) <= 2)
+					else if (guildNickTry.Length <= 2)
 					{
 						GUILayout.Label("Too short", GUILayout.Width(100));
 					}
@@ -972,7 +972,7 @@ public partial class WI : MonoBehaviour
 						GUI.enabled = false;
 						input.TextField("Retro", widthOption);
 					}
-					GUILayout.Label(((Texture)(wwwPlayerImage == null ? playerImage : BusyIcon())), "AvatarInDialog");
+					GUILayout.Label((wwwPlayerImage == null ? playerImage : BusyIcon()), "AvatarInDialog");
 				}
 				else
 				{
@@ -1038,7 +1038,7 @@ public partial class WI : MonoBehaviour
 			}
 			else if (e == WMenu.HighScores)
 			{
-				if (highScores == null || ((Array)highScores).Length == 0)
+				if (highScores == null || highScores.Length == 0)
 				{
 					GUILayout.Label("No games played.");
 				}
@@ -1061,7 +1061,7 @@ public partial class WI : MonoBehaviour
 						var race = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(score.character, ", level "), 
 							score.level), " "), score.race);
 						GUILayout.Label(race, infoStyle, GUILayout.Width(250));
-						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((float)((score.depth+9)*100/30)), "'"), infoStyle, GUILayout.Width(35));
+						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((score.depth+9)*100/30), "'"), infoStyle, GUILayout.Width(35));
 						GUILayout.EndHorizontal();
 						GUILayout.Label(score.end, infoSmallStyle, GUILayout.Width(320));
 						GUILayout.Space(5);
@@ -1086,7 +1086,7 @@ public partial class WI : MonoBehaviour
 					newFriend = string.Empty;
 					GoInto(WMenu.AddFriend);
 				}
-				if (guildFriends != null && ((Array)guildFriends).Length > 0)
+				if (guildFriends != null && guildFriends.Length > 0)
 				{
 					gfScroll.Begin();
 					var friendIndex = 0;
@@ -1166,23 +1166,23 @@ public partial class WI : MonoBehaviour
 					{
 						// TRADE COLUMNS
 						GUI.enabled = !(PlayerInfo.confirmingTrade);
-						GUILayout.BeginHorizontal(GUILayout.MinWidth((float)(minimumTradeColumnWidth*2)));
-						GUILayout.BeginVertical(GUILayout.MinWidth((float)minimumTradeColumnWidth));
+						GUILayout.BeginHorizontal(GUILayout.MinWidth(minimumTradeColumnWidth*2));
+						GUILayout.BeginVertical(GUILayout.MinWidth(minimumTradeColumnWidth));
 						GUILayout.Label(RuntimeServices.op_Addition(interactingWithFriend.playerName, " offers..."));
 						spTradeLeft.Begin();
 						var style = new GUIStyle(GUI.skin.GetStyle("TradeItem"));
 						GUI.enabled = (Event.current.type == EventType.ScrollWheel);
-						var selected = DrawIconList(spTradeLeft, SelectionType.Single, ((Array)interactingWithFriend.tradeReceiveItems).Length,
+						var selected = DrawIconList(spTradeLeft, SelectionType.Single, interactingWithFriend.tradeReceiveItems.Length,
 							TradeReceiveText,
 							TradeReceiveIcon,
 							style, itemMenuButtonSecondLineStyle);
 						spTradeLeft.End();
 						GUILayout.EndVertical();
 						GUI.enabled = !(PlayerInfo.confirmingTrade);
-						GUILayout.BeginVertical(GUILayout.MinWidth((float)minimumTradeColumnWidth));
+						GUILayout.BeginVertical(GUILayout.MinWidth(minimumTradeColumnWidth));
 						GUILayout.Label("You offer...");
 						spTradeRight.Begin();
-						var selected2 = DrawIconList(spTradeRight, SelectionType.Single, ((Array)tradeOfferItems).Length,
+						var selected2 = DrawIconList(spTradeRight, SelectionType.Single, tradeOfferItems.Length,
 							TradeOfferText,
 							TradeOfferIcon,
 							style, itemMenuButtonSecondLineStyle);
@@ -1222,7 +1222,7 @@ public partial class WI : MonoBehaviour
 						chatLog.Clear();
 					}
 					GUI.enabled = !(PlayerInfo.confirmingTrade);
-					if (!(interactingWithFriend) || ((Array)interactingWithFriend.tradeReceiveItems).Length == 0 && ((Array)tradeOfferItems).Length == 0)
+					if (!(interactingWithFriend) || interactingWithFriend.tradeReceiveItems.Length == 0 && tradeOfferItems.Length == 0)
 					{
 						GUI.enabled = false;
 					}
@@ -1337,7 +1337,7 @@ public partial class WI : MonoBehaviour
 						GUILayout.Label(score.score.ToString(), infoStyle, GUILayout.Width(35));
 						var race = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(score.character, ", level "), score.level), " "), score.race);
 						GUILayout.Label(race, infoStyle, GUILayout.Width(250));
-						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((float)((score.depth+9)*100/30)), "'"), infoStyle, GUILayout.Width(35));
+						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((score.depth+9)*100/30), "'"), infoStyle, GUILayout.Width(35));
 						GUILayout.EndHorizontal();
 						GUILayout.Label(score.end, infoSmallStyle, GUILayout.Width(320));
 						GUILayout.EndVertical();
@@ -1418,10 +1418,10 @@ public partial class WI : MonoBehaviour
 			{
 				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", 3), " saved games."), labelCenterWrapStyle);
 				var games = Dungeon.SavedGames();
-				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*((Array)games).Length)));
+				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
 				GUI.color = deleteGameColor;
 				var gameIndex = 0;
-				for (; gameIndex < ((Array)games).Length; gameIndex++)
+				for (; gameIndex < games.Length; gameIndex++)
 				{
 					var save = games[gameIndex];
 					if (GameButton("Delete ", save))
@@ -1455,7 +1455,7 @@ public partial class WI : MonoBehaviour
 					if (newsWebButton != null)
 					{
 						var buttonIndex = 0;
-						for (; buttonIndex < ((Array)newsWebButton).Length; buttonIndex++)
+						for (; buttonIndex < newsWebButton.Length; buttonIndex++)
 						{
 							if (input.Button(newsWebButton[buttonIndex]))
 							{
@@ -1585,11 +1585,11 @@ public partial class WI : MonoBehaviour
 						{
 							qualityChoice = 0;
 						}
-						if (qualityChoice >= ((Array)QualitySettings.names).Length)
+						if (qualityChoice >= QualitySettings.names.Length)
 						{
-							qualityChoice = ((Array)QualitySettings.names).Length - 1;
+							qualityChoice = QualitySettings.names.Length - 1;
 						}
-						qualityChoice = Mathf.RoundToInt(input.HorizontalSlider(qualityChoice, 0, ((Array) QualitySettings.names).Length - 1, 1, GUILayout.Width(120)));
+						qualityChoice = Mathf.RoundToInt(input.HorizontalSlider(qualityChoice, 0, QualitySettings.names.Length - 1, 1, GUILayout.Width(120)));
 						GUILayout.Label(QualitySettings.names[qualityChoice], GUILayout.Width(100));
 					}
 					if (QualitySettings.GetQualityLevel() != qualityChoice)
@@ -1643,7 +1643,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(labelSpace);
 				var style = new GUIStyle(GUI.skin.GetStyle("FontButton"));
 				var fontIndex = 0;
-				for (; fontIndex < ((Array)currentFonts).Length; fontIndex++)
+				for (; fontIndex < currentFonts.Length; fontIndex++)
 				{
 					var font = currentFonts[fontIndex];
 					var on = font == GUI.skin.font;
@@ -1657,7 +1657,7 @@ public partial class WI : MonoBehaviour
 						PlayerPrefs.SetString("font", font.name);
 					}
 				}
-				if (((Array)currentFonts).Length < 4)
+				if (currentFonts.Length < 4)
 				{
 					GUILayout.FlexibleSpace();
 				}
@@ -1742,19 +1742,19 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 				var resolutions = Screen.resolutions;
-				if (((Array)resolutions).Length <= 1)
+				if (resolutions.Length <= 1)
 				{
 					resolutions = forcedResolutions;
 				}
 				var matchingResolution = -1;
-				if (((Array)resolutions).Length > 1)
+				if (resolutions.Length > 1)
 				{
 					GUI.enabled = !Application.isWebPlayer || fullScreenChoice;
 					GUILayout.BeginHorizontal();
 					GUILayout.Label("Resolution:", labelRightStyle, GUILayout.Width(100));
 					GUILayout.Space(labelSpace);
 					var resolutionIndex = 0;
-					for (; resolutionIndex < ((Array)resolutions).Length; resolutionIndex++)
+					for (; resolutionIndex < resolutions.Length; resolutionIndex++)
 					{
 						if (resolutions[resolutionIndex].width == resolutionWidth && resolutions[resolutionIndex].height == resolutionHeight)
 						{
@@ -1775,7 +1775,7 @@ public partial class WI : MonoBehaviour
 					{
 						matchingResolution = 0;
 					}
-					matchingResolution = Mathf.RoundToInt(input.HorizontalSlider(matchingResolution, 0, ((Array)resolutions).Length - 1, 1, GUILayout.Width(100)));
+					matchingResolution = Mathf.RoundToInt(input.HorizontalSlider(matchingResolution, 0, resolutions.Length - 1, 1, GUILayout.Width(100)));
 					resolutionWidth = resolutions[matchingResolution].width;
 					resolutionHeight = resolutions[matchingResolution].height;
 					resolutionHz = resolutions[matchingResolution].refreshRate;
@@ -1800,7 +1800,7 @@ public partial class WI : MonoBehaviour
 					PlayerPrefs.SetInt("fullScreenChoice", fullScreenChoice == false ? 0 : 1);
 					if (resolutionWidth > 0)
 					{
-						if (((Array)resolutions).Length > matchingResolution)
+						if (resolutions.Length > matchingResolution)
 						{
 							if (matchingResolution >= 0)
 							{
@@ -1938,7 +1938,7 @@ public partial class WI : MonoBehaviour
 				gameSpeed = Mathf.RoundToInt(4*input.HorizontalSlider(gameSpeed, !Player.InDebugMode() ? 0.75f : 0.1f, 2f, 0.25f, GUILayout.Width(140)))/4f;
 				GUILayout.Label(RuntimeServices.op_Addition("x", gameSpeed.ToString()), GUILayout.Width(50));
 				GUILayout.EndHorizontal();
-				GUI.enabled = ((Array)tutorialsDone).Length > 0;
+				GUI.enabled = tutorialsDone.Length > 0;
 				GUILayout.BeginHorizontal();
 				if (input.Button("Reset Tutorial"))
 				{
@@ -1968,7 +1968,7 @@ public partial class WI : MonoBehaviour
 				var pets = new[] { "kitten", "little dog", "baby spider monkey", "wolf pup" };
 				var defaults = new[] { "Cat", "Dog", "Monkey", "Wolf" };
 				var petIndex = 0;
-				for (; petIndex < ((Array)pets).Length; petIndex++)
+				for (; petIndex < pets.Length; petIndex++)
 				{
 					GUILayout.BeginHorizontal();
 					GUILayout.Label(RuntimeServices.op_Addition(defaults[petIndex], ":"), GUILayout.Width(100));
