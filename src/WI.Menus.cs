@@ -46,7 +46,7 @@ public partial class WI : MonoBehaviour
 			}
 			var area = new Rect();
 			var align = MenuAlign.Center;
-			if (Application.loadedLevel == 0 && menu != WMenu.Loading && menu != WMenu.Store && menu != WMenu.OptionsControls && menu != WMenu.MultiplayerSetup)
+			if (Application.loadedLevel == Levels.Loader && menu != WMenu.Loading && menu != WMenu.Store && menu != WMenu.OptionsControls && menu != WMenu.MultiplayerSetup)
 			{
 				area = new Rect(screenWidth/2 - width/2, screenHeight/2, width, Mathf.Max(450, screenHeight*0.6f));
 				if (mobile)
@@ -90,7 +90,7 @@ public partial class WI : MonoBehaviour
 			if (e == WMenu.Main)
 			{
 				var dualButtonStyleUnder = menuDualButtonStyle;
-				if (Application.loadedLevel == 0 || Dungeon.testNoLoader)
+				if (Application.loadedLevel == Levels.Loader || Dungeon.testNoLoader)
 				{
 					if ((serverVersion == ServerVersion.Next || serverVersion == ServerVersion.Unknown) && !Application.isEditor && !LoggedIn() && AllowWebLogin())
 					{
@@ -155,7 +155,7 @@ public partial class WI : MonoBehaviour
 						StartCoroutine_Auto(CheckFriendsWithServer(false));
 						GoInto(WMenu.Multiplayer);
 					}
-					if (Application.loadedLevelName != "Loader-Steam" && Application.CanStreamedLevelBeLoaded(Levels.LoaderExtras) && Application.loadedLevel == 0 && !extrasLoaded)
+					if (Application.loadedLevelName != "Loader-Steam" && Application.CanStreamedLevelBeLoaded(Levels.LoaderExtras) && Application.loadedLevel == Levels.Loader && !extrasLoaded)
 					{
 						extrasLoaded = true;
 						Application.LoadLevelAdditiveAsync(Levels.LoaderExtras);
@@ -250,12 +250,12 @@ public partial class WI : MonoBehaviour
 					DoHelp("index");
 				}
 				GUILayout.EndHorizontal();
-				if (Application.loadedLevel != 0 || (!Application.isWebPlayer && !Application.isEditor))
+				if (Application.loadedLevel != Levels.Loader || (!Application.isWebPlayer && !Application.isEditor))
 				{
-					if (input.Button((!(Application.loadedLevel == 0 || !Player.creature) ? "Give Up" : "Quit")) || (Application.loadedLevel == 0 && Input.GetKeyUp(KeyCode.Escape) && input.back.UpEvent()))
+					if (input.Button((!(Application.loadedLevel == Levels.Loader || !Player.creature) ? "Give Up" : "Quit")) || (Application.loadedLevel == Levels.Loader && Input.GetKeyUp(KeyCode.Escape) && input.back.UpEvent()))
 					{
 						mode = UIMode.None;
-						if (Application.loadedLevel == 0 || !Player.creature)
+						if (Application.loadedLevel == Levels.Loader || !Player.creature)
 						{
 							Application.Quit();
 						}
@@ -265,7 +265,7 @@ public partial class WI : MonoBehaviour
 						}
 					}
 				}
-				else if (mobile && Application.loadedLevel == 0 && input.back.UpEvent())
+				else if (mobile && Application.loadedLevel == Levels.Loader && input.back.UpEvent())
 				{
 					input.back.ClearEvents();
 					GoInto(WMenu.QuitConfirm);
@@ -2054,7 +2054,7 @@ public partial class WI : MonoBehaviour
 			else if (e == WMenu.EnterGuildInfo || e == WMenu.EnterGuildInfoFromMiterenCreature)
 			{
 				GUILayout.Label("If you have bought the Desura version, you can 'Connect' on Desura to get an account in the web version.", labelCenterWrapStyle);
-				if (Application.loadedLevel == 0 && !Application.isWebPlayer && !Application.isEditor)
+				if (Application.loadedLevel == Levels.Loader && !Application.isWebPlayer && !Application.isEditor)
 				{
 					GUILayout.Label("Enter the Guild Login details provided to you with this preview.", labelCenterWrapStyle);
 				}
@@ -2111,7 +2111,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUI.enabled = true;
 				GUILayout.EndHorizontal();
-				if (Application.loadedLevel == 0 && !Application.isWebPlayer && !Application.isEditor && input.Button("Quit Game"))
+				if (Application.loadedLevel == Levels.Loader && !Application.isWebPlayer && !Application.isEditor && input.Button("Quit Game"))
 				{
 					Application.Quit();
 				}
