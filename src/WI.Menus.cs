@@ -89,7 +89,7 @@ public partial class WI : MonoBehaviour
 			var e = menu;
 			if (e == WMenu.Main)
 			{
-				var dualButtonStyleUnder = menuDualButtonStyle;
+				var dualButtonStyle = menuDualButtonStyle;
 				if (Application.loadedLevel == Levels.Loader || Dungeon.testNoLoader)
 				{
 					if ((serverVersion == ServerVersion.Next || serverVersion == ServerVersion.Unknown) && !Application.isEditor && !LoggedIn() && AllowWebLogin())
@@ -170,27 +170,27 @@ public partial class WI : MonoBehaviour
 					if (Player.InDebugMode())
 					{
 						GUILayout.BeginHorizontal();
-						if (input.Button("Save Game", dualButtonStyleUnder))
+						if (input.Button("Save Game", dualButtonStyle))
 						{
 							mode = UIMode.None;
 							Dungeon.instance.Save();
 						}
 						GUILayout.FlexibleSpace();
-						if (input.Button("Load Game", dualButtonStyleUnder))
+						if (input.Button("Load Game", dualButtonStyle))
 						{
 							GoInto(WMenu.Loading);
 							Application.LoadLevel(Levels.Game);
 						}
 						GUILayout.EndHorizontal();
 						GUILayout.BeginHorizontal();
-						if (input.Button("Restart Game", dualButtonStyleUnder))
+						if (input.Button("Restart Game", dualButtonStyle))
 						{
 							GoInto(WMenu.Loading);
 							Dungeon.instance.RestartGame();
 							Application.LoadLevel(Levels.Game);
 						}
 						GUILayout.FlexibleSpace();
-						if (input.Button("Pastebin Game", dualButtonStyleUnder))
+						if (input.Button("Pastebin Game", dualButtonStyle))
 						{
 							FatalError("Forced Failure");
 						}
@@ -208,7 +208,7 @@ public partial class WI : MonoBehaviour
 					}
 					GUILayout.Space(8);
 					GUILayout.BeginHorizontal(GUILayout.Width(360));
-					if (input.Button("I found a bug...", dualButtonStyleUnder))
+					if (input.Button("I found a bug...", dualButtonStyle))
 					{
 						GoInto(WMenu.BugReport);
 					}
@@ -223,7 +223,7 @@ public partial class WI : MonoBehaviour
 					if (Application.loadedLevel != Levels.Game || screenHeight > 470 || AllowWebLogin())
 					{
 						GUILayout.BeginHorizontal(GUILayout.Width(360));
-						if (input.Button("Guild Hall", dualButtonStyleUnder))
+						if (input.Button("Guild Hall", dualButtonStyle))
 						{
 							RefreshGuildHighScores();
 							steamLeaderboardShowMe = true;
@@ -231,7 +231,7 @@ public partial class WI : MonoBehaviour
 						}
 						GUI.color = Color.white;
 						GUILayout.FlexibleSpace();
-						if (input.Button("News", dualButtonStyleUnder))
+						if (input.Button("News", dualButtonStyle))
 						{
 							GetNews();
 							GoInto(WMenu.News);
@@ -240,12 +240,12 @@ public partial class WI : MonoBehaviour
 					}
 				}
 				GUILayout.BeginHorizontal(GUILayout.Width(360));
-				if (input.Button("Options", dualButtonStyleUnder))
+				if (input.Button("Options", dualButtonStyle))
 				{
 					GoInto(WMenu.Options);
 				}
 				GUILayout.FlexibleSpace();
-				if (input.Button("Help", dualButtonStyleUnder))
+				if (input.Button("Help", dualButtonStyle))
 				{
 					DoHelp("index");
 				}
@@ -936,8 +936,8 @@ public partial class WI : MonoBehaviour
 				if (LoggedIn())
 				{
 					var widthOption = GUILayout.Width(185);
-					var playerImageUrlTypeUnder = playerImageUrlType;
-					if (playerImageUrlTypeUnder == ImageUrlType.Custom)
+					var imageUrlType = playerImageUrlType;
+					if (imageUrlType == ImageUrlType.Custom)
 					{
 						var t = input.TextField(playerImageUrl, 512, widthOption);
 						if (!(RuntimeServices.EqualityOperator(t, playerImageUrl)))
@@ -947,27 +947,27 @@ public partial class WI : MonoBehaviour
 							playerImageChanged = true;
 						}
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.GravatarOrWavatar)
+					else if (imageUrlType == ImageUrlType.GravatarOrWavatar)
 					{
 						GUI.enabled = false;
 						input.TextField("Gravatar", widthOption);
 					}
-					else if (playerImageUrlTypeUnder== ImageUrlType.Identicon)
+					else if (imageUrlType == ImageUrlType.Identicon)
 					{
 						GUI.enabled = false;
 						input.TextField("Identicon", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.MonsterID)
+					else if (imageUrlType == ImageUrlType.MonsterID)
 					{
 						GUI.enabled = false;
 						input.TextField("MonsterID", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.Wavatar)
+					else if (imageUrlType == ImageUrlType.Wavatar)
 					{
 						GUI.enabled = false;
 						input.TextField("Wavatar", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.Retro)
+					else if (imageUrlType == ImageUrlType.Retro)
 					{
 						GUI.enabled = false;
 						input.TextField("Retro", widthOption);
