@@ -2009,12 +2009,12 @@ public partial class WI : MonoBehaviour
 						" Thanks for supporting this game!\" -- Miteren"),
 					labelSmallWrapStyle
 				);
-				var gPos = GUILayoutUtility.GetRect(50, 50);
-				gPos.xMin += -5;
-				gPos.xMax += 20;
-				gPos.yMin += -5;
-				gPos.yMax += 20;
-				GUI.DrawTexture(gPos, miterenIcon);
+				var iconRect = GUILayoutUtility.GetRect(50, 50);
+				iconRect.xMin += -5;
+				iconRect.xMax += 20;
+				iconRect.yMin += -5;
+				iconRect.yMax += 20;
+				GUI.DrawTexture(iconRect, miterenIcon);
 				GUILayout.EndHorizontal();
 				GUI.enabled = !InAppBilling.Waiting();
 				scrollStore.Begin();
