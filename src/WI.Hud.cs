@@ -206,7 +206,7 @@ public partial class WI : MonoBehaviour {
 	/// <summary>
 	/// Makes the status icons from the intrinsicIconPrefabs: each prefab's texture, by its name.
 	/// </summary>
-	private void DrawIntrinisicIcons() {
+	private void LoadIntrinsicIcons() {
 		intrinsicIcon = new Dictionary<string, Texture>();
 		if (intrinsicIconPrefabs != null) foreach (var p in intrinsicIconPrefabs) {
 			if (!p) continue;

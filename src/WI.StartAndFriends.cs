@@ -36,7 +36,7 @@ public partial class WI : MonoBehaviour
 			skinContainer.Customize(barButtonStyle);
 		}
 
-		DrawIntrinisicIcons();
+		LoadIntrinsicIcons();
 
 
 		labelRightStyle = new GUIStyle(skin.label);
