@@ -119,9 +119,9 @@ public partial class WI : MonoBehaviour
 	{
 		yield return FadeTo(Color.black, 0.25f);
 
-		var dateString = Util.DepthString(Player.creature.transform.position.y);
+		var depthString = Util.DepthString(Player.creature.transform.position.y);
 		// Drops the last character of the cause before appending the depth and branch name.
-		cause = cause.Substring(0, cause.Length - 1) + ", " + dateString + " in " + Dungeon.BranchInfoFor(Player.creature.CurrentRoom()).theName;
+		cause = cause.Substring(0, cause.Length - 1) + ", " + depthString + " in " + Dungeon.BranchInfoFor(Player.creature.CurrentRoom()).theName;
 
 		// Mobile builds and the vertex-lit rendering path use the mobile tombstone.
 		var tomb = mobile || Camera.main.actualRenderingPath == RenderingPath.VertexLit ?
