@@ -352,24 +352,24 @@ public partial class WI : MonoBehaviour
 		wwwCheckFriendsWithServer = null;
 	}
 
-	IEnumerator AddFriend(string n)
+	IEnumerator AddFriend(string nick)
 	{
 		// shouldn't happen
-		if (n == guildNick)
+		if (nick == guildNick)
 			yield break;
 
 		// look for existing entry
 
 		GuildFriend gf = null;
 		for (int i = 0; i < guildFriends.Length; ++i)
-			if (guildFriends[i].nick == n) {
+			if (guildFriends[i].nick == nick) {
 				gf = guildFriends[i];
 				break;
 			}
 		// A new nick is added locally as a non-member and saved before the server is asked.
 		if (gf == null) {
 			gf = new GuildFriend();
-			gf.nick = n;
+			gf.nick = nick;
 			gf.member = false;
 			guildFriends = guildFriends.Concat(new[] { gf }).ToArray();
 			SaveFriends();
@@ -377,7 +377,7 @@ public partial class WI : MonoBehaviour
 
 		// send an update to the server.
 		gf.memberPending = true;
-		var wwwFriend = new WWW(allipaca.ScriptUrl("friends", new[] { "op=add", "friendnick=" + n }.Concat(LoginParams()).ToArray()));
+		var wwwFriend = new WWW(allipaca.ScriptUrl("friends", new[] { "op=add", "friendnick=" + nick }.Concat(LoginParams()).ToArray()));
 		yield return wwwFriend;
 		if (!string.IsNullOrEmpty(wwwFriend.error))
 			Debug.LogError(wwwFriend.error);
