@@ -138,7 +138,7 @@ public partial class WI : MonoBehaviour
 			var wishTree = TextTree.Read(www.text).Subtree("WazHackWishes");
 			var wishesTree = wishTree.Subtree("Wishes");
 			wishes = new WishInfo[]{};
-			var d = new Dictionary<string,WishInfo>();
+			var wishesByKey = new Dictionary<string,WishInfo>();
 			// Entries are numbered from 1; reading stops at the first missing number.
 			for (int i = 1; wishesTree.GetBoolean(i.ToString()); i++)
 			{
@@ -155,7 +155,7 @@ public partial class WI : MonoBehaviour
 					info.wish = wish.Get("wish");
 					info.registered = wish.GetInt("registered");
 					// Dictionary.Add throws if the server sends the same key twice.
-					d.Add(info.key, info);
+					wishesByKey.Add(info.key, info);
 					wishes = (WishInfo[])(RuntimeServices.AddArrays(typeof(WishInfo), wishes, new WishInfo[]{info}));
 				}
 			}
@@ -174,7 +174,7 @@ public partial class WI : MonoBehaviour
 				{
 					WishInfo info;
 					// Keys that name no listed wish, such as wishes already granted, are ignored.
-					if (d.TryGetValue(key, out info))
+					if (wishesByKey.TryGetValue(key, out info))
 					{
 						if (mine)
 						{
@@ -189,7 +189,7 @@ public partial class WI : MonoBehaviour
 				foreach (var key in down)
 				{
 					WishInfo info;
-					if (d.TryGetValue(key, out info))
+					if (wishesByKey.TryGetValue(key, out info))
 					{
 						if (mine)
 						{
