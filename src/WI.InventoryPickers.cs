@@ -40,7 +40,7 @@ public partial class WI : MonoBehaviour {
 		inv.flags = new int[inv.items.Length];
 		for (var i = 0; i < inv.items.Length; i++)
 			if (initially != null && (filter == null || filter(inv.items[i])) && initially(inv.items[i])) inv.flags[i] = inv.items[i].count;
-		svFrom.ScrollToTop();
+		popupScroll.ScrollToTop();
 		return WaitForClose();
 	}
 

@@ -414,11 +414,11 @@ public partial class WI : MonoBehaviour {
 						messageAnswer = -1;
 						StartCoroutine(EndMode());
 					}
-					PopupIconList(svFrom);
+					PopupIconList(popupScroll);
 					break;
 				
 				case UIMode.Inventory:
-					PopupInventory(svFrom);
+					PopupInventory(popupScroll);
 					if (mobile && compactMode) DoButtonBar(ButtonBarType.Inventory);
 					break;
 				

@@ -56,7 +56,7 @@ public partial class WI : MonoBehaviour {
 	private const bool WORKAROUND_NO_MSAA_ON_MOBILE = true;
 
 	[NonSerialized]
-	private static Flickable svFrom = new Flickable();
+	private static Flickable popupScroll = new Flickable();
 
 	public virtual void Awake() {
 		instance = this;
