@@ -240,7 +240,7 @@ public partial class WI : MonoBehaviour {
 		if (logWindow == null) {
 			logWindow = new LogWindow("Log", new Rect(10, 60, 480, 300));
 			logWindow.visible = false;
-			mug = new MemoryUsageGUI();
+			memoryUsage = new MemoryUsageGUI();
 		}
 		GUILayout.BeginArea(new Rect(screenWidth / 2 - 150, 0, 300, 24));
 		GUILayout.BeginHorizontal();
@@ -249,7 +249,7 @@ public partial class WI : MonoBehaviour {
 			var c = cursoredObject ? cursoredObject.GetComponent<Creature>() : Player.creature;
 			if (c) c.logger = logWindow.visible ? logWindow : null;
 		}
-		mug.DoGUI();
+		memoryUsage.DoGUI();
 		GUILayout.EndHorizontal();
 		GUILayout.EndArea();
 		var open = logWindow.DoGUI();

@@ -1077,7 +1077,7 @@ public partial class WI : MonoBehaviour {
     
     private Popup mousePopup;
     
-    private MemoryUsageGUI mug;
+    private MemoryUsageGUI memoryUsage;
     
     private bool steamLeaderboardShowMe = false;
     
