@@ -345,10 +345,10 @@ public partial class WI : MonoBehaviour {
 			switch (mode) {
 				
 				case UIMode.None:
-					var hideMenu = false;
+					var barTookInput = false;
 					if (!ScreenBusy())
 						if (!mobile || Dungeon.generatedIcons)
-							hideMenu = DoButtonBar(ButtonBarType.Normal);
+							barTookInput = DoButtonBar(ButtonBarType.Normal);
 					if (!ScreenBusy() && Player.creature && !Player.gameOver) {
 						if (input.menu.UpEvent()) {
 							input.menu.ClearEvents();
@@ -356,7 +356,7 @@ public partial class WI : MonoBehaviour {
 						}
 						// When the button bar reports it handled input, the pending world click is
 						// cancelled so the press does not also move the player.
-						if (hideMenu) Player.CancelClick();
+						if (barTookInput) Player.CancelClick();
 						else if (input.IsGUIMouseDown()) {
 							UpdateCursorHits();
 							cursoredLocationStartTime = Time.realtimeSinceStartup;
