@@ -263,22 +263,22 @@ public partial class WI : MonoBehaviour
 		{
 			newnick = wwwTryChangeGuildNickNick;
 			wwwTryChangeGuildNick = new WWW(allipaca.ScriptUrl("account", new[] { "simple=1", "nick=" + newnick }.Concat(LoginParams()).ToArray()));
-			var wwwP = wwwTryChangeGuildNick;
-			yield return wwwP;
+			var www = wwwTryChangeGuildNick;
+			yield return www;
 
-			if (wwwP != null)
+			if (www != null)
 			{
 				// An empty body or one containing "Nickname changed" counts as success; only then
 				// is the nick stored and saved to PlayerPrefs.
-				if (wwwP.isDone && string.IsNullOrEmpty(wwwP.error) && (wwwP.text == "" || wwwP.text.IndexOf("Nickname changed") >= 0))
+				if (www.isDone && string.IsNullOrEmpty(www.error) && (www.text == "" || www.text.IndexOf("Nickname changed") >= 0))
 				{
 					guildNick = newnick;
 					PlayerPrefs.SetString("guildNick", newnick);
 				}
 				else
 				{
-					if (!string.IsNullOrEmpty(wwwP.error))
-						Debug.LogError(wwwP.error + " / " + wwwP.text);
+					if (!string.IsNullOrEmpty(www.error))
+						Debug.LogError(www.error + " / " + www.text);
 				}
 			}
 			wwwTryChangeGuildNick = null;
@@ -388,10 +388,10 @@ public partial class WI : MonoBehaviour
 
 	public IEnumerator InviteFriends(GameMode gameMode)
 	{
-		var wwwS = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + 222 }.Concat(LoginParams()).ToArray()));
-		yield return wwwS;
-		if (!string.IsNullOrEmpty(wwwS.error))
-			Debug.LogError(wwwS.error);
+		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + 222 }.Concat(LoginParams()).ToArray()));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+			Debug.LogError(www.error);
 		else {
 			StartCoroutine(CheckGameSharing());
 		}
@@ -402,18 +402,18 @@ public partial class WI : MonoBehaviour
 		// Clears the menu while the request runs so it can't be used twice.
 		menu = WMenu.None;
 
-		var wwwS = new WWW(allipaca.ScriptUrl("friends", new[] { "op=useinvite", "seed=" + fr.invitegameseed }.Concat(LoginParams()).ToArray()));
-		yield return wwwS;
-		if (!string.IsNullOrEmpty(wwwS.error))
+		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=useinvite", "seed=" + fr.invitegameseed }.Concat(LoginParams()).ToArray()));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
 		{
-			Debug.LogError(wwwS.error);
+			Debug.LogError(www.error);
 			GoBackTo(WMenu.Main);
 		}
 		else
 		{
 			// Only an exact "OK" starts the game with the invite's seed and mode; any other reply
 			// is logged and returns to the main menu.
-			if (wwwS.text == "OK")
+			if (www.text == "OK")
 			{
 				// launch with the seed
 				Dungeon.loadGameSeed = fr.invitegameseed;
@@ -423,7 +423,7 @@ public partial class WI : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError(wwwS.text);
+				Debug.LogError(www.text);
 				GoBackTo(WMenu.Main);
 			}
 		}
