@@ -1791,7 +1791,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				if (BackButton())
 				{
-					var fullScreenMod = resolutionWidth != PlayerPrefs.GetInt("resolutionWidth", -1) ||
+					var resolutionChanged = resolutionWidth != PlayerPrefs.GetInt("resolutionWidth", -1) ||
 					                    resolutionHeight != PlayerPrefs.GetInt("resolutionHeight", -1) ||
 					                    resolutionHz != PlayerPrefs.GetInt("resolutionHz", 0);
 					PlayerPrefs.SetInt("resolutionWidth", resolutionWidth);
@@ -1804,7 +1804,7 @@ public partial class WI : MonoBehaviour
 						{
 							if (matchingResolution >= 0)
 							{
-								if (Screen.fullScreen != fullScreenChoice || fullScreenMod)
+								if (Screen.fullScreen != fullScreenChoice || resolutionChanged)
 								{
 									Screen.SetResolution(resolutionWidth, resolutionHeight, fullScreenChoice, resolutionHz);
 									StartCoroutine_Auto(UpdateQuality());
