@@ -86,8 +86,8 @@ public partial class WI : MonoBehaviour
 					GUILayout.Label(RuntimeServices.op_Addition("Build ", buildVersion.text), labelCenterStyle);
 				}
 			}
-			var e = menu;
-			if (e == WMenu.Main)
+			var shownMenu = menu;
+			if (shownMenu == WMenu.Main)
 			{
 				var dualButtonStyle = menuDualButtonStyle;
 				if (Application.loadedLevel == Levels.Loader || Dungeon.testNoLoader)
@@ -271,7 +271,7 @@ public partial class WI : MonoBehaviour
 					GoInto(WMenu.QuitConfirm);
 				}
 			}
-			else if (e == WMenu.Help)
+			else if (shownMenu == WMenu.Help)
 			{
 				if (helpStack.Count == 0)
 				{
@@ -470,7 +470,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.QuitConfirm)
+			else if (shownMenu == WMenu.QuitConfirm)
 			{
 				if (input.Button("Quit"))
 				{
@@ -481,7 +481,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.ChooseGame)
+			else if (shownMenu == WMenu.ChooseGame)
 			{
 				var games = Dungeon.SavedGames();
 				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
@@ -514,7 +514,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Multiplayer)
+			else if (shownMenu == WMenu.Multiplayer)
 			{
 				var cannotPlay = false;
 				if (!(LoggedIn()))
@@ -688,7 +688,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.MultiplayerSetup)
+			else if (shownMenu == WMenu.MultiplayerSetup)
 			{
 				if (input.Toggle(!(gameMode == GameMode.Compete), gameModeLabel[1]))
 				{
@@ -719,7 +719,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Networking)
+			else if (shownMenu == WMenu.Networking)
 			{
 				if (!(LoggedIn()))
 				{
@@ -766,7 +766,7 @@ public partial class WI : MonoBehaviour
 					mode = UIMode.None;
 				}
 			}
-			else if (e == WMenu.AdvancedNetworkSetup)
+			else if (shownMenu == WMenu.AdvancedNetworkSetup)
 			{
 				GUILayout.Label("Advanced setup allows players to connect directly to each other. This is " +
 				                 "useful if the Master Server is not available, or if you are operating in a private " +
@@ -823,7 +823,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildHall)
+			else if (shownMenu == WMenu.GuildHall)
 			{
 				if (!(AllowWebLogin()))
 				{
@@ -1021,7 +1021,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.Achievements)
+			else if (shownMenu == WMenu.Achievements)
 			{
 				Player.DoAchievementsGUI();
 				if (Player.InDebugMode())
@@ -1036,7 +1036,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.HighScores)
+			else if (shownMenu == WMenu.HighScores)
 			{
 				if (highScores == null || highScores.Length == 0)
 				{
@@ -1075,7 +1075,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildFriends)
+			else if (shownMenu == WMenu.GuildFriends)
 			{
 				if (!(mobile) && input.Button("Buy Guild Membership Gift..."))
 				{
@@ -1148,7 +1148,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.FriendInteractLive)
+			else if (shownMenu == WMenu.FriendInteractLive)
 			{
 				if (!(interactingWithFriend))
 				{
@@ -1256,7 +1256,7 @@ public partial class WI : MonoBehaviour
 					GUILayout.EndHorizontal();
 				}
 			}
-			else if (e == WMenu.EditFriend)
+			else if (shownMenu == WMenu.EditFriend)
 			{
 				GUILayout.Label(editFriend.nick, labelBigCenterStyle);
 				if (editFriend.memberPending)
@@ -1288,7 +1288,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.AddFriend)
+			else if (shownMenu == WMenu.AddFriend)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Nickname:", GUILayout.ExpandWidth(false));
@@ -1308,7 +1308,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.GuildHighScores || e == WMenu.GuildFriendHighScores || e == WMenu.UserHighScores)
+			else if (shownMenu == WMenu.GuildHighScores || shownMenu == WMenu.GuildFriendHighScores || shownMenu == WMenu.UserHighScores)
 			{
 				var scores = guildHighScores;
 				if (menu == WMenu.GuildFriendHighScores)
@@ -1376,7 +1376,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				if (BackButton()) GoBackInMenu();
 			}
-			else if (e == WMenu.BugReport)
+			else if (shownMenu == WMenu.BugReport)
 			{
 				if (Player.creature != null && Player.creature.IsAlive())
 				{
@@ -1414,7 +1414,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.DeleteGame)
+			else if (shownMenu == WMenu.DeleteGame)
 			{
 				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", 3), " saved games."), labelCenterWrapStyle);
 				var games = Dungeon.SavedGames();
@@ -1442,7 +1442,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.News)
+			else if (shownMenu == WMenu.News)
 			{
 				newsScroll.Begin();
 				if (news != null && string.IsNullOrEmpty(news.error) && news.isDone)
@@ -1472,11 +1472,11 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildWishCouncil)
+			else if (shownMenu == WMenu.GuildWishCouncil)
 			{
 				ShowWishList();
 			}
-			else if (e == WMenu.GuildNews)
+			else if (shownMenu == WMenu.GuildNews)
 			{
 				ShowGuildNews();
 				GUILayout.Space(6);
@@ -1485,7 +1485,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Options)
+			else if (shownMenu == WMenu.Options)
 			{
 				GUILayout.BeginHorizontal();
 				if (input.Button("Game", menuDualButtonStyle))
@@ -1536,7 +1536,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsControls)
+			else if (shownMenu == WMenu.OptionsControls)
 			{
 				input.DoGUI();
 				GUILayout.Space(6);
@@ -1554,7 +1554,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.OptionsVideo)
+			else if (shownMenu == WMenu.OptionsVideo)
 			{
 				var labelSpace = 10;
 				if (!(WORKAROUND_NO_HIGHQUALITY_ON_MOBILE && mobile))
@@ -1815,7 +1815,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsAudio)
+			else if (shownMenu == WMenu.OptionsAudio)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Volume", labelRightStyle);
@@ -1864,7 +1864,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsGame)
+			else if (shownMenu == WMenu.OptionsGame)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Default name:");
@@ -1963,7 +1963,7 @@ public partial class WI : MonoBehaviour
 					SkipTutorial("hello");
 				}
 			}
-			else if (e == WMenu.OptionsGamePets)
+			else if (shownMenu == WMenu.OptionsGamePets)
 			{
 				var pets = new[] { "kitten", "little dog", "baby spider monkey", "wolf pup" };
 				var defaults = new[] { "Cat", "Dog", "Monkey", "Wolf" };
@@ -1999,7 +1999,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Store)
+			else if (shownMenu == WMenu.Store)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label(
@@ -2051,7 +2051,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.EnterGuildInfo || e == WMenu.EnterGuildInfoFromMiterenCreature)
+			else if (shownMenu == WMenu.EnterGuildInfo || shownMenu == WMenu.EnterGuildInfoFromMiterenCreature)
 			{
 				GUILayout.Label("If you have bought the Desura version, you can 'Connect' on Desura to get an account in the web version.", labelCenterWrapStyle);
 				if (Application.loadedLevel == Levels.Loader && !Application.isWebPlayer && !Application.isEditor)
@@ -2116,7 +2116,7 @@ public partial class WI : MonoBehaviour
 					Application.Quit();
 				}
 			}
-			else if (e == WMenu.JoinGuild || e == WMenu.JoinGuildFriend || e == WMenu.JoinGuildFromMiterenCreature)
+			else if (shownMenu == WMenu.JoinGuild || shownMenu == WMenu.JoinGuildFriend || shownMenu == WMenu.JoinGuildFromMiterenCreature)
 			{
 				if (menu == WMenu.JoinGuild)
 				{
@@ -2163,7 +2163,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.PayToProceed)
+			else if (shownMenu == WMenu.PayToProceed)
 			{
 				ClassProductInfo info = null;
 				if (Player.originalCreature)
@@ -2211,7 +2211,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Purchasing)
+			else if (shownMenu == WMenu.Purchasing)
 			{
 				if (!(InAppBilling.Waiting()) && RuntimeServices.EqualityOperator(InAppBilling.lastError, string.Empty))
 				{
@@ -2223,7 +2223,7 @@ public partial class WI : MonoBehaviour
 					GoBackTo(WMenu.Main);
 				}
 			}
-			else if (e == WMenu.WaitingForPaypal)
+			else if (shownMenu == WMenu.WaitingForPaypal)
 			{
 				if (allipaca.IsRegistered() && string.IsNullOrEmpty(newFriend))
 				{
@@ -2258,7 +2258,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.CDKey)
+			else if (shownMenu == WMenu.CDKey)
 			{
 				GUILayout.Label("Enter your game key to enable the full dungeon:", labelCenterWrapStyle);
 				guildKey = input.TextField(guildKey, 29, "CDkey");
@@ -2294,7 +2294,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.Error)
+			else if (shownMenu == WMenu.Error)
 			{
 				GUILayout.Label(error, labelCenterWrapStyle);
 				if (serverVersion == ServerVersion.Next)
@@ -2320,7 +2320,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.SendGame)
+			else if (shownMenu == WMenu.SendGame)
 			{
 				if (pastebin != null && pastebin.isDone)
 				{
@@ -2353,7 +2353,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.VersionError)
+			else if (shownMenu == WMenu.VersionError)
 			{
 				if (loadPending.version > 222)
 				{
@@ -2376,9 +2376,9 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Starting || e == WMenu.Loading)
+			else if (shownMenu == WMenu.Starting || shownMenu == WMenu.Loading)
 			{
-				if (e == WMenu.Starting)
+				if (shownMenu == WMenu.Starting)
 				{
 					Dungeon.gameMode = gameMode;
 					Dungeon.testNoLoader = false;
