@@ -1182,13 +1182,13 @@ public partial class WI : MonoBehaviour
 						GUILayout.BeginVertical(GUILayout.MinWidth(minimumTradeColumnWidth));
 						GUILayout.Label("You offer...");
 						spTradeRight.Begin();
-						var selected2 = DrawIconList(spTradeRight, SelectionType.Single, tradeOfferItems.Length,
+						var selectedOffer = DrawIconList(spTradeRight, SelectionType.Single, tradeOfferItems.Length,
 							TradeOfferText,
 							TradeOfferIcon,
 							style, itemMenuButtonSecondLineStyle);
-						if (selected2 >= 0)
+						if (selectedOffer >= 0)
 						{
-							tradeOfferItems = UtilCS.ArrayRemoveItemAt(tradeOfferItems, selected2);
+							tradeOfferItems = UtilCS.ArrayRemoveItemAt(tradeOfferItems, selectedOffer);
 							networkPlayerInfo.SendOfferItems(interactingWithFriend, tradeOfferItems);
 						}
 						spTradeRight.End();
