@@ -140,7 +140,7 @@ public partial class WI : MonoBehaviour {
 	/// </summary>
 	private void LoadGame(GameInfo g) {
 		loadPending = g;
-		if (g.version != 222) {
+		if (g.version != Dungeon.saveVersion) {
 			GoInto(WMenu.VersionError);
 			return;
 		}

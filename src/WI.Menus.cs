@@ -489,9 +489,9 @@ public partial class WI : MonoBehaviour
 				for (; gameIndex < games.Length; gameIndex++)
 				{
 					var save = games[gameIndex];
-					if (serverVersion != ServerVersion.OldSave || save.version == 222)
+					if (serverVersion != ServerVersion.OldSave || save.version == Dungeon.saveVersion)
 					{
-						if (save.version != 222 || serverVersion == ServerVersion.Next && save.build != buildVersion.text)
+						if (save.version != Dungeon.saveVersion || serverVersion == ServerVersion.Next && save.build != buildVersion.text)
 						{
 							GUI.color = new Color(1, 0.8f, 0.8f);
 						}
@@ -613,7 +613,7 @@ public partial class WI : MonoBehaviour
 								{
 									if (f.invitestatus == "invited")
 									{
-										if (f.invitesaveversion == 222)
+										if (f.invitesaveversion == Dungeon.saveVersion)
 										{
 											if (input.Button(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Play ",
 												gameModeLabel[(int)f.invitetype]), " - "), f.nick)))
@@ -1108,7 +1108,7 @@ public partial class WI : MonoBehaviour
 						{
 							GUILayout.Label(nonMemberIcon, "LabelIcon");
 						}
-						else if (f.invitegameseed != 0 && f.invitestatus == "invited" && f.invitesaveversion == 222)
+						else if (f.invitegameseed != 0 && f.invitestatus == "invited" && f.invitesaveversion == Dungeon.saveVersion)
 						{
 							GUILayout.Label(memberWithGameIcon, "LabelIcon");
 						}
@@ -2355,7 +2355,7 @@ public partial class WI : MonoBehaviour
 			}
 			else if (shownMenu == WMenu.VersionError)
 			{
-				if (loadPending.version > 222)
+				if (loadPending.version > Dungeon.saveVersion)
 				{
 					GUILayout.Label("Somehow you are running an older version\nthan required for this game.", labelCenterStyle);
 				}
@@ -2389,7 +2389,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(20);
 				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
-				if (loadPending != null && loadPending.version != 222)
+				if (loadPending != null && loadPending.version != Dungeon.saveVersion)
 				{
 					GUILayout.Label("Loading...");
 				}

@@ -388,7 +388,7 @@ public partial class WI : MonoBehaviour
 
 	public IEnumerator InviteFriends(GameMode gameMode)
 	{
-		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + 222 }.Concat(LoginParams()).ToArray()));
+		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + Dungeon.saveVersion }.Concat(LoginParams()).ToArray()));
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
 			Debug.LogError(www.error);
