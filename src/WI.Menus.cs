@@ -132,7 +132,7 @@ public partial class WI : MonoBehaviour
 						else if (input.Button((games.Length != 0 ? "New Game" : "Play")))
 						{
 							gameMode = GameMode.Single;
-							if (games.Length == 3)
+							if (games.Length == Dungeon.maxSavedGames)
 							{
 								nextMenu = WMenu.Starting;
 								GoInto(WMenu.DeleteGame);
@@ -619,7 +619,7 @@ public partial class WI : MonoBehaviour
 												gameModeLabel[(int)f.invitetype]), " - "), f.nick)))
 											{
 												var games = Dungeon.SavedGames();
-												if (games.Length == 3)
+												if (games.Length == Dungeon.maxSavedGames)
 												{
 													nextMenu = WMenu.Multiplayer;
 													GoInto(WMenu.DeleteGame);
@@ -702,7 +702,7 @@ public partial class WI : MonoBehaviour
 				var games = Dungeon.SavedGames();
 				if (input.Button("Start"))
 				{
-					if (games.Length == 3)
+					if (games.Length == Dungeon.maxSavedGames)
 					{
 						nextMenu = WMenu.Starting;
 						GoInto(WMenu.DeleteGame);
@@ -1416,7 +1416,7 @@ public partial class WI : MonoBehaviour
 			}
 			else if (shownMenu == WMenu.DeleteGame)
 			{
-				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", 3), " saved games."), labelCenterWrapStyle);
+				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", Dungeon.maxSavedGames), " saved games."), labelCenterWrapStyle);
 				var games = Dungeon.SavedGames();
 				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
 				GUI.color = deleteGameColor;
