@@ -415,8 +415,7 @@ public partial class WI : MonoBehaviour
 
 	public IEnumerator DownloadGame()
 	{
-		var m = WI.DoModalInputDialog("Download Game", "ID of game to download. Note: due to a bug, you need at least 1 saved game. It may be lost.", "Cancel", "Download");
-		yield return m;
+		yield return WI.DoModalInputDialog("Download Game", "ID of game to download. Note: due to a bug, you need at least 1 saved game. It may be lost.", "Cancel", "Download");
 		if (messageAnswer == 1)
 		{
 			var www = Pastebin.Get(GuildEmailHash(), PlayerPrefs.GetString("guildPassword"), inputText);
