@@ -239,18 +239,18 @@ public partial class WI : MonoBehaviour {
 			var currentMana = Mathf.Ceil(Player.creature.mana);
 			var maxMana = Player.creature.manaMax;
 
-			var manaScaleDivisor = 1;
+			var barScaleDivisor = 1;
 			// Bars may use 95% of the width left after the left area offset, bar start and map
 			// width.
 			var maxWidth = (screenWidth - leftArea.x - healthMaxArea.x - (!mobile ? mapArea.width : mapAreaMobile.width)) * 0.95f;
 			// The divisor grows by 1 until both full bars fit; e.g. maxHp 300, healthScale 2,
 			// maxWidth 250 gives divisor 3 (200 ≤ 250). Current values are divided and rounded up
 			// so a nonzero value never shows as zero.
-			while (maxHp * healthScale / manaScaleDivisor > maxWidth || maxMana * manaScale / manaScaleDivisor > maxWidth)
-				manaScaleDivisor += 1;
-			currentHp = Mathf.Ceil(currentHp / manaScaleDivisor);
+			while (maxHp * healthScale / barScaleDivisor > maxWidth || maxMana * manaScale / barScaleDivisor > maxWidth)
+				barScaleDivisor += 1;
+			currentHp = Mathf.Ceil(currentHp / barScaleDivisor);
 			
-			maxHp /= manaScaleDivisor;
+			maxHp /= barScaleDivisor;
 			var healthBarRect = healthMaxArea;
 			healthBarRect.x += leftArea.x;
 			healthBarRect.y += leftArea.y;
@@ -261,9 +261,9 @@ public partial class WI : MonoBehaviour {
 			healthBarRect.width += maxHp * healthScale;
 			GUI.Label(healthBarRect, string.Empty, healthStyle);
 			
-			currentMana = Mathf.Ceil(currentMana / manaScaleDivisor);
+			currentMana = Mathf.Ceil(currentMana / barScaleDivisor);
 			
-			maxMana /= manaScaleDivisor;
+			maxMana /= barScaleDivisor;
 			var manaBarRect = manaMaxArea;
 			manaBarRect.x += leftArea.x;
 			manaBarRect.y += leftArea.y;
@@ -292,7 +292,7 @@ public partial class WI : MonoBehaviour {
 			}
 			else healthBarRect.width += currentHp * healthScale;
 			// A zero bar is not drawn at all, since its height formula would not reach zero.
-			if (currentHp > 0) DoStatBar(healthBarRect, manaScaleDivisor);
+			if (currentHp > 0) DoStatBar(healthBarRect, barScaleDivisor);
 			GUI.color = manaColor;
 			manaBarRect = manaArea;
 			manaBarRect.x += leftArea.x;
@@ -307,7 +307,7 @@ public partial class WI : MonoBehaviour {
 				manaBarRect.y += manaArea.height - manaBarRect.height;
 			}
 			else manaBarRect.width += currentMana * manaScale;
-			if (currentMana > 0) DoStatBar(manaBarRect, manaScaleDivisor);
+			if (currentMana > 0) DoStatBar(manaBarRect, barScaleDivisor);
 			var anyAvailable = false;
 			if (Player.skillUpgradesAvailable != 0) {
 				// A skill counts as upgradeable only with upgrades available and exercise of at
