@@ -9,7 +9,6 @@ public partial class WI : MonoBehaviour
 {
 	private void DoMenus()
 	{
-		var cum = this;
 		if (menu == WMenu.None)
 		{
 			return;
@@ -47,9 +46,9 @@ public partial class WI : MonoBehaviour
 			}
 			var area = new Rect();
 			var align = MenuAlign.Center;
-			if (Application.loadedLevel == 0 && menu != WMenu.Loading && menu != WMenu.Store && menu != WMenu.OptionsControls && menu != WMenu.MultiplayerSetup)
+			if (Application.loadedLevel == Levels.Loader && menu != WMenu.Loading && menu != WMenu.Store && menu != WMenu.OptionsControls && menu != WMenu.MultiplayerSetup)
 			{
-				area = new Rect(screenWidth/2 - width/2, screenHeight/2, (float)width, Mathf.Max(450, screenHeight*0.6f));
+				area = new Rect(screenWidth/2 - width/2, screenHeight/2, width, Mathf.Max(450, screenHeight*0.6f));
 				if (mobile)
 				{
 					align = MenuAlign.Bottom;
@@ -61,9 +60,9 @@ public partial class WI : MonoBehaviour
 			}
 			else
 			{
-				area = new Rect(screenWidth/2 - width/2, 0, (float)width, 0);
+				area = new Rect(screenWidth/2 - width/2, 0, width, 0);
 			}
-			cum.BeginPopup(title, area, align);
+			BeginPopup(title, area, align);
 			if ((((int)serverVersion) >= 2 && menu == WMenu.Main && !mobile) || menu == WMenu.News || (mobile && ((int)serverVersion) >= 2 && menu == WMenu.Options))
 			{
 				if (serverVersion == ServerVersion.Next)
@@ -87,11 +86,11 @@ public partial class WI : MonoBehaviour
 					GUILayout.Label(RuntimeServices.op_Addition("Build ", buildVersion.text), labelCenterStyle);
 				}
 			}
-			var e = menu;
-			if (e == WMenu.Main)
+			var shownMenu = menu;
+			if (shownMenu == WMenu.Main)
 			{
-				var dualButtonStyleUnder = menuDualButtonStyle;
-				if (Application.loadedLevel == 0 || Dungeon.testNoLoader)
+				var dualButtonStyle = menuDualButtonStyle;
+				if (Application.loadedLevel == Levels.Loader || Dungeon.testNoLoader)
 				{
 					if ((serverVersion == ServerVersion.Next || serverVersion == ServerVersion.Unknown) && !Application.isEditor && !LoggedIn() && AllowWebLogin())
 					{
@@ -107,7 +106,7 @@ public partial class WI : MonoBehaviour
 					else
 					{
 						var games = Dungeon.SavedGames();
-						if (((Array)games).Length == 1)
+						if (games.Length == 1)
 						{
 							if (GameButton("Continue ", games[0]))
 							{
@@ -115,7 +114,7 @@ public partial class WI : MonoBehaviour
 							}
 							GUILayout.Space(8);
 						}
-						else if (((Array)games).Length > 1)
+						else if (games.Length > 1)
 						{
 							if (input.Button("Continue Game..."))
 							{
@@ -130,10 +129,10 @@ public partial class WI : MonoBehaviour
 								LoadCurrentVersion();
 							}
 						}
-						else if (input.Button((((Array)games).Length != 0 ? "New Game" : "Play")))
+						else if (input.Button((games.Length != 0 ? "New Game" : "Play")))
 						{
 							gameMode = GameMode.Single;
-							if (((Array)games).Length == 3)
+							if (games.Length == Dungeon.maxSavedGames)
 							{
 								nextMenu = WMenu.Starting;
 								GoInto(WMenu.DeleteGame);
@@ -156,7 +155,7 @@ public partial class WI : MonoBehaviour
 						StartCoroutine_Auto(CheckFriendsWithServer(false));
 						GoInto(WMenu.Multiplayer);
 					}
-					if (Application.loadedLevelName != "Loader-Steam" && Application.CanStreamedLevelBeLoaded(Levels.LoaderExtras) && Application.loadedLevel == 0 && !extrasLoaded)
+					if (Application.loadedLevelName != "Loader-Steam" && Application.CanStreamedLevelBeLoaded(Levels.LoaderExtras) && Application.loadedLevel == Levels.Loader && !extrasLoaded)
 					{
 						extrasLoaded = true;
 						Application.LoadLevelAdditiveAsync(Levels.LoaderExtras);
@@ -171,27 +170,27 @@ public partial class WI : MonoBehaviour
 					if (Player.InDebugMode())
 					{
 						GUILayout.BeginHorizontal();
-						if (input.Button("Save Game", dualButtonStyleUnder))
+						if (input.Button("Save Game", dualButtonStyle))
 						{
 							mode = UIMode.None;
 							Dungeon.instance.Save();
 						}
 						GUILayout.FlexibleSpace();
-						if (input.Button("Load Game", dualButtonStyleUnder))
+						if (input.Button("Load Game", dualButtonStyle))
 						{
 							GoInto(WMenu.Loading);
 							Application.LoadLevel(Levels.Game);
 						}
 						GUILayout.EndHorizontal();
 						GUILayout.BeginHorizontal();
-						if (input.Button("Restart Game", dualButtonStyleUnder))
+						if (input.Button("Restart Game", dualButtonStyle))
 						{
 							GoInto(WMenu.Loading);
 							Dungeon.instance.RestartGame();
 							Application.LoadLevel(Levels.Game);
 						}
 						GUILayout.FlexibleSpace();
-						if (input.Button("Pastebin Game", dualButtonStyleUnder))
+						if (input.Button("Pastebin Game", dualButtonStyle))
 						{
 							FatalError("Forced Failure");
 						}
@@ -209,7 +208,7 @@ public partial class WI : MonoBehaviour
 					}
 					GUILayout.Space(8);
 					GUILayout.BeginHorizontal(GUILayout.Width(360));
-					if (input.Button("I found a bug...", dualButtonStyleUnder))
+					if (input.Button("I found a bug...", dualButtonStyle))
 					{
 						GoInto(WMenu.BugReport);
 					}
@@ -224,39 +223,39 @@ public partial class WI : MonoBehaviour
 					if (Application.loadedLevel != Levels.Game || screenHeight > 470 || AllowWebLogin())
 					{
 						GUILayout.BeginHorizontal(GUILayout.Width(360));
-						if (input.Button("Guild Hall", dualButtonStyleUnder))
+						if (input.Button("Guild Hall", dualButtonStyle))
 						{
-							cum.RefreshGuildHighScores();
+							RefreshGuildHighScores();
 							steamLeaderboardShowMe = true;
 							GoInto(WMenu.GuildHall);
 						}
 						GUI.color = Color.white;
 						GUILayout.FlexibleSpace();
-						if (input.Button("News", dualButtonStyleUnder))
+						if (input.Button("News", dualButtonStyle))
 						{
-							cum.GetNews();
+							GetNews();
 							GoInto(WMenu.News);
 						}
 						GUILayout.EndHorizontal();
 					}
 				}
 				GUILayout.BeginHorizontal(GUILayout.Width(360));
-				if (input.Button("Options", dualButtonStyleUnder))
+				if (input.Button("Options", dualButtonStyle))
 				{
 					GoInto(WMenu.Options);
 				}
 				GUILayout.FlexibleSpace();
-				if (input.Button("Help", dualButtonStyleUnder))
+				if (input.Button("Help", dualButtonStyle))
 				{
-					cum.DoHelp("index");
+					DoHelp("index");
 				}
 				GUILayout.EndHorizontal();
-				if (Application.loadedLevel != 0 || (!Application.isWebPlayer && !Application.isEditor))
+				if (Application.loadedLevel != Levels.Loader || (!Application.isWebPlayer && !Application.isEditor))
 				{
-					if (input.Button((!(Application.loadedLevel == 0 || !Player.creature) ? "Give Up" : "Quit")) || (Application.loadedLevel == 0 && Input.GetKeyUp(KeyCode.Escape) && input.back.UpEvent()))
+					if (input.Button((!(Application.loadedLevel == Levels.Loader || !Player.creature) ? "Give Up" : "Quit")) || (Application.loadedLevel == Levels.Loader && Input.GetKeyUp(KeyCode.Escape) && input.back.UpEvent()))
 					{
 						mode = UIMode.None;
-						if (Application.loadedLevel == 0 || !Player.creature)
+						if (Application.loadedLevel == Levels.Loader || !Player.creature)
 						{
 							Application.Quit();
 						}
@@ -266,13 +265,13 @@ public partial class WI : MonoBehaviour
 						}
 					}
 				}
-				else if (mobile && Application.loadedLevel == 0 && input.back.UpEvent())
+				else if (mobile && Application.loadedLevel == Levels.Loader && input.back.UpEvent())
 				{
 					input.back.ClearEvents();
 					GoInto(WMenu.QuitConfirm);
 				}
 			}
-			else if (e == WMenu.Help)
+			else if (shownMenu == WMenu.Help)
 			{
 				if (helpStack.Count == 0)
 				{
@@ -471,7 +470,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.QuitConfirm)
+			else if (shownMenu == WMenu.QuitConfirm)
 			{
 				if (input.Button("Quit"))
 				{
@@ -479,20 +478,20 @@ public partial class WI : MonoBehaviour
 				}
 				if (BackButton())
 				{
-					cum.GoBackInMenu();
+					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.ChooseGame)
+			else if (shownMenu == WMenu.ChooseGame)
 			{
 				var games = Dungeon.SavedGames();
-				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*((Array)games).Length)));
+				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
 				var gameIndex = 0;
-				for (; gameIndex < ((Array)games).Length; gameIndex++)
+				for (; gameIndex < games.Length; gameIndex++)
 				{
 					var save = games[gameIndex];
-					if (serverVersion != ServerVersion.OldSave || save.version == 222)
+					if (serverVersion != ServerVersion.OldSave || save.version == Dungeon.saveVersion)
 					{
-						if (save.version != 222 || serverVersion == ServerVersion.Next && save.build != buildVersion.text)
+						if (save.version != Dungeon.saveVersion || serverVersion == ServerVersion.Next && save.build != buildVersion.text)
 						{
 							GUI.color = new Color(1, 0.8f, 0.8f);
 						}
@@ -515,7 +514,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Multiplayer)
+			else if (shownMenu == WMenu.Multiplayer)
 			{
 				var cannotPlay = false;
 				if (!(LoggedIn()))
@@ -553,7 +552,7 @@ public partial class WI : MonoBehaviour
 					}
 					GUI.enabled = false;
 				}
-				else if (guildFriends == null || ((Array)guildFriends).Length == 0)
+				else if (guildFriends == null || guildFriends.Length == 0)
 				{
 					if (wwwCheckFriendsWithServer != null)
 					{
@@ -592,7 +591,7 @@ public partial class WI : MonoBehaviour
 						gameMode = GameMode.CoOp;
 						GoInto(WMenu.MultiplayerSetup);
 					}
-					if (LoggedIn() && guildFriends != null && ((Array)guildFriends).Length > 0)
+					if (LoggedIn() && guildFriends != null && guildFriends.Length > 0)
 					{
 						spMultiplayer.Begin(GUILayout.Height(220));
 						var friends = guildFriends;
@@ -614,20 +613,20 @@ public partial class WI : MonoBehaviour
 								{
 									if (f.invitestatus == "invited")
 									{
-										if (f.invitesaveversion == 222)
+										if (f.invitesaveversion == Dungeon.saveVersion)
 										{
 											if (input.Button(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Play ",
 												gameModeLabel[(int)f.invitetype]), " - "), f.nick)))
 											{
 												var games = Dungeon.SavedGames();
-												if (((Array)games).Length == 3)
+												if (games.Length == Dungeon.maxSavedGames)
 												{
 													nextMenu = WMenu.Multiplayer;
 													GoInto(WMenu.DeleteGame);
 												}
 												else
 												{
-													cum.StartCoroutine_Auto(UseFriendInvite(f));
+													StartCoroutine_Auto(UseFriendInvite(f));
 												}
 											}
 										}
@@ -675,13 +674,13 @@ public partial class WI : MonoBehaviour
 				if (input.Button(wwwCheckFriendsWithServer == null ? new GUIContent("Refresh") : new GUIContent("Refresh",
 						BusyIcon()), "UnspacedButton", GUILayout.Width(100)))
 				{
-					StartCoroutine_Auto(cum.CheckFriendsWithServer(true));
+					StartCoroutine_Auto(CheckFriendsWithServer(true));
 				}
 				GUI.enabled = true;
 				var backStyle = new GUIStyle(GUI.skin.GetStyle("UnspacedButton"));
 				if (input.Button("Help", backStyle))
 				{
-					cum.DoHelp("multiplayer");
+					DoHelp("multiplayer");
 				}
 				if (BackButton(backStyle))
 				{
@@ -689,7 +688,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.MultiplayerSetup)
+			else if (shownMenu == WMenu.MultiplayerSetup)
 			{
 				if (input.Toggle(!(gameMode == GameMode.Compete), gameModeLabel[1]))
 				{
@@ -703,7 +702,7 @@ public partial class WI : MonoBehaviour
 				var games = Dungeon.SavedGames();
 				if (input.Button("Start"))
 				{
-					if (((Array)games).Length == 3)
+					if (games.Length == Dungeon.maxSavedGames)
 					{
 						nextMenu = WMenu.Starting;
 						GoInto(WMenu.DeleteGame);
@@ -720,23 +719,23 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Networking)
+			else if (shownMenu == WMenu.Networking)
 			{
 				if (!(LoggedIn()))
 				{
 					GUILayout.Label("(requires Guild Membership)");
 					GUI.enabled = false;
 				}
-				if (Dungeon.gameMode != GameMode.Single && ((int)(serverid.Length)) > 8)
+				if (Dungeon.gameMode != GameMode.Single && serverid.Length > 8)
 				{
 					GUILayout.Label(RuntimeServices.op_Addition("Server ID: ", serverid.Substring(8)));
 				}
 				if (Network.isServer || Network.isClient)
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(((Array)PlayerInfo.all).Length, " players connected"));
+					GUILayout.Label(RuntimeServices.op_Addition(PlayerInfo.all.Length, " players connected"));
 					if (input.Button((!(Network.isServer) ? "Disconnect from Server" : "Stop Server")))
 					{
-						cum.StopNetwork();
+						StopNetwork();
 					}
 				}
 				else if (Dungeon.gameMode != GameMode.Single)
@@ -767,7 +766,7 @@ public partial class WI : MonoBehaviour
 					mode = UIMode.None;
 				}
 			}
-			else if (e == WMenu.AdvancedNetworkSetup)
+			else if (shownMenu == WMenu.AdvancedNetworkSetup)
 			{
 				GUILayout.Label("Advanced setup allows players to connect directly to each other. This is " +
 				                 "useful if the Master Server is not available, or if you are operating in a private " +
@@ -779,7 +778,7 @@ public partial class WI : MonoBehaviour
 				NetworkConnectionError error = NetworkConnectionError.NoError;
 				if (input.Button("Host"))
 				{
-					cum.StopNetwork();
+					StopNetwork();
 					const bool useNat = false;
 					error = Network.InitializeServer(32, serverPort, useNat);
 					if (error == NetworkConnectionError.NoError)
@@ -798,7 +797,7 @@ public partial class WI : MonoBehaviour
 				if (input.Button("Join"))
 				{
 					PlayerPrefs.SetString("serverAddr", serverAddr);
-					cum.StopNetwork();
+					StopNetwork();
 					var hostData = new HostData();
 					hostData.useNat = false;
 					hostData.ip = new[] { serverAddr };
@@ -824,7 +823,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildHall)
+			else if (shownMenu == WMenu.GuildHall)
 			{
 				if (!(AllowWebLogin()))
 				{
@@ -917,7 +916,7 @@ public partial class WI : MonoBehaviour
 					{
 						GUILayout.Label("Not Available", GUILayout.Width(100));
 					}
-					else if (((int)(guildNickTry.Length)) <= 2)
+					else if (guildNickTry.Length <= 2)
 					{
 						GUILayout.Label("Too short", GUILayout.Width(100));
 					}
@@ -937,43 +936,43 @@ public partial class WI : MonoBehaviour
 				if (LoggedIn())
 				{
 					var widthOption = GUILayout.Width(185);
-					var playerImageUrlTypeUnder = playerImageUrlType;
-					if (playerImageUrlTypeUnder == ImageUrlType.Custom)
+					var imageUrlType = playerImageUrlType;
+					if (imageUrlType == ImageUrlType.Custom)
 					{
 						var t = input.TextField(playerImageUrl, 512, widthOption);
 						if (!(RuntimeServices.EqualityOperator(t, playerImageUrl)))
 						{
 							playerImageUrl = t;
-							StartCoroutine_Auto(cum.GetPlayerImage());
+							StartCoroutine_Auto(GetPlayerImage());
 							playerImageChanged = true;
 						}
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.GravatarOrWavatar)
+					else if (imageUrlType == ImageUrlType.GravatarOrWavatar)
 					{
 						GUI.enabled = false;
 						input.TextField("Gravatar", widthOption);
 					}
-					else if (playerImageUrlTypeUnder== ImageUrlType.Identicon)
+					else if (imageUrlType == ImageUrlType.Identicon)
 					{
 						GUI.enabled = false;
 						input.TextField("Identicon", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.MonsterID)
+					else if (imageUrlType == ImageUrlType.MonsterID)
 					{
 						GUI.enabled = false;
 						input.TextField("MonsterID", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.Wavatar)
+					else if (imageUrlType == ImageUrlType.Wavatar)
 					{
 						GUI.enabled = false;
 						input.TextField("Wavatar", widthOption);
 					}
-					else if (playerImageUrlTypeUnder == ImageUrlType.Retro)
+					else if (imageUrlType == ImageUrlType.Retro)
 					{
 						GUI.enabled = false;
 						input.TextField("Retro", widthOption);
 					}
-					GUILayout.Label(((Texture)(wwwPlayerImage == null ? playerImage : BusyIcon())), "AvatarInDialog");
+					GUILayout.Label((wwwPlayerImage == null ? playerImage : BusyIcon()), "AvatarInDialog");
 				}
 				else
 				{
@@ -1022,7 +1021,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.Achievements)
+			else if (shownMenu == WMenu.Achievements)
 			{
 				Player.DoAchievementsGUI();
 				if (Player.InDebugMode())
@@ -1037,9 +1036,9 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.HighScores)
+			else if (shownMenu == WMenu.HighScores)
 			{
-				if (highScores == null || ((Array)highScores).Length == 0)
+				if (highScores == null || highScores.Length == 0)
 				{
 					GUILayout.Label("No games played.");
 				}
@@ -1062,7 +1061,7 @@ public partial class WI : MonoBehaviour
 						var race = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(score.character, ", level "), 
 							score.level), " "), score.race);
 						GUILayout.Label(race, infoStyle, GUILayout.Width(250));
-						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((float)((score.depth+9)*100/30)), "'"), infoStyle, GUILayout.Width(35));
+						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((score.depth+9)*100/30), "'"), infoStyle, GUILayout.Width(35));
 						GUILayout.EndHorizontal();
 						GUILayout.Label(score.end, infoSmallStyle, GUILayout.Width(320));
 						GUILayout.Space(5);
@@ -1076,7 +1075,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildFriends)
+			else if (shownMenu == WMenu.GuildFriends)
 			{
 				if (!(mobile) && input.Button("Buy Guild Membership Gift..."))
 				{
@@ -1087,7 +1086,7 @@ public partial class WI : MonoBehaviour
 					newFriend = string.Empty;
 					GoInto(WMenu.AddFriend);
 				}
-				if (guildFriends != null && ((Array)guildFriends).Length > 0)
+				if (guildFriends != null && guildFriends.Length > 0)
 				{
 					gfScroll.Begin();
 					var friendIndex = 0;
@@ -1109,7 +1108,7 @@ public partial class WI : MonoBehaviour
 						{
 							GUILayout.Label(nonMemberIcon, "LabelIcon");
 						}
-						else if (f.invitegameseed != 0 && f.invitestatus == "invited" && f.invitesaveversion == 222)
+						else if (f.invitegameseed != 0 && f.invitestatus == "invited" && f.invitesaveversion == Dungeon.saveVersion)
 						{
 							GUILayout.Label(memberWithGameIcon, "LabelIcon");
 						}
@@ -1149,7 +1148,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.FriendInteractLive)
+			else if (shownMenu == WMenu.FriendInteractLive)
 			{
 				if (!(interactingWithFriend))
 				{
@@ -1167,35 +1166,35 @@ public partial class WI : MonoBehaviour
 					{
 						// TRADE COLUMNS
 						GUI.enabled = !(PlayerInfo.confirmingTrade);
-						GUILayout.BeginHorizontal(GUILayout.MinWidth((float)(minimumTradeColumnWidth*2)));
-						GUILayout.BeginVertical(GUILayout.MinWidth((float)minimumTradeColumnWidth));
+						GUILayout.BeginHorizontal(GUILayout.MinWidth(minimumTradeColumnWidth*2));
+						GUILayout.BeginVertical(GUILayout.MinWidth(minimumTradeColumnWidth));
 						GUILayout.Label(RuntimeServices.op_Addition(interactingWithFriend.playerName, " offers..."));
 						spTradeLeft.Begin();
 						var style = new GUIStyle(GUI.skin.GetStyle("TradeItem"));
 						GUI.enabled = (Event.current.type == EventType.ScrollWheel);
-						var selected = DrawIconList(spTradeLeft, SelectionType.Single, ((Array)interactingWithFriend.tradeReceiveItems).Length,
+						var selected = DrawIconList(spTradeLeft, SelectionType.Single, interactingWithFriend.tradeReceiveItems.Length,
 							TradeReceiveText,
 							TradeReceiveIcon,
 							style, itemMenuButtonSecondLineStyle);
 						spTradeLeft.End();
 						GUILayout.EndVertical();
 						GUI.enabled = !(PlayerInfo.confirmingTrade);
-						GUILayout.BeginVertical(GUILayout.MinWidth((float)minimumTradeColumnWidth));
+						GUILayout.BeginVertical(GUILayout.MinWidth(minimumTradeColumnWidth));
 						GUILayout.Label("You offer...");
 						spTradeRight.Begin();
-						var selected2 = DrawIconList(spTradeRight, SelectionType.Single, ((Array)tradeOfferItems).Length,
+						var selectedOffer = DrawIconList(spTradeRight, SelectionType.Single, tradeOfferItems.Length,
 							TradeOfferText,
 							TradeOfferIcon,
 							style, itemMenuButtonSecondLineStyle);
-						if (selected2 >= 0)
+						if (selectedOffer >= 0)
 						{
-							tradeOfferItems = UtilCS.ArrayRemoveItemAt(tradeOfferItems, selected2);
+							tradeOfferItems = UtilCS.ArrayRemoveItemAt(tradeOfferItems, selectedOffer);
 							networkPlayerInfo.SendOfferItems(interactingWithFriend, tradeOfferItems);
 						}
 						spTradeRight.End();
 						if (input.Button("Trade items..."))
 						{
-							StartCoroutine_Auto(cum.AddTradeItems());
+							StartCoroutine_Auto(AddTradeItems());
 						}
 						GUILayout.EndVertical();
 						GUILayout.EndHorizontal();
@@ -1223,7 +1222,7 @@ public partial class WI : MonoBehaviour
 						chatLog.Clear();
 					}
 					GUI.enabled = !(PlayerInfo.confirmingTrade);
-					if (!(interactingWithFriend) || ((Array)interactingWithFriend.tradeReceiveItems).Length == 0 && ((Array)tradeOfferItems).Length == 0)
+					if (!(interactingWithFriend) || interactingWithFriend.tradeReceiveItems.Length == 0 && tradeOfferItems.Length == 0)
 					{
 						GUI.enabled = false;
 					}
@@ -1257,7 +1256,7 @@ public partial class WI : MonoBehaviour
 					GUILayout.EndHorizontal();
 				}
 			}
-			else if (e == WMenu.EditFriend)
+			else if (shownMenu == WMenu.EditFriend)
 			{
 				GUILayout.Label(editFriend.nick, labelBigCenterStyle);
 				if (editFriend.memberPending)
@@ -1271,7 +1270,7 @@ public partial class WI : MonoBehaviour
 					GUILayout.Space(10);
 					if (input.Button("Recheck", "UnspacedButton"))
 					{
-						StartCoroutine_Auto(cum.AddFriend(editFriend.nick));
+						StartCoroutine_Auto(AddFriend(editFriend.nick));
 					}
 					GUILayout.EndHorizontal();
 				}
@@ -1289,7 +1288,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.AddFriend)
+			else if (shownMenu == WMenu.AddFriend)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Nickname:", GUILayout.ExpandWidth(false));
@@ -1304,12 +1303,12 @@ public partial class WI : MonoBehaviour
 				GUILayout.FlexibleSpace();
 				if (input.Button("Add", menuDualButtonStyle))
 				{
-					StartCoroutine_Auto(cum.AddFriend(newFriend));
+					StartCoroutine_Auto(AddFriend(newFriend));
 					GoBackInMenu();
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.GuildHighScores || e == WMenu.GuildFriendHighScores || e == WMenu.UserHighScores)
+			else if (shownMenu == WMenu.GuildHighScores || shownMenu == WMenu.GuildFriendHighScores || shownMenu == WMenu.UserHighScores)
 			{
 				var scores = guildHighScores;
 				if (menu == WMenu.GuildFriendHighScores)
@@ -1338,14 +1337,14 @@ public partial class WI : MonoBehaviour
 						GUILayout.Label(score.score.ToString(), infoStyle, GUILayout.Width(35));
 						var race = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(score.character, ", level "), score.level), " "), score.race);
 						GUILayout.Label(race, infoStyle, GUILayout.Width(250));
-						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((float)((score.depth+9)*100/30)), "'"), infoStyle, GUILayout.Width(35));
+						GUILayout.Label(RuntimeServices.op_Addition(Mathf.RoundToInt((score.depth+9)*100/30), "'"), infoStyle, GUILayout.Width(35));
 						GUILayout.EndHorizontal();
 						GUILayout.Label(score.end, infoSmallStyle, GUILayout.Width(320));
 						GUILayout.EndVertical();
 						if (menu != WMenu.UserHighScores && GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, "OverButton"))
 						{
 							hsUser = score.user;
-							StartCoroutine_Auto(cum.RefreshUserHighScores());
+							StartCoroutine_Auto(RefreshUserHighScores());
 							GoInto(WMenu.UserHighScores);
 						}
 						GUILayout.Space(5);
@@ -1377,7 +1376,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				if (BackButton()) GoBackInMenu();
 			}
-			else if (e == WMenu.BugReport)
+			else if (shownMenu == WMenu.BugReport)
 			{
 				if (Player.creature != null && Player.creature.IsAlive())
 				{
@@ -1415,14 +1414,14 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.DeleteGame)
+			else if (shownMenu == WMenu.DeleteGame)
 			{
-				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", 3), " saved games."), labelCenterWrapStyle);
+				GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("You can only have a maximum of ", Dungeon.maxSavedGames), " saved games."), labelCenterWrapStyle);
 				var games = Dungeon.SavedGames();
-				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*((Array)games).Length)));
+				spChooseGame.Begin(GUILayout.Height((!mobile ? 1f : 1.35f)*Mathf.Min(190, 55*games.Length)));
 				GUI.color = deleteGameColor;
 				var gameIndex = 0;
-				for (; gameIndex < ((Array)games).Length; gameIndex++)
+				for (; gameIndex < games.Length; gameIndex++)
 				{
 					var save = games[gameIndex];
 					if (GameButton("Delete ", save))
@@ -1443,7 +1442,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.News)
+			else if (shownMenu == WMenu.News)
 			{
 				newsScroll.Begin();
 				if (news != null && string.IsNullOrEmpty(news.error) && news.isDone)
@@ -1456,7 +1455,7 @@ public partial class WI : MonoBehaviour
 					if (newsWebButton != null)
 					{
 						var buttonIndex = 0;
-						for (; buttonIndex < ((Array)newsWebButton).Length; buttonIndex++)
+						for (; buttonIndex < newsWebButton.Length; buttonIndex++)
 						{
 							if (input.Button(newsWebButton[buttonIndex]))
 							{
@@ -1473,11 +1472,11 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.GuildWishCouncil)
+			else if (shownMenu == WMenu.GuildWishCouncil)
 			{
 				ShowWishList();
 			}
-			else if (e == WMenu.GuildNews)
+			else if (shownMenu == WMenu.GuildNews)
 			{
 				ShowGuildNews();
 				GUILayout.Space(6);
@@ -1486,7 +1485,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Options)
+			else if (shownMenu == WMenu.Options)
 			{
 				GUILayout.BeginHorizontal();
 				if (input.Button("Game", menuDualButtonStyle))
@@ -1537,7 +1536,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsControls)
+			else if (shownMenu == WMenu.OptionsControls)
 			{
 				input.DoGUI();
 				GUILayout.Space(6);
@@ -1555,7 +1554,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.OptionsVideo)
+			else if (shownMenu == WMenu.OptionsVideo)
 			{
 				var labelSpace = 10;
 				if (!(WORKAROUND_NO_HIGHQUALITY_ON_MOBILE && mobile))
@@ -1586,11 +1585,11 @@ public partial class WI : MonoBehaviour
 						{
 							qualityChoice = 0;
 						}
-						if (qualityChoice >= ((Array)QualitySettings.names).Length)
+						if (qualityChoice >= QualitySettings.names.Length)
 						{
-							qualityChoice = ((Array)QualitySettings.names).Length - 1;
+							qualityChoice = QualitySettings.names.Length - 1;
 						}
-						qualityChoice = Mathf.RoundToInt(input.HorizontalSlider(qualityChoice, 0, ((Array) QualitySettings.names).Length - 1, 1, GUILayout.Width(120)));
+						qualityChoice = Mathf.RoundToInt(input.HorizontalSlider(qualityChoice, 0, QualitySettings.names.Length - 1, 1, GUILayout.Width(120)));
 						GUILayout.Label(QualitySettings.names[qualityChoice], GUILayout.Width(100));
 					}
 					if (QualitySettings.GetQualityLevel() != qualityChoice)
@@ -1644,7 +1643,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(labelSpace);
 				var style = new GUIStyle(GUI.skin.GetStyle("FontButton"));
 				var fontIndex = 0;
-				for (; fontIndex < ((Array)currentFonts).Length; fontIndex++)
+				for (; fontIndex < currentFonts.Length; fontIndex++)
 				{
 					var font = currentFonts[fontIndex];
 					var on = font == GUI.skin.font;
@@ -1658,7 +1657,7 @@ public partial class WI : MonoBehaviour
 						PlayerPrefs.SetString("font", font.name);
 					}
 				}
-				if (((Array)currentFonts).Length < 4)
+				if (currentFonts.Length < 4)
 				{
 					GUILayout.FlexibleSpace();
 				}
@@ -1666,50 +1665,50 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				var optionLayout = new ButtonFolder(3);
 				GUILayout.BeginHorizontal();
-				var athis = input.Toggle(animateCloth, "Softbodies", menuTripleButtonStyle);
-				if (athis != animateCloth)
+				var newAnimateCloth = input.Toggle(animateCloth, "Softbodies", menuTripleButtonStyle);
+				if (newAnimateCloth != animateCloth)
 				{
-					animateCloth = athis;
-					PlayerPrefs.SetInt("animateCloth", !(athis) ? 0 : 1);
-					Creature.EnableClothAndHair(athis);
+					animateCloth = newAnimateCloth;
+					PlayerPrefs.SetInt("animateCloth", !(newAnimateCloth) ? 0 : 1);
+					Creature.EnableClothAndHair(newAnimateCloth);
 				}
 				optionLayout.Next();
 				if (!(WORKAROUND_NO_MSAA_ON_MOBILE && mobile))
 				{
-					var thethis = input.Toggle(antiAliasingChoice, "MSAA", menuTripleButtonStyle);
-					if (thethis != antiAliasingChoice)
+					var newAntiAliasing = input.Toggle(antiAliasingChoice, "MSAA", menuTripleButtonStyle);
+					if (newAntiAliasing != antiAliasingChoice)
 					{
-						antiAliasingChoice = thethis;
-						PlayerPrefs.SetInt("antiAliasing", !(thethis) ? 0 : 1);
+						antiAliasingChoice = newAntiAliasing;
+						PlayerPrefs.SetInt("antiAliasing", !(newAntiAliasing) ? 0 : 1);
 						StartCoroutine_Auto(UpdateQuality());
 					}
 					optionLayout.Next();
 				}
-				var thethiss = input.Toggle(vsyncChoice, "VSync", menuTripleButtonStyle);
-				if (thethiss != vsyncChoice)
+				var newVsync = input.Toggle(vsyncChoice, "VSync", menuTripleButtonStyle);
+				if (newVsync != vsyncChoice)
 				{
-					vsyncChoice = thethiss;
-					PlayerPrefs.SetInt("vsync", thethiss == false ? 0 : 1);
-					QualitySettings.vSyncCount = (thethiss == false ? 0 : 1);
+					vsyncChoice = newVsync;
+					PlayerPrefs.SetInt("vsync", newVsync == false ? 0 : 1);
+					QualitySettings.vSyncCount = (newVsync == false ? 0 : 1);
 				}
 				optionLayout.Next();
 				if (!mobile)
 				{
-					var hmm = input.Toggle(ssaoChoice, "SSAO", menuTripleButtonStyle);
-					if (hmm != ssaoChoice)
+					var newSsao = input.Toggle(ssaoChoice, "SSAO", menuTripleButtonStyle);
+					if (newSsao != ssaoChoice)
 					{
-						ssaoChoice = hmm;
-						PlayerPrefs.SetInt("ssao", !(hmm) ? 0 : 1);
+						ssaoChoice = newSsao;
+						PlayerPrefs.SetInt("ssao", !(newSsao) ? 0 : 1);
 						StartCoroutine_Auto(UpdateQuality());
 					}
 					optionLayout.Next();
 				}
-				var thethisss = input.Toggle(showFps, "Show FPS", menuTripleButtonStyle);
-				if (thethisss != showFps)
+				var newShowFps = input.Toggle(showFps, "Show FPS", menuTripleButtonStyle);
+				if (newShowFps != showFps)
 				{
-					showFps = thethisss;
+					showFps = newShowFps;
 					Application.targetFrameRate = (!(showFps) ? 60 : 500);
-					PlayerPrefs.SetInt("showFps", !(thethisss) ? 0 : 1);
+					PlayerPrefs.SetInt("showFps", !(newShowFps) ? 0 : 1);
 				}
 				if (!mobile)
 				{
@@ -1721,42 +1720,41 @@ public partial class WI : MonoBehaviour
 					optionLayout.Next();
 					var canGoHD = true;
 					GUI.enabled = canGoHD;
-					var comPact = input.Toggle(compactMode, "Compact", menuTripleButtonStyle);
-					if (!(comPact))
+					var newCompact = input.Toggle(compactMode, "Compact", menuTripleButtonStyle);
+					if (!(newCompact))
 					{
-						comPact = !(canGoHD);
+						newCompact = !(canGoHD);
 					}
-					var thethissss = comPact;
-					if (thethissss != compactMode)
+					if (newCompact != compactMode)
 					{
-						compactMode = thethissss;
+						compactMode = newCompact;
 						buttonBar = null;
 						PlayerPrefs.SetInt("compactMode", !(compactMode) ? 0 : 1);
 					}
 					GUI.enabled = true;
 					optionLayout.Next();
-					var thethisssss = input.Toggle(fastInventoryView, "Fast Popups", menuTripleButtonStyle);
-					if (thethisssss != fastInventoryView)
+					var newFastInventoryView = input.Toggle(fastInventoryView, "Fast Popups", menuTripleButtonStyle);
+					if (newFastInventoryView != fastInventoryView)
 					{
-						fastInventoryView = thethisssss;
+						fastInventoryView = newFastInventoryView;
 						PlayerPrefs.SetInt("fastInventoryView", !(fastInventoryView) ? 0 : 1);
 					}
 				}
 				GUILayout.EndHorizontal();
 				var resolutions = Screen.resolutions;
-				if (((Array)resolutions).Length <= 1)
+				if (resolutions.Length <= 1)
 				{
 					resolutions = forcedResolutions;
 				}
 				var matchingResolution = -1;
-				if (((Array)resolutions).Length > 1)
+				if (resolutions.Length > 1)
 				{
 					GUI.enabled = !Application.isWebPlayer || fullScreenChoice;
 					GUILayout.BeginHorizontal();
 					GUILayout.Label("Resolution:", labelRightStyle, GUILayout.Width(100));
 					GUILayout.Space(labelSpace);
 					var resolutionIndex = 0;
-					for (; resolutionIndex < ((Array)resolutions).Length; resolutionIndex++)
+					for (; resolutionIndex < resolutions.Length; resolutionIndex++)
 					{
 						if (resolutions[resolutionIndex].width == resolutionWidth && resolutions[resolutionIndex].height == resolutionHeight)
 						{
@@ -1777,7 +1775,7 @@ public partial class WI : MonoBehaviour
 					{
 						matchingResolution = 0;
 					}
-					matchingResolution = Mathf.RoundToInt(input.HorizontalSlider(matchingResolution, 0, ((Array)resolutions).Length - 1, 1, GUILayout.Width(100)));
+					matchingResolution = Mathf.RoundToInt(input.HorizontalSlider(matchingResolution, 0, resolutions.Length - 1, 1, GUILayout.Width(100)));
 					resolutionWidth = resolutions[matchingResolution].width;
 					resolutionHeight = resolutions[matchingResolution].height;
 					resolutionHz = resolutions[matchingResolution].refreshRate;
@@ -1793,7 +1791,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(6);
 				if (BackButton())
 				{
-					var fullScreenMod = resolutionWidth != PlayerPrefs.GetInt("resolutionWidth", -1) ||
+					var resolutionChanged = resolutionWidth != PlayerPrefs.GetInt("resolutionWidth", -1) ||
 					                    resolutionHeight != PlayerPrefs.GetInt("resolutionHeight", -1) ||
 					                    resolutionHz != PlayerPrefs.GetInt("resolutionHz", 0);
 					PlayerPrefs.SetInt("resolutionWidth", resolutionWidth);
@@ -1802,11 +1800,11 @@ public partial class WI : MonoBehaviour
 					PlayerPrefs.SetInt("fullScreenChoice", fullScreenChoice == false ? 0 : 1);
 					if (resolutionWidth > 0)
 					{
-						if (((Array)resolutions).Length > matchingResolution)
+						if (resolutions.Length > matchingResolution)
 						{
 							if (matchingResolution >= 0)
 							{
-								if (Screen.fullScreen != fullScreenChoice || fullScreenMod)
+								if (Screen.fullScreen != fullScreenChoice || resolutionChanged)
 								{
 									Screen.SetResolution(resolutionWidth, resolutionHeight, fullScreenChoice, resolutionHz);
 									StartCoroutine_Auto(UpdateQuality());
@@ -1817,7 +1815,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsAudio)
+			else if (shownMenu == WMenu.OptionsAudio)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Volume", labelRightStyle);
@@ -1866,7 +1864,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.OptionsGame)
+			else if (shownMenu == WMenu.OptionsGame)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Default name:");
@@ -1940,7 +1938,7 @@ public partial class WI : MonoBehaviour
 				gameSpeed = Mathf.RoundToInt(4*input.HorizontalSlider(gameSpeed, !Player.InDebugMode() ? 0.75f : 0.1f, 2f, 0.25f, GUILayout.Width(140)))/4f;
 				GUILayout.Label(RuntimeServices.op_Addition("x", gameSpeed.ToString()), GUILayout.Width(50));
 				GUILayout.EndHorizontal();
-				GUI.enabled = ((Array)tutorialsDone).Length > 0;
+				GUI.enabled = tutorialsDone.Length > 0;
 				GUILayout.BeginHorizontal();
 				if (input.Button("Reset Tutorial"))
 				{
@@ -1965,12 +1963,12 @@ public partial class WI : MonoBehaviour
 					SkipTutorial("hello");
 				}
 			}
-			else if (e == WMenu.OptionsGamePets)
+			else if (shownMenu == WMenu.OptionsGamePets)
 			{
 				var pets = new[] { "kitten", "little dog", "baby spider monkey", "wolf pup" };
 				var defaults = new[] { "Cat", "Dog", "Monkey", "Wolf" };
 				var petIndex = 0;
-				for (; petIndex < ((Array)pets).Length; petIndex++)
+				for (; petIndex < pets.Length; petIndex++)
 				{
 					GUILayout.BeginHorizontal();
 					GUILayout.Label(RuntimeServices.op_Addition(defaults[petIndex], ":"), GUILayout.Width(100));
@@ -2001,7 +1999,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Store)
+			else if (shownMenu == WMenu.Store)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.Label(
@@ -2011,12 +2009,12 @@ public partial class WI : MonoBehaviour
 						" Thanks for supporting this game!\" -- Miteren"),
 					labelSmallWrapStyle
 				);
-				var gPos = GUILayoutUtility.GetRect(50, 50);
-				gPos.xMin += -5;
-				gPos.xMax += 20;
-				gPos.yMin += -5;
-				gPos.yMax += 20;
-				GUI.DrawTexture(gPos, miterenIcon);
+				var iconRect = GUILayoutUtility.GetRect(50, 50);
+				iconRect.xMin += -5;
+				iconRect.xMax += 20;
+				iconRect.yMin += -5;
+				iconRect.yMax += 20;
+				GUI.DrawTexture(iconRect, miterenIcon);
 				GUILayout.EndHorizontal();
 				GUI.enabled = !InAppBilling.Waiting();
 				scrollStore.Begin();
@@ -2053,10 +2051,10 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.EnterGuildInfo || e == WMenu.EnterGuildInfoFromMiterenCreature)
+			else if (shownMenu == WMenu.EnterGuildInfo || shownMenu == WMenu.EnterGuildInfoFromMiterenCreature)
 			{
 				GUILayout.Label("If you have bought the Desura version, you can 'Connect' on Desura to get an account in the web version.", labelCenterWrapStyle);
-				if (Application.loadedLevel == 0 && !Application.isWebPlayer && !Application.isEditor)
+				if (Application.loadedLevel == Levels.Loader && !Application.isWebPlayer && !Application.isEditor)
 				{
 					GUILayout.Label("Enter the Guild Login details provided to you with this preview.", labelCenterWrapStyle);
 				}
@@ -2113,12 +2111,12 @@ public partial class WI : MonoBehaviour
 				}
 				GUI.enabled = true;
 				GUILayout.EndHorizontal();
-				if (Application.loadedLevel == 0 && !Application.isWebPlayer && !Application.isEditor && input.Button("Quit Game"))
+				if (Application.loadedLevel == Levels.Loader && !Application.isWebPlayer && !Application.isEditor && input.Button("Quit Game"))
 				{
 					Application.Quit();
 				}
 			}
-			else if (e == WMenu.JoinGuild || e == WMenu.JoinGuildFriend || e == WMenu.JoinGuildFromMiterenCreature)
+			else if (shownMenu == WMenu.JoinGuild || shownMenu == WMenu.JoinGuildFriend || shownMenu == WMenu.JoinGuildFromMiterenCreature)
 			{
 				if (menu == WMenu.JoinGuild)
 				{
@@ -2165,7 +2163,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.PayToProceed)
+			else if (shownMenu == WMenu.PayToProceed)
 			{
 				ClassProductInfo info = null;
 				if (Player.originalCreature)
@@ -2213,7 +2211,7 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Purchasing)
+			else if (shownMenu == WMenu.Purchasing)
 			{
 				if (!(InAppBilling.Waiting()) && RuntimeServices.EqualityOperator(InAppBilling.lastError, string.Empty))
 				{
@@ -2225,7 +2223,7 @@ public partial class WI : MonoBehaviour
 					GoBackTo(WMenu.Main);
 				}
 			}
-			else if (e == WMenu.WaitingForPaypal)
+			else if (shownMenu == WMenu.WaitingForPaypal)
 			{
 				if (allipaca.IsRegistered() && string.IsNullOrEmpty(newFriend))
 				{
@@ -2260,7 +2258,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.CDKey)
+			else if (shownMenu == WMenu.CDKey)
 			{
 				GUILayout.Label("Enter your game key to enable the full dungeon:", labelCenterWrapStyle);
 				guildKey = input.TextField(guildKey, 29, "CDkey");
@@ -2296,7 +2294,7 @@ public partial class WI : MonoBehaviour
 				}
 				GUILayout.EndHorizontal();
 			}
-			else if (e == WMenu.Error)
+			else if (shownMenu == WMenu.Error)
 			{
 				GUILayout.Label(error, labelCenterWrapStyle);
 				if (serverVersion == ServerVersion.Next)
@@ -2322,7 +2320,7 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.SendGame)
+			else if (shownMenu == WMenu.SendGame)
 			{
 				if (pastebin != null && pastebin.isDone)
 				{
@@ -2355,9 +2353,9 @@ public partial class WI : MonoBehaviour
 					}
 				}
 			}
-			else if (e == WMenu.VersionError)
+			else if (shownMenu == WMenu.VersionError)
 			{
-				if (loadPending.version > 222)
+				if (loadPending.version > Dungeon.saveVersion)
 				{
 					GUILayout.Label("Somehow you are running an older version\nthan required for this game.", labelCenterStyle);
 				}
@@ -2378,9 +2376,9 @@ public partial class WI : MonoBehaviour
 					GoBackInMenu();
 				}
 			}
-			else if (e == WMenu.Starting || e == WMenu.Loading)
+			else if (shownMenu == WMenu.Starting || shownMenu == WMenu.Loading)
 			{
-				if (e == WMenu.Starting)
+				if (shownMenu == WMenu.Starting)
 				{
 					Dungeon.gameMode = gameMode;
 					Dungeon.testNoLoader = false;
@@ -2391,7 +2389,7 @@ public partial class WI : MonoBehaviour
 				GUILayout.Space(20);
 				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
-				if (loadPending != null && loadPending.version != 222)
+				if (loadPending != null && loadPending.version != Dungeon.saveVersion)
 				{
 					GUILayout.Label("Loading...");
 				}
@@ -2404,7 +2402,7 @@ public partial class WI : MonoBehaviour
 						Dungeon.loadingGame = (!(Dungeon.reloadingGame) && menu == WMenu.Loading);
 						if (mobile)
 						{
-							cum.StartCoroutine_Auto(LoadLevelNextFrame(Levels.Game));
+							StartCoroutine_Auto(LoadLevelNextFrame(Levels.Game));
 						}
 						else
 						{
@@ -2454,7 +2452,7 @@ public partial class WI : MonoBehaviour
 					preferredAlignment = preferredClass.alignments[preferredAlignmentIndex];
 				}
 			}
-			cum.EndPopup();
+			EndPopup();
 		}
 	}
 }

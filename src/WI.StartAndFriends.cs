@@ -36,7 +36,7 @@ public partial class WI : MonoBehaviour
 			skinContainer.Customize(barButtonStyle);
 		}
 
-		DrawIntrinisicIcons();
+		LoadIntrinsicIcons();
 
 
 		labelRightStyle = new GUIStyle(skin.label);
@@ -119,9 +119,9 @@ public partial class WI : MonoBehaviour
 	{
 		yield return FadeTo(Color.black, 0.25f);
 
-		var dateString = Util.DepthString(Player.creature.transform.position.y);
+		var depthString = Util.DepthString(Player.creature.transform.position.y);
 		// Drops the last character of the cause before appending the depth and branch name.
-		cause = cause.Substring(0, cause.Length - 1) + ", " + dateString + " in " + Dungeon.BranchInfoFor(Player.creature.CurrentRoom()).theName;
+		cause = cause.Substring(0, cause.Length - 1) + ", " + depthString + " in " + Dungeon.BranchInfoFor(Player.creature.CurrentRoom()).theName;
 
 		// Mobile builds and the vertex-lit rendering path use the mobile tombstone.
 		var tomb = mobile || Camera.main.actualRenderingPath == RenderingPath.VertexLit ?
@@ -263,22 +263,22 @@ public partial class WI : MonoBehaviour
 		{
 			newnick = wwwTryChangeGuildNickNick;
 			wwwTryChangeGuildNick = new WWW(allipaca.ScriptUrl("account", new[] { "simple=1", "nick=" + newnick }.Concat(LoginParams()).ToArray()));
-			var wwwP = wwwTryChangeGuildNick;
-			yield return wwwP;
+			var www = wwwTryChangeGuildNick;
+			yield return www;
 
-			if (wwwP != null)
+			if (www != null)
 			{
 				// An empty body or one containing "Nickname changed" counts as success; only then
 				// is the nick stored and saved to PlayerPrefs.
-				if (wwwP.isDone && string.IsNullOrEmpty(wwwP.error) && (wwwP.text == "" || wwwP.text.IndexOf("Nickname changed") >= 0))
+				if (www.isDone && string.IsNullOrEmpty(www.error) && (www.text == "" || www.text.IndexOf("Nickname changed") >= 0))
 				{
 					guildNick = newnick;
 					PlayerPrefs.SetString("guildNick", newnick);
 				}
 				else
 				{
-					if (!string.IsNullOrEmpty(wwwP.error))
-						Debug.LogError(wwwP.error + " / " + wwwP.text);
+					if (!string.IsNullOrEmpty(www.error))
+						Debug.LogError(www.error + " / " + www.text);
 				}
 			}
 			wwwTryChangeGuildNick = null;
@@ -352,24 +352,24 @@ public partial class WI : MonoBehaviour
 		wwwCheckFriendsWithServer = null;
 	}
 
-	IEnumerator AddFriend(string n)
+	IEnumerator AddFriend(string nick)
 	{
 		// shouldn't happen
-		if (n == guildNick)
+		if (nick == guildNick)
 			yield break;
 
 		// look for existing entry
 
 		GuildFriend gf = null;
 		for (int i = 0; i < guildFriends.Length; ++i)
-			if (guildFriends[i].nick == n) {
+			if (guildFriends[i].nick == nick) {
 				gf = guildFriends[i];
 				break;
 			}
 		// A new nick is added locally as a non-member and saved before the server is asked.
 		if (gf == null) {
 			gf = new GuildFriend();
-			gf.nick = n;
+			gf.nick = nick;
 			gf.member = false;
 			guildFriends = guildFriends.Concat(new[] { gf }).ToArray();
 			SaveFriends();
@@ -377,7 +377,7 @@ public partial class WI : MonoBehaviour
 
 		// send an update to the server.
 		gf.memberPending = true;
-		var wwwFriend = new WWW(allipaca.ScriptUrl("friends", new[] { "op=add", "friendnick=" + n }.Concat(LoginParams()).ToArray()));
+		var wwwFriend = new WWW(allipaca.ScriptUrl("friends", new[] { "op=add", "friendnick=" + nick }.Concat(LoginParams()).ToArray()));
 		yield return wwwFriend;
 		if (!string.IsNullOrEmpty(wwwFriend.error))
 			Debug.LogError(wwwFriend.error);
@@ -388,10 +388,10 @@ public partial class WI : MonoBehaviour
 
 	public IEnumerator InviteFriends(GameMode gameMode)
 	{
-		var wwwS = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + 222 }.Concat(LoginParams()).ToArray()));
-		yield return wwwS;
-		if (!string.IsNullOrEmpty(wwwS.error))
-			Debug.LogError(wwwS.error);
+		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=invite", "type=" + Convert.ToInt32(gameMode), "seed=" + Dungeon.instance.seed, "saveVersion=" + Dungeon.saveVersion }.Concat(LoginParams()).ToArray()));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+			Debug.LogError(www.error);
 		else {
 			StartCoroutine(CheckGameSharing());
 		}
@@ -402,18 +402,18 @@ public partial class WI : MonoBehaviour
 		// Clears the menu while the request runs so it can't be used twice.
 		menu = WMenu.None;
 
-		var wwwS = new WWW(allipaca.ScriptUrl("friends", new[] { "op=useinvite", "seed=" + fr.invitegameseed }.Concat(LoginParams()).ToArray()));
-		yield return wwwS;
-		if (!string.IsNullOrEmpty(wwwS.error))
+		var www = new WWW(allipaca.ScriptUrl("friends", new[] { "op=useinvite", "seed=" + fr.invitegameseed }.Concat(LoginParams()).ToArray()));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
 		{
-			Debug.LogError(wwwS.error);
+			Debug.LogError(www.error);
 			GoBackTo(WMenu.Main);
 		}
 		else
 		{
 			// Only an exact "OK" starts the game with the invite's seed and mode; any other reply
 			// is logged and returns to the main menu.
-			if (wwwS.text == "OK")
+			if (www.text == "OK")
 			{
 				// launch with the seed
 				Dungeon.loadGameSeed = fr.invitegameseed;
@@ -423,7 +423,7 @@ public partial class WI : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError(wwwS.text);
+				Debug.LogError(www.text);
 				GoBackTo(WMenu.Main);
 			}
 		}
