@@ -7,18 +7,18 @@ using Random = UnityEngine.Random;
 
 public partial class Creature : MonoBehaviour, SimpleIndexable
 {
-    public IEnumerator Ragdollize(Vector3 killforce) { return new al(killforce, this).GetEnumerator(); }
+    public IEnumerator Ragdollize(Vector3 killforce) { return new RagdollizeGenerator(killforce, this).GetEnumerator(); }
 
-    internal sealed partial class al : Boo.Lang.GenericGenerator<object>
+    internal sealed partial class RagdollizeGenerator : Boo.Lang.GenericGenerator<object>
     {
-        internal Vector3 acc; internal Creature acd;
-        public al(Vector3 killforce, Creature self_) { acc = killforce; acd = self_; }
-        public override System.Collections.Generic.IEnumerator<object> GetEnumerator() { return new am(acc, acd); }
+        internal Vector3 killforce; internal Creature creature;
+        public RagdollizeGenerator(Vector3 killforce, Creature creature) { this.killforce = killforce; this.creature = creature; }
+        public override System.Collections.Generic.IEnumerator<object> GetEnumerator() { return new Enumerator(killforce, creature); }
 
-        internal sealed partial class am : Boo.Lang.GenericGeneratorEnumerator<object>, IEnumerator
+        internal sealed partial class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, IEnumerator
         {
-            internal Vector3 acc; internal Creature acd;
-            public am(Vector3 killforce, Creature self_) { acc = killforce; acd = self_; }
+            internal Vector3 killforce; internal Creature creature;
+            public Enumerator(Vector3 killforce, Creature creature) { this.killforce = killforce; this.creature = creature; }
 
             /// <summary>
             /// Generator step for the death visuals. State 1 means a previous pass already
@@ -41,54 +41,54 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                 // Emission is switched off on both particle APIs, legacy emitters and particle
                 // systems, so the corpse stops spawning particles whichever kind it carries.
                 // Particles already emitted are left to finish.
-                foreach (ParticleEmitter emitter in acd.GetComponentsInChildren<ParticleEmitter>())
+                foreach (ParticleEmitter emitter in creature.GetComponentsInChildren<ParticleEmitter>())
                 {
                     emitter.emit = false;
                 }
-                foreach (ParticleSystem system in acd.GetComponentsInChildren<ParticleSystem>())
+                foreach (ParticleSystem system in creature.GetComponentsInChildren<ParticleSystem>())
                 {
                     system.enableEmission = false;
                 }
 
                 // The creature's own propulsion is added to the death velocity. For example, a
                 // moveDirection of (0,0,1) with propel 2 adds (0,0,10).
-                if (acd.propel != 0)
+                if (creature.propel != 0)
                 {
-                    acc += acd.moveDirection * acd.propel * 5f;
+                    killforce += creature.moveDirection * creature.propel * 5f;
                 }
 
-                if (acd.frozen.On())
+                if (creature.frozen.On())
                 {
                     // Frozen remains take precedence over every other death style. The generic
                     // prefab is sized from the monster type's dimensions.
-                    Transform remains = ((GameObject)UnityEngine.Object.Instantiate(Dungeon.instance.genericFrozenDeathPrefab, acd.transform.position, acd.transform.rotation)).transform;
+                    Transform remains = ((GameObject)UnityEngine.Object.Instantiate(Dungeon.instance.genericFrozenDeathPrefab, creature.transform.position, creature.transform.rotation)).transform;
                     // The axes are filled crosswise: x takes zSize and z takes xSize. Keep this
                     // order if the frozen prefab's orientation is unchanged.
-                    remains.localScale = new Vector3(acd.monsterType.zSize, acd.monsterType.ySize, acd.monsterType.xSize);
+                    remains.localScale = new Vector3(creature.monsterType.zSize, creature.monsterType.ySize, creature.monsterType.xSize);
                     // Only unworn items are dropped here, unlike the other branches, which drop
                     // everything.
-                    acd.DropAllUnworn();
-                    acd.DestroyGameObject();
+                    creature.DropAllUnworn();
+                    creature.DestroyGameObject();
                 }
-                else if (acd.deathReplacement)
+                else if (creature.deathReplacement)
                 {
                     // Items are dropped before the replacement model exists, so they do not become
                     // children of it.
-                    acd.DropAll();
-                    Transform replacement = ((GameObject)UnityEngine.Object.Instantiate(acd.deathReplacement, acd.transform.position, acd.transform.rotation)).transform;
+                    creature.DropAll();
+                    Transform replacement = ((GameObject)UnityEngine.Object.Instantiate(creature.deathReplacement, creature.transform.position, creature.transform.rotation)).transform;
                     // Every rigidbody in the replacement inherits the death velocity, so the new
                     // model keeps the body's momentum.
                     foreach (Rigidbody body in replacement.GetComponentsInChildren<Rigidbody>())
                     {
-                        body.velocity = acc;
+                        body.velocity = killforce;
                     }
 
-                    if (acd.deathReplacementKeepChildren)
+                    if (creature.deathReplacementKeepChildren)
                     {
                         // The children are copied into a list first because reparenting while
                         // enumerating the transform would change the collection being walked.
                         System.Collections.Generic.List<Transform> children = new System.Collections.Generic.List<Transform>();
-                        foreach (object child in acd.transform)
+                        foreach (object child in creature.transform)
                         {
                             children.Add(child as Transform);
                         }
@@ -103,30 +103,30 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                     DeathReplacement replacementInfo = replacement.GetComponent<DeathReplacement>();
                     if (replacementInfo)
                     {
-                        replacementInfo.SetFromCreature(acd);
+                        replacementInfo.SetFromCreature(creature);
                     }
                     // The original object is destroyed only after its children have been moved off
                     // it.
-                    acd.DestroyGameObject();
+                    creature.DestroyGameObject();
                 }
-                else if (acd.ragdollJointType == RagdollJointType.Pieces || acd.ragdollJointType == RagdollJointType.PiecesFallAway)
+                else if (creature.ragdollJointType == RagdollJointType.Pieces || creature.ragdollJointType == RagdollJointType.PiecesFallAway)
                 {
-                    acd.DropAll();
+                    creature.DropAll();
                     // Pieces mode hands over to its own coroutine. This generator then ends
                     // through the final return false.
-                    acd.StartCoroutine_Auto(acd.FallToPieces(acc, acd.ragdollJointType == RagdollJointType.PiecesFallAway));
+                    creature.StartCoroutine_Auto(creature.FallToPieces(killforce, creature.ragdollJointType == RagdollJointType.PiecesFallAway));
                 }
                 else
                 {
                     // ragdolledTime is stamped before either the animated path or the physics path
                     // is taken.
-                    acd.ragdolledTime = Time.time;
-                    if (acd._animation)
+                    creature.ragdolledTime = Time.time;
+                    if (creature._animation)
                     {
-                        acd._animation.Stop();
-                        if (!string.IsNullOrEmpty(acd.dieAnim))
+                        creature._animation.Stop();
+                        if (!string.IsNullOrEmpty(creature.dieAnim))
                         {
-                            GameObject animated = acd._animation.gameObject;
+                            GameObject animated = creature._animation.gameObject;
                             // For a death animation, a single rigidbody with a box collider is
                             // added to the animated object. Its centre of mass sits below the box
                             // centre, so the body tends to settle upright.
@@ -138,34 +138,34 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                             body.centerOfMass = new Vector3(0f, -0.5f, 0f);
                             // ragdollInfo is replaced by a one-entry array holding just this body,
                             // so later code sees one ragdoll part.
-                            acd.ragdollInfo = new RagdollInfo[1];
-                            acd.ragdollInfo[0] = new RagdollInfo();
-                            acd.ragdollInfo[0].gameObject = body.gameObject;
-                            acd.ragdollInfo[0].rigidbody = body;
+                            creature.ragdollInfo = new RagdollInfo[1];
+                            creature.ragdollInfo[0] = new RagdollInfo();
+                            creature.ragdollInfo[0].gameObject = body.gameObject;
+                            creature.ragdollInfo[0].rigidbody = body;
                             animated.layer = 13;
-                            acd._animation[acd.dieAnim].speed = acd.dieAnimationSpeed;
-                            acd._animation.Play(acd.dieAnim);
+                            creature._animation[creature.dieAnim].speed = creature.dieAnimationSpeed;
+                            creature._animation.Play(creature.dieAnim);
                             // The animated path ends the generator here, without reaching the
                             // joint setup or the state-1 yield.
                             return false;
                         }
                     }
 
-                    if (acd.controller)
+                    if (creature.controller)
                     {
                         // The controller and the root box collider are removed so they do not
                         // fight the ragdoll physics. Layer-14 colliders in children are destroyed
                         // as well.
-                        UnityEngine.Object.Destroy(acd.controller);
+                        UnityEngine.Object.Destroy(creature.controller);
                     }
-                    BoxCollider boxCollider = acd.GetComponent<BoxCollider>();
+                    BoxCollider boxCollider = creature.GetComponent<BoxCollider>();
                     if (boxCollider)
                     {
                         UnityEngine.Object.Destroy(boxCollider);
                     }
-                    acd.controller = null;
+                    creature.controller = null;
 
-                    Component[] colliders = acd.GetComponentsInChildren(typeof(Collider));
+                    Component[] colliders = creature.GetComponentsInChildren(typeof(Collider));
                     for (int i = 0; i < colliders.Length; i++)
                     {
                         if (colliders[i].gameObject.layer == 14)
@@ -176,16 +176,16 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
                     // Listeners receive the creature before joints are built. Having no receiver
                     // is allowed.
-                    acd.BroadcastMessage("OnRagdollize", acd, SendMessageOptions.DontRequireReceiver);
+                    creature.BroadcastMessage("OnRagdollize", creature, SendMessageOptions.DontRequireReceiver);
 
-                    if (acd.ragdollInfo != null)
+                    if (creature.ragdollInfo != null)
                     {
                         // Only for the player, hair cloth gets a collision sphere distance of 0.3
                         // and twice its max distance. For example, 0.1 becomes 0.2, which loosens
                         // the hair once the body goes limp.
-                        if (acd.IsPlayer())
+                        if (creature.IsPlayer())
                         {
-                            foreach (Cloth cloth in acd.GetComponentsInChildren<Cloth>(false))
+                            foreach (Cloth cloth in creature.GetComponentsInChildren<Cloth>(false))
                             {
                                 if (cloth.gameObject.name.IndexOf("Hair") >= 0)
                                 {
@@ -202,28 +202,28 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                             }
                         }
 
-                        Vector3 velocity = acc;
+                        Vector3 velocity = killforce;
                         // All parts get their physics components in a first pass, so the second
                         // pass can find parent rigidbodies when it connects joints.
-                        for (int i = 0; i < acd.ragdollInfo.Length; i++)
+                        for (int i = 0; i < creature.ragdollInfo.Length; i++)
                         {
-                            RagdollInfo info = acd.ragdollInfo[i];
+                            RagdollInfo info = creature.ragdollInfo[i];
                             if (info != null)
                             {
                                 // Each part's random vector has components in the range 0 to 1,
                                 // drawn from the creature's rnd.
-                                info.AddComponents(info.gameObject, 1f * new Vector3((float)acd.rnd.NextDouble(), (float)acd.rnd.NextDouble(), (float)acd.rnd.NextDouble()));
+                                info.AddComponents(info.gameObject, 1f * new Vector3((float)creature.rnd.NextDouble(), (float)creature.rnd.NextDouble(), (float)creature.rnd.NextDouble()));
                             }
                         }
 
-                        for (int i = 0; i < acd.ragdollInfo.Length; i++)
+                        for (int i = 0; i < creature.ragdollInfo.Length; i++)
                         {
-                            if (acd.ragdollInfo[i] == null)
+                            if (creature.ragdollInfo[i] == null)
                             {
                                 continue;
                             }
 
-                            GameObject part = acd.ragdollInfo[i].gameObject;
+                            GameObject part = creature.ragdollInfo[i].gameObject;
                             // This needs a parent transform on every part. Beyond the root entry,
                             // the search climbs further ancestors for a rigidbody.
                             Rigidbody parentBody = part.transform.parent.GetComponent<Rigidbody>();
@@ -234,7 +234,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
                             if (parentBody)
                             {
-                                if (acd.ragdollJointType == RagdollJointType.Skeletal || acd.ragdollJointType == RagdollJointType.SkeletalFallAway)
+                                if (creature.ragdollJointType == RagdollJointType.Skeletal || creature.ragdollJointType == RagdollJointType.SkeletalFallAway)
                                 {
                                     CharacterJoint joint = (CharacterJoint)part.AddComponent(typeof(CharacterJoint));
                                     joint.connectedBody = parentBody;
@@ -243,38 +243,38 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                                     // ±1.5 times it. With a swing limit of 40, that gives swing1
                                     // 40, swing2 20 and twist -60 to 60.
                                     SoftJointLimit limit = joint.swing1Limit;
-                                    limit.limit = acd.ragdollSwingLimit;
+                                    limit.limit = creature.ragdollSwingLimit;
                                     joint.swing1Limit = limit;
 
                                     limit = joint.swing2Limit;
-                                    limit.limit = acd.ragdollSwingLimit / 2;
+                                    limit.limit = creature.ragdollSwingLimit / 2;
                                     joint.swing2Limit = limit;
 
                                     limit = joint.lowTwistLimit;
-                                    limit.limit = -acd.ragdollSwingLimit * 1.5f;
+                                    limit.limit = -creature.ragdollSwingLimit * 1.5f;
                                     joint.lowTwistLimit = limit;
 
                                     limit = joint.highTwistLimit;
-                                    limit.limit = acd.ragdollSwingLimit * 1.5f;
+                                    limit.limit = creature.ragdollSwingLimit * 1.5f;
                                     joint.highTwistLimit = limit;
 
                                     SoftJointLimitSpring spring = joint.swingLimitSpring;
                                     spring.spring = 10f;
-                                    spring.damper = acd.ragdollDamper;
+                                    spring.damper = creature.ragdollDamper;
                                     joint.swingLimitSpring = spring;
 
                                     spring = joint.twistLimitSpring;
                                     spring.spring = 10f;
-                                    spring.damper = acd.ragdollDamper;
+                                    spring.damper = creature.ragdollDamper;
                                     joint.twistLimitSpring = spring;
 
-                                    joint.axis = acd.ragdollAxis;
+                                    joint.axis = creature.ragdollAxis;
                                 }
                                 else
                                 {
                                     ConfigurableJoint joint = (ConfigurableJoint)part.AddComponent(typeof(ConfigurableJoint));
                                     joint.connectedBody = parentBody;
-                                    joint.axis = acd.ragdollAxis;
+                                    joint.axis = creature.ragdollAxis;
                                     joint.xMotion = ConfigurableJointMotion.Limited;
                                     joint.yMotion = ConfigurableJointMotion.Limited;
                                     joint.zMotion = ConfigurableJointMotion.Limited;
@@ -283,12 +283,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                                     joint.angularZMotion = ConfigurableJointMotion.Limited;
 
                                     SoftJointLimit linear = joint.linearLimit;
-                                    linear.limit = acd.ragdollMaxDistance;
+                                    linear.limit = creature.ragdollMaxDistance;
                                     joint.linearLimit = linear;
 
                                     SoftJointLimitSpring spring = joint.linearLimitSpring;
-                                    spring.spring = acd.ragdollSpringForce;
-                                    spring.damper = acd.ragdollDamper;
+                                    spring.spring = creature.ragdollSpringForce;
+                                    spring.damper = creature.ragdollDamper;
                                     joint.linearLimitSpring = spring;
 
                                     // linearLimit is read again here so bounciness is set on the
@@ -298,19 +298,19 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                                     joint.linearLimit = linear;
 
                                     SoftJointLimit angular = joint.lowAngularXLimit;
-                                    angular.limit = -acd.ragdollSwingLimit;
+                                    angular.limit = -creature.ragdollSwingLimit;
                                     joint.lowAngularXLimit = angular;
 
                                     angular = joint.highAngularXLimit;
-                                    angular.limit = acd.ragdollSwingLimit;
+                                    angular.limit = creature.ragdollSwingLimit;
                                     joint.highAngularXLimit = angular;
 
                                     angular = joint.angularYLimit;
-                                    angular.limit = acd.ragdollSwingLimit;
+                                    angular.limit = creature.ragdollSwingLimit;
                                     joint.angularYLimit = angular;
 
                                     angular = joint.angularZLimit;
-                                    angular.limit = acd.ragdollSwingLimit;
+                                    angular.limit = creature.ragdollSwingLimit;
                                     joint.angularZLimit = angular;
                                 }
 
@@ -324,7 +324,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
                                 // limbs scatter unevenly.
                                 part.GetComponent<Rigidbody>().velocity = velocity * Random.Range(1f, 2f);
                             }
-                            else if (acd.ragdollJointType == RagdollJointType.SkeletalFallAway)
+                            else if (creature.ragdollJointType == RagdollJointType.SkeletalFallAway)
                             {
                                 part.layer = 15;
                                 part.GetComponent<Rigidbody>().AddForce(new Vector3(0f, 0f, -20f), ForceMode.VelocityChange);
