@@ -30,20 +30,20 @@ public class AnimationInitial : MonoBehaviour
 			GetComponent<Animation>()[GetComponent<Animation>().clip.name].speed = GetComponent<Animation>()[GetComponent<Animation>().clip.name].speed * (initialSpeed + initialSpeedRandom * UnityEngine.Random.value);
 		}
 
-		foreach (InitialMixingTransform transform in mixingTransforms)
+		foreach (InitialMixingTransform mixing in mixingTransforms)
 		{
-			AnimationState state = GetComponent<Animation>()[transform.clip.name];
-			if ((bool)transform.transform) state.AddMixingTransform(transform.transform);
-			state.layer = transform.layer;
+			AnimationState state = GetComponent<Animation>()[mixing.clip.name];
+			if (mixing.transform) state.AddMixingTransform(mixing.transform);
+			state.layer = mixing.layer;
 			state.enabled = false;
 			state.weight = 0.0f;
 		}
 		yield return null;
 
 		// After one frame, the states are disabled again with zero weight.
-		foreach (InitialMixingTransform transform in mixingTransforms)
+		foreach (InitialMixingTransform mixing in mixingTransforms)
 		{
-			AnimationState state = GetComponent<Animation>()[transform.clip.name];
+			AnimationState state = GetComponent<Animation>()[mixing.clip.name];
 			state.enabled = false;
 			state.weight = 0.0f;
 		}

@@ -9,12 +9,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 {
 	public virtual void Proceed(float deltaT)
 	{
-		Vector3 a;
-		Vector3 vector = Vector3.zero;
-		bool flag = false;
+		Vector3 toTarget;
+		Vector3 movement = Vector3.zero;
+		bool blocked = false;
 		if (Dungeon.instance.debugCreatureGUI) if (OnScreen())
 		{
-			if (!(bool)gui)
+			if (!gui)
 			{
 				gui = ((GameObject)UnityEngine.Object.Instantiate(WI.instance.creatureGuiPrefab)).GetComponent<CreatureGUI>();
 				gui.creature = this;
@@ -22,7 +22,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			
 			gui.gameObject.SetActive(true);
 		}
-		else if ((bool)gui) gui.gameObject.SetActive(false);
+		else if (gui) gui.gameObject.SetActive(false);
 		if (!(hp > 0))
 		{
 			attacking = false;
@@ -31,7 +31,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			{
 				// A dead co-op player holds a frozen paralysis pose until game over; other dead
 				// creatures settle as ragdolls.
-				if (Dungeon.gameMode == GameMode.CoOp && !Player.gameOver && (bool)_animation)
+				if (Dungeon.gameMode == GameMode.CoOp && !Player.gameOver && _animation)
 				{
 					_animation[paralysisAnim].speed = 0;
 					CrossFadeAnimation(paralysisAnim, 5f);
@@ -41,12 +41,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		}
 		else
 		{
-			// b is the game time this creature is charged this tick, passed to UseTime at the end.
-			float b = 0;
+			// timeCharged is the game time this creature is charged this tick, passed to UseTime at the end.
+			float timeCharged = 0;
 			if (paralysis.On() || frozen.On() || sleep.On())
 			{
 				// A stunned player is charged time only while no UI mode is open.
-				if (!IsPlayer() || WI.mode == UIMode.None) b += deltaT;
+				if (!IsPlayer() || WI.mode == UIMode.None) timeCharged += deltaT;
 				control = Vector2.zero;
 				controlJump = false;
 				controlAttackNow = false;
@@ -72,16 +72,16 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			else
 			{
 				control = Vector2.zero;
-				if ((bool)attackTarget)
+				if (attackTarget)
 				{
-					a = attackTarget.transform.position - transform.position;
-					a.y = 0;
-					faceDirection = Vector3.RotateTowards(faceDirection, a, rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * deltaT, 1000);
+					toTarget = attackTarget.transform.position - transform.position;
+					toTarget.y = 0;
+					faceDirection = Vector3.RotateTowards(faceDirection, toTarget, rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * deltaT, 1000);
 					faceDirectionTarget = Vector3.zero;
 				}
 			}
 			
-			if (controlJump && !mount || (bool)rider && rider.controlJump)
+			if (controlJump && !mount || rider && rider.controlJump)
 			{
 				if (Stuck()) GiveStuckMessage(true);
 				else if (TooLoadedToJump())
@@ -98,7 +98,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 				}
 				
 				controlJump = false;
-				if ((bool)rider) rider.controlJump = false;
+				if (rider) rider.controlJump = false;
 			}
 			
 			if (logger != null) Log(RuntimeServices.op_Addition("Time ", deltaT));
@@ -108,12 +108,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 				// The hit lands on the one tick where attackTimeRemaining crosses attackTimePoint.
 				// For example, with point 0.3, remaining 0.35 and deltaT 0.1, it hits now, and it
 				// does not hit again on the next tick.
-				if (!(attackTimeRemaining < attackTimePoint) && !(attackTimeRemaining - deltaT >= attackTimePoint) && (bool)attackTarget)
+				if (!(attackTimeRemaining < attackTimePoint) && !(attackTimeRemaining - deltaT >= attackTimePoint) && attackTarget)
 				{
 					attackTarget.BeAttacked(attack, this, attackItem, attackLauncher);
 					// If the hit left no current room, the tick ends here, before the code below
 					// that uses currentRoom.
-					if (!(bool)currentRoom)
+					if (!currentRoom)
 					{
 						attacking = false;
 						UseTime(deltaT);
@@ -127,68 +127,66 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					attacking = false;
 					controlAttackNow = false;
 					// Only the overshoot past zero is charged here. For example, remaining 0.05
-					// minus deltaT 0.1 gives -0.05, so b grows by 0.05.
-					b += -attackTimeRemaining;
+					// minus deltaT 0.1 gives -0.05, so timeCharged grows by 0.05.
+					timeCharged += -attackTimeRemaining;
 					attackTimeRemaining = 0;
 				}
-				else b += deltaT;
+				else timeCharged += deltaT;
 			}
 			
-			float num4;
-			if ((bool)mount)
+			float mountLead;
+			if (mount)
 			{
-				// num4 is how far the mount's time is ahead of the rider's. A riding player is
+				// mountLead is how far the mount's time is ahead of the rider's. A riding player is
 				// charged deltaT only when not ahead of the mount, idle of attack, and steering.
-				num4 = (float)(mount.time - time);
+				mountLead = (float)(mount.time - time);
 				if (
 					IsPlayer() && 
-					!(num4 < 0) && 
+					!(mountLead < 0) && 
 					!attacking && control != (Vector2) Vector3.zero
-				) b += deltaT;
+				) timeCharged += deltaT;
 			}
 			else
 			{
 				ApplyGravity(deltaT);
 				ApplyJumping();
-				vector = moveDirection * moveSpeed * IntrinsicSpeedMultiplier() + new Vector3(0, verticalSpeed * ((_characterState == CharacterState.Jumping) ? 1f : IntrinsicSpeedMultiplier()), 0) + inAirVelocity;
-				vector *= deltaT;
-				// Z is removed from the velocity because it is steered toward the lane value num
+				movement = moveDirection * moveSpeed * IntrinsicSpeedMultiplier() + new Vector3(0, verticalSpeed * ((_characterState == CharacterState.Jumping) ? 1f : IntrinsicSpeedMultiplier()), 0) + inAirVelocity;
+				movement *= deltaT;
+				// Z is removed from the velocity because it is steered toward the lane value laneZ
 				// below.
-				vector.z = 0;
-				float num = fixedZ;
-				if (climbZone) num = fixedZ + climbZOffset;
+				movement.z = 0;
+				float laneZ = fixedZ;
+				if (climbZone) laneZ = fixedZ + climbZOffset;
 				else if (tame.On() || peace.On()) if (!IsPlayer() && rider != Player.creature)
 				{
-					float num2 = monsterType.zSize;
-					
 					// Tame or peaceful creatures not ridden by the player keep a lane a third of
 					// the way from the player's z toward the edge. For example, player z 0 and
 					// minCreatureZ -3 give (0 - 6)/3 = -2.
-					if (!(num2 >= 0.4f)) num = ((Player.creature.fixedZ + 2 * minCreatureZ) / 3);
-					else num = (Player.creature.fixedZ + 2 * (!currentRoom.isPassage ? maxCreatureZ : maxCreatureZPassage)) / 3;
+					if (!(monsterType.zSize >= 0.4f)) laneZ = ((Player.creature.fixedZ + 2 * minCreatureZ) / 3);
+					else laneZ = (Player.creature.fixedZ + 2 * (!currentRoom.isPassage ? maxCreatureZ : maxCreatureZPassage)) / 3;
 				}
 				if (
 					targetLocation != Vector3.zero && 
 					!targetItem && 
 					!targetCreature && 
 					!(DistanceTo(targetLocation) >= 3f)
-				) num = targetLocation.z;
+				) laneZ = targetLocation.z;
 				// Z approaches the lane by at most zSpeed*deltaT per tick, with a 0.01 dead band
 				// on either side.
-				if (!(transform.position.z <= num + 0.01f)) vector.z = Mathf.Max(num - transform.position.z, -monsterType.zSpeed * deltaT);
-				else if (!(transform.position.z >= num - 0.01f)) vector.z = Mathf.Min(num - transform.position.z, monsterType.zSpeed * deltaT);
-				flag = false;
-				if (!(vector == Vector3.zero))
+				if (!(transform.position.z <= laneZ + 0.01f)) movement.z = Mathf.Max(laneZ - transform.position.z, -monsterType.zSpeed * deltaT);
+				else if (!(transform.position.z >= laneZ - 0.01f)) movement.z = Mathf.Min(laneZ - transform.position.z, monsterType.zSpeed * deltaT);
+				blocked = false;
+				if (!(movement == Vector3.zero))
 				{
 					standingOnObject = null;
-					float num8 = deltaT;
+					float moveTime = deltaT;
 					if (Stuck())
 					{
 						if (IsPlayer())
 						{
 							// A stuck player is charged no time for trying to move.
-							num8 = 0;
-							if ((bool)stuckTo)
+							moveTime = 0;
+							if (stuckTo)
 							{
 								Unstick();
 								GiveStuckMessage(true);
@@ -198,12 +196,12 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					}
 					else
 					{
-						Vector3 vector2 = transform.position + vector;
+						Vector3 destination = transform.position + movement;
 						if (this == Player.creature)
 						{
 							Vector3 position = transform.position;
 							hitNormal = Vector3.zero;
-							collisionFlags = controller.Move(vector);
+							collisionFlags = controller.Move(movement);
 							// The else binds to the inner "if (Flying())", so a side hit while
 							// flying only zeroes moveSpeed, and a side hit while not flying clamps
 							// vertical speed to ±5, zeroes moveSpeed and reports a bump.
@@ -244,11 +242,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 							
 							// Controller moves can shift z, so the player is snapped back to the
 							// lane.
-							if (!Mathf.Approximately(transform.position.z, num))
+							if (!Mathf.Approximately(transform.position.z, laneZ))
 							{
-								var x = num;
 								var tempPosition = transform.position;
-								tempPosition.z = x;
+								tempPosition.z = laneZ;
 								transform.position = tempPosition;
 							}
 							
@@ -256,53 +253,52 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 							// away by half the move length and stops all motion.
 							if (hitNormal != Vector3.zero && !(hitNormal.y > 0.9f))
 							{
-								controller.Move(new Vector3(hitNormal.x, 0, hitNormal.z) * vector.magnitude * 0.5f);
+								controller.Move(new Vector3(hitNormal.x, 0, hitNormal.z) * movement.magnitude * 0.5f);
 								moveSpeed = 0;
 								verticalSpeed = 0;
-								var z2 = num;
 								var tempPosition = transform.position;
-								tempPosition.z = z2;
+								tempPosition.z = laneZ;
 								transform.position = tempPosition;
 							}
 							
 							// If the player did not move, no time is charged.
-							if (position == transform.position) num8 = 0;
+							if (position == transform.position) moveTime = 0;
 							Room room = Dungeon.instance.RoomAt(transform.position);
 							SetNewPlayerRoom(room);
 							currentRoom.UpdateClimbZoneInfo(this);
 							// A jumping player's time cost is divided by a factor indexed by
 							// acrobatics.
-							if (_characterState == CharacterState.Jumping) num8 /= Dungeon.acrobaticJumpSpeed[(int)Player.acrobatics.Value()];
+							if (_characterState == CharacterState.Jumping) moveTime /= Dungeon.acrobaticJumpSpeed[(int)Player.acrobatics.Value()];
 						}
 						else
 						{
-							ObstacleInfo obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
-							DebugCreatureMovement(RuntimeServices.op_Addition("Try move ", vector), obstacleInfo);
+							ObstacleInfo obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
+							DebugCreatureMovement(RuntimeServices.op_Addition("Try move ", movement), obstacleInfo);
 							if (obstacleInfo.hit)
 							{
 								// For a diagonal move, XZ (no vertical) is tried, then YZ, then Y
 								// alone. Across the failures, the first creature found is kept as
 								// the obstacle.
-								if (vector.x != 0 && vector.y != 0)
+								if (movement.x != 0 && movement.y != 0)
 								{
-									vector2 = transform.position + new Vector3(vector.x, 0, vector.z);
-									obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+									destination = transform.position + new Vector3(movement.x, 0, movement.z);
+									obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 									DebugCreatureMovement("  try XZ", obstacleInfo);
 									if (obstacleInfo.hit)
 									{
-										vector2 = transform.position + new Vector3(0, vector.y, vector.z);
-										ObstacleInfo obstacleInfo2 = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+										destination = transform.position + new Vector3(0, movement.y, movement.z);
+										ObstacleInfo obstacleInfo2 = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 										DebugCreatureMovement("  try YZ", obstacleInfo2);
 										if (obstacleInfo2.hit)
 										{
-											if ((bool)obstacleInfo2.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo2;
-											vector2 = transform.position + new Vector3(0, vector.y, 0);
-											ObstacleInfo obstacleInfo3 = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+											if (obstacleInfo2.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo2;
+											destination = transform.position + new Vector3(0, movement.y, 0);
+											ObstacleInfo obstacleInfo3 = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 											DebugCreatureMovement("  try Y", obstacleInfo3);
 											if (obstacleInfo3.hit)
 											{
-												if ((bool)obstacleInfo3.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo3;
-												flag = true;
+												if (obstacleInfo3.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo3;
+												blocked = true;
 											}
 										}
 									}
@@ -319,83 +315,83 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 										}
 										
 										verticalSpeed = 0;
-										vector.y = 0;
+										movement.y = 0;
 									}
 								}
-								else if (vector.z != 0)
+								else if (movement.z != 0)
 								{
-									if (vector.x != 0 || vector.y != 0)
+									if (movement.x != 0 || movement.y != 0)
 									{
-										vector2 = transform.position + new Vector3(vector.x, vector.y, 0);
-										ObstacleInfo obstacleInfo4 = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+										destination = transform.position + new Vector3(movement.x, movement.y, 0);
+										ObstacleInfo obstacleInfo4 = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 										DebugCreatureMovement("  try XY", obstacleInfo4);
 										if (obstacleInfo4.hit)
 										{
-											if ((bool)obstacleInfo4.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo4;
-											flag = true;
+											if (obstacleInfo4.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo4;
+											blocked = true;
 										}
 									}
 									
 									// Z alone is tried only when there was no x/y part or the x/y
 									// try failed, and never when a creature already blocks.
-									if ((vector.x == 0 && vector.y == 0 || flag) && !obstacleInfo.creature)
+									if ((movement.x == 0 && movement.y == 0 || blocked) && !obstacleInfo.creature)
 									{
-										vector2 = transform.position + new Vector3(0, 0, vector.z);
-										ObstacleInfo obstacleInfo5 = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+										destination = transform.position + new Vector3(0, 0, movement.z);
+										ObstacleInfo obstacleInfo5 = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 										DebugCreatureMovement("  try Z", obstacleInfo5);
 										if (obstacleInfo5.hit)
 										{
-											if ((bool)obstacleInfo5.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo5;
-											flag = true;
+											if (obstacleInfo5.creature && !obstacleInfo.creature) obstacleInfo = obstacleInfo5;
+											blocked = true;
 										}
-										else flag = false;
+										else blocked = false;
 									}
 								}
 								else
 								{
 									DebugCreatureMovement("stopped", null);
-									flag = true;
+									blocked = true;
 								}
 								
 								// When stopped by a non-creature while moving sideways or upward,
 								// the creature sidesteps in ±x. It tries offsets of 0.05, 0.15, …
 								// up to about |xSize - zSize| + 0.15, checking + before - at each
 								// step.
-								if (flag && !obstacleInfo.creature && (vector.x != 0 || !(vector.y <= 0)))
+								if (blocked && !obstacleInfo.creature && (movement.x != 0 || !(movement.y <= 0)))
 								{
-									float num9 = Mathf.Abs(monsterType.xSize - monsterType.zSize);
-									if (!(num9 <= 0))
+									float sizeDifference = Mathf.Abs(monsterType.xSize - monsterType.zSize);
+									if (!(sizeDifference <= 0))
 									{
 										FleeNoFurther();
-										for (var d = 0.05f; d < num9 + 0.151f; d += 0.1f)
+										for (var d = 0.05f; d < sizeDifference + 0.151f; d += 0.1f)
 										{
-											vector2 = transform.position + new Vector3(d, 0, 0);
-											obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+											destination = transform.position + new Vector3(d, 0, 0);
+											obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 											DebugCreatureMovement("  try +wdiff", obstacleInfo);
 											if (!obstacleInfo.hit)
 											{
-												flag = false;
+												blocked = false;
 												break;
 											}
 											
-											vector2 = transform.position + new Vector3(-d, 0, 0);
-											obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, vector2, this);
+											destination = transform.position + new Vector3(-d, 0, 0);
+											obstacleInfo = Dungeon.instance.TryMoveCreatureAt(transform.position, destination, this);
 											DebugCreatureMovement("  try -wdiff", obstacleInfo);
 											if (!obstacleInfo.hit)
 											{
-												flag = false;
+												blocked = false;
 												break;
 											}
 										}
 										
-										if (!flag) moveSpeed = 0;
+										if (!blocked) moveSpeed = 0;
 									}
 								}
 							}
 							
-							if (flag)
+							if (blocked)
 							{
-								if (vector.x != 0 || !(vector.y <= 0))
+								if (movement.x != 0 || !(movement.y <= 0))
 								{
 									targetItem = null;
 									if (tame.On() && !obstacleInfo.creature && targetCreature)
@@ -405,7 +401,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 									}
 								}
 								
-								if ((bool)obstacleInfo.creature)
+								if (obstacleInfo.creature)
 								{
 									// A creature counts as able to be pushed only when its
 									// walkSpeed is above 0.5 and it is not immobilized. If the
@@ -421,14 +417,14 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 												targetCreature = obstacleInfo.creature;
 											}
 											
-											num8 = 0;
+											moveTime = 0;
 											if (!(verticalSpeed > 0)) jumpInProgress = false;
 											verticalSpeed = 0;
 											_characterState = CharacterState.Idle;
 											// This puts the last grounded time 0.5 s in the
 											// future.
 											lastGroundedTime = Time.time + 0.5f;
-											if (vector.x != 0 || !(vector.y <= 0)) flee.Set(false);
+											if (movement.x != 0 || !(movement.y <= 0)) flee.Set(false);
 										}
 									}
 									else if (obstacleInfo.creature.sleep.On() && IsMyFriend(obstacleInfo.creature))
@@ -455,8 +451,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 										else if (
 											canJump && 
 											jumping.Off() && 
-											vector.x != 0 && 
-											!(vector.y <= -2f) && 
+											movement.x != 0 && 
+											!(movement.y <= -2f) && 
 											!(time > Player.creature.time)
 										)
 										{
@@ -466,25 +462,25 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 										}
 										else
 										{
-											num8 = 0;
+											moveTime = 0;
 											_characterState = CharacterState.Idle;
 										}
 									}
 								}
 								else
 								{
-									num8 = 0;
+									moveTime = 0;
 									if (!(verticalSpeed > 0)) jumpInProgress = false;
 									verticalSpeed = 0;
 									_characterState = CharacterState.Idle;
 									lastGroundedTime = Time.time + 0.5f;
-									if (vector.x != 0 || !(vector.y <= 0)) flee.Set(false);
+									if (movement.x != 0 || !(movement.y <= 0)) flee.Set(false);
 								}
 							}
 							else
 							{
 								SpecialWalls specialWalls = currentRoom.SpecialWallsAt(transform.position.x);
-								if ((bool)specialWalls) specialWalls.OnMonsterMoving(this);
+								if (specialWalls) specialWalls.OnMonsterMoving(this);
 								else specialWallTriggerState = -1;
 								currentRoom.UpdateClimbZoneInfo(this);
 								if (
@@ -498,11 +494,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 						}
 					}
 					
-					b += num8;
+					timeCharged += moveTime;
 					if (invulnerability.On())
 					{
 						// Moving drains invulnerability at ten times the movement time.
-						invulnerability.TimePasses(num8 * 10);
+						invulnerability.TimePasses(moveTime * 10);
 						if (IsPlayer() && invulnerability.Off()) WI.DoQuickMessage("Your movement dissipates the magic shield");
 					}
 				}
@@ -515,7 +511,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			
 			if (!speciallyAnimated && IsAlive())
 			{
-				if ((bool)_animation && !zapping && !stuckTo)
+				if (_animation && !zapping && !stuckTo)
 				{
 					if (sleep.On())
 					{
@@ -549,7 +545,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 						}
 					}
 					else if (
-						(flag && _characterState != CharacterState.Climbing) || 
+						(blocked && _characterState != CharacterState.Climbing) || 
 						_characterState == CharacterState.Idle
 					)
 					{
@@ -592,14 +588,14 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					{
 						if (Flying())
 						{
-							// If no game time was charged (b <= 0), the movement clip stands still
+							// If no game time was charged (timeCharged <= 0), the movement clip stands still
 							// instead of walking in place.
-							_animation[flyAnim].speed = (b <= 0 ? 0 : moveSpeed) * flyAnimationSpeed * IntrinsicSpeedMultiplier();
+							_animation[flyAnim].speed = (timeCharged <= 0 ? 0 : moveSpeed) * flyAnimationSpeed * IntrinsicSpeedMultiplier();
 							CrossFadeAnimation(flyAnim);
 						}
 						else
 						{
-							_animation[walkAnim].speed = (b <= 0 ? 0 : moveSpeed) * walkAnimationSpeed * IntrinsicSpeedMultiplier();
+							_animation[walkAnim].speed = (timeCharged <= 0 ? 0 : moveSpeed) * walkAnimationSpeed * IntrinsicSpeedMultiplier();
 							CrossFadeAnimation(walkAnim, 0.18f);
 						}
 					}
@@ -607,24 +603,24 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					{
 						if (climbDir == 0 && walkAnimationForLadderCrossing)
 						{
-							_animation[walkAnim].speed = (b <= 0 ? 0 : moveSpeed) * walkAnimationSpeed * IntrinsicSpeedMultiplier();
+							_animation[walkAnim].speed = (timeCharged <= 0 ? 0 : moveSpeed) * walkAnimationSpeed * IntrinsicSpeedMultiplier();
 							CrossFadeAnimation(walkAnim);
 						}
 						else if (!(climbDir >= 0))
 						{
 							// Climb clip speed follows the actual distance per second, not
 							// moveSpeed.
-							_animation[climbDownAnim].speed = b <= 0 ?
+							_animation[climbDownAnim].speed = timeCharged <= 0 ?
 								0 :
-								vector.magnitude / deltaT * climbAnimationSpeed;
+								movement.magnitude / deltaT * climbAnimationSpeed;
 							
 							CrossFadeAnimation(climbDownAnim);
 						}
 						else
 						{
-							_animation[climbUpAnim].speed = b <= 0 ?
+							_animation[climbUpAnim].speed = timeCharged <= 0 ?
 								0 :
-								vector.magnitude / deltaT * climbAnimationSpeed;
+								movement.magnitude / deltaT * climbAnimationSpeed;
 							
 							CrossFadeAnimation(climbUpAnim);
 						}
@@ -634,7 +630,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					// out over the second. Under VertexLit it is tinted; otherwise _AlphaAdd runs
 					// from 1 down to -5. When the attack ends, the reference is dropped, so it
 					// must be set again for the next attack.
-					if ((bool)sweep)
+					if (sweep)
 						if (
 							!string.IsNullOrEmpty(currentAttackAnim) && 
 							_animation.IsPlaying(currentAttackAnim) && 
@@ -684,10 +680,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 						// of y, while the yaw uses only the horizontal part.
 						if (faceDirection.y != 0)
 						{
-							var vector2 = faceDirection;
-							if (_animation) _animation.transform.parent.localRotation = Quaternion.Euler(vector2.y * -50f, 0, 0);
-							vector2.y = 0;
-							if (vector2 != Vector3.zero) transform.localRotation = Quaternion.LookRotation(vector2);
+							var facing = faceDirection;
+							if (_animation) _animation.transform.parent.localRotation = Quaternion.Euler(facing.y * -50f, 0, 0);
+							facing.y = 0;
+							if (facing != Vector3.zero) transform.localRotation = Quaternion.LookRotation(facing);
 						}
 						else if (faceDirection != Vector3.zero)
 						{
@@ -713,8 +709,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			}
 			
 			// Resting always costs at least one tick of time.
-			if (b == 0 && controlRest) b = deltaT;
-			UseTime(b);
+			if (timeCharged == 0 && controlRest) timeCharged = deltaT;
+			UseTime(timeCharged);
 		}
 	}
 
@@ -723,16 +719,16 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		zapping = true;
 		// The wand number is 1-based from the first wand slot, and the first wand uses the
 		// unsuffixed clip. For example, with the first wand slot at 5, index 6 gives "zapcircle2".
-		var num = equipmentIndex - FirstEquipmentSlotIndex(ItemCategory.Wand) + 1;
-		CrossFadeAnimation("zapself" + (num != 1 ? num.ToString() : string.Empty));
+		var wandNumber = equipmentIndex - FirstEquipmentSlotIndex(ItemCategory.Wand) + 1;
+		CrossFadeAnimation("zapself" + (wandNumber != 1 ? wandNumber.ToString() : string.Empty));
 	}
 
 	public virtual void SetZapAngle(float angle, int equipmentIndex)
 	{
 		zapping = true;
-		var num = equipmentIndex - FirstEquipmentSlotIndex(ItemCategory.Wand) + 1;
-		CrossFadeAnimation("zapcircle" + (num != 1 ? num.ToString() : string.Empty));
-		_animation["zapcircle" + (num != 1 ? num.ToString() : string.Empty)].speed = 0;
+		var wandNumber = equipmentIndex - FirstEquipmentSlotIndex(ItemCategory.Wand) + 1;
+		CrossFadeAnimation("zapcircle" + (wandNumber != 1 ? wandNumber.ToString() : string.Empty));
+		_animation["zapcircle" + (wandNumber != 1 ? wandNumber.ToString() : string.Empty)].speed = 0;
 		// These loops wrap the angle into 0..360.
 		for (; angle < 0; angle += 360)
 		{
@@ -748,7 +744,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		// When facing -x, the angle is mirrored so the pose matches the flipped model.
 		if (!(faceDirection.x >= 0)) angle = 360 - angle;
 		// The paused clip is posed at angle/360, so 90° samples at 0.25.
-		_animation["zapcircle" + (num != 1 ? num.ToString() : string.Empty)].normalizedTime = angle / 360;
+		_animation["zapcircle" + (wandNumber != 1 ? wandNumber.ToString() : string.Empty)].normalizedTime = angle / 360;
 		_animation.Sample();
 	}
 
@@ -757,20 +753,20 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	public virtual void SetThrowAngle(float angle, float power, int equipmentIndex)
 	{
 		// Unlike wands, the throw suffix is the raw equipment index, and index 0 means no suffix.
-		var text = equipmentIndex != 0 ? equipmentIndex.ToString() : string.Empty;
-		var animationState = _animation["throwcircle" + text];
-		var animationState2 = _animation["throwcircledone" + text];
-		if (!animationState || !animationState2) return;
+		var suffix = equipmentIndex != 0 ? equipmentIndex.ToString() : string.Empty;
+		var circleState = _animation["throwcircle" + suffix];
+		var doneState = _animation["throwcircledone" + suffix];
+		if (!circleState || !doneState) return;
 		zapping = true;
 		_animation.Stop();
-		animationState.enabled = true;
-		animationState2.enabled = true;
-		animationState.speed = 0;
-		animationState2.speed = 0;
+		circleState.enabled = true;
+		doneState.enabled = true;
+		circleState.speed = 0;
+		doneState.speed = 0;
 		// This is just power. The two weights always sum to 1 and blend the aim pose with the
 		// released pose.
-		animationState.weight = power * 2 / 2;
-		animationState2.weight = 1 - power * 2 / 2;
+		circleState.weight = power * 2 / 2;
+		doneState.weight = 1 - power * 2 / 2;
 		for (; angle < 0; angle += 360)
 		{
 		}
@@ -783,8 +779,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			new Vector3(moveDirection.x != 0 ? moveDirection.x : 1, 0, 0),
 			rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * Time.deltaTime, 1000);
 		if (!(faceDirection.x >= 0)) angle = 360 - angle;
-		animationState.normalizedTime = angle / 360;
-		animationState2.normalizedTime = angle / 360;
+		circleState.normalizedTime = angle / 360;
+		doneState.normalizedTime = angle / 360;
 		_animation.Sample();
 	}
 
@@ -793,19 +789,19 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		if (fire)
 		{
 			var suffix = equipmentIndex != 0 ? equipmentIndex.ToString() : string.Empty;
-			var tc = _animation["throwcircle" + suffix];
-			var tcd = _animation["throwcircledone" + suffix];
-			if (!tc || !tcd) yield break;
+			var circleState = _animation["throwcircle" + suffix];
+			var doneState = _animation["throwcircledone" + suffix];
+			if (!circleState || !doneState) yield break;
 			const float throwSpeed = 4f;
 
 			// After a throw, weight moves to the done clip at 4 per second. For example, power 0.6
-			// starts tcd at 0.4, which takes about 0.15 s.
-			while (tcd.weight < 1)
+			// starts doneState at 0.4, which takes about 0.15 s.
+			while (doneState.weight < 1)
 			{
 				yield return null;
 
-				tc.weight = tc.weight - Time.deltaTime * throwSpeed;
-				tcd.weight = tcd.weight + Time.deltaTime * throwSpeed;
+				circleState.weight = circleState.weight - Time.deltaTime * throwSpeed;
+				doneState.weight = doneState.weight + Time.deltaTime * throwSpeed;
 			}
 		}
 
@@ -823,8 +819,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		if (equipmentIndex >= 0)
 		{
 			// A non-negative index names the bow slot whose weapon plays its own ready clip.
-			var obj = equipmentSlots[equipmentIndex] as Weapon;
-			if ((bool)obj.anim) obj.anim.CrossFade("ready");
+			var weapon = equipmentSlots[equipmentIndex] as Weapon;
+			if (weapon.anim) weapon.anim.CrossFade("ready");
 		}
 
 		_animation[bowCircleAnim].speed = 0;
@@ -846,8 +842,8 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		zapping = false;
 		if (equipmentIndex >= 0)
 		{
-			var obj = equipmentSlots[equipmentIndex] as Weapon;
-			if ((bool)obj.anim) obj.anim.CrossFade(idleAnim);
+			var weapon = equipmentSlots[equipmentIndex] as Weapon;
+			if (weapon.anim) weapon.anim.CrossFade(idleAnim);
 		}
 	}
 
@@ -893,9 +889,9 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	/// </summary>
 	public static float MonsterRecover(int xpLvl, int regenerationValue)
 	{
-		var num = (xpLvl + regenerationValue * 2.5f + 1f) / 30f;
-		if (!(num >= 0)) num = 0;
-		if (!(num <= 0.5f)) num = 0.5f;
-		return num;
+		var rate = (xpLvl + regenerationValue * 2.5f + 1f) / 30f;
+		if (!(rate >= 0)) rate = 0;
+		if (!(rate <= 0.5f)) rate = 0.5f;
+		return rate;
 	}
 }
