@@ -304,20 +304,20 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   }
   public virtual Item EquipmentCovering(Item it)
   {
-    int num = FindEquipmentIndex(it);
-    return (num >= 0) ? EquipmentCoveringSlot(num) : null;
+    int i = FindEquipmentIndex(it);
+    return (i >= 0) ? EquipmentCoveringSlot(i) : null;
   }
   public virtual bool HaveFreeOffhand(Item off)
   {
     if (equipmentSlots != null)
     {
-      for (int num = 0; num < equipmentSlots.Length; num++)
+      for (int i = 0; i < equipmentSlots.Length; i++)
       {
-        if (equipmentSlots[num] == off)
+        if (equipmentSlots[i] == off)
         {
-          // Slots are paired by index (0 with 1, 2 with 3), so num ^ 1 is the other hand; it must
+          // Slots are paired by index (0 with 1, 2 with 3), so i ^ 1 is the other hand; it must
           // be both empty and not blocked.
-          return ((equipmentSlots[num ^ 1] == null) && EquipmentSlotIsBlocker(num ^ 1) == -1);
+          return ((equipmentSlots[i ^ 1] == null) && EquipmentSlotIsBlocker(i ^ 1) == -1);
         }
       }
     }
@@ -336,7 +336,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
     {
       // Creatures of type "barbarian" are never treated as naked, whatever they wear.
       if (monsterType.name == "barbarian") return false;
-      for (int num = 0; num < equipmentSlots.Length; num++) if (equipmentSlots[num] && MakesNotNaked(equipmentSlots[num].type.category))
+      for (int i = 0; i < equipmentSlots.Length; i++) if (equipmentSlots[i] && MakesNotNaked(equipmentSlots[i].type.category))
         {
           return false;
         }
@@ -347,11 +347,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   {
     if (equipmentSlots != null)
     {
-      for (int num = 0; num < equipmentSlots.Length; num++)
+      for (int i = 0; i < equipmentSlots.Length; i++)
       {
-        if (equipmentSlots[num] && monsterType.equipmentSlots[num].category == cat)
+        if (equipmentSlots[i] && monsterType.equipmentSlots[i].category == cat)
         {
-          return equipmentSlots[num];
+          return equipmentSlots[i];
         }
       }
     }
@@ -361,11 +361,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   {
     if (equipmentSlots != null)
     {
-      for (int num = 0; num < equipmentSlots.Length; num++)
+      for (int i = 0; i < equipmentSlots.Length; i++)
       {
-        if (equipmentSlots[num] && equipmentSlots[num] != other && monsterType.equipmentSlots[num].category == cat)
+        if (equipmentSlots[i] && equipmentSlots[i] != other && monsterType.equipmentSlots[i].category == cat)
         {
-          return equipmentSlots[num];
+          return equipmentSlots[i];
         }
       }
     }
@@ -375,11 +375,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   {
     if (equipmentSlots != null)
     {
-      for (int num = 0; num < equipmentSlots.Length; num++)
+      for (int i = 0; i < equipmentSlots.Length; i++)
       {
-        if (equipmentSlots[num] && monsterType.equipmentSlots[num].category == cat && special == monsterType.equipmentSlots[num].special)
+        if (equipmentSlots[i] && monsterType.equipmentSlots[i].category == cat && special == monsterType.equipmentSlots[i].special)
         {
-          return equipmentSlots[num];
+          return equipmentSlots[i];
         }
       }
     }
@@ -389,11 +389,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   {
     if (equipmentSlots != null)
     {
-      for (int num = 0; num < equipmentSlots.Length; num++)
+      for (int i = 0; i < equipmentSlots.Length; i++)
       {
-        if (equipmentSlots[num] && equipmentSlots[num] != other && monsterType.equipmentSlots[num].category == cat && special == monsterType.equipmentSlots[num].special)
+        if (equipmentSlots[i] && equipmentSlots[i] != other && monsterType.equipmentSlots[i].category == cat && special == monsterType.equipmentSlots[i].special)
         {
-          return equipmentSlots[num];
+          return equipmentSlots[i];
         }
       }
     }
@@ -487,17 +487,17 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   }
   public virtual float WeightOfMetalEquipment()
   {
-    float num = 0;
+    float weight = 0;
     int i = 0;
     Item[] arr = equipmentSlots;
     for (int n = arr.Length; i < n; i++)
     {
       if (arr[i] && arr[i].type.IsMetal())
       {
-        num += arr[i].type.Weight();
+        weight += arr[i].type.Weight();
       }
     }
-    return num;
+    return weight;
   }
   public virtual int FirstEquipmentSlotIndex(ItemCategory cat)
   {
@@ -579,13 +579,13 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
   public virtual Lamp EquippedLamp() { return tool[0] as Lamp; }
   public virtual int CountEquipped(ItemCategory cat)
   {
-    int num = 0;
+    int count = 0;
     for (int i = 0; i < equipmentSlots.Length; i++)
     {
       if (equipmentSlots[i] && monsterType.equipmentSlots[i].category == cat)
-        num++;
+        count++;
     }
-    return num;
+    return count;
   }
   public virtual bool Unequip(Item item)
   {
@@ -727,10 +727,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
     inventory.SetFlags(0);
     for (int i = 0; i < inventory.items.Length; i++)
     {
-      Item temp = inventory.items[i];
-      if (!temp.equipped || Dungeon.categoryUnequipOnDeath[(int)temp.type.category])
+      Item item = inventory.items[i];
+      if (!item.equipped || Dungeon.categoryUnequipOnDeath[(int)item.type.category])
       {
-        if (temp.type.weaponClass == WeaponClass.PartOfOwner)
+        if (item.type.weaponClass == WeaponClass.PartOfOwner)
         {
           continue;
         }
@@ -758,13 +758,13 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
     if (!w) return false;
     if (!w.equipped) return false;
     if (w.buc == BUC.Cursed) return false;
-    if (((Item)w).IsProjectile()) return false;
-    int i = FindEquipmentIndex((Item)w);
+    if (w.IsProjectile()) return false;
+    int i = FindEquipmentIndex(w);
     if (i < 0) return false;
     RangedAttack ra = Dungeon.instance.genericCreatureThrowEffect.GetComponent<RangedAttack>();
     // Range comes from the shared generic throw effect, measured from the creature to the original
     // target, before any confusion change.
-    if (!(DistanceTo(target) <= ra.Range((Item)w))) return false;
+    if (!(DistanceTo(target) <= ra.Range(w))) return false;
     Vector3 pos = Util.FindRecursively(this.transform, "Neck").position;
     Vector3 useTarget = MaybeConfusedTarget(target, pos);
     Vector3 arrow = (useTarget - pos).normalized;
@@ -780,7 +780,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
       _animation.Sample();
     }
     else Debug.Log("NO BOW ANIM");
-    ((Item)w).ThrowAt(useTarget);
+    w.ThrowAt(useTarget);
     return true;
   }
   public virtual bool CastSpell()
