@@ -1,4 +1,4 @@
-// Kept out of the build (see README): the Boo generator shell of Die(string, Creature, Vector3), with no MoveNext; Die is written in creature.4.cs.
+// Kept out of the build (see README): the Boo generator shell of Die(string, Creature, Vector3), with no MoveNext; that Die is written in Creature.DeathAndStartRoom.cs.
 using System;
 using System.Collections;
 using UnityEngine;
