@@ -578,7 +578,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable {
 			// grow with t. Lerp clamps useT at 2 once t reaches 1.
 			for (float t = 0; t < 20f && amulet; t += Time.deltaTime * particleSpeed) {
 				float useT = Mathf.Lerp (0, 2, t);
-				amulet.transform.position = movefrom + new Vector3 ((float) (SimplexNoise.Noise (movefrom, Time.time / 3) * useT), t, (float) (SimplexNoise.Noise (movefrom, Time.time / 3 + 100f) * useT));
+				amulet.transform.position = movefrom + new Vector3 (SimplexNoise.Noise (movefrom, Time.time / 3) * useT, t, SimplexNoise.Noise (movefrom, Time.time / 3 + 100f) * useT);
 				// Assumes winAmuletParticles has a Light child. Without one this throws.
 				particleLight.intensity = t * 0.7f;
 				

@@ -224,7 +224,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 										// only when not under the jumping effect. Damage is
 										// floor(speed/6); at -20 that is 3 HP, with sound volume
 										// 400*0.01 = 4.
-										if (jumping.Off()) LoseHP((float)Mathf.FloorToInt(-verticalSpeed / 6), "falling");
+										if (jumping.Off()) LoseHP(Mathf.FloorToInt(-verticalSpeed / 6), "falling");
 										Sound.hitGround.Play(transform.position, verticalSpeed * verticalSpeed * 0.01f, 0.2f);
 									}
 									

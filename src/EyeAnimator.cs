@@ -21,8 +21,8 @@ public class EyeAnimator : MonoBehaviour {
 			return;
 		double t = creature.time*wanderSpeed;
 		float squash=200/upDownWander; // Down is smaller number
-			Quaternion wander = Quaternion.AngleAxis( (float)(SimplexNoise.Noise(this.transform.position*wanderSpeedMoving, t)*100+180), Vector3.up)
-						* Quaternion.AngleAxis( (float)(SimplexNoise.Noise(this.transform.position*wanderSpeedMoving*squash, t*squash+1234)*upDownWander), Vector3.right);
+			Quaternion wander = Quaternion.AngleAxis( SimplexNoise.Noise(this.transform.position*wanderSpeedMoving, t)*100+180, Vector3.up)
+						* Quaternion.AngleAxis( SimplexNoise.Noise(this.transform.position*wanderSpeedMoving*squash, t*squash+1234)*upDownWander, Vector3.right);
 			if (creature.controlAttackTarget) {
 				Quaternion stareQ = Quaternion.LookRotation(creature.controlAttackTarget.transform.position-this.transform.position);
 				this.transform.rotation = Quaternion.Slerp(wander, stareQ, stare);
