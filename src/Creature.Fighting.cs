@@ -290,9 +290,9 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 	{
 		float best = 0;
 		if (monsterType.attacks == null) return best;
-		foreach (var a0 in monsterType.attacks)
+		foreach (var typeAttack in monsterType.attacks)
 		{
-			var a = a0;
+			var a = typeAttack;
 			Item item = null;
 			if (a.type == AttackType.Weapon)
 			{

@@ -159,10 +159,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			Dungeon.instance.RemoveCreatureAt(transform.position,this);
 			if(!String.IsNullOrEmpty(monsterType.deathSpawn))
 			{
-				var ds = Dungeon.instance.GenerateMonster(transform.position,Dungeon.MonsterTypeNamed(monsterType.deathSpawn));
-				if(ds)
+				var spawn = Dungeon.instance.GenerateMonster(transform.position,Dungeon.MonsterTypeNamed(monsterType.deathSpawn));
+				if(spawn)
 				{
-					if(Player.CanSee(ds)) WI.DoQuickMessage(monsterType.deathSpawnMessage);
+					if(Player.CanSee(spawn)) WI.DoQuickMessage(monsterType.deathSpawnMessage);
 					var totake = new Item[0];
 					// Matching items pass to the spawned creature before DropAllUnworn, so they
 					// are not dropped.
@@ -170,9 +170,9 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 					{
 						Array.Resize(ref totake,totake.Length+1);
 						totake[totake.Length-1] = i;
-						if(Player.CanSee(ds)) WI.DoQuickMessage(ds.I("collect")+" "+i.LabelYour());
+						if(Player.CanSee(spawn)) WI.DoQuickMessage(spawn.I("collect")+" "+i.LabelYour());
 					}
-					ds.AddToInventory(totake,true,false);
+					spawn.AddToInventory(totake,true,false);
 				}
 			}
 			
@@ -440,10 +440,10 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			return r.magnitude;
 		}
 		
-		var tl = item.HotSpot();
-		tl.z = this.transform.position.z;
+		var hotSpot = item.HotSpot();
+		hotSpot.z = this.transform.position.z;
 		// An infinite z size makes the z gap always 0.
-		return DistanceTo(tl,0,0,Mathf.Infinity);
+		return DistanceTo(hotSpot,0,0,Mathf.Infinity);
 	}
 	
 	public virtual float DistanceTo(Vector3 pos){return DistanceTo(pos,0,0,Mathf.Infinity);}

@@ -76,7 +76,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 				{
 					toTarget = attackTarget.transform.position - transform.position;
 					toTarget.y = 0;
-					faceDirection = Vector3.RotateTowards(faceDirection, toTarget, rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * deltaT, 1000);
+					faceDirection = Vector3.RotateTowards(faceDirection, toTarget, rotateSpeed * IntrinsicSpeedMultiplier() * Mathf.Deg2Rad * deltaT, 1000);
 					faceDirectionTarget = Vector3.zero;
 				}
 			}
@@ -665,12 +665,11 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 				
 				if (!mount)
 				{
-					// The turn toward the face target runs at a quarter of rotateSpeed;
-					// 0.017453292 is π/180.
+					// The turn toward the face target runs at a quarter of rotateSpeed.
 					if (faceDirectionTarget != Vector3.zero) faceDirection = Vector3.RotateTowards(
 						faceDirection, 
 						faceDirectionTarget, 
-						rotateSpeed * IntrinsicSpeedMultiplier() * 0.25f * 0.017453292f * deltaT, 
+						rotateSpeed * IntrinsicSpeedMultiplier() * 0.25f * Mathf.Deg2Rad * deltaT, 
 						1000
 					);
 					if (!speciallyAnimated)
@@ -740,7 +739,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
 		faceDirection = Vector3.RotateTowards(faceDirection,
 			new Vector3(moveDirection.x != 0 ? moveDirection.x : 1, 0, 0),
-			rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * Time.deltaTime, 1000);
+			rotateSpeed * IntrinsicSpeedMultiplier() * Mathf.Deg2Rad * Time.deltaTime, 1000);
 		// When facing -x, the angle is mirrored so the pose matches the flipped model.
 		if (!(faceDirection.x >= 0)) angle = 360 - angle;
 		// The paused clip is posed at angle/360, so 90° samples at 0.25.
@@ -777,7 +776,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 
 		faceDirection = Vector3.RotateTowards(faceDirection,
 			new Vector3(moveDirection.x != 0 ? moveDirection.x : 1, 0, 0),
-			rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * Time.deltaTime, 1000);
+			rotateSpeed * IntrinsicSpeedMultiplier() * Mathf.Deg2Rad * Time.deltaTime, 1000);
 		if (!(faceDirection.x >= 0)) angle = 360 - angle;
 		circleState.normalizedTime = angle / 360;
 		doneState.normalizedTime = angle / 360;
@@ -813,7 +812,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		zapping = true;
 		faceDirection = Vector3.RotateTowards(faceDirection,
 			new Vector3(moveDirection.x != 0 ? moveDirection.x : 1, 0, 0),
-			rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * Time.deltaTime, 1000);
+			rotateSpeed * IntrinsicSpeedMultiplier() * Mathf.Deg2Rad * Time.deltaTime, 1000);
 		if (string.IsNullOrEmpty(bowCircleAnim)) return;
 		CrossFadeAnimation(bowCircleAnim);
 		if (equipmentIndex >= 0)
@@ -859,7 +858,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		zapping = true;
 		faceDirection = Vector3.RotateTowards(faceDirection,
 			new Vector3(moveDirection.x != 0 ? moveDirection.x : 1, 0, 0),
-			rotateSpeed * IntrinsicSpeedMultiplier() * 0.017453292f * Time.deltaTime, 1000);
+			rotateSpeed * IntrinsicSpeedMultiplier() * Mathf.Deg2Rad * Time.deltaTime, 1000);
 		if (string.IsNullOrEmpty(zapCircleAnim)) return;
 		for (; angle < 0; angle += 360)
 		{
