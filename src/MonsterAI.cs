@@ -12,15 +12,15 @@ public class MonsterAI : MonoBehaviour
     [NonSerialized]
     public Creature creature;
 
-    private PeacefulFaceDirection pfd;
+    private PeacefulFaceDirection peacefulFaceDirection;
 
     /// <summary>
-    /// pfd may be absent. The code only tests it before the face-out-of-screen turn.
+    /// peacefulFaceDirection may be absent. The code only tests it before the face-out-of-screen turn.
     /// </summary>
     public virtual void Awake()
     {
         creature = GetComponent<Creature>();
-        pfd = GetComponent<PeacefulFaceDirection>();
+        peacefulFaceDirection = GetComponent<PeacefulFaceDirection>();
     }
 
     public virtual void Start()
@@ -542,7 +542,7 @@ public class MonsterAI : MonoBehaviour
                                     // Within stop range it faces out of the screen when the stored
                                     // location has z above 1.1 and there is no
                                     // PeacefulFaceDirection, then faces any target and stands.
-                                    if (!pfd && !(creature.targetLocation.z <= 1.1f))
+                                    if (!peacefulFaceDirection && !(creature.targetLocation.z <= 1.1f))
                                         creature.FaceDirectionAnimated(new Vector3(0f, 0f, -1f));
                                     if (creature.targetCreature) creature.FaceDirectionAnimated(creature.targetCreature.HotSpot());
                                     else if (creature.targetItem) creature.FaceDirectionAnimated(creature.targetItem.HotSpot());
