@@ -687,17 +687,17 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		if (c._characterState == CharacterState.Climbing || 
 			c._characterState == CharacterState.Jumping) return false;
 
-		var otherPos = c.transform.position.z; // swap if we're not the bigger
-		var pos = oc.transform.position.z;
+		var myPos = c.transform.position.z; // swap if we're not the bigger
+		var otherPos = oc.transform.position.z;
 		// After the swap, c is the creature further along z, pushed toward maxPos, and oc is
 		// pushed toward minPos.
-		if (otherPos < pos) { // swap
+		if (myPos < otherPos) { // swap
 			var cTemp = c;
 			c = oc;
 			oc = cTemp;
-			var posTemp = otherPos;
-			otherPos = pos;
-			pos = posTemp;
+			var posTemp = myPos;
+			myPos = otherPos;
+			otherPos = posTemp;
 		}
 		
 		// both push each other 1 shell zSpeed per sec
@@ -706,7 +706,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		var maxPos = (c.CurrentRoom().isPassage ? maxCreatureZPassage : maxCreatureZ) - c.monsterType.zSize / 2;
 		var minPos = minCreatureZ + oc.monsterType.zSize / 2;
 		
-		if (otherPos >= maxPos || c.paralysis.On() || c.frozen.On() || c.sleep.On()) // paralyzed, frozen or sleeping creatures don't budge
+		if (myPos >= maxPos || c.paralysis.On() || c.frozen.On() || c.sleep.On()) // paralyzed, frozen or sleeping creatures don't budge
 		{
 			odelta *= 2;
 			mdelta = 0;
@@ -715,17 +715,17 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 		{
 			// Pushes are clamped so neither creature crosses its z limit, which is inset by half
 			// its depth.
-			if (otherPos + mdelta > maxPos) mdelta = maxPos - otherPos;
+			if (myPos + mdelta > maxPos) mdelta = maxPos - myPos;
 		}
 		
-		if (pos <= minPos || oc.paralysis.On() || oc.frozen.On() || oc.sleep.On())
+		if (otherPos <= minPos || oc.paralysis.On() || oc.frozen.On() || oc.sleep.On())
 		{
 			mdelta *= 2;
 			odelta = 0;
 		}
 		else
 		{
-			if (pos + odelta < minPos) odelta = minPos - pos;
+			if (otherPos + odelta < minPos) odelta = minPos - otherPos;
 		}
 		
 		var free1 = !Dungeon.instance.TryMoveCreatureAt(c.transform.position, c.transform.position + new Vector3(0, 0, mdelta), c).hit;
