@@ -228,7 +228,7 @@ public partial class Creature : MonoBehaviour, SimpleIndexable
 			msg = "Welcome to experience level " + xpLevel + ".";
 		}
 		if (msg.Length == 0) return;
-		if (IsPlayer() && Player.instance) Player.instance.StartCoroutine_Auto(new Player.qj(msg + (Player.talentUpgradesAvailable > 0 ? "\nYou can choose a new talent." : string.Empty)).GetEnumerator());
+		if (IsPlayer() && Player.instance) Player.instance.StartCoroutine_Auto(new Player.LevelUpGenerator(msg + (Player.talentUpgradesAvailable > 0 ? "\nYou can choose a new talent." : string.Empty)).GetEnumerator());
 		else if (Player.CanSee(this)) WI.DoQuickMessage(LabelThe() + " seems more experienced.");
 	}
 

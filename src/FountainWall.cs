@@ -15,7 +15,7 @@ public class FountainWall : SpecialWalls
 
 	public override IEnumerator Interact()
 	{
-		return new Player._OnActionAsFountain_c__Iterator43(this, Player.instance).GetEnumerator();
+		return new Player.OnActionAsFountainGenerator(this, Player.instance).GetEnumerator();
 	}
 
 	public override void QuaffBy(Creature c)

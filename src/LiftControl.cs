@@ -33,7 +33,7 @@ public class LiftControl : MonoBehaviour
 	IEnumerator Run()
 	{
 		running = true;
-		yield return Player.instance.StartCoroutine_Auto(new Player._Update4_c__Iterator44(this, Player.instance).GetEnumerator());
+		yield return Player.instance.StartCoroutine_Auto(new Player.UseLiftGenerator(this, Player.instance).GetEnumerator());
 		running = false;
 	}
 

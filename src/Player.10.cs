@@ -323,7 +323,7 @@ public partial class Player : MonoBehaviour
 			case "pickup": p.StartCoroutine_Auto(p.PickUp(PickUpMode.Full)); break;
 			case "use": p.StartCoroutine_Auto(p.UseAround()); break;
 			case "eat": p.StartCoroutine_Auto(new EatGenerator(p).GetEnumerator()); break;
-			case "quaff": case "drink": p.StartCoroutine_Auto(new _OnActionSpecial_c__Iterator42(p).GetEnumerator()); break;
+			case "quaff": case "drink": p.StartCoroutine_Auto(new OnActionSpecialGenerator(p).GetEnumerator()); break;
 			case "read": p.StartCoroutine_Auto(p.ReadSomething()); break;
 			case "zap": p.StartCoroutine_Auto(p.OneActionOnSomething("Zap", "Zap", "You have nothing to zap.", -1)); break;
 			case "throw": p.StartCoroutine_Auto(new ThrowGenerator(p).GetEnumerator()); break;

@@ -96,7 +96,7 @@ public partial class Player : MonoBehaviour
 			WI.DoMessage("The Way Out", "You cannot leave without the Amulet of Zaw.");
 			return;
 		}
-		instance.StartCoroutine_Auto(new pu(instance).GetEnumerator());
+		instance.StartCoroutine_Auto(new EscapeGenerator(instance).GetEnumerator());
 	}
 
 	public static Item ZawInInventory()

@@ -23,7 +23,7 @@ public partial class Player : MonoBehaviour
 		var before = st.exercise;
 		st.exercise += amount;
 		if (before < skillExerciseNeeded && st.exercise >= skillExerciseNeeded && st.SkillValue() < SkillLevel.GrandMaster && instance)
-			instance.StartCoroutine_Auto(new ql("You feel more confident in your " + Dungeon.skillDescription[(int)s] + "." + (skillUpgradesAvailable > 0 ? " You can improve them now." : string.Empty)).GetEnumerator());
+			instance.StartCoroutine_Auto(new SkillUpGenerator("You feel more confident in your " + Dungeon.skillDescription[(int)s] + "." + (skillUpgradesAvailable > 0 ? " You can improve them now." : string.Empty)).GetEnumerator());
 	}
 
 	/// <summary>

@@ -178,7 +178,7 @@ public partial class Player : MonoBehaviour
 
 	// --- small actions reached from items ---
 
-	public static void SellToShop(Shop s) { instance.StartCoroutine_Auto(new _OnActionAsShopBuy_c__Iterator48(s).GetEnumerator()); }
+	public static void SellToShop(Shop s) { instance.StartCoroutine_Auto(new OnActionAsShopBuyGenerator(s).GetEnumerator()); }
 
 	public static void DoPourPotion(Potion p) { instance.StartCoroutine_Auto(instance.Pour(p)); }
 
@@ -238,14 +238,14 @@ public partial class Player : MonoBehaviour
 		if (!waz || !instance) return;
 		waz.peace.Set(true);
 		waz.targetCreature = null;
-		instance.StartCoroutine_Auto(new kv().GetEnumerator());
+		instance.StartCoroutine_Auto(new TalkToWazGenerator().GetEnumerator());
 	}
 
 	// --- creatures ---
 
 	IEnumerator InteractNearby()
 	{
-		yield return StartCoroutine_Auto(new kr(true, false, this).GetEnumerator());
+		yield return StartCoroutine_Auto(new InteractNearbyGenerator(true, false, this).GetEnumerator());
 	}
 
 	/// <summary>
@@ -262,14 +262,14 @@ public partial class Player : MonoBehaviour
 		if (c == waz || (c.monsterType.name == "hacker" && c.peace.On()))
 		{
 			waz = c;
-			yield return StartCoroutine_Auto(new kv().GetEnumerator());
+			yield return StartCoroutine_Auto(new TalkToWazGenerator().GetEnumerator());
 			yield break;
 		}
 		var shop = c.Shop();
 		if (shop)
 		{
-			if (c.peace.On()) yield return StartCoroutine_Auto(new _OnActionAsShopKeepWall_c__Iterator47(shop, this).GetEnumerator());
-			else yield return StartCoroutine_Auto(new kx(c).GetEnumerator());
+			if (c.peace.On()) yield return StartCoroutine_Auto(new OnActionAsShopKeepWallGenerator(shop, this).GetEnumerator());
+			else yield return StartCoroutine_Auto(new AngryShopkeeperGenerator(c).GetEnumerator());
 			yield break;
 		}
 		if (c.monsterType.name == "gnome king") { yield return StartCoroutine_Auto(KingOfGnomes(c)); yield break; }
@@ -277,7 +277,7 @@ public partial class Player : MonoBehaviour
 		if (c.IsAlive() && c.peace.Off() && (c.flee.On() || c.hp < c.hpMax * 0.25f))
 		{
 			var ransom = c.inventory.FindFirst(ItemCategory.Coin);
-			yield return StartCoroutine_Auto(new pr(c, ransom, "\"Spare me!\"" + (ransom ? " " + c.I("offer") + " " + ransom.LabelA() + "." : string.Empty), c.LabelThe() + " thanks you.", this).GetEnumerator());
+			yield return StartCoroutine_Auto(new MercyDialogGenerator(c, ransom, "\"Spare me!\"" + (ransom ? " " + c.I("offer") + " " + ransom.LabelA() + "." : string.Empty), c.LabelThe() + " thanks you.", this).GetEnumerator());
 			yield break;
 		}
 		if (c.monsterType.race == Race.Leprechaun)

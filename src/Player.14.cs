@@ -2,12 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The missing halves of three generator classes: their fields, constructors and enumerator
-/// factories (the interact menu kr, the mercy dialog pr, and reading ma).
+/// The fields, constructors and enumerator factories of three generator classes: the interact
+/// menu, the mercy dialog and reading.
 /// </summary>
 public partial class Player : MonoBehaviour
 {
-	internal sealed partial class kr
+	internal sealed partial class InteractNearbyGenerator
 	{
 		internal bool wide, cursor;
 		internal Player self;
@@ -16,16 +16,16 @@ public partial class Player : MonoBehaviour
 		/// wide lists everything within 15 including pets and co-op players, otherwise 4 without
 		/// pets; cursor acts at once on the cursored object when it is in the list.
 		/// </summary>
-		public kr(bool wide, bool cursor, Player self_)
+		public InteractNearbyGenerator(bool wide, bool cursor, Player self_)
 		{
 			this.wide = wide;
 			this.cursor = cursor;
 			self = self_;
 		}
 
-		public override IEnumerator<YieldInstruction> GetEnumerator() { return new ks(wide, cursor, self); }
+		public override IEnumerator<YieldInstruction> GetEnumerator() { return new InteractNearbyEnumerator(wide, cursor, self); }
 
-		internal sealed partial class ks
+		internal sealed partial class InteractNearbyEnumerator
 		{
 			internal string[] bok;
 			internal Texture[] bol;
@@ -41,7 +41,7 @@ public partial class Player : MonoBehaviour
 			internal bool bpe, bpf;
 			internal Player bpg;
 
-			public ks(bool wide, bool cursor, Player self_)
+			public InteractNearbyEnumerator(bool wide, bool cursor, Player self_)
 			{
 				bpe = wide;
 				bpf = cursor;
@@ -50,7 +50,7 @@ public partial class Player : MonoBehaviour
 		}
 	}
 
-	internal sealed partial class pr
+	internal sealed partial class MercyDialogGenerator
 	{
 		internal Creature creature;
 		internal Item ransom;
@@ -60,7 +60,7 @@ public partial class Player : MonoBehaviour
 		/// <summary>
 		/// Kill or spare c: sparing drops the ransom and sends c away, killing destroys the ransom.
 		/// </summary>
-		public pr(Creature c, Item ransom, string plea, string thanks, Player self_)
+		public MercyDialogGenerator(Creature c, Item ransom, string plea, string thanks, Player self_)
 		{
 			creature = c;
 			this.ransom = ransom;
@@ -69,9 +69,9 @@ public partial class Player : MonoBehaviour
 			self = self_;
 		}
 
-		public override IEnumerator<YieldInstruction> GetEnumerator() { return new pt(creature, ransom, plea, thanks, self); }
+		public override IEnumerator<YieldInstruction> GetEnumerator() { return new MercyDialogEnumerator(creature, ransom, plea, thanks, self); }
 
-		internal sealed partial class pt
+		internal sealed partial class MercyDialogEnumerator
 		{
 			internal int cij, cil;
 			internal Item[] cik;
@@ -80,7 +80,7 @@ public partial class Player : MonoBehaviour
 			internal string cio, cip;
 			internal Player ciq;
 
-			public pt(Creature c, Item ransom, string plea, string thanks, Player self_)
+			public MercyDialogEnumerator(Creature c, Item ransom, string plea, string thanks, Player self_)
 			{
 				cim = c;
 				cin = ransom;
@@ -91,17 +91,17 @@ public partial class Player : MonoBehaviour
 		}
 	}
 
-	internal sealed partial class ma
+	internal sealed partial class ReadSomethingGenerator
 	{
 		internal Player self;
-		public ma(Player self_) { self = self_; }
-		public override IEnumerator<YieldInstruction> GetEnumerator() { return new mb(self); }
+		public ReadSomethingGenerator(Player self_) { self = self_; }
+		public override IEnumerator<YieldInstruction> GetEnumerator() { return new ReadSomethingEnumerator(self); }
 
-		internal sealed partial class mb
+		internal sealed partial class ReadSomethingEnumerator
 		{
 			internal string bup;
 			internal Player buq;
-			public mb(Player self_) { buq = self_; }
+			public ReadSomethingEnumerator(Player self_) { buq = self_; }
 		}
 	}
 }

@@ -11,9 +11,9 @@ public partial class Player : MonoBehaviour
         return result;
     }
 
-    internal sealed partial class kr : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed partial class InteractNearbyGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
-        internal sealed partial class ks : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
+        internal sealed partial class InteractNearbyEnumerator : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
         {
             public override bool MoveNext()
             {
@@ -214,15 +214,15 @@ public partial class Player : MonoBehaviour
         }
     }
 
-    public virtual IEnumerator<YieldInstruction> PetInteraction(Creature[] cs) { return new kt(cs, this).GetEnumerator(); }
+    public virtual IEnumerator<YieldInstruction> PetInteraction(Creature[] cs) { return new PetInteractionGenerator(cs, this).GetEnumerator(); }
 
     [System.Serializable]
-    internal sealed class kt : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed class PetInteractionGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
         internal Creature[] pets;
         internal Player player;
 
-        public kt(Creature[] cs, Player self_)
+        public PetInteractionGenerator(Creature[] cs, Player self_)
         {
             pets = cs;
             player = self_;
@@ -571,9 +571,9 @@ public partial class Player : MonoBehaviour
     }
 
     [System.Serializable]
-    internal sealed class kv : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed class TalkToWazGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
-        public kv()
+        public TalkToWazGenerator()
         {
         }
 
@@ -618,11 +618,11 @@ public partial class Player : MonoBehaviour
     }
 
     [System.Serializable]
-    internal sealed class kx : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed class AngryShopkeeperGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
         internal Creature shopkeeper;
 
-        public kx(Creature sk)
+        public AngryShopkeeperGenerator(Creature sk)
         {
             shopkeeper = sk;
         }
@@ -682,7 +682,7 @@ public partial class Player : MonoBehaviour
     }
 
     [System.Serializable]
-    internal sealed partial class _OneActionOnSomething_c__Iterator3F : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed partial class OneActionOnSomethingGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
         internal string bqx;
 

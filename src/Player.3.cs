@@ -2,12 +2,12 @@ using Events = System.Collections.IEnumerator;
 
 public partial class Player : UnityEngine.MonoBehaviour
 {
-	public virtual System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> OneActionOnSomething(string title, string action, string noneMessage, float time) { return new _OneActionOnSomething_c__Iterator3F(title, action, noneMessage, time).GetEnumerator(); }
+	public virtual System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> OneActionOnSomething(string title, string action, string noneMessage, float time) { return new OneActionOnSomethingGenerator(title, action, noneMessage, time).GetEnumerator(); }
 
-	internal sealed partial class _OneActionOnSomething_c__Iterator3F :
+	internal sealed partial class OneActionOnSomethingGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		public _OneActionOnSomething_c__Iterator3F(string title, string action, string noneMessage, float time)
+		public OneActionOnSomethingGenerator(string title, string action, string noneMessage, float time)
 		{
 			bqx = title;
 			bqy = action;
@@ -17,11 +17,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OneActionOnSomething_c__Iterator3F._OneActionOnSomething_c__Iterator3F_c__GeneratorEnumerator0(bqx, bqy, bqz, bra);
+			return new Player.OneActionOnSomethingGenerator.OneActionOnSomethingEnumerator(bqx, bqy, bqz, bra);
 		}
 
 		[System.Serializable]
-		internal sealed class _OneActionOnSomething_c__Iterator3F_c__GeneratorEnumerator0 :
+		internal sealed class OneActionOnSomethingEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal UnityEngine.YieldInstruction _selection;
@@ -34,7 +34,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal float _time_10;
 
-			public _OneActionOnSomething_c__Iterator3F_c__GeneratorEnumerator0(string title, string action, string noneMessage, float time)
+			public OneActionOnSomethingEnumerator(string title, string action, string noneMessage, float time)
 			{
 				_title_7 = title;
 				_action_8 = action;
@@ -98,7 +98,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OneActionOnSomethingFiltered_c__Iterator40 :
+	internal sealed class OneActionOnSomethingFilteredGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal string _title_11;
@@ -111,7 +111,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal float _time_15;
 
-		public _OneActionOnSomethingFiltered_c__Iterator40(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
+		public OneActionOnSomethingFilteredGenerator(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 		{
 			_title_11 = title;
 			_filter_12 = filter;
@@ -122,11 +122,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OneActionOnSomethingFiltered_c__Iterator40._OneActionOnSomethingFiltered_c__Iterator40_c__GeneratorEnumerator1(_title_11, _filter_12, _fn_13, _noneMessage_14, _time_15);
+			return new Player.OneActionOnSomethingFilteredGenerator.OneActionOnSomethingFilteredEnumerator(_title_11, _filter_12, _fn_13, _noneMessage_14, _time_15);
 		}
 
 		[System.Serializable]
-		internal sealed class _OneActionOnSomethingFiltered_c__Iterator40_c__GeneratorEnumerator1 :
+		internal sealed class OneActionOnSomethingFilteredEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal UnityEngine.YieldInstruction _selection;
@@ -141,7 +141,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal float _time_20;
 
-			public _OneActionOnSomethingFiltered_c__Iterator40_c__GeneratorEnumerator1(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
+			public OneActionOnSomethingFilteredEnumerator(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 			{
 				_title_16 = title;
 				_filter_17 = filter;
@@ -191,7 +191,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OneActionOnSomethingAll_c__Iterator41 :
+	internal sealed class OneActionOnSomethingAllGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal string _title_21;
@@ -204,7 +204,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal SpecialButtons _sb_25;
 
-		public _OneActionOnSomethingAll_c__Iterator41(string title, string action, string noneMessage, float time, SpecialButtons sb)
+		public OneActionOnSomethingAllGenerator(string title, string action, string noneMessage, float time, SpecialButtons sb)
 		{
 			_title_21 = title;
 			_action_22 = action;
@@ -215,11 +215,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OneActionOnSomethingAll_c__Iterator41._OneActionOnSomethingAll_c__Iterator41_c__GeneratorEnumerator2(_title_21, _action_22, _noneMessage_23, _time_24, _sb_25);
+			return new Player.OneActionOnSomethingAllGenerator.OneActionOnSomethingAllEnumerator(_title_21, _action_22, _noneMessage_23, _time_24, _sb_25);
 		}
 
 		[System.Serializable]
-		internal sealed class _OneActionOnSomethingAll_c__Iterator41_c__GeneratorEnumerator2 :
+		internal sealed class OneActionOnSomethingAllEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal Inventory _i_26;
@@ -244,7 +244,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal SpecialButtons _sb_33;
 
-			public _OneActionOnSomethingAll_c__Iterator41_c__GeneratorEnumerator2(string title, string action, string noneMessage, float time, SpecialButtons sb)
+			public OneActionOnSomethingAllEnumerator(string title, string action, string noneMessage, float time, SpecialButtons sb)
 			{
 				_title_29 = title;
 				_action_30 = action;
@@ -327,28 +327,28 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OnActionSpecial_c__Iterator42 :
+	internal sealed class OnActionSpecialGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal Player _self__34;
 
-		public _OnActionSpecial_c__Iterator42(Player self_)
+		public OnActionSpecialGenerator(Player self_)
 		{
 			_self__34 = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OnActionSpecial_c__Iterator42._OnActionSpecial_c__Iterator42_c__GeneratorEnumerator3(_self__34);
+			return new Player.OnActionSpecialGenerator.OnActionSpecialEnumerator(_self__34);
 		}
 
 		[System.Serializable]
-		internal sealed class _OnActionSpecial_c__Iterator42_c__GeneratorEnumerator3 :
+		internal sealed class OnActionSpecialEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal Player _self__35;
 
-			public _OnActionSpecial_c__Iterator42_c__GeneratorEnumerator3(Player self_)
+			public OnActionSpecialEnumerator(Player self_)
 			{
 				_self__35 = self_;
 			}
@@ -410,14 +410,14 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OnActionAsFountain_c__Iterator43 :
+	internal sealed class OnActionAsFountainGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal FountainWall _f_36;
 
 		internal Player _self__37;
 
-		public _OnActionAsFountain_c__Iterator43(FountainWall f, Player self_)
+		public OnActionAsFountainGenerator(FountainWall f, Player self_)
 		{
 			_f_36 = f;
 			_self__37 = self_;
@@ -425,11 +425,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OnActionAsFountain_c__Iterator43._OnActionAsFountain_c__Iterator43_c__GeneratorEnumerator4(_f_36, _self__37);
+			return new Player.OnActionAsFountainGenerator.OnActionAsFountainEnumerator(_f_36, _self__37);
 		}
 
 		[System.Serializable]
-		internal sealed class _OnActionAsFountain_c__Iterator43_c__GeneratorEnumerator4 :
+		internal sealed class OnActionAsFountainEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal Item _drip_38;
@@ -442,7 +442,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player _self__42;
 
-			public _OnActionAsFountain_c__Iterator43_c__GeneratorEnumerator4(FountainWall f, Player self_)
+			public OnActionAsFountainEnumerator(FountainWall f, Player self_)
 			{
 				_f_41 = f;
 				_self__42 = self_;
@@ -541,14 +541,14 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _Update4_c__Iterator44 :
+	internal sealed class UseLiftGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.Coroutine>
 	{
 		internal LiftControl _lc_43;
 
 		internal Player _self__44;
 
-		public _Update4_c__Iterator44(LiftControl lc, Player self_)
+		public UseLiftGenerator(LiftControl lc, Player self_)
 		{
 			_lc_43 = lc;
 			_self__44 = self_;
@@ -556,11 +556,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
 		{
-			return new Player._Update4_c__Iterator44._Update4_c__Iterator44_c__GeneratorEnumerator5(_lc_43, _self__44);
+			return new Player.UseLiftGenerator.UseLiftEnumerator(_lc_43, _self__44);
 		}
 
 		[System.Serializable]
-		internal sealed class _Update4_c__Iterator44_c__GeneratorEnumerator5 :
+		internal sealed class UseLiftEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, Events
 		{
 			internal UnityEngine.Vector3 _pos_45;
@@ -577,7 +577,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player _self__50;
 
-			public _Update4_c__Iterator44_c__GeneratorEnumerator5(LiftControl lc, Player self_)
+			public UseLiftEnumerator(LiftControl lc, Player self_)
 			{
 				_lc_49 = lc;
 				_self__50 = self_;
@@ -670,10 +670,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 		}
 	}
 
-	public virtual System.Collections.Generic.IEnumerator<object> MoveLift(float liftTime, float dy) { return new _MoveLift_c__Iterator45(liftTime, dy, this).GetEnumerator(); }
+	public virtual System.Collections.Generic.IEnumerator<object> MoveLift(float liftTime, float dy) { return new MoveLiftGenerator(liftTime, dy, this).GetEnumerator(); }
 
 	[System.Serializable]
-	internal sealed class _MoveLift_c__Iterator45 :
+	internal sealed class MoveLiftGenerator :
 			Boo.Lang.GenericGenerator<object>
 	{
 		internal float _liftTime_51;
@@ -682,7 +682,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal Player _self__53;
 
-		public _MoveLift_c__Iterator45(float liftTime, float dy, Player self_)
+		public MoveLiftGenerator(float liftTime, float dy, Player self_)
 		{
 			_liftTime_51 = liftTime;
 			_dy_52 = dy;
@@ -691,11 +691,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new Player._MoveLift_c__Iterator45._MoveLift_c__Iterator45_c__GeneratorEnumerator6(_liftTime_51, _dy_52, _self__53);
+			return new Player.MoveLiftGenerator.MoveLiftEnumerator(_liftTime_51, _dy_52, _self__53);
 		}
 
 		[System.Serializable]
-		internal sealed class _MoveLift_c__Iterator45_c__GeneratorEnumerator6 :
+		internal sealed class MoveLiftEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<object>, Events
 		{
 			internal UnityEngine.Vector3 _pos_54;
@@ -722,7 +722,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player _self__65;
 
-			public _MoveLift_c__Iterator45_c__GeneratorEnumerator6(float liftTime, float dy, Player self_)
+			public MoveLiftEnumerator(float liftTime, float dy, Player self_)
 			{
 				_liftTime_63 = liftTime;
 				_dy_64 = dy;
@@ -818,23 +818,23 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _DoActionOnPortal_c__Iterator46 :
+	internal sealed class DoActionOnPortalGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal TriggerInteraction _ti_66;
 
-		public _DoActionOnPortal_c__Iterator46(TriggerInteraction ti)
+		public DoActionOnPortalGenerator(TriggerInteraction ti)
 		{
 			_ti_66 = ti;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._DoActionOnPortal_c__Iterator46._DoActionOnPortal_c__Iterator46_c__GeneratorEnumerator7(_ti_66);
+			return new Player.DoActionOnPortalGenerator.DoActionOnPortalEnumerator(_ti_66);
 		}
 
 		[System.Serializable]
-		internal sealed class _DoActionOnPortal_c__Iterator46_c__GeneratorEnumerator7 :
+		internal sealed class DoActionOnPortalEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal string[] _options_67;
@@ -849,7 +849,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal TriggerInteraction _ti_70;
 
-			public _DoActionOnPortal_c__Iterator46_c__GeneratorEnumerator7(TriggerInteraction ti)
+			public DoActionOnPortalEnumerator(TriggerInteraction ti)
 			{
 				_ti_70 = ti;
 			}
@@ -894,14 +894,14 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OnActionAsShopKeepWall_c__Iterator47 :
+	internal sealed class OnActionAsShopKeepWallGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal Shop _s_71;
 
 		internal Player _self__72;
 
-		public _OnActionAsShopKeepWall_c__Iterator47(Shop s, Player self_)
+		public OnActionAsShopKeepWallGenerator(Shop s, Player self_)
 		{
 			_s_71 = s;
 			_self__72 = self_;
@@ -909,11 +909,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OnActionAsShopKeepWall_c__Iterator47._OnActionAsShopKeepWall_c__Iterator47_c__GeneratorEnumerator8(_s_71, _self__72);
+			return new Player.OnActionAsShopKeepWallGenerator.OnActionAsShopKeepWallEnumerator(_s_71, _self__72);
 		}
 
 		[System.Serializable]
-		internal sealed class _OnActionAsShopKeepWall_c__Iterator47_c__GeneratorEnumerator8 :
+		internal sealed class OnActionAsShopKeepWallEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal bool _buy_73;
@@ -940,7 +940,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player _self__83;
 
-			public _OnActionAsShopKeepWall_c__Iterator47_c__GeneratorEnumerator8(Shop s, Player self_)
+			public OnActionAsShopKeepWallEnumerator(Shop s, Player self_)
 			{
 				_s_82 = s;
 				_self__83 = self_;
@@ -1144,23 +1144,23 @@ public partial class Player : UnityEngine.MonoBehaviour
 	}
 
 	[System.Serializable]
-	internal sealed class _OnActionAsShopBuy_c__Iterator48 :
+	internal sealed class OnActionAsShopBuyGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
 		internal Shop _s_84;
 
-		public _OnActionAsShopBuy_c__Iterator48(Shop s)
+		public OnActionAsShopBuyGenerator(Shop s)
 		{
 			_s_84 = s;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player._OnActionAsShopBuy_c__Iterator48._OnActionAsShopBuy_c__Iterator48_c__GeneratorEnumerator9(_s_84);
+			return new Player.OnActionAsShopBuyGenerator.OnActionAsShopBuyEnumerator(_s_84);
 		}
 
 		[System.Serializable]
-		internal sealed class _OnActionAsShopBuy_c__Iterator48_c__GeneratorEnumerator9 :
+		internal sealed class OnActionAsShopBuyEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
 			internal Inventory _inventory_85;
@@ -1169,7 +1169,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Shop _s_86;
 
-			public _OnActionAsShopBuy_c__Iterator48_c__GeneratorEnumerator9(Shop s)
+			public OnActionAsShopBuyEnumerator(Shop s)
 			{
 				_s_86 = s;
 			}

@@ -8,11 +8,11 @@ using UnityScript.Lang;
 
 public partial class Player : MonoBehaviour
 {
-public virtual IEnumerator<YieldInstruction> ReadSomething() { return new ma(this).GetEnumerator(); }
+public virtual IEnumerator<YieldInstruction> ReadSomething() { return new ReadSomethingGenerator(this).GetEnumerator(); }
 
-internal sealed partial class ma : GenericGenerator<YieldInstruction>
+internal sealed partial class ReadSomethingGenerator : GenericGenerator<YieldInstruction>
 {
-internal sealed partial class mb : GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
+internal sealed partial class ReadSomethingEnumerator : GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
 {
 private IEnumerator<YieldInstruction> steps;
 

@@ -7,9 +7,9 @@ using System.Linq;
 using UnityEngine;
 public partial class Player : MonoBehaviour
 {
-    internal sealed partial class pr : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed partial class MercyDialogGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
-        internal sealed partial class pt : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed partial class MercyDialogEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             public override bool MoveNext()
             {
@@ -51,19 +51,19 @@ public partial class Player : MonoBehaviour
         }
     }
     [System.Serializable]
-    internal sealed class pu : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
+    internal sealed class EscapeGenerator : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
     {
         internal Player owner;
-        public pu(Player self_)
+        public EscapeGenerator(Player self_)
         {
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator()
         {
-            return new Player.pu.pv(owner);
+            return new Player.EscapeGenerator.EscapeEnumerator(owner);
         }
         [System.Serializable]
-        internal sealed class pv : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
+        internal sealed class EscapeEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
         {
             internal Item zaw;
             internal float fadeSpeed;
@@ -71,7 +71,7 @@ public partial class Player : MonoBehaviour
             internal Bloom bloom;
             internal float clickStartTime;
             internal Player owner;
-            public pv(Player self_)
+            public EscapeEnumerator(Player self_)
             {
                 owner = self_;
             }
@@ -143,25 +143,25 @@ public partial class Player : MonoBehaviour
             }
         }
     }
-    public static void DoQuitDialog() { instance.StartCoroutine_Auto(new px(instance).GetEnumerator()); }
+    public static void DoQuitDialog() { instance.StartCoroutine_Auto(new QuitDialogGenerator(instance).GetEnumerator()); }
 
     [System.Serializable]
-    internal sealed class px : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class QuitDialogGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal Player owner;
-        public px(Player self_)
+        public QuitDialogGenerator(Player self_)
         {
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.px.py(owner);
+            return new Player.QuitDialogGenerator.QuitDialogEnumerator(owner);
         }
         [System.Serializable]
-        internal sealed class py : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class QuitDialogEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal Player owner;
-            public py(Player self_)
+            public QuitDialogEnumerator(Player self_)
             {
                 owner = self_;
             }
@@ -189,24 +189,24 @@ public partial class Player : MonoBehaviour
             }
         }
     }
-    public virtual IEnumerator<WWW> PostResult(string end) { return new pz(end, this).GetEnumerator(); }
+    public virtual IEnumerator<WWW> PostResult(string end) { return new PostResultGenerator(end, this).GetEnumerator(); }
 
     [System.Serializable]
-    internal sealed class pz : Boo.Lang.GenericGenerator<UnityEngine.WWW>
+    internal sealed class PostResultGenerator : Boo.Lang.GenericGenerator<UnityEngine.WWW>
     {
         internal string end;
         internal Player owner;
-        public pz(string end, Player self_)
+        public PostResultGenerator(string end, Player self_)
         {
             this.end = end;
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.WWW> GetEnumerator()
         {
-            return new Player.pz.qa(end, owner);
+            return new Player.PostResultGenerator.PostResultEnumerator(end, owner);
         }
         [System.Serializable]
-        internal sealed class qa : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WWW>, System.Collections.IEnumerator
+        internal sealed class PostResultEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WWW>, System.Collections.IEnumerator
         {
             internal int depth;
             internal TextTree scoreTree;
@@ -226,7 +226,7 @@ public partial class Player : MonoBehaviour
             internal WWW www;
             internal string end;
             internal Player owner;
-            public qa(string end, Player self_)
+            public PostResultEnumerator(string end, Player self_)
             {
                 this.end = end;
                 owner = self_;
@@ -337,24 +337,24 @@ public partial class Player : MonoBehaviour
             }
         }
     }
-    public virtual IEnumerator<YieldInstruction> DoGameOverUI(string cause) { return new qb(cause, this).GetEnumerator(); }
+    public virtual IEnumerator<YieldInstruction> DoGameOverUI(string cause) { return new GameOverUIGenerator(cause, this).GetEnumerator(); }
 
     [System.Serializable]
-    internal sealed class qb : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class GameOverUIGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal string cause;
         internal Player owner;
-        public qb(string cause, Player self_)
+        public GameOverUIGenerator(string cause, Player self_)
         {
             this.cause = cause;
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.qb.qc(cause, owner);
+            return new Player.GameOverUIGenerator.GameOverUIEnumerator(cause, owner);
         }
         [System.Serializable]
-        internal sealed class qc : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class GameOverUIEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal string causeText;
             internal string saveData;
@@ -377,7 +377,7 @@ public partial class Player : MonoBehaviour
             internal int killListCount;
             internal string cause;
             internal Player owner;
-            public qc(string cause, Player self_)
+            public GameOverUIEnumerator(string cause, Player self_)
             {
                 this.cause = cause;
                 owner = self_;
@@ -555,26 +555,26 @@ public partial class Player : MonoBehaviour
         }
     }
     [System.Serializable]
-    internal sealed class qd : Boo.Lang.GenericGenerator<UnityEngine.Coroutine>
+    internal sealed class StoreSpellGenerator : Boo.Lang.GenericGenerator<UnityEngine.Coroutine>
     {
         internal Staff staff;
         internal Player owner;
-        public qd(Staff staff, Player self_)
+        public StoreSpellGenerator(Staff staff, Player self_)
         {
             this.staff = staff;
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
         {
-            return new Player.qd.qe(staff, owner);
+            return new Player.StoreSpellGenerator.StoreSpellEnumerator(staff, owner);
         }
         [System.Serializable]
-        internal sealed class qe : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator
+        internal sealed class StoreSpellEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator
         {
             internal LearnedSpell spell;
             internal Staff staff;
             internal Player owner;
-            public qe(Staff staff, Player self_)
+            public StoreSpellEnumerator(Staff staff, Player self_)
             {
                 this.staff = staff;
                 owner = self_;
@@ -604,25 +604,25 @@ public partial class Player : MonoBehaviour
         }
     }
     [System.Serializable]
-    internal sealed class qf : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class SmashGemGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal Staff staff;
         internal Player owner;
-        public qf(Staff staff, Player self_)
+        public SmashGemGenerator(Staff staff, Player self_)
         {
             this.staff = staff;
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.qf.qg(staff, owner);
+            return new Player.SmashGemGenerator.SmashGemEnumerator(staff, owner);
         }
         [System.Serializable]
-        internal sealed class qg : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class SmashGemEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal Staff staff;
             internal Player owner;
-            public qg(Staff staff, Player self_)
+            public SmashGemEnumerator(Staff staff, Player self_)
             {
                 this.staff = staff;
                 owner = self_;
@@ -651,29 +651,29 @@ public partial class Player : MonoBehaviour
             }
         }
     }
-    public virtual IEnumerator<YieldInstruction> BindGem(Staff staff) { return new qh(staff, this).GetEnumerator(); }
+    public virtual IEnumerator<YieldInstruction> BindGem(Staff staff) { return new BindGemGenerator(staff, this).GetEnumerator(); }
 
     [System.Serializable]
-    internal sealed class qh : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class BindGemGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal Staff staff;
         internal Player owner;
-        public qh(Staff staff, Player self_)
+        public BindGemGenerator(Staff staff, Player self_)
         {
             this.staff = staff;
             owner = self_;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.qh.qi(staff, owner);
+            return new Player.BindGemGenerator.BindGemEnumerator(staff, owner);
         }
         [System.Serializable]
-        internal sealed class qi : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class BindGemEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal UnityEngine.YieldInstruction selection;
             internal Staff staff;
             internal Player owner;
-            public qi(Staff staff, Player self_)
+            public BindGemEnumerator(Staff staff, Player self_)
             {
                 this.staff = staff;
                 owner = self_;
@@ -700,22 +700,22 @@ public partial class Player : MonoBehaviour
         }
     }
     [System.Serializable]
-    internal sealed class qj : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class LevelUpGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal string msg;
-        public qj(string msg)
+        public LevelUpGenerator(string msg)
         {
             this.msg = msg;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.qj.qk(msg);
+            return new Player.LevelUpGenerator.LevelUpEnumerator(msg);
         }
         [System.Serializable]
-        internal sealed class qk : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class LevelUpEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal string msg;
-            public qk(string msg)
+            public LevelUpEnumerator(string msg)
             {
                 this.msg = msg;
             }
@@ -741,22 +741,22 @@ public partial class Player : MonoBehaviour
         }
     }
     [System.Serializable]
-    internal sealed class ql : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
+    internal sealed class SkillUpGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal string msg;
-        public ql(string msg)
+        public SkillUpGenerator(string msg)
         {
             this.msg = msg;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
-            return new Player.ql.qm(msg);
+            return new Player.SkillUpGenerator.SkillUpEnumerator(msg);
         }
         [System.Serializable]
-        internal sealed class qm : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
+        internal sealed class SkillUpEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal string msg;
-            public qm(string msg)
+            public SkillUpEnumerator(string msg)
             {
                 this.msg = msg;
             }

@@ -34,7 +34,7 @@ public class Shop : SpecialWalls
 
 	public override IEnumerator Interact()
 	{
-		return new Player._OnActionAsShopKeepWall_c__Iterator47(this, Player.instance).GetEnumerator();
+		return new Player.OnActionAsShopKeepWallGenerator(this, Player.instance).GetEnumerator();
 	}
 
 	public virtual bool ShopKeeperAlive() { return shopKeeper && shopKeeper.IsAlive(); }

@@ -61,9 +61,9 @@ public class Staff : Weapon
 				if (imbuedSpell == null) return false;
 				p.StartCoroutine(p.CastSpell(imbuedSpell, this));
 				return true;
-			case "Store Spell": p.StartCoroutine(new Player.qd(this, p).GetEnumerator()); return true;
+			case "Store Spell": p.StartCoroutine(new Player.StoreSpellGenerator(this, p).GetEnumerator()); return true;
 			case "Bind Gem": p.StartCoroutine(p.BindGem(this)); return true;
-			case "Smash Gem": p.StartCoroutine(new Player.qf(this, p).GetEnumerator()); return true;
+			case "Smash Gem": p.StartCoroutine(new Player.SmashGemGenerator(this, p).GetEnumerator()); return true;
 		}
 		return base.DoAction(action, giveNegativeFeedback);
 	}

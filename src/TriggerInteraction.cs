@@ -25,7 +25,7 @@ public class TriggerInteraction : MonoBehaviour
 		if (c && c.IsPlayer() && Player.instance)
 		{
 			yield return null;
-			Player.instance.StartCoroutine_Auto(new Player._DoActionOnPortal_c__Iterator46(this).GetEnumerator());
+			Player.instance.StartCoroutine_Auto(new Player.DoActionOnPortalGenerator(this).GetEnumerator());
 		}
 	}
 }
