@@ -27,25 +27,25 @@ public partial class Player : MonoBehaviour
 
 		internal sealed partial class InteractNearbyEnumerator
 		{
-			internal string[] bok;
-			internal Texture[] bol;
-			internal int bom;
-			internal GameObject bon;
-			internal Creature boo, bop;
-			internal Creature[] boq, bor, bpc;
-			internal int bot, bov, boy, bpb, bpd;
-			internal PlayerInfo[] bou;
-			internal string bow;
-			internal YieldInstruction boz;
-			internal PlayerInfo bpa;
-			internal bool bpe, bpf;
-			internal Player bpg;
+			internal string[] labels;
+			internal Texture[] icons;
+			internal int cursoredIndex;
+			internal GameObject cursored;
+			internal Creature cursoredCreature, goingCreature;
+			internal Creature[] nearby, pets, creatureArray;
+			internal int minGroupPets, playerIndex, choice, creatureIndex, creatureCount;
+			internal PlayerInfo[] players;
+			internal string playerLabel;
+			internal YieldInstruction dialog;
+			internal PlayerInfo friend;
+			internal bool wide, cursor;
+			internal Player self;
 
 			public InteractNearbyEnumerator(bool wide, bool cursor, Player self_)
 			{
-				bpe = wide;
-				bpf = cursor;
-				bpg = self_;
+				this.wide = wide;
+				this.cursor = cursor;
+				self = self_;
 			}
 		}
 	}

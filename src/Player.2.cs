@@ -23,12 +23,12 @@ public partial class Player : MonoBehaviour
                     case 3:
                         return false;
                     case 2:
-                        boy = WI.messageAnswer;
+                        choice = WI.messageAnswer;
                         return ActOnChoice();
                     case 4:
                         if (WI.inventorySelectedItem != null)
                         {
-                            WI.instance.networkPlayerInfo.SendFedItems(bpa, new Item[] { WI.inventorySelectedItem });
+                            WI.instance.networkPlayerInfo.SendFedItems(friend, new Item[] { WI.inventorySelectedItem });
                             WI.inventorySelectedItem.UseUp();
                         }
                         return false;
@@ -36,107 +36,107 @@ public partial class Player : MonoBehaviour
 
                 // Labels and icons grow in step; every Appended to one array has a matching
                 // Appended to the other so an index picks the same entry in both.
-                bok = new string[0];
-                bol = new Texture[0];
+                labels = new string[0];
+                icons = new Texture[0];
                 // Index of the entry under the cursor, or -1. When it is set, the list dialog is
                 // skipped and that entry is acted on directly.
-                bom = -1;
-                bon = bpf ? WI.GetCursoredObject() : null;
-                if (bpg.currentSpecialWalls != null && bpg.currentSpecialWalls.InteractIcon() != null)
+                cursoredIndex = -1;
+                cursored = cursor ? WI.GetCursoredObject() : null;
+                if (self.currentSpecialWalls != null && self.currentSpecialWalls.InteractIcon() != null)
                 {
-                    bok = Appended(bok, bpg.currentSpecialWalls.Label());
-                    bol = Appended(bol, bpg.currentSpecialWalls.InteractIcon());
-                    boo = bon != null ? bon.GetComponent<Creature>() : null;
+                    labels = Appended(labels, self.currentSpecialWalls.Label());
+                    icons = Appended(icons, self.currentSpecialWalls.InteractIcon());
+                    cursoredCreature = cursored != null ? cursored.GetComponent<Creature>() : null;
                     // The wall entry also counts as cursored when the cursored creature is the
                     // keeper of the shop that this wall feature is.
-                    if (bpg.currentSpecialWalls.gameObject == bon || (boo != null && boo.Shop() == bpg.currentSpecialWalls))
-                        bom = bok.Length - 1;
+                    if (self.currentSpecialWalls.gameObject == cursored || (cursoredCreature != null && cursoredCreature.Shop() == self.currentSpecialWalls))
+                        cursoredIndex = labels.Length - 1;
                 }
 
-                bop = bpg.goingObject != null ? bpg.goingObject.GetComponent<Creature>() : null;
+                goingCreature = self.goingObject != null ? self.goingObject.GetComponent<Creature>() : null;
                 // The wider 15 range includes pets; the 4 range excludes them.
-                if (bpe)
-                    boq = Player.creature.OthersInRange(15f, bpg.IsInteractableCreature);
+                if (wide)
+                    nearby = Player.creature.OthersInRange(15f, self.IsInteractableCreature);
                 else
-                    boq = Player.creature.OthersInRange(4f, bpg.IsInteractableCreatureNotPet);
+                    nearby = Player.creature.OthersInRange(4f, self.IsInteractableCreatureNotPet);
 
-                bor = new Creature[0];
-                bpc = boq;
-                bpd = bpc.Length;
-                for (bpb = 0; bpb < bpd; bpb++)
+                pets = new Creature[0];
+                creatureArray = nearby;
+                creatureCount = creatureArray.Length;
+                for (creatureIndex = 0; creatureIndex < creatureCount; creatureIndex++)
                 {
-                    bok = Appended(bok, bpc[bpb].LabelThe() + "\n" + bpc[bpb].SecondLineLabel());
-                    bol = Appended(bol, WI.instance.beastAbilityIcon);
+                    labels = Appended(labels, creatureArray[creatureIndex].LabelThe() + "\n" + creatureArray[creatureIndex].SecondLineLabel());
+                    icons = Appended(icons, WI.instance.beastAbilityIcon);
                     // Only tame, living pets that are not mounted and not carrying the player can
                     // take group orders, matching the conditions for the command entries in the
                     // pet menu.
-                    if (bpc[bpb].tame.On() && bpc[bpb].IsAlive() && bpc[bpb].mount == null && bpc[bpb].rider != Player.creature)
-                        bor = Appended(bor, bpc[bpb]);
-                    if (bpc[bpb].gameObject == bon)
-                        bom = bok.Length - 1;
+                    if (creatureArray[creatureIndex].tame.On() && creatureArray[creatureIndex].IsAlive() && creatureArray[creatureIndex].mount == null && creatureArray[creatureIndex].rider != Player.creature)
+                        pets = Appended(pets, creatureArray[creatureIndex]);
+                    if (creatureArray[creatureIndex].gameObject == cursored)
+                        cursoredIndex = labels.Length - 1;
                 }
 
                 // Minimum number of eligible pets before a group entry is offered; ActOnChoice
                 // compares against the same field.
-                bot = 2;
-                if (bor.Length >= bot)
+                minGroupPets = 2;
+                if (pets.Length >= minGroupPets)
                 {
                     // Two pets are named; three or more get a generic label.
-                    if (bor.Length == 2)
-                        bok = Appended(bok, bor[0].LabelThe() + " and " + bor[1].LabelThe());
+                    if (pets.Length == 2)
+                        labels = Appended(labels, pets[0].LabelThe() + " and " + pets[1].LabelThe());
                     else
-                        bok = Appended(bok, "Entire entourage...");
-                    bol = Appended(bol, WI.instance.beastAbilityIcon);
+                        labels = Appended(labels, "Entire entourage...");
+                    icons = Appended(icons, WI.instance.beastAbilityIcon);
                 }
 
-                bou = null;
+                players = null;
                 // Remote players are listed only in co-op with a local network identity; otherwise
                 // the empty array keeps the player block's span at zero in ActOnChoice.
-                if (bpe && Dungeon.gameMode == GameMode.CoOp && WI.instance.networkPlayerInfo != null)
+                if (wide && Dungeon.gameMode == GameMode.CoOp && WI.instance.networkPlayerInfo != null)
                 {
-                    bou = PlayerInfo.AllOthers();
-                    for (bov = 0; bov < bou.Length; bov++)
+                    players = PlayerInfo.AllOthers();
+                    for (playerIndex = 0; playerIndex < players.Length; playerIndex++)
                     {
-                        bow = bou[bov].playerName;
+                        playerLabel = players[playerIndex].playerName;
                         // A dead or out-of-range player still gets an entry, but only for chat;
                         // feeding is offered only to an in-range dying player.
-                        if (WI.instance.networkPlayerInfo.InRange(bou[bov]) && !bou[bov].IsDead())
+                        if (WI.instance.networkPlayerInfo.InRange(players[playerIndex]) && !players[playerIndex].IsDead())
                         {
-                            if (bou[bov].IsDying())
-                                bow = bow + "\nSave!";
+                            if (players[playerIndex].IsDying())
+                                playerLabel = playerLabel + "\nSave!";
                             else
-                                bow = bow + "\nChat and Trade";
+                                playerLabel = playerLabel + "\nChat and Trade";
                         }
                         else
                         {
-                            bow = bow + "\nChat only - too far to trade";
+                            playerLabel = playerLabel + "\nChat only - too far to trade";
                         }
-                        bok = Appended(bok, bow);
-                        bol = Appended(bol, bou[bov].Image() as Texture);
+                        labels = Appended(labels, playerLabel);
+                        icons = Appended(icons, players[playerIndex].Image() as Texture);
                     }
                 }
                 else
                 {
-                    bou = new PlayerInfo[0];
+                    players = new PlayerInfo[0];
                 }
 
                 // Nothing nearby to interact with: end without showing a dialog.
-                if (bok.Length == 0)
+                if (labels.Length == 0)
                     return false;
 
-                boy = 0;
+                choice = 0;
                 // A single entry is acted on without asking.
-                if (bok.Length > 1)
+                if (labels.Length > 1)
                 {
-                    if (bom >= 0)
+                    if (cursoredIndex >= 0)
                     {
-                        boy = bom;
+                        choice = cursoredIndex;
                     }
                     else
                     {
-                        boz = WI.DoList(bok, bol, "Interact with what?");
+                        dialog = WI.DoList(labels, icons, "Interact with what?");
                         // Resumes at state 2, which reads the dialog answer into the choice index.
-                        return Yield(2, boz);
+                        return Yield(2, dialog);
                     }
                 }
                 return ActOnChoice();
@@ -146,66 +146,66 @@ public partial class Player : MonoBehaviour
             {
                 // A negative choice comes from the list dialog when nothing was picked; stop
                 // without acting.
-                if (boy < 0)
+                if (choice < 0)
                     return false;
 
                 // The choice index is decoded in the same order the menu was built: wall feature
                 // first, then creatures, then the group-pet entry, then co-op players. Each block
                 // subtracts its own span before the next one tests, so changing the build order in
                 // MoveNext means changing this order too.
-                if (bpg.currentSpecialWalls != null && bpg.currentSpecialWalls.InteractIcon() != null)
+                if (self.currentSpecialWalls != null && self.currentSpecialWalls.InteractIcon() != null)
                 {
-                    if (boy == 0)
+                    if (choice == 0)
                     {
-                        bpg.StartCoroutine_Auto(bpg.currentSpecialWalls.Interact());
+                        self.StartCoroutine_Auto(self.currentSpecialWalls.Interact());
                         return false;
                     }
-                    boy--;
+                    choice--;
                 }
 
-                if (bor.Length >= bot)
+                if (pets.Length >= minGroupPets)
                 {
                     // The group entry was appended right after the creatures, so its index equals
                     // the creature count. Example: three creatures at 0 to 2, group at 3, first
                     // player at 4, which the decrement turns back into 3 so the player block below
                     // lines up.
-                    if (boy == boq.Length)
+                    if (choice == nearby.Length)
                     {
-                        bpg.StartCoroutine_Auto(bpg.PetInteraction(bor));
+                        self.StartCoroutine_Auto(self.PetInteraction(pets));
                         return false;
                     }
-                    if (boy > boq.Length)
-                        boy--;
+                    if (choice > nearby.Length)
+                        choice--;
                 }
 
-                if (boy < boq.Length)
-                    return Yield(3, bpg.StartCoroutine_Auto(bpg.InteractCreature(true, boq[boy])));
+                if (choice < nearby.Length)
+                    return Yield(3, self.StartCoroutine_Auto(self.InteractCreature(true, nearby[choice])));
 
-                boy -= boq.Length;
-                if (boy < bou.Length)
+                choice -= nearby.Length;
+                if (choice < players.Length)
                 {
-                    bpa = bou[boy];
-                    if (bpa != null)
+                    friend = players[choice];
+                    if (friend != null)
                     {
-                        if (WI.instance.networkPlayerInfo.InRange(bpa) && bpa.IsDying())
+                        if (WI.instance.networkPlayerInfo.InRange(friend) && friend.IsDying())
                         {
                             // Null means the inventory holds nothing the friend can be fed, which
                             // falls through to the message below.
-                            boz = WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Feed " + bpa.playerName, bpg.IsFriendFeedable);
-                            if (boz != null)
-                                return Yield(4, boz);
+                            dialog = WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Feed " + friend.playerName, self.IsFriendFeedable);
+                            if (dialog != null)
+                                return Yield(4, dialog);
                             WI.DoQuickMessage("You have nothing to feed them.");
                         }
                         else
                         {
-                            WI.InteractWithFriend(bpa);
+                            WI.InteractWithFriend(friend);
                         }
                         return false;
                     }
                 }
                 else
                 {
-                    boy -= bou.Length;
+                    choice -= players.Length;
                 }
 
                 YieldDefault(1);
