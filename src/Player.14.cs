@@ -73,20 +73,20 @@ public partial class Player : MonoBehaviour
 
 		internal sealed partial class MercyDialogEnumerator
 		{
-			internal int cij, cil;
-			internal Item[] cik;
-			internal Creature cim;
-			internal Item cin;
-			internal string cio, cip;
-			internal Player ciq;
+			internal int index, itemCount;
+			internal Item[] items;
+			internal Creature creature;
+			internal Item ransom;
+			internal string plea, thanks;
+			internal Player self;
 
 			public MercyDialogEnumerator(Creature c, Item ransom, string plea, string thanks, Player self_)
 			{
-				cim = c;
-				cin = ransom;
-				cio = plea;
-				cip = thanks;
-				ciq = self_;
+				creature = c;
+				this.ransom = ransom;
+				this.plea = plea;
+				this.thanks = thanks;
+				self = self_;
 			}
 		}
 	}
@@ -99,9 +99,9 @@ public partial class Player : MonoBehaviour
 
 		internal sealed partial class ReadSomethingEnumerator
 		{
-			internal string bup;
-			internal Player buq;
-			public ReadSomethingEnumerator(Player self_) { buq = self_; }
+			internal string elseWord;
+			internal Player self;
+			public ReadSomethingEnumerator(Player self_) { self = self_; }
 		}
 	}
 }

@@ -684,12 +684,12 @@ public partial class Player : MonoBehaviour
     [System.Serializable]
     internal sealed partial class OneActionOnSomethingGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
-        internal string bqx;
+        internal string title;
 
-        internal string bqy;
+        internal string action;
 
-        internal string bqz;
+        internal string noneMessage;
 
-        internal float bra;
+        internal float time;
     }
 }

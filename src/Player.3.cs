@@ -9,15 +9,15 @@ public partial class Player : UnityEngine.MonoBehaviour
 	{
 		public OneActionOnSomethingGenerator(string title, string action, string noneMessage, float time)
 		{
-			bqx = title;
-			bqy = action;
-			bqz = noneMessage;
-			bra = time;
+			this.title = title;
+			this.action = action;
+			this.noneMessage = noneMessage;
+			this.time = time;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OneActionOnSomethingGenerator.OneActionOnSomethingEnumerator(bqx, bqy, bqz, bra);
+			return new Player.OneActionOnSomethingGenerator.OneActionOnSomethingEnumerator(title, action, noneMessage, time);
 		}
 
 		[System.Serializable]

@@ -32,14 +32,14 @@ return false;
 
 private IEnumerator<YieldInstruction> Run()
 {
-bup = string.Empty;
-if (buq.currentSpecialWalls as Graffiti)
+elseWord = string.Empty;
+if (self.currentSpecialWalls as Graffiti)
 {
-buq.StartCoroutine_Auto(buq.currentSpecialWalls.Interact());
+self.StartCoroutine_Auto(self.currentSpecialWalls.Interact());
 yield return WI.WaitForDialog();
-bup = "else ";
+elseWord = "else ";
 }
-buq.StartCoroutine_Auto(buq.OneActionOnSomething("Read", "Read", "You have nothing " + bup + "to read.", -1));
+self.StartCoroutine_Auto(self.OneActionOnSomething("Read", "Read", "You have nothing " + elseWord + "to read.", -1));
 }
 }
 }

@@ -18,31 +18,31 @@ public partial class Player : MonoBehaviour
                     case 1:
                         return false;
                     case 2:
-                        if (!cim.IsDead())
+                        if (!creature.IsDead())
                         {
                             if (WI.messageAnswer == 1)
                             {
-                                Player.originalCreature.IncTag(RuntimeServices.op_Addition("mercy-", cim.monsterType.race));
-                                if ((bool)cin) cin.DropNear(Player.creature);
-                                if (!String.IsNullOrEmpty(cip)) WI.DoQuickMessage(cip);
-                                WI.DoQuickMessage(cim.I("disappear"));
-                                cij = 0;
-                                cik = cim.inventory.items;
-                                cil = cik.Length;
-                                for (; cij < cil; cij++) cik[cij].UseUp();
-                                UnityEngine.Object.Destroy(cim.gameObject);
+                                Player.originalCreature.IncTag(RuntimeServices.op_Addition("mercy-", creature.monsterType.race));
+                                if ((bool)ransom) ransom.DropNear(Player.creature);
+                                if (!String.IsNullOrEmpty(thanks)) WI.DoQuickMessage(thanks);
+                                WI.DoQuickMessage(creature.I("disappear"));
+                                index = 0;
+                                items = creature.inventory.items;
+                                itemCount = items.Length;
+                                for (; index < itemCount; index++) items[index].UseUp();
+                                UnityEngine.Object.Destroy(creature.gameObject);
                             }
                             else
                             {
-                                if ((bool)cin) cin.UseUp();
-                                ciq.StartCoroutine_Auto(cim.Die("mercilessness", Player.creature, null, Vector3.zero));
+                                if ((bool)ransom) ransom.UseUp();
+                                self.StartCoroutine_Auto(creature.Die("mercilessness", Player.creature, null, Vector3.zero));
                             }
                             YieldDefault(1);
                         }
                         return false;
                     default:
-                        if (cim.IsDead()) return false;
-                        return Yield(2, WI.DoModalDialog(cim.LabelA(), cio, new string[] {
+                        if (creature.IsDead()) return false;
+                        return Yield(2, WI.DoModalDialog(creature.LabelA(), plea, new string[] {
                             "Kill!",
                             "Have Mercy"
                         }));
