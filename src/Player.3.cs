@@ -26,20 +26,20 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal UnityEngine.YieldInstruction _selection;
 
-			internal string _title_7;
+			internal string title;
 
-			internal string _action_8;
+			internal string action;
 
-			internal string _noneMessage_9;
+			internal string noneMessage;
 
-			internal float _time_10;
+			internal float time;
 
 			public OneActionOnSomethingEnumerator(string title, string action, string noneMessage, float time)
 			{
-				_title_7 = title;
-				_action_8 = action;
-				_noneMessage_9 = noneMessage;
-				_time_10 = time;
+				this.title = title;
+				this.action = action;
+				this.noneMessage = noneMessage;
+				this.time = time;
 			}
 
 			/// <summary>
@@ -59,22 +59,22 @@ public partial class Player : UnityEngine.MonoBehaviour
 						{
 							// A negative time means "use the item's own attack duration". Passing
 							// -1 makes the cost the selected weapon's weaponAttack.duration.
-							if (_time_10 >= 0)
+							if (time >= 0)
 							{
-								Player.creature.UseTime(_time_10);
+								Player.creature.UseTime(time);
 							}
 							else
 							{
 								Player.creature.UseTime(WI.inventorySelectedItem.type.weaponAttack.duration);
 							}
-							WI.inventorySelectedItem.DoAction(_action_8);
+							WI.inventorySelectedItem.DoAction(action);
 						}
 						YieldDefault(1);
 						return false;
 				}
 				// Only items that have this action are listed. The single action name is passed as
 				// the filter argument to ItemHasAction.
-				_selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, _title_7, Player.ItemHasAction, new string[]{_action_8}, Player.DoAction);
+				_selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, title, Player.ItemHasAction, new string[]{action}, Player.DoAction);
 				// A null selection means the menu did not open. That happens when no item matches,
 				// so the "none" message is shown in its place.
 				if (_selection != null)
@@ -85,11 +85,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 				// message.
 				if (WI.mobile)
 				{
-					WI.DoMessage(_title_7, _noneMessage_9);
+					WI.DoMessage(title, noneMessage);
 				}
 				else
 				{
-					WI.DoQuickMessage(_noneMessage_9);
+					WI.DoQuickMessage(noneMessage);
 				}
 				YieldDefault(1);
 				return false;
@@ -101,28 +101,28 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OneActionOnSomethingFilteredGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal string _title_11;
+		internal string title;
 
-		internal System.Func<Item, bool> _filter_12;
+		internal System.Func<Item, bool> filter;
 
-		internal System.Action<Item> _fn_13;
+		internal System.Action<Item> fn;
 
-		internal string _noneMessage_14;
+		internal string noneMessage;
 
-		internal float _time_15;
+		internal float time;
 
 		public OneActionOnSomethingFilteredGenerator(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 		{
-			_title_11 = title;
-			_filter_12 = filter;
-			_fn_13 = fn;
-			_noneMessage_14 = noneMessage;
-			_time_15 = time;
+			this.title = title;
+			this.filter = filter;
+			this.fn = fn;
+			this.noneMessage = noneMessage;
+			this.time = time;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OneActionOnSomethingFilteredGenerator.OneActionOnSomethingFilteredEnumerator(_title_11, _filter_12, _fn_13, _noneMessage_14, _time_15);
+			return new Player.OneActionOnSomethingFilteredGenerator.OneActionOnSomethingFilteredEnumerator(title, filter, fn, noneMessage, time);
 		}
 
 		[System.Serializable]
@@ -131,23 +131,23 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal UnityEngine.YieldInstruction _selection;
 
-			internal string _title_16;
+			internal string title;
 
-			internal System.Func<Item, bool> _filter_17;
+			internal System.Func<Item, bool> filter;
 
-			internal System.Action<Item> _fn_18;
+			internal System.Action<Item> fn;
 
-			internal string _noneMessage_19;
+			internal string noneMessage;
 
-			internal float _time_20;
+			internal float time;
 
 			public OneActionOnSomethingFilteredEnumerator(string title, System.Func<Item, bool> filter, System.Action<Item> fn, string noneMessage, float time)
 			{
-				_title_16 = title;
-				_filter_17 = filter;
-				_fn_18 = fn;
-				_noneMessage_19 = noneMessage;
-				_time_20 = time;
+				this.title = title;
+				this.filter = filter;
+				this.fn = fn;
+				this.noneMessage = noneMessage;
+				this.time = time;
 			}
 
 			/// <summary>
@@ -165,24 +165,24 @@ public partial class Player : UnityEngine.MonoBehaviour
 						{
 							// Time is spent before the callback runs, so the turn is charged even
 							// if the callback changes the selection or the inventory.
-							Player.creature.UseTime(_time_20);
-							_fn_18(WI.inventorySelectedItem);
+							Player.creature.UseTime(time);
+							fn(WI.inventorySelectedItem);
 						}
 						YieldDefault(1);
 						return false;
 				}
-				_selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, _title_16, _filter_17);
+				_selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, title, filter);
 				if (_selection != null)
 				{
 					return Yield(2, _selection);
 				}
 				if (WI.mobile)
 				{
-					WI.DoMessage(_title_16, _noneMessage_19);
+					WI.DoMessage(title, noneMessage);
 				}
 				else
 				{
-					WI.DoQuickMessage(_noneMessage_19);
+					WI.DoQuickMessage(noneMessage);
 				}
 				YieldDefault(1);
 				return false;
@@ -194,63 +194,63 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OneActionOnSomethingAllGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal string _title_21;
+		internal string title;
 
-		internal string _action_22;
+		internal string action;
 
-		internal string _noneMessage_23;
+		internal string noneMessage;
 
-		internal float _time_24;
+		internal float time;
 
-		internal SpecialButtons _sb_25;
+		internal SpecialButtons buttons;
 
 		public OneActionOnSomethingAllGenerator(string title, string action, string noneMessage, float time, SpecialButtons sb)
 		{
-			_title_21 = title;
-			_action_22 = action;
-			_noneMessage_23 = noneMessage;
-			_time_24 = time;
-			_sb_25 = sb;
+			this.title = title;
+			this.action = action;
+			this.noneMessage = noneMessage;
+			this.time = time;
+			buttons = sb;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OneActionOnSomethingAllGenerator.OneActionOnSomethingAllEnumerator(_title_21, _action_22, _noneMessage_23, _time_24, _sb_25);
+			return new Player.OneActionOnSomethingAllGenerator.OneActionOnSomethingAllEnumerator(title, action, noneMessage, time, buttons);
 		}
 
 		[System.Serializable]
 		internal sealed class OneActionOnSomethingAllEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal Inventory _i_26;
+			internal Inventory inventory;
 
 			internal UnityEngine.YieldInstruction _selection;
 
-			internal UnityScript.Lang.Array _itemList_27;
+			internal UnityScript.Lang.Array itemList;
 
-			internal int _n_28;
+			internal int n;
 
 			internal object _item;
 
 			internal Events _itemEnumerator;
 
-			internal string _title_29;
+			internal string title;
 
-			internal string _action_30;
+			internal string action;
 
-			internal string _noneMessage_31;
+			internal string noneMessage;
 
-			internal float _time_32;
+			internal float time;
 
-			internal SpecialButtons _sb_33;
+			internal SpecialButtons buttons;
 
 			public OneActionOnSomethingAllEnumerator(string title, string action, string noneMessage, float time, SpecialButtons sb)
 			{
-				_title_29 = title;
-				_action_30 = action;
-				_noneMessage_31 = noneMessage;
-				_time_32 = time;
-				_sb_33 = sb;
+				this.title = title;
+				this.action = action;
+				this.noneMessage = noneMessage;
+				this.time = time;
+				buttons = sb;
 			}
 
 			/// <summary>
@@ -268,41 +268,41 @@ public partial class Player : UnityEngine.MonoBehaviour
 						// no time is spent.
 						if (WI.messageAnswer == 1)
 						{
-							_itemList_27 = new UnityScript.Lang.Array();
-							_n_28 = 0;
-							while (_n_28 < _i_26.items.Length)
+							itemList = new UnityScript.Lang.Array();
+							n = 0;
+							while (n < inventory.items.Length)
 							{
 								// The flags array holds the count picked per slot, in the same
 								// index order as items. A flag of 0 means the slot was not picked.
-								if (_i_26.flags[_n_28] > 0)
+								if (inventory.flags[n] > 0)
 								{
 									// A partial pick splits the stack. For example, flagging 2 of
 									// a stack of 5 unmerges a stack of 2, and 3 stay behind in the
 									// slot.
-									if (_i_26.flags[_n_28] < _i_26.items[_n_28].count)
+									if (inventory.flags[n] < inventory.items[n].count)
 									{
-										_itemList_27.Add((object)_i_26.items[_n_28].Unmerge(_i_26.flags[_n_28]));
+										itemList.Add((object)inventory.items[n].Unmerge(inventory.flags[n]));
 									}
 									else
 									{
-										_itemList_27.Add((object)_i_26.items[_n_28]);
+										itemList.Add((object)inventory.items[n]);
 									}
 								}
-								_n_28++;
+								n++;
 							}
 							// Time is charged once for the whole batch, and only when at least one
 							// item was picked.
-							if (_itemList_27.length > 0)
+							if (itemList.length > 0)
 							{
-								Player.creature.UseTime(_time_32);
+								Player.creature.UseTime(time);
 								// The list is built first and acted on afterward, so DoAction
 								// calls that change the inventory cannot disturb the flags scan
 								// above.
-								_itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator((object)_itemList_27);
+								_itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator((object)itemList);
 								while (_itemEnumerator.MoveNext())
 								{
 									_item = _itemEnumerator.Current;
-									((Item)_item).DoAction(_action_30);
+									((Item)_item).DoAction(action);
 									UnityScript.Lang.UnityRuntimeServices.Update(_itemEnumerator, _item);
 								}
 							}
@@ -310,16 +310,16 @@ public partial class Player : UnityEngine.MonoBehaviour
 						YieldDefault(1);
 						return false;
 				}
-				_i_26 = Player.creature.inventory;
-				_selection = WI.DoInventorySelectMultipleFiltered(_i_26, _title_29, _action_30, Player.ItemHasAction, new string[]{_action_30});
+				inventory = Player.creature.inventory;
+				_selection = WI.DoInventorySelectMultipleFiltered(inventory, title, action, Player.ItemHasAction, new string[]{action});
 				// The extra inventory buttons are set after the menu is requested, because they
 				// apply to the menu that was just opened.
-				WI.SetInventoryButtons(_sb_33);
+				WI.SetInventoryButtons(buttons);
 				if (_selection != null)
 				{
 					return Yield(2, _selection);
 				}
-				WI.DoMessage(_title_29, _noneMessage_31);
+				WI.DoMessage(title, noneMessage);
 				YieldDefault(1);
 				return false;
 			}
@@ -330,27 +330,27 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OnActionSpecialGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal Player _self__34;
+		internal Player self;
 
 		public OnActionSpecialGenerator(Player self_)
 		{
-			_self__34 = self_;
+			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OnActionSpecialGenerator.OnActionSpecialEnumerator(_self__34);
+			return new Player.OnActionSpecialGenerator.OnActionSpecialEnumerator(self);
 		}
 
 		[System.Serializable]
 		internal sealed class OnActionSpecialEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal Player _self__35;
+			internal Player self;
 
 			public OnActionSpecialEnumerator(Player self_)
 			{
-				_self__35 = self_;
+				self = self_;
 			}
 
 			/// <summary>
@@ -367,7 +367,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						// Any non-zero answer means "Drink", the second button.
 						if (WI.messageAnswer > 0)
 						{
-							_self__35.currentSpecialWalls.QuaffBy(Player.creature);
+							self.currentSpecialWalls.QuaffBy(Player.creature);
 							return false;
 						}
 						break;
@@ -380,28 +380,28 @@ public partial class Player : UnityEngine.MonoBehaviour
 						}
 						break;
 					default:
-						if (_self__35.currentSpecialWalls)
+						if (self.currentSpecialWalls)
 						{
 							// This is cleared before the wall's coroutine runs, so that only that
 							// coroutine can set it to true.
 							Player.didInteract = false;
-							if (_self__35.currentSpecialWalls.Quaffable())
+							if (self.currentSpecialWalls.Quaffable())
 							{
-								return Yield(2, WI.DoModalDialog(_self__35.currentSpecialWalls.Label(), "Drink from the " + _self__35.currentSpecialWalls.Label() + "?", new string[]{"No", "Drink"}));
+								return Yield(2, WI.DoModalDialog(self.currentSpecialWalls.Label(), "Drink from the " + self.currentSpecialWalls.Label() + "?", new string[]{"No", "Drink"}));
 							}
-							return Yield(3, _self__35.StartCoroutine_Auto(_self__35.currentSpecialWalls.TriggerQuaff(Player.creature)));
+							return Yield(3, self.StartCoroutine_Auto(self.currentSpecialWalls.TriggerQuaff(Player.creature)));
 						}
 						break;
 				}
 				// Once the player has drunk green bottles, the "nothing to drink" message adds a
 				// hint to buy more.
-				if (_self__35.greenBottlesDrunk != 0)
+				if (self.greenBottlesDrunk != 0)
 				{
-					_self__35.StartCoroutine_Auto(_self__35.OneActionOnSomething("Quaff", "Quaff", "You have nothing to drink.\nGo to the store and buy some more.", Player.quaffTime));
+					self.StartCoroutine_Auto(self.OneActionOnSomething("Quaff", "Quaff", "You have nothing to drink.\nGo to the store and buy some more.", Player.quaffTime));
 				}
 				else
 				{
-					_self__35.StartCoroutine_Auto(_self__35.OneActionOnSomething("Quaff", "Quaff", "You have nothing to drink.", Player.quaffTime));
+					self.StartCoroutine_Auto(self.OneActionOnSomething("Quaff", "Quaff", "You have nothing to drink.", Player.quaffTime));
 				}
 				YieldDefault(1);
 				return false;
@@ -413,39 +413,39 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OnActionAsFountainGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal FountainWall _f_36;
+		internal FountainWall fountain;
 
-		internal Player _self__37;
+		internal Player self;
 
 		public OnActionAsFountainGenerator(FountainWall f, Player self_)
 		{
-			_f_36 = f;
-			_self__37 = self_;
+			fountain = f;
+			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OnActionAsFountainGenerator.OnActionAsFountainEnumerator(_f_36, _self__37);
+			return new Player.OnActionAsFountainGenerator.OnActionAsFountainEnumerator(fountain, self);
 		}
 
 		[System.Serializable]
 		internal sealed class OnActionAsFountainEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal Item _drip_38;
+			internal Item drip;
 
-			internal int _n_39;
+			internal int n;
 
-			internal int _count_40;
+			internal int count;
 
-			internal FountainWall _f_41;
+			internal FountainWall fountain;
 
-			internal Player _self__42;
+			internal Player self;
 
 			public OnActionAsFountainEnumerator(FountainWall f, Player self_)
 			{
-				_f_41 = f;
-				_self__42 = self_;
+				fountain = f;
+				self = self_;
 			}
 
 			/// <summary>
@@ -462,7 +462,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						// Button indices follow the dialog: 0 No, 1 Dip, 2 Drink.
 						if (WI.messageAnswer == 2)
 						{
-							_f_41.QuaffBy(Player.creature);
+							fountain.QuaffBy(Player.creature);
 							Player.didInteract = true;
 							YieldDefault(1);
 							return false;
@@ -472,21 +472,21 @@ public partial class Player : UnityEngine.MonoBehaviour
 							YieldDefault(1);
 							return false;
 						}
-						return Yield(3, WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Dip into Fountain", _self__42.ItemIsDippable));
+						return Yield(3, WI.DoInventorySelectOneFiltered(Player.creature.inventory, "Dip into Fountain", self.ItemIsDippable));
 					case 3:
 						if (!WI.inventorySelectedItem)
 						{
 							YieldDefault(1);
 							return false;
 						}
-						_drip_38 = WI.inventorySelectedItem;
+						drip = WI.inventorySelectedItem;
 						// A single item dips with a count of 1. Only stacks go on to ask how many.
-						_count_40 = 1;
+						count = 1;
 						if (WI.inventorySelectedItem.count > 1)
 						{
 							// The multi-select list is filtered to this one item, so the first
 							// flagged slot found in state 4 is that item.
-							return Yield(4, WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Dip into Fountain", "Dip", _drip_38.IsThis));
+							return Yield(4, WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "Dip into Fountain", "Dip", drip.IsThis));
 						}
 						break;
 					case 4:
@@ -494,42 +494,42 @@ public partial class Player : UnityEngine.MonoBehaviour
 						// dipped.
 						if (WI.messageAnswer >= 1)
 						{
-							_drip_38 = null;
-							_n_39 = 0;
-							while (_n_39 < Player.creature.inventory.items.Length)
+							drip = null;
+							n = 0;
+							while (n < Player.creature.inventory.items.Length)
 							{
-								if (Player.creature.inventory.flags[_n_39] > 0)
+								if (Player.creature.inventory.flags[n] > 0)
 								{
-									_drip_38 = Player.creature.inventory.items[_n_39];
-									_count_40 = Player.creature.inventory.flags[_n_39];
+									drip = Player.creature.inventory.items[n];
+									count = Player.creature.inventory.flags[n];
 									break;
 								}
-								_n_39++;
+								n++;
 							}
 						}
 						else
 						{
-							_drip_38 = null;
+							drip = null;
 						}
 						break;
 					default:
 						// A fountain with no charges is refused before any dialog. Negative charge
 						// values still open the dialog.
-						if (_f_41.charges == 0)
+						if (fountain.charges == 0)
 						{
 							WI.DoQuickMessage("The fountain is dry.");
 							return false;
 						}
 						return Yield(2, WI.DoModalDialog("Fountain", "Drink from the fountain, or dip something into it?", new string[]{"No", "Dip", "Drink"}));
 				}
-				if ((bool)_drip_38)
+				if ((bool)drip)
 				{
 					WI.DoQuickMessage(string.Concat(new object[]{
 								"You dip ",
-								_drip_38.LabelThe(_count_40),
+								drip.LabelThe(count),
 								" into the fountain."
 							}));
-					_f_41.Activate(_drip_38, _count_40);
+					fountain.Activate(drip, count);
 					// A dip costs a fixed half turn. Drinking leaves the cost to QuaffBy.
 					Player.creature.UseTime(0.5f);
 					Player.didInteract = true;
@@ -544,43 +544,43 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class UseLiftGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.Coroutine>
 	{
-		internal LiftControl _lc_43;
+		internal LiftControl liftControl;
 
-		internal Player _self__44;
+		internal Player self;
 
 		public UseLiftGenerator(LiftControl lc, Player self_)
 		{
-			_lc_43 = lc;
-			_self__44 = self_;
+			liftControl = lc;
+			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
 		{
-			return new Player.UseLiftGenerator.UseLiftEnumerator(_lc_43, _self__44);
+			return new Player.UseLiftGenerator.UseLiftEnumerator(liftControl, self);
 		}
 
 		[System.Serializable]
 		internal sealed class UseLiftEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, Events
 		{
-			internal UnityEngine.Vector3 _pos_45;
+			internal UnityEngine.Vector3 pos;
 
 			internal Room _room;
 
-			internal Creature[] _others_46;
+			internal Creature[] others;
 
-			internal Creature[] _creaturesInCage_47;
+			internal Creature[] creaturesInCage;
 
-			internal int _n_48;
+			internal int n;
 
-			internal LiftControl _lc_49;
+			internal LiftControl liftControl;
 
-			internal Player _self__50;
+			internal Player self;
 
 			public UseLiftEnumerator(LiftControl lc, Player self_)
 			{
-				_lc_49 = lc;
-				_self__50 = self_;
+				liftControl = lc;
+				self = self_;
 			}
 
 			/// <summary>
@@ -594,78 +594,78 @@ public partial class Player : UnityEngine.MonoBehaviour
 					case 1:
 						return false;
 					case 2:
-						_lc_49.TurnOff();
+						liftControl.TurnOff();
 						YieldDefault(1);
 						return false;
 				}
-				if (_self__50.busy)
+				if (self.busy)
 				{
-					_lc_49.TurnOff();
+					liftControl.TurnOff();
 					return false;
 				}
-				_pos_45 = _lc_49.lift.transform.position;
-				_room = Dungeon.instance.RoomAt(_pos_45);
+				pos = liftControl.lift.transform.position;
+				_room = Dungeon.instance.RoomAt(pos);
 				// The edge test leaves a one-level margin. With top 5 and height 10, up is refused
 				// at depth 6 or less, and down at depth 14 or more.
-				if (_lc_49.up)
+				if (liftControl.up)
 				{
 					if (_room.depth <= Dungeon.instance.gnomishMines.top + 1)
 					{
 						WI.DoQuickMessage("You are already at the top.");
-						_lc_49.TurnOff();
+						liftControl.TurnOff();
 						return false;
 					}
 				}
 				else if (_room.depth >= Dungeon.instance.gnomishMines.top + Dungeon.instance.gnomishMines.height - 1)
 				{
 					WI.DoQuickMessage("You are already at the bottom.");
-					_lc_49.TurnOff();
+					liftControl.TurnOff();
 					return false;
 				}
 				// Any creature within 3 units that BlockingLift accepts stops the lift, the player
 				// included.
-				_others_46 = Creature.AllInRange(_pos_45, 3, _lc_49.BlockingLift);
-				if (_others_46.Length > 0)
+				others = Creature.AllInRange(pos, 3, liftControl.BlockingLift);
+				if (others.Length > 0)
 				{
 					// The player is reported first; one creature is named; two or more get a
 					// general message.
-					if (System.Array.IndexOf(_others_46, Player.creature) >= 0)
+					if (System.Array.IndexOf(others, Player.creature) >= 0)
 					{
 						WI.DoQuickMessage("Your body is blocking the lift cage.");
 					}
-					else if (_others_46.Length == 1)
+					else if (others.Length == 1)
 					{
-						WI.DoQuickMessage(_others_46[0].LabelThe() + " is blocking the lift cage.");
+						WI.DoQuickMessage(others[0].LabelThe() + " is blocking the lift cage.");
 					}
 					else
 					{
 						WI.DoQuickMessage("Creatures are blocking the lift cage.");
 					}
-					_lc_49.TurnOff();
+					liftControl.TurnOff();
 					return false;
 				}
-				_creaturesInCage_47 = Creature.AllInRange(_pos_45, 3, LiftControl.InLift);
-				if (System.Array.IndexOf(_creaturesInCage_47, Player.creature) < 0)
+				creaturesInCage = Creature.AllInRange(pos, 3, LiftControl.InLift);
+				if (System.Array.IndexOf(creaturesInCage, Player.creature) < 0)
 				{
 					WI.DoQuickMessage("You're not in the lift cage!");
-					_lc_49.TurnOff();
+					liftControl.TurnOff();
 					return false;
 				}
-				_n_48 = 0;
+				n = 0;
 				// The lift waits until every creature in the cage has caught up with the player's
 				// time. Until then it returns false and does nothing, so the creatures act before
 				// they are moved.
-				while (_n_48 < _creaturesInCage_47.Length)
+				while (n < creaturesInCage.Length)
 				{
-					if (_creaturesInCage_47[_n_48].time < Player.creature.time)
+					if (creaturesInCage[n].time < Player.creature.time)
 					{
 						return false;
 					}
-					_n_48++;
+					n++;
 				}
 				// Each move shifts the lift 10 units along the y axis over 2 seconds: positive
 				// going up, negative going down.
-				return Yield(2, _self__50.StartCoroutine_Auto(_self__50.MoveLift(2f, !_lc_49.up ? -10f : 10f)));
+				return Yield(2, self.StartCoroutine_Auto(self.MoveLift(2f, !liftControl.up ? -10f : 10f)));
 			}
 		}
 	}
@@ -676,57 +676,57 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class MoveLiftGenerator :
 			Boo.Lang.GenericGenerator<object>
 	{
-		internal float _liftTime_51;
+		internal float liftTime;
 
-		internal float _dy_52;
+		internal float dy;
 
-		internal Player _self__53;
+		internal Player self;
 
 		public MoveLiftGenerator(float liftTime, float dy, Player self_)
 		{
-			_liftTime_51 = liftTime;
-			_dy_52 = dy;
-			_self__53 = self_;
+			this.liftTime = liftTime;
+			this.dy = dy;
+			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new Player.MoveLiftGenerator.MoveLiftEnumerator(_liftTime_51, _dy_52, _self__53);
+			return new Player.MoveLiftGenerator.MoveLiftEnumerator(liftTime, dy, self);
 		}
 
 		[System.Serializable]
 		internal sealed class MoveLiftEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<object>, Events
 		{
-			internal UnityEngine.Vector3 _pos_54;
+			internal UnityEngine.Vector3 pos;
 
-			internal Creature[] _creaturesInCage_55;
+			internal Creature[] creaturesInCage;
 
-			internal UnityEngine.Vector3[] _origPositions_56;
+			internal UnityEngine.Vector3[] origPositions;
 
-			internal int _n_57;
+			internal int n;
 
-			internal float _t0_58;
+			internal float t0;
 
-			internal float _t_59;
+			internal float t;
 
-			internal UnityEngine.Vector3 _d_60;
+			internal UnityEngine.Vector3 offset;
 
-			internal Room _newRoom_61;
+			internal Room newRoom;
 
-			internal UnityEngine.Vector3 _d_62;
+			internal UnityEngine.Vector3 easedOffset;
 
-			internal float _liftTime_63;
+			internal float liftTime;
 
-			internal float _dy_64;
+			internal float dy;
 
-			internal Player _self__65;
+			internal Player self;
 
 			public MoveLiftEnumerator(float liftTime, float dy, Player self_)
 			{
-				_liftTime_63 = liftTime;
-				_dy_64 = dy;
-				_self__65 = self_;
+				this.liftTime = liftTime;
+				this.dy = dy;
+				self = self_;
 			}
 
 			/// <summary>
@@ -744,71 +744,71 @@ public partial class Player : UnityEngine.MonoBehaviour
 					default:
 						// The creatures in the cage and their start positions are captured once,
 						// so the same set moves together for the whole ride.
-						_pos_54 = Dungeon.instance.gnomishMines.lift.position;
-						_creaturesInCage_55 = Creature.AllInRange(_pos_54, 3, LiftControl.InLift);
-						_origPositions_56 = new UnityEngine.Vector3[_creaturesInCage_55.Length];
-						_n_57 = 0;
-						while (_n_57 < _creaturesInCage_55.Length)
+						pos = Dungeon.instance.gnomishMines.lift.position;
+						creaturesInCage = Creature.AllInRange(pos, 3, LiftControl.InLift);
+						origPositions = new UnityEngine.Vector3[creaturesInCage.Length];
+						n = 0;
+						while (n < creaturesInCage.Length)
 						{
-							_origPositions_56[_n_57] = ((UnityEngine.Component)_creaturesInCage_55[_n_57]).transform.position;
+							origPositions[n] = ((UnityEngine.Component)creaturesInCage[n]).transform.position;
 							// Other creatures are taken out of the dungeon grid for the ride and
 							// put back at the end. The player is handled through SetNewPlayerRoom.
-							if (!_creaturesInCage_55[_n_57].IsPlayer())
+							if (!creaturesInCage[n].IsPlayer())
 							{
-								Dungeon.instance.RemoveCreatureAt(_origPositions_56[_n_57], _creaturesInCage_55[_n_57]);
+								Dungeon.instance.RemoveCreatureAt(origPositions[n], creaturesInCage[n]);
 							}
-							_n_57++;
+							n++;
 						}
-						_t0_58 = UnityEngine.Time.time;
-						_t_59 = 0;
-						_d_60 = new UnityEngine.Vector3(0, _dy_64, 0);
+						t0 = UnityEngine.Time.time;
+						t = 0;
+						offset = new UnityEngine.Vector3(0, dy, 0);
 						// busy blocks new lift requests and shop dialogs until the ride ends.
-						_self__65.busy = true;
-						_newRoom_61 = Dungeon.instance.RoomAt(_pos_54 + _d_60);
+						self.busy = true;
+						newRoom = Dungeon.instance.RoomAt(pos + offset);
 						// The destination room is entered at the start, so it is in place while
 						// the cage moves.
-						_newRoom_61.PlayerEnter();
+						newRoom.PlayerEnter();
 						break;
 				}
-				if (_t0_58 + _liftTime_63 > UnityEngine.Time.time)
+				if (t0 + liftTime > UnityEngine.Time.time)
 				{
 					// Progress runs from 0 to 1 over liftTime. InCubic makes it start slowly, and
 					// OutBackE with 0.25 overshoots a little before it settles.
-					_t_59 = UnityEngine.Mathf.Lerp(0f, 1f, (UnityEngine.Time.time - _t0_58) / _liftTime_63);
-					_t_59 = Easing.OutBackE(0, 1, Easing.InCubic(0f, 1f, _t_59), 0.25f);
-					_d_62 = _d_60 * _t_59;
-					_n_57 = 0;
-					while (_n_57 < _creaturesInCage_55.Length)
+					t = UnityEngine.Mathf.Lerp(0f, 1f, (UnityEngine.Time.time - t0) / liftTime);
+					t = Easing.OutBackE(0, 1, Easing.InCubic(0f, 1f, t), 0.25f);
+					easedOffset = offset * t;
+					n = 0;
+					while (n < creaturesInCage.Length)
 					{
 						// A creature may be destroyed during the ride, so dead references are
 						// skipped.
-						if ((bool)_creaturesInCage_55[_n_57])
+						if ((bool)creaturesInCage[n])
 						{
-							((UnityEngine.Component)_creaturesInCage_55[_n_57]).transform.position = _origPositions_56[_n_57] + _d_62 * (_dy_64 <= 0 ? 0.999f : 1.001f);
+							((UnityEngine.Component)creaturesInCage[n]).transform.position = origPositions[n] + easedOffset * (dy <= 0 ? 0.999f : 1.001f);
 						}
-						_n_57++;
+						n++;
 					}
-					Dungeon.instance.gnomishMines.lift.position = _pos_54 + _d_62;
+					Dungeon.instance.gnomishMines.lift.position = pos + easedOffset;
 					return YieldDefault(2);
 				}
 				// The last frame uses the full offset, so riders never stop short because of the
 				// easing.
-				_n_57 = 0;
-				while (_n_57 < _creaturesInCage_55.Length)
+				n = 0;
+				while (n < creaturesInCage.Length)
 				{
-					if ((bool)_creaturesInCage_55[_n_57])
+					if ((bool)creaturesInCage[n])
 					{
-						((UnityEngine.Component)_creaturesInCage_55[_n_57]).transform.position = _origPositions_56[_n_57] + _d_60 * (_dy_64 <= 0 ? 0.999f : 1.001f);
-						if (!_creaturesInCage_55[_n_57].IsPlayer())
+						((UnityEngine.Component)creaturesInCage[n]).transform.position = origPositions[n] + offset * (dy <= 0 ? 0.999f : 1.001f);
+						if (!creaturesInCage[n].IsPlayer())
 						{
-							Dungeon.instance.SetCreatureAt(((UnityEngine.Component)_creaturesInCage_55[_n_57]).transform.position, _creaturesInCage_55[_n_57]);
+							Dungeon.instance.SetCreatureAt(((UnityEngine.Component)creaturesInCage[n]).transform.position, creaturesInCage[n]);
 						}
 					}
-					_n_57++;
+					n++;
 				}
-				Dungeon.instance.gnomishMines.lift.position = _pos_54 + _d_60;
-				_self__65.busy = false;
-				Player.creature.SetNewPlayerRoom(_newRoom_61);
+				Dungeon.instance.gnomishMines.lift.position = pos + offset;
+				self.busy = false;
+				Player.creature.SetNewPlayerRoom(newRoom);
 				// The ride costs a quarter turn after busy has been cleared.
 				Player.creature.UseTime(0.25f);
 				YieldDefault(1);
@@ -821,37 +821,37 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class DoActionOnPortalGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal TriggerInteraction _ti_66;
+		internal TriggerInteraction interaction;
 
 		public DoActionOnPortalGenerator(TriggerInteraction ti)
 		{
-			_ti_66 = ti;
+			interaction = ti;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.DoActionOnPortalGenerator.DoActionOnPortalEnumerator(_ti_66);
+			return new Player.DoActionOnPortalGenerator.DoActionOnPortalEnumerator(interaction);
 		}
 
 		[System.Serializable]
 		internal sealed class DoActionOnPortalEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal string[] _options_67;
+			internal string[] options;
 
-			internal TriggerInteraction.Options _o_68;
+			internal TriggerInteraction.Options option;
 
-			internal int _i_69;
+			internal int i;
 
 			internal TriggerInteraction.Options[] _optionArray;
 
 			internal int _optionCount;
 
-			internal TriggerInteraction _ti_70;
+			internal TriggerInteraction interaction;
 
 			public DoActionOnPortalEnumerator(TriggerInteraction ti)
 			{
-				_ti_70 = ti;
+				interaction = ti;
 			}
 
 			public override bool MoveNext()
@@ -868,27 +868,27 @@ public partial class Player : UnityEngine.MonoBehaviour
 							Player.didInteract = true;
 							// The yield result is only set on the chosen path. Cancel returns
 							// false with nothing set.
-							new EffectInput(Player.creature).ActivateOnce(_ti_70.options[WI.messageAnswer - 1].effect);
+							new EffectInput(Player.creature).ActivateOnce(interaction.options[WI.messageAnswer - 1].effect);
 							YieldDefault(1);
 						}
 						return false;
 				}
 				// Cancel comes first, then one button per option in order. This keeps
 				// messageAnswer-1 lined up with the options array.
-				_options_67 = new string[]{
+				options = new string[]{
 							"Cancel"
 						};
-				_i_69 = 0;
-				_optionArray = _ti_70.options;
+				i = 0;
+				_optionArray = interaction.options;
 				_optionCount = _optionArray.Length;
-				while (_i_69 < _optionCount)
+				while (i < _optionCount)
 				{
-					_o_68 = _optionArray[_i_69];
-					_options_67 = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)_options_67, (System.Array)new string[]{
-								_o_68.button});
-					_i_69++;
+					option = _optionArray[i];
+					options = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)options, (System.Array)new string[]{
+								option.button});
+					i++;
 				}
-				return Yield(2, WI.DoModalDialog(_ti_70.actionTitle, _ti_70.actionPrompt, _options_67));
+				return Yield(2, WI.DoModalDialog(interaction.actionTitle, interaction.actionPrompt, options));
 			}
 		}
 	}
@@ -897,53 +897,53 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OnActionAsShopKeepWallGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal Shop _s_71;
+		internal Shop shop;
 
-		internal Player _self__72;
+		internal Player self;
 
 		public OnActionAsShopKeepWallGenerator(Shop s, Player self_)
 		{
-			_s_71 = s;
-			_self__72 = self_;
+			shop = s;
+			self = self_;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OnActionAsShopKeepWallGenerator.OnActionAsShopKeepWallEnumerator(_s_71, _self__72);
+			return new Player.OnActionAsShopKeepWallGenerator.OnActionAsShopKeepWallEnumerator(shop, self);
 		}
 
 		[System.Serializable]
 		internal sealed class OnActionAsShopKeepWallEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal bool _buy_73;
+			internal bool buy;
 
-			internal bool _service_74;
+			internal bool service;
 
-			internal Inventory _selling_75;
+			internal Inventory selling;
 
-			internal bool _sell_76;
+			internal bool sell;
 
-			internal bool _shopKeep_78;
+			internal bool shopKeep;
 
-			internal bool _canBuy_77;
+			internal bool canBuy;
 
-			internal int _n_79;
+			internal int serviceCount;
 
-			internal string _prompt_80;
+			internal string prompt;
 
-			internal string[] _buttons_81;
+			internal string[] buttons;
 
 			internal UnityEngine.YieldInstruction _selection;
 
-			internal Shop _s_82;
+			internal Shop shop;
 
-			internal Player _self__83;
+			internal Player self;
 
 			public OnActionAsShopKeepWallEnumerator(Shop s, Player self_)
 			{
-				_s_82 = s;
-				_self__83 = self_;
+				shop = s;
+				self = self_;
 			}
 
 			/// <summary>
@@ -962,10 +962,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 					case 4:
 						// A null flags array means the buy menu was dismissed, so no time is spent
 						// and nothing is bought.
-						if (_selling_75.flags != null)
+						if (selling.flags != null)
 						{
 							Player.creature.UseTime(0.5f);
-							_s_82.SellFlagged(_selling_75);
+							shop.SellFlagged(selling);
 						}
 						YieldDefault(1);
 						return false;
@@ -977,138 +977,138 @@ public partial class Player : UnityEngine.MonoBehaviour
 						Player.didInteract = true;
 						// The answer is mapped by button label, not index, because the button set
 						// changes from shop to shop.
-						_buy_73 = _buttons_81[WI.messageAnswer] == "Buy";
-						_service_74 = _buttons_81[WI.messageAnswer] == "Services";
+						buy = buttons[WI.messageAnswer] == "Buy";
+						service = buttons[WI.messageAnswer] == "Services";
 						break;
 					default:
 						// No shop dialog opens during a lift ride or while another screen is open.
-						if (_self__83.busy || WI.ScreenBusy())
+						if (self.busy || WI.ScreenBusy())
 						{
 							return false;
 						}
-						_buy_73 = true;
-						_service_74 = false;
-						_selling_75 = _s_82.GetInventory();
+						buy = true;
+						service = false;
+						selling = shop.GetInventory();
 						// Known item identities are applied to the shop stock before it is shown.
-						_self__83.ApplySpecialKnowledge(_selling_75, false);
+						self.ApplySpecialKnowledge(selling, false);
 						WI.messageAnswer = 0;
 						// A keeperless shop gives a message only when it names a keeper creature.
 						// It can also run its own command, and it never opens a dialog.
-						if (!_s_82.ShopKeeperPresent())
+						if (!shop.ShopKeeperPresent())
 						{
-							if (!string.IsNullOrEmpty(_s_82.shopKeeperCreature))
+							if (!string.IsNullOrEmpty(shop.shopKeeperCreature))
 							{
-								if (!_s_82.shopKeeper || _s_82.shopKeeper.IsDead())
+								if (!shop.shopKeeper || shop.shopKeeper.IsDead())
 								{
 									WI.DoQuickMessage("The store seems abandoned.");
 								}
 								else
 								{
-									WI.DoQuickMessage(_s_82.shopKeeper.LabelThe() + " is not here to serve you.");
+									WI.DoQuickMessage(shop.shopKeeper.LabelThe() + " is not here to serve you.");
 								}
 							}
-							if (!string.IsNullOrEmpty(_s_82.abandonedShopCommand))
+							if (!string.IsNullOrEmpty(shop.abandonedShopCommand))
 							{
-								Player.DoCommand(_s_82.abandonedShopCommand);
+								Player.DoCommand(shop.abandonedShopCommand);
 							}
 							return false;
 						}
 						// A shopkeeper who is hostile does not trade.
-						if (_s_82.shopKeeper.peace.Off())
+						if (shop.shopKeeper.peace.Off())
 						{
 							return false;
 						}
 						// The shopkeeper must be within 1.4 units, which covers adjacent tiles
 						// including diagonals.
-						if (!(_s_82.shopKeeper.DistanceTo(Player.creature) <= 1.4f))
+						if (!(shop.shopKeeper.DistanceTo(Player.creature) <= 1.4f))
 						{
 							return false;
 						}
-						_sell_76 = _s_82.buy != ShopBuyType.Nothing;
+						sell = shop.buy != ShopBuyType.Nothing;
 						// A sell count of "0" or an empty string marks a shop that does not stock
 						// goods for sale.
-						_shopKeep_78 = _s_82.sellCountDice != "0" && _s_82.sellCountDice != string.Empty;
-						_canBuy_77 = _selling_75.items.Length > 0 && _shopKeep_78;
-						_n_79 = _s_82.services.Length;
-						_prompt_80 = "Are you here ";
-						if (_sell_76 && _canBuy_77 && _n_79 != 0)
+						shopKeep = shop.sellCountDice != "0" && shop.sellCountDice != string.Empty;
+						canBuy = selling.items.Length > 0 && shopKeep;
+						serviceCount = shop.services.Length;
+						prompt = "Are you here ";
+						if (sell && canBuy && serviceCount != 0)
 						{
-							_prompt_80 += "for services, to sell, or to buy?";
+							prompt += "for services, to sell, or to buy?";
 						}
-						else if (_sell_76 && _canBuy_77)
+						else if (sell && canBuy)
 						{
-							_prompt_80 += "to sell or to buy?";
+							prompt += "to sell or to buy?";
 						}
-						else if (_sell_76 && _n_79 != 0)
+						else if (sell && serviceCount != 0)
 						{
-							_prompt_80 += "for services or to sell?";
+							prompt += "for services or to sell?";
 						}
-						else if (!_sell_76 && _canBuy_77 && _n_79 != 0)
+						else if (!sell && canBuy && serviceCount != 0)
 						{
-							_prompt_80 += "for services or to buy?";
+							prompt += "for services or to buy?";
 						}
-						else if (!_sell_76 && _canBuy_77)
+						else if (!sell && canBuy)
 						{
-							_prompt_80 += "to buy?";
+							prompt += "to buy?";
 						}
-						else if (_sell_76 && !_canBuy_77)
+						else if (sell && !canBuy)
 						{
-							_prompt_80 += "to sell?";
+							prompt += "to sell?";
 						}
-						else if (!_sell_76 && _n_79 != 0)
+						else if (!sell && serviceCount != 0)
 						{
-							_prompt_80 += "for services?";
+							prompt += "for services?";
 						}
 						else
 						{
-							_prompt_80 = string.Empty;
+							prompt = string.Empty;
 						}
 						// A shop that normally stocks goods but has none left says so before the
 						// prompt.
-						if (_shopKeep_78 && !_canBuy_77)
+						if (shopKeep && !canBuy)
 						{
-							_prompt_80 = "I'm out of stock. " + _prompt_80;
+							prompt = "I'm out of stock. " + prompt;
 						}
-						if (_s_82.storeCredit > 0)
+						if (shop.storeCredit > 0)
 						{
-							_prompt_80 += " You have " + _s_82.storeCredit + " coins of store credit.";
+							prompt += " You have " + shop.storeCredit + " coins of store credit.";
 						}
-						else if (_s_82.storeCredit < 0)
+						else if (shop.storeCredit < 0)
 						{
-							_prompt_80 += " You still owe me " + -_s_82.storeCredit + " coins.";
+							prompt += " You still owe me " + -shop.storeCredit + " coins.";
 						}
 						// Button order is Nothing, Services, Sell, Buy. Each appears only when
 						// that option is available, and index 0 is always Nothing.
-						_buttons_81 = new string[]{
+						buttons = new string[]{
 									"Nothing"
 								};
-						if (_n_79 != 0)
+						if (serviceCount != 0)
 						{
-							_buttons_81 = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)_buttons_81, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
 										"Services"
 									});
 						}
-						if (_sell_76)
+						if (sell)
 						{
-							_buttons_81 = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)_buttons_81, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
 										"Sell"
 									});
 						}
-						if (_canBuy_77)
+						if (canBuy)
 						{
-							_buttons_81 = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)_buttons_81, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
 										"Buy"
 									});
 						}
 						// A shop that offers only services skips the menu and goes straight to
 						// services.
-						if (_sell_76 || _shopKeep_78)
+						if (sell || shopKeep)
 						{
-							return Yield(2, WI.DoModalDialog(_s_82.shopKeeper.LabelA(), "\"" + _prompt_80 + "\"", _buttons_81));
+							return Yield(2, WI.DoModalDialog(shop.shopKeeper.LabelA(), "\"" + prompt + "\"", buttons));
 						}
-						if (_n_79 != 0)
+						if (serviceCount != 0)
 						{
-							_service_74 = true;
+							service = true;
 						}
 						else
 						{
@@ -1117,25 +1117,25 @@ public partial class Player : UnityEngine.MonoBehaviour
 						}
 						break;
 				}
-				if (_service_74)
+				if (service)
 				{
-					return Yield(3, _self__83.StartCoroutine_Auto(_s_82.DoServices()));
+					return Yield(3, self.StartCoroutine_Auto(shop.DoServices()));
 				}
-				if (_buy_73)
+				if (buy)
 				{
 					// Buying uses the shop's inventory, and the result is applied in state 4.
-					_selection = WI.DoInventorySelectMultiple(_selling_75, !_s_82.ShopKeeperPresent() ? "Unkept Shop" : _s_82.shopKeeper.LabelA(), "Buy");
+					_selection = WI.DoInventorySelectMultiple(selling, !shop.ShopKeeperPresent() ? "Unkept Shop" : shop.shopKeeper.LabelA(), "Buy");
 					if (_selection != null)
 					{
-						WI.inventoryShop = _s_82;
-						WI.inventoryShopMode = !_s_82.ShopKeeperPresent() ? ShopMode.NoShopKeeper : ShopMode.Buy;
+						WI.inventoryShop = shop;
+						WI.inventoryShopMode = !shop.ShopKeeperPresent() ? ShopMode.NoShopKeeper : ShopMode.Buy;
 						return Yield(4, _selection);
 					}
 				}
 				else
 				{
 					// If the answer was neither Buy nor Services, it was Sell.
-					Player.SellToShop(_s_82);
+					Player.SellToShop(shop);
 				}
 				YieldDefault(1);
 				return false;
@@ -1147,31 +1147,31 @@ public partial class Player : UnityEngine.MonoBehaviour
 	internal sealed class OnActionAsShopBuyGenerator :
 			Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
 	{
-		internal Shop _s_84;
+		internal Shop shop;
 
 		public OnActionAsShopBuyGenerator(Shop s)
 		{
-			_s_84 = s;
+			shop = s;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
 		{
-			return new Player.OnActionAsShopBuyGenerator.OnActionAsShopBuyEnumerator(_s_84);
+			return new Player.OnActionAsShopBuyGenerator.OnActionAsShopBuyEnumerator(shop);
 		}
 
 		[System.Serializable]
 		internal sealed class OnActionAsShopBuyEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal Inventory _inventory_85;
+			internal Inventory inventory;
 
 			internal UnityEngine.YieldInstruction _selection;
 
-			internal Shop _s_86;
+			internal Shop shop;
 
 			public OnActionAsShopBuyEnumerator(Shop s)
 			{
-				_s_86 = s;
+				shop = s;
 			}
 
 			public override bool MoveNext()
@@ -1182,21 +1182,21 @@ public partial class Player : UnityEngine.MonoBehaviour
 						return false;
 					case 2:
 						// A null flags array means the sell menu was cancelled.
-						if (_inventory_85.flags != null)
+						if (inventory.flags != null)
 						{
 							Player.creature.UseTime(0.5f);
-							_s_86.BuyFlagged();
+							shop.BuyFlagged();
 						}
 						YieldDefault(1);
 						return false;
 				}
-				_inventory_85 = Player.creature.inventory;
+				inventory = Player.creature.inventory;
 				// Only items the shop will buy are listed, and items it already owns start out
 				// flagged.
-				_selection = WI.DoInventorySelectMultipleFilteredInitialized(_inventory_85, _s_86.shopKeeper.LabelA(), "Sell", _s_86.WillBuy, _s_86.OwnsItem);
+				_selection = WI.DoInventorySelectMultipleFilteredInitialized(inventory, shop.shopKeeper.LabelA(), "Sell", shop.WillBuy, shop.OwnsItem);
 				if (_selection != null)
 				{
-					WI.inventoryShop = _s_86;
+					WI.inventoryShop = shop;
 					WI.inventoryShopMode = ShopMode.Sell;
 					return Yield(2, _selection);
 				}
