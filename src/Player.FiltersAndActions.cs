@@ -77,7 +77,7 @@ public partial class Player : MonoBehaviour
 	/// <summary>
 	/// Sorts animal forms by the level they need, lowest first.
 	/// </summary>
-	static int bms(MonsterType a, MonsterType b) { return a.LevelForPlayerAnimalForm().CompareTo(b.LevelForPlayerAnimalForm()); }
+	static int ByAnimalFormLevel(MonsterType a, MonsterType b) { return a.LevelForPlayerAnimalForm().CompareTo(b.LevelForPlayerAnimalForm()); }
 
 	// --- knowledge and pick-up ---
 

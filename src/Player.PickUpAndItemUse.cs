@@ -395,9 +395,9 @@ public partial class Player : MonoBehaviour
                 types[types.Length - 1] = m4;
             }
         }
-        // The list is sorted with bms, and the indices shown to the player map back through the
+        // The list is sorted with ByAnimalFormLevel, and the indices shown to the player map back through the
         // same sorted array.
-        System.Array.Sort(types, bms);
+        System.Array.Sort(types, ByAnimalFormLevel);
         string[] strings = new string[types.Length];
         for (int i = 0; i < strings.Length; i++)
         {

@@ -1,4 +1,4 @@
-// Kept out of the build (see README): Player.cs methods written against another game's API (their game versions are in Player.9.cs), and Boo generator shells with no MoveNext that nothing reaches.
+// Kept out of the build (see README): Player.cs methods written against another game's API (their game versions are in Player.GnomesTrapsPotions.cs), and Boo generator shells with no MoveNext that nothing reaches.
 using UnityEngine;
 using System;
 using System.Collections;

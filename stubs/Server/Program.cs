@@ -1,5 +1,5 @@
 // Stand-in for the game's web server: the guild scripts named by AllipacaEngine.ScriptUrl, the
-// pastebin and the score post (Player.8.cs), answered from memory for one run, on 127.0.0.1 only.
+// pastebin and the score post (Player.Dialogs.cs), answered from memory for one run, on 127.0.0.1 only.
 // It has no accounts and sells nothing: login, key login, password reset, key generation, the
 // nickname change and every per-account request are refused with a readable reason.
 // Start: dotnet run --project stubs/Server [port]   (else $SERVER_PORT, else 8787)
