@@ -23,7 +23,7 @@ public partial class Player : MonoBehaviour
                             if (WI.messageAnswer == 1)
                             {
                                 Player.originalCreature.IncTag(RuntimeServices.op_Addition("mercy-", creature.monsterType.race));
-                                if ((bool)ransom) ransom.DropNear(Player.creature);
+                                if (ransom) ransom.DropNear(Player.creature);
                                 if (!String.IsNullOrEmpty(thanks)) WI.DoQuickMessage(thanks);
                                 WI.DoQuickMessage(creature.I("disappear"));
                                 index = 0;
@@ -34,7 +34,7 @@ public partial class Player : MonoBehaviour
                             }
                             else
                             {
-                                if ((bool)ransom) ransom.UseUp();
+                                if (ransom) ransom.UseUp();
                                 self.StartCoroutine_Auto(creature.Die("mercilessness", Player.creature, null, Vector3.zero));
                             }
                             YieldDefault(1);
@@ -126,8 +126,8 @@ public partial class Player : MonoBehaviour
                     WI.StopTutorials();
                     UnityEngine.Camera.main.nearClipPlane = 1f;
                     bloom = UnityEngine.Camera.main.GetComponent<Bloom>();
-                    if ((bool)bloom) bloom.enabled = true;
-                    if ((bool)zaw) zaw.UseUp();
+                    if (bloom) bloom.enabled = true;
+                    if (zaw) zaw.UseUp();
                     UnityEngine.GameObject.Instantiate(Dungeon.instance.winObject, UnityEngine.Camera.main.transform.position + new Vector3(0, 0, 8), Quaternion.identity);
                     WI.FadeToClick(new Color(1f, 1f, 1f, 0.5f), 4f);
                     clickStartTime = Time.time;
@@ -461,7 +461,7 @@ public partial class Player : MonoBehaviour
                 killIndex = 0;
                 killList = kills;
                 killListCount = killList.Length;
-                for (; killIndex < killListCount; killIndex++) killCount = (int)(killCount + Util.NumberPrefix(killList[killIndex]));
+                for (; killIndex < killListCount; killIndex++) killCount = killCount + Util.NumberPrefix(killList[killIndex]);
                 choices = (string[])RuntimeServices.AddArrays(typeof(string), choices, new string[] {
                     "Yes"
                 });
@@ -685,7 +685,7 @@ public partial class Player : MonoBehaviour
                     case 1:
                         return false;
                     case 2:
-                        if (selection == null) WI.DoMessage("Bind Gem", "You have no gems that can be bound."); else if ((bool)WI.inventorySelectedItem)
+                        if (selection == null) WI.DoMessage("Bind Gem", "You have no gems that can be bound."); else if (WI.inventorySelectedItem)
                         {
                             staff.CompoundWith(WI.inventorySelectedItem, 0);
                             staff.FixCompoundedGem();

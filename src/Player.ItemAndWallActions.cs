@@ -281,11 +281,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 									// slot.
 									if (inventory.flags[n] < inventory.items[n].count)
 									{
-										itemList.Add((object)inventory.items[n].Unmerge(inventory.flags[n]));
+										itemList.Add(inventory.items[n].Unmerge(inventory.flags[n]));
 									}
 									else
 									{
-										itemList.Add((object)inventory.items[n]);
+										itemList.Add(inventory.items[n]);
 									}
 								}
 								n++;
@@ -298,7 +298,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 								// The list is built first and acted on afterward, so DoAction
 								// calls that change the inventory cannot disturb the flags scan
 								// above.
-								_itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator((object)itemList);
+								_itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(itemList);
 								while (_itemEnumerator.MoveNext())
 								{
 									_item = _itemEnumerator.Current;
@@ -522,7 +522,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						}
 						return Yield(2, WI.DoModalDialog("Fountain", "Drink from the fountain, or dip something into it?", new string[]{"No", "Dip", "Drink"}));
 				}
-				if ((bool)drip)
+				if (drip)
 				{
 					WI.DoQuickMessage(string.Concat(new object[]{
 								"You dip ",
@@ -750,7 +750,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 						n = 0;
 						while (n < creaturesInCage.Length)
 						{
-							origPositions[n] = ((UnityEngine.Component)creaturesInCage[n]).transform.position;
+							origPositions[n] = creaturesInCage[n].transform.position;
 							// Other creatures are taken out of the dungeon grid for the ride and
 							// put back at the end. The player is handled through SetNewPlayerRoom.
 							if (!creaturesInCage[n].IsPlayer())
@@ -782,9 +782,9 @@ public partial class Player : UnityEngine.MonoBehaviour
 					{
 						// A creature may be destroyed during the ride, so dead references are
 						// skipped.
-						if ((bool)creaturesInCage[n])
+						if (creaturesInCage[n])
 						{
-							((UnityEngine.Component)creaturesInCage[n]).transform.position = origPositions[n] + easedOffset * (dy <= 0 ? 0.999f : 1.001f);
+							creaturesInCage[n].transform.position = origPositions[n] + easedOffset * (dy <= 0 ? 0.999f : 1.001f);
 						}
 						n++;
 					}
@@ -796,12 +796,12 @@ public partial class Player : UnityEngine.MonoBehaviour
 				n = 0;
 				while (n < creaturesInCage.Length)
 				{
-					if ((bool)creaturesInCage[n])
+					if (creaturesInCage[n])
 					{
-						((UnityEngine.Component)creaturesInCage[n]).transform.position = origPositions[n] + offset * (dy <= 0 ? 0.999f : 1.001f);
+						creaturesInCage[n].transform.position = origPositions[n] + offset * (dy <= 0 ? 0.999f : 1.001f);
 						if (!creaturesInCage[n].IsPlayer())
 						{
-							Dungeon.instance.SetCreatureAt(((UnityEngine.Component)creaturesInCage[n]).transform.position, creaturesInCage[n]);
+							Dungeon.instance.SetCreatureAt(creaturesInCage[n].transform.position, creaturesInCage[n]);
 						}
 					}
 					n++;
@@ -884,7 +884,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 				while (i < _optionCount)
 				{
 					option = _optionArray[i];
-					options = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)options, (System.Array)new string[]{
+					options = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), options, new string[]{
 								option.button});
 					i++;
 				}
@@ -1084,19 +1084,19 @@ public partial class Player : UnityEngine.MonoBehaviour
 								};
 						if (serviceCount != 0)
 						{
-							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), buttons, new string[]{
 										"Services"
 									});
 						}
 						if (sell)
 						{
-							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), buttons, new string[]{
 										"Sell"
 									});
 						}
 						if (canBuy)
 						{
-							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), (System.Array)buttons, (System.Array)new string[]{
+							buttons = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), buttons, new string[]{
 										"Buy"
 									});
 						}
