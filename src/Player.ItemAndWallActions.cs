@@ -24,7 +24,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 		internal sealed class OneActionOnSomethingEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal UnityEngine.YieldInstruction _selection;
+			internal UnityEngine.YieldInstruction selection;
 
 			internal string title;
 
@@ -74,12 +74,12 @@ public partial class Player : UnityEngine.MonoBehaviour
 				}
 				// Only items that have this action are listed. The single action name is passed as
 				// the filter argument to ItemHasAction.
-				_selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, title, Player.ItemHasAction, new string[]{action}, Player.DoAction);
+				selection = WI.DoInventorySelectOneFilteredOptionalMenu(Player.creature.inventory, title, Player.ItemHasAction, new string[]{action}, Player.DoAction);
 				// A null selection means the menu did not open. That happens when no item matches,
 				// so the "none" message is shown in its place.
-				if (_selection != null)
+				if (selection != null)
 				{
-					return Yield(2, _selection);
+					return Yield(2, selection);
 				}
 				// On mobile the message opens a titled dialog; elsewhere it is a short quick
 				// message.
@@ -129,7 +129,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 		internal sealed class OneActionOnSomethingFilteredEnumerator :
 				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
 		{
-			internal UnityEngine.YieldInstruction _selection;
+			internal UnityEngine.YieldInstruction selection;
 
 			internal string title;
 
@@ -171,10 +171,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 						YieldDefault(1);
 						return false;
 				}
-				_selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, title, filter);
-				if (_selection != null)
+				selection = WI.DoInventorySelectOneFiltered(Player.creature.inventory, title, filter);
+				if (selection != null)
 				{
-					return Yield(2, _selection);
+					return Yield(2, selection);
 				}
 				if (WI.mobile)
 				{
@@ -224,15 +224,15 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal Inventory inventory;
 
-			internal UnityEngine.YieldInstruction _selection;
+			internal UnityEngine.YieldInstruction selection;
 
 			internal UnityScript.Lang.Array itemList;
 
 			internal int n;
 
-			internal object _item;
+			internal object item;
 
-			internal Events _itemEnumerator;
+			internal Events itemEnumerator;
 
 			internal string title;
 
@@ -298,12 +298,12 @@ public partial class Player : UnityEngine.MonoBehaviour
 								// The list is built first and acted on afterward, so DoAction
 								// calls that change the inventory cannot disturb the flags scan
 								// above.
-								_itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(itemList);
-								while (_itemEnumerator.MoveNext())
+								itemEnumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(itemList);
+								while (itemEnumerator.MoveNext())
 								{
-									_item = _itemEnumerator.Current;
-									((Item)_item).DoAction(action);
-									UnityScript.Lang.UnityRuntimeServices.Update(_itemEnumerator, _item);
+									item = itemEnumerator.Current;
+									((Item)item).DoAction(action);
+									UnityScript.Lang.UnityRuntimeServices.Update(itemEnumerator, item);
 								}
 							}
 						}
@@ -311,13 +311,13 @@ public partial class Player : UnityEngine.MonoBehaviour
 						return false;
 				}
 				inventory = Player.creature.inventory;
-				_selection = WI.DoInventorySelectMultipleFiltered(inventory, title, action, Player.ItemHasAction, new string[]{action});
+				selection = WI.DoInventorySelectMultipleFiltered(inventory, title, action, Player.ItemHasAction, new string[]{action});
 				// The extra inventory buttons are set after the menu is requested, because they
 				// apply to the menu that was just opened.
 				WI.SetInventoryButtons(buttons);
-				if (_selection != null)
+				if (selection != null)
 				{
-					return Yield(2, _selection);
+					return Yield(2, selection);
 				}
 				WI.DoMessage(title, noneMessage);
 				YieldDefault(1);
@@ -565,7 +565,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal UnityEngine.Vector3 pos;
 
-			internal Room _room;
+			internal Room room;
 
 			internal Creature[] others;
 
@@ -604,19 +604,19 @@ public partial class Player : UnityEngine.MonoBehaviour
 					return false;
 				}
 				pos = liftControl.lift.transform.position;
-				_room = Dungeon.instance.RoomAt(pos);
+				room = Dungeon.instance.RoomAt(pos);
 				// The edge test leaves a one-level margin. With top 5 and height 10, up is refused
 				// at depth 6 or less, and down at depth 14 or more.
 				if (liftControl.up)
 				{
-					if (_room.depth <= Dungeon.instance.gnomishMines.top + 1)
+					if (room.depth <= Dungeon.instance.gnomishMines.top + 1)
 					{
 						WI.DoQuickMessage("You are already at the top.");
 						liftControl.TurnOff();
 						return false;
 					}
 				}
-				else if (_room.depth >= Dungeon.instance.gnomishMines.top + Dungeon.instance.gnomishMines.height - 1)
+				else if (room.depth >= Dungeon.instance.gnomishMines.top + Dungeon.instance.gnomishMines.height - 1)
 				{
 					WI.DoQuickMessage("You are already at the bottom.");
 					liftControl.TurnOff();
@@ -843,9 +843,9 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal int i;
 
-			internal TriggerInteraction.Options[] _optionArray;
+			internal TriggerInteraction.Options[] optionArray;
 
-			internal int _optionCount;
+			internal int optionCount;
 
 			internal TriggerInteraction interaction;
 
@@ -879,11 +879,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 							"Cancel"
 						};
 				i = 0;
-				_optionArray = interaction.options;
-				_optionCount = _optionArray.Length;
-				while (i < _optionCount)
+				optionArray = interaction.options;
+				optionCount = optionArray.Length;
+				while (i < optionCount)
 				{
-					option = _optionArray[i];
+					option = optionArray[i];
 					options = (string[])Boo.Lang.Runtime.RuntimeServices.AddArrays(typeof(string), options, new string[]{
 								option.button});
 					i++;
@@ -934,7 +934,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal string[] buttons;
 
-			internal UnityEngine.YieldInstruction _selection;
+			internal UnityEngine.YieldInstruction selection;
 
 			internal Shop shop;
 
@@ -1124,12 +1124,12 @@ public partial class Player : UnityEngine.MonoBehaviour
 				if (buy)
 				{
 					// Buying uses the shop's inventory, and the result is applied in state 4.
-					_selection = WI.DoInventorySelectMultiple(selling, !shop.ShopKeeperPresent() ? "Unkept Shop" : shop.shopKeeper.LabelA(), "Buy");
-					if (_selection != null)
+					selection = WI.DoInventorySelectMultiple(selling, !shop.ShopKeeperPresent() ? "Unkept Shop" : shop.shopKeeper.LabelA(), "Buy");
+					if (selection != null)
 					{
 						WI.inventoryShop = shop;
 						WI.inventoryShopMode = !shop.ShopKeeperPresent() ? ShopMode.NoShopKeeper : ShopMode.Buy;
-						return Yield(4, _selection);
+						return Yield(4, selection);
 					}
 				}
 				else
@@ -1165,7 +1165,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal Inventory inventory;
 
-			internal UnityEngine.YieldInstruction _selection;
+			internal UnityEngine.YieldInstruction selection;
 
 			internal Shop shop;
 
@@ -1193,12 +1193,12 @@ public partial class Player : UnityEngine.MonoBehaviour
 				inventory = Player.creature.inventory;
 				// Only items the shop will buy are listed, and items it already owns start out
 				// flagged.
-				_selection = WI.DoInventorySelectMultipleFilteredInitialized(inventory, shop.shopKeeper.LabelA(), "Sell", shop.WillBuy, shop.OwnsItem);
-				if (_selection != null)
+				selection = WI.DoInventorySelectMultipleFilteredInitialized(inventory, shop.shopKeeper.LabelA(), "Sell", shop.WillBuy, shop.OwnsItem);
+				if (selection != null)
 				{
 					WI.inventoryShop = shop;
 					WI.inventoryShopMode = ShopMode.Sell;
-					return Yield(2, _selection);
+					return Yield(2, selection);
 				}
 				WI.DoQuickMessage("\"You have nothing I want, sorry.\"");
 				YieldDefault(1);
