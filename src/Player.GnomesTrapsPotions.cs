@@ -247,11 +247,11 @@ public partial class Player : MonoBehaviour
 			if (WI.inventorySelectedItem) trap.AddPotion(WI.inventorySelectedItem as Potion);
 		}
 	}
-	public IEnumerator MakeTrap (Weapon from1) 
+	public IEnumerator MakeTrap (Weapon weapon) 
 	{
 		yield return null;
 		int n = 3;
-		System.Func<Item, bool> IsNeededType = item => item.type == from1.type && item != from1;
+		System.Func<Item, bool> IsNeededType = item => item.type == weapon.type && item != weapon;
 		int superlike = Player.creature.inventory.Count(IsNeededType);
 		int alternative = Player.creature.inventory.Count(IsTrappablePotion);
 		// The weapon being used counts toward the total, so 2 more of the same type are needed to
@@ -263,12 +263,12 @@ public partial class Player : MonoBehaviour
 			YieldInstruction selection = WI.DoInventorySelectMultipleFiltered(Player.creature.inventory, "More", "Make Trap", item => IsNeededType(item));
 			if (selection != null) 
 			{
-				string message = "Choose " + (n - 1) + " more " + from1.type.LabelPlural() + " to make the trap.";
+				string message = "Choose " + (n - 1) + " more " + weapon.type.LabelPlural() + " to make the trap.";
 				WI.SetCurrentMessageText(message);
 				yield return selection;
 				// The starting weapon always comes first, followed by any flagged items. If fewer
 				// than 3 are chosen nothing is made, and any extras beyond 3 are dropped.
-				weapons = new Item[] {from1}.Concat(Player.creature.inventory.FlaggedItems()).ToArray();
+				weapons = new Item[] {weapon}.Concat(Player.creature.inventory.FlaggedItems()).ToArray();
 				if (weapons.Length < n) yield break;
 				if (weapons.Length > n) 
 				{

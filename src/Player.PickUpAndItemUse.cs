@@ -387,12 +387,12 @@ public partial class Player : MonoBehaviour
         // The time is spent before the form is chosen, so declining the list still costs a turn.
         creature.time -= quaffTime;
         MonsterType[] types = new MonsterType[0];
-        foreach (MonsterType m4 in Dungeon.instance.monsterTypes)
+        foreach (MonsterType monsterType in Dungeon.instance.monsterTypes)
         {
-            if (selector(m4))
+            if (selector(monsterType))
             {
                 System.Array.Resize(ref types, types.Length + 1);
-                types[types.Length - 1] = m4;
+                types[types.Length - 1] = monsterType;
             }
         }
         // The list is sorted with ByAnimalFormLevel, and the indices shown to the player map back through the
@@ -401,8 +401,8 @@ public partial class Player : MonoBehaviour
         string[] strings = new string[types.Length];
         for (int i = 0; i < strings.Length; i++)
         {
-            MonsterType um = types[i];
-            strings[i] = "Level " + um.LevelForPlayerAnimalForm() + " " + um.Label1();
+            MonsterType monsterType = types[i];
+            strings[i] = "Level " + monsterType.LevelForPlayerAnimalForm() + " " + monsterType.Label1();
         }
         yield return WI.DoList(strings, null, "Polymorph", "Choose your form...");
         // A negative answer means no form was chosen.

@@ -298,9 +298,8 @@ public partial class Player : MonoBehaviour
 		// skipped.
 		for (int i = 1; i <= mycology.Value(); i++)
 		{
-			foreach (PotionRecipe r2 in Dungeon.mycologyPotionRecipes[i])
+			foreach (PotionRecipe r in Dungeon.mycologyPotionRecipes[i])
 			{
-				PotionRecipe r = r2;
 				// A recipe is offered only if both mushroom counts cover it. Failed names feed the
 				// "not enough" message.
 				if (r.red <= red && r.blue <= blue)
