@@ -195,9 +195,9 @@ internal sealed class OccupationGenerator : GenericGenerator<YieldInstruction>
 {
 internal Player self;
 
-public OccupationGenerator(Player self_)
+public OccupationGenerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -214,9 +214,9 @@ internal Player self;
 
 private IEnumerator<YieldInstruction> steps;
 
-public OccupationEnumerator(Player self_)
+public OccupationEnumerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()
@@ -263,10 +263,10 @@ internal bool prompt;
 
 internal Player self;
 
-public EatNearbyGenerator(bool prompt, Player self_)
+public EatNearbyGenerator(bool prompt, Player player)
 {
 this.prompt = prompt;
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -285,10 +285,10 @@ internal Player self;
 
 private IEnumerator<YieldInstruction> steps;
 
-public EatNearbyEnumerator(bool prompt, Player self_)
+public EatNearbyEnumerator(bool prompt, Player player)
 {
 this.prompt = prompt;
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()
@@ -366,9 +366,9 @@ internal sealed class EatGenerator : GenericGenerator<UnityEngine.Coroutine>
 {
 internal Player self;
 
-public EatGenerator(Player self_)
+public EatGenerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
@@ -383,9 +383,9 @@ internal Player self;
 
 private IEnumerator<Coroutine> steps;
 
-public EatEnumerator(Player self_)
+public EatEnumerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()
@@ -419,9 +419,9 @@ internal sealed class ThrowGenerator : GenericGenerator<YieldInstruction>
 {
 internal Player self;
 
-public ThrowGenerator(Player self_)
+public ThrowGenerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -438,9 +438,9 @@ internal Player self;
 
 private IEnumerator<YieldInstruction> steps;
 
-public ThrowEnumerator(Player self_)
+public ThrowEnumerator(Player player)
 {
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()
@@ -493,13 +493,13 @@ internal bool includeSpecialAttacks;
 
 internal Player self;
 
-public CastGenerator(string title, int def, bool includeStaff, bool includeSpecialAttacks, Player self_)
+public CastGenerator(string title, int def, bool includeStaff, bool includeSpecialAttacks, Player player)
 {
 this.title = title;
 this.def = def;
 this.includeStaff = includeStaff;
 this.includeSpecialAttacks = includeSpecialAttacks;
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -572,13 +572,13 @@ internal Player self;
 
 private IEnumerator<YieldInstruction> steps;
 
-public CastEnumerator(string title, int def, bool includeStaff, bool includeSpecialAttacks, Player self_)
+public CastEnumerator(string title, int def, bool includeStaff, bool includeSpecialAttacks, Player player)
 {
 this.title = title;
 this.def = def;
 this.includeStaff = includeStaff;
 this.includeSpecialAttacks = includeSpecialAttacks;
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()
@@ -920,10 +920,10 @@ internal Creature target;
 
 internal Player self;
 
-public StealGenerator(Creature target, Player self_)
+public StealGenerator(Creature target, Player player)
 {
 this.target = target;
-self = self_;
+self = player;
 }
 
 public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -942,10 +942,10 @@ internal Player self;
 
 private IEnumerator<YieldInstruction> steps;
 
-public StealEnumerator(Creature target, Player self_)
+public StealEnumerator(Creature target, Player player)
 {
 this.target = target;
-self = self_;
+self = player;
 }
 
 public override bool MoveNext()

@@ -54,9 +54,9 @@ public partial class Player : MonoBehaviour
     internal sealed class EscapeGenerator : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
     {
         internal Player owner;
-        public EscapeGenerator(Player self_)
+        public EscapeGenerator(Player player)
         {
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator()
         {
@@ -71,9 +71,9 @@ public partial class Player : MonoBehaviour
             internal Bloom bloom;
             internal float clickStartTime;
             internal Player owner;
-            public EscapeEnumerator(Player self_)
+            public EscapeEnumerator(Player player)
             {
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -149,9 +149,9 @@ public partial class Player : MonoBehaviour
     internal sealed class QuitDialogGenerator : Boo.Lang.GenericGenerator<UnityEngine.YieldInstruction>
     {
         internal Player owner;
-        public QuitDialogGenerator(Player self_)
+        public QuitDialogGenerator(Player player)
         {
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
@@ -161,9 +161,9 @@ public partial class Player : MonoBehaviour
         internal sealed class QuitDialogEnumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
         {
             internal Player owner;
-            public QuitDialogEnumerator(Player self_)
+            public QuitDialogEnumerator(Player player)
             {
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -196,10 +196,10 @@ public partial class Player : MonoBehaviour
     {
         internal string end;
         internal Player owner;
-        public PostResultGenerator(string end, Player self_)
+        public PostResultGenerator(string end, Player player)
         {
             this.end = end;
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.WWW> GetEnumerator()
         {
@@ -226,10 +226,10 @@ public partial class Player : MonoBehaviour
             internal WWW www;
             internal string end;
             internal Player owner;
-            public PostResultEnumerator(string end, Player self_)
+            public PostResultEnumerator(string end, Player player)
             {
                 this.end = end;
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -344,10 +344,10 @@ public partial class Player : MonoBehaviour
     {
         internal string cause;
         internal Player owner;
-        public GameOverUIGenerator(string cause, Player self_)
+        public GameOverUIGenerator(string cause, Player player)
         {
             this.cause = cause;
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
@@ -377,10 +377,10 @@ public partial class Player : MonoBehaviour
             internal int killListCount;
             internal string cause;
             internal Player owner;
-            public GameOverUIEnumerator(string cause, Player self_)
+            public GameOverUIEnumerator(string cause, Player player)
             {
                 this.cause = cause;
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -559,10 +559,10 @@ public partial class Player : MonoBehaviour
     {
         internal Staff staff;
         internal Player owner;
-        public StoreSpellGenerator(Staff staff, Player self_)
+        public StoreSpellGenerator(Staff staff, Player player)
         {
             this.staff = staff;
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
         {
@@ -574,10 +574,10 @@ public partial class Player : MonoBehaviour
             internal LearnedSpell spell;
             internal Staff staff;
             internal Player owner;
-            public StoreSpellEnumerator(Staff staff, Player self_)
+            public StoreSpellEnumerator(Staff staff, Player player)
             {
                 this.staff = staff;
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -608,10 +608,10 @@ public partial class Player : MonoBehaviour
     {
         internal Staff staff;
         internal Player owner;
-        public SmashGemGenerator(Staff staff, Player self_)
+        public SmashGemGenerator(Staff staff, Player player)
         {
             this.staff = staff;
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
@@ -622,10 +622,10 @@ public partial class Player : MonoBehaviour
         {
             internal Staff staff;
             internal Player owner;
-            public SmashGemEnumerator(Staff staff, Player self_)
+            public SmashGemEnumerator(Staff staff, Player player)
             {
                 this.staff = staff;
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {
@@ -658,10 +658,10 @@ public partial class Player : MonoBehaviour
     {
         internal Staff staff;
         internal Player owner;
-        public BindGemGenerator(Staff staff, Player self_)
+        public BindGemGenerator(Staff staff, Player player)
         {
             this.staff = staff;
-            owner = self_;
+            owner = player;
         }
         public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
         {
@@ -673,10 +673,10 @@ public partial class Player : MonoBehaviour
             internal UnityEngine.YieldInstruction selection;
             internal Staff staff;
             internal Player owner;
-            public BindGemEnumerator(Staff staff, Player self_)
+            public BindGemEnumerator(Staff staff, Player player)
             {
                 this.staff = staff;
-                owner = self_;
+                owner = player;
             }
             public override bool MoveNext()
             {

@@ -16,11 +16,11 @@ public partial class Player : MonoBehaviour
 		/// wide lists everything within 15 including pets and co-op players, otherwise 4 without
 		/// pets; cursor acts at once on the cursored object when it is in the list.
 		/// </summary>
-		public InteractNearbyGenerator(bool wide, bool cursor, Player self_)
+		public InteractNearbyGenerator(bool wide, bool cursor, Player player)
 		{
 			this.wide = wide;
 			this.cursor = cursor;
-			self = self_;
+			self = player;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator() { return new InteractNearbyEnumerator(wide, cursor, self); }
@@ -41,11 +41,11 @@ public partial class Player : MonoBehaviour
 			internal bool wide, cursor;
 			internal Player self;
 
-			public InteractNearbyEnumerator(bool wide, bool cursor, Player self_)
+			public InteractNearbyEnumerator(bool wide, bool cursor, Player player)
 			{
 				this.wide = wide;
 				this.cursor = cursor;
-				self = self_;
+				self = player;
 			}
 		}
 	}
@@ -60,13 +60,13 @@ public partial class Player : MonoBehaviour
 		/// <summary>
 		/// Kill or spare c: sparing drops the ransom and sends c away, killing destroys the ransom.
 		/// </summary>
-		public MercyDialogGenerator(Creature c, Item ransom, string plea, string thanks, Player self_)
+		public MercyDialogGenerator(Creature c, Item ransom, string plea, string thanks, Player player)
 		{
 			creature = c;
 			this.ransom = ransom;
 			this.plea = plea;
 			this.thanks = thanks;
-			self = self_;
+			self = player;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator() { return new MercyDialogEnumerator(creature, ransom, plea, thanks, self); }
@@ -80,13 +80,13 @@ public partial class Player : MonoBehaviour
 			internal string plea, thanks;
 			internal Player self;
 
-			public MercyDialogEnumerator(Creature c, Item ransom, string plea, string thanks, Player self_)
+			public MercyDialogEnumerator(Creature c, Item ransom, string plea, string thanks, Player player)
 			{
 				creature = c;
 				this.ransom = ransom;
 				this.plea = plea;
 				this.thanks = thanks;
-				self = self_;
+				self = player;
 			}
 		}
 	}
@@ -94,14 +94,14 @@ public partial class Player : MonoBehaviour
 	internal sealed partial class ReadSomethingGenerator
 	{
 		internal Player self;
-		public ReadSomethingGenerator(Player self_) { self = self_; }
+		public ReadSomethingGenerator(Player player) { self = player; }
 		public override IEnumerator<YieldInstruction> GetEnumerator() { return new ReadSomethingEnumerator(self); }
 
 		internal sealed partial class ReadSomethingEnumerator
 		{
 			internal string elseWord;
 			internal Player self;
-			public ReadSomethingEnumerator(Player self_) { self = self_; }
+			public ReadSomethingEnumerator(Player player) { self = player; }
 		}
 	}
 }

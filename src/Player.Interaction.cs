@@ -222,10 +222,10 @@ public partial class Player : MonoBehaviour
         internal Creature[] pets;
         internal Player player;
 
-        public PetInteractionGenerator(Creature[] cs, Player self_)
+        public PetInteractionGenerator(Creature[] cs, Player player)
         {
             pets = cs;
-            player = self_;
+            this.player = player;
         }
 
         public override IEnumerator<YieldInstruction> GetEnumerator()

@@ -332,9 +332,9 @@ public partial class Player : UnityEngine.MonoBehaviour
 	{
 		internal Player self;
 
-		public OnActionSpecialGenerator(Player self_)
+		public OnActionSpecialGenerator(Player player)
 		{
-			self = self_;
+			self = player;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -348,9 +348,9 @@ public partial class Player : UnityEngine.MonoBehaviour
 		{
 			internal Player self;
 
-			public OnActionSpecialEnumerator(Player self_)
+			public OnActionSpecialEnumerator(Player player)
 			{
-				self = self_;
+				self = player;
 			}
 
 			/// <summary>
@@ -417,10 +417,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal Player self;
 
-		public OnActionAsFountainGenerator(FountainWall f, Player self_)
+		public OnActionAsFountainGenerator(FountainWall f, Player player)
 		{
 			fountain = f;
-			self = self_;
+			self = player;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -442,10 +442,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player self;
 
-			public OnActionAsFountainEnumerator(FountainWall f, Player self_)
+			public OnActionAsFountainEnumerator(FountainWall f, Player player)
 			{
 				fountain = f;
-				self = self_;
+				self = player;
 			}
 
 			/// <summary>
@@ -548,10 +548,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal Player self;
 
-		public UseLiftGenerator(LiftControl lc, Player self_)
+		public UseLiftGenerator(LiftControl lc, Player player)
 		{
 			liftControl = lc;
-			self = self_;
+			self = player;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.Coroutine> GetEnumerator()
@@ -577,10 +577,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player self;
 
-			public UseLiftEnumerator(LiftControl lc, Player self_)
+			public UseLiftEnumerator(LiftControl lc, Player player)
 			{
 				liftControl = lc;
-				self = self_;
+				self = player;
 			}
 
 			/// <summary>
@@ -682,11 +682,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal Player self;
 
-		public MoveLiftGenerator(float liftTime, float dy, Player self_)
+		public MoveLiftGenerator(float liftTime, float dy, Player player)
 		{
 			this.liftTime = liftTime;
 			this.dy = dy;
-			self = self_;
+			self = player;
 		}
 
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
@@ -722,11 +722,11 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player self;
 
-			public MoveLiftEnumerator(float liftTime, float dy, Player self_)
+			public MoveLiftEnumerator(float liftTime, float dy, Player player)
 			{
 				this.liftTime = liftTime;
 				this.dy = dy;
-				self = self_;
+				self = player;
 			}
 
 			/// <summary>
@@ -901,10 +901,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		internal Player self;
 
-		public OnActionAsShopKeepWallGenerator(Shop s, Player self_)
+		public OnActionAsShopKeepWallGenerator(Shop s, Player player)
 		{
 			shop = s;
-			self = self_;
+			self = player;
 		}
 
 		public override System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> GetEnumerator()
@@ -940,10 +940,10 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal Player self;
 
-			public OnActionAsShopKeepWallEnumerator(Shop s, Player self_)
+			public OnActionAsShopKeepWallEnumerator(Shop s, Player player)
 			{
 				shop = s;
-				self = self_;
+				self = player;
 			}
 
 			/// <summary>
