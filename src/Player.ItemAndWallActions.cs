@@ -1,5 +1,3 @@
-using Events = System.Collections.IEnumerator;
-
 public partial class Player : UnityEngine.MonoBehaviour
 {
 	public virtual System.Collections.Generic.IEnumerator<UnityEngine.YieldInstruction> OneActionOnSomething(string title, string action, string noneMessage, float time) { return new OneActionOnSomethingGenerator(title, action, noneMessage, time).GetEnumerator(); }
@@ -22,7 +20,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OneActionOnSomethingEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal UnityEngine.YieldInstruction selection;
 
@@ -127,7 +125,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OneActionOnSomethingFilteredEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal UnityEngine.YieldInstruction selection;
 
@@ -220,7 +218,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OneActionOnSomethingAllEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal Inventory inventory;
 
@@ -232,7 +230,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 			internal object item;
 
-			internal Events itemEnumerator;
+			internal System.Collections.IEnumerator itemEnumerator;
 
 			internal string title;
 
@@ -344,7 +342,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OnActionSpecialEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal Player self;
 
@@ -430,7 +428,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OnActionAsFountainEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal Item drip;
 
@@ -561,7 +559,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class UseLiftEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.Coroutine>, System.Collections.IEnumerator
 		{
 			internal UnityEngine.Vector3 pos;
 
@@ -696,7 +694,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class MoveLiftEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<object>, Events
+				Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 			internal UnityEngine.Vector3 pos;
 
@@ -835,7 +833,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class DoActionOnPortalEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal string[] options;
 
@@ -914,7 +912,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OnActionAsShopKeepWallEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal bool buy;
 
@@ -1161,7 +1159,7 @@ public partial class Player : UnityEngine.MonoBehaviour
 
 		[System.Serializable]
 		internal sealed class OnActionAsShopBuyEnumerator :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal Inventory inventory;
 

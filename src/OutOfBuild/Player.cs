@@ -143,7 +143,7 @@ public partial class Player : MonoBehaviour
 
 		[System.Serializable]
 		internal sealed partial class _OnActionSpecial2_c__Iterator49_c__GeneratorEnumerator10 :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal string _prompt_88;
 
