@@ -1,4 +1,4 @@
-// Kept out of the build (see README): Player.cs methods written against another game's API (their game versions are in Player.9.cs), and Boo generator shells with no MoveNext that nothing reaches.
+// Kept out of the build (see README): Player.cs methods written against another game's API (their game versions are in Player.GnomesTrapsPotions.cs), and Boo generator shells with no MoveNext that nothing reaches.
 using UnityEngine;
 using System;
 using System.Collections;
@@ -143,7 +143,7 @@ public partial class Player : MonoBehaviour
 
 		[System.Serializable]
 		internal sealed partial class _OnActionSpecial2_c__Iterator49_c__GeneratorEnumerator10 :
-				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, Events
+				Boo.Lang.GenericGeneratorEnumerator<UnityEngine.YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal string _prompt_88;
 

@@ -387,22 +387,22 @@ public partial class Player : MonoBehaviour
         // The time is spent before the form is chosen, so declining the list still costs a turn.
         creature.time -= quaffTime;
         MonsterType[] types = new MonsterType[0];
-        foreach (MonsterType m4 in Dungeon.instance.monsterTypes)
+        foreach (MonsterType monsterType in Dungeon.instance.monsterTypes)
         {
-            if (selector(m4))
+            if (selector(monsterType))
             {
                 System.Array.Resize(ref types, types.Length + 1);
-                types[types.Length - 1] = m4;
+                types[types.Length - 1] = monsterType;
             }
         }
-        // The list is sorted with bms, and the indices shown to the player map back through the
+        // The list is sorted with ByAnimalFormLevel, and the indices shown to the player map back through the
         // same sorted array.
-        System.Array.Sort(types, bms);
+        System.Array.Sort(types, ByAnimalFormLevel);
         string[] strings = new string[types.Length];
         for (int i = 0; i < strings.Length; i++)
         {
-            MonsterType um = types[i];
-            strings[i] = "Level " + um.LevelForPlayerAnimalForm() + " " + um.Label1();
+            MonsterType monsterType = types[i];
+            strings[i] = "Level " + monsterType.LevelForPlayerAnimalForm() + " " + monsterType.Label1();
         }
         yield return WI.DoList(strings, null, "Polymorph", "Choose your form...");
         // A negative answer means no form was chosen.
